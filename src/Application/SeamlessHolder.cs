@@ -1,0 +1,11 @@
+using Framework;
+
+namespace Kingdom.Application
+{
+    /// <summary>
+    /// Singleton holder with no members of its own.
+    /// </summary>
+    public class SeamlessHolder : Manager<SeamlessHolder>
+    {
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using Kingdom.Application.Localisation;
+using Kingdom.Application.Localisation.TextFormatting;
+using Kingdom.Run.Couple;
+using Kingdom.Run.Town;
+using Kingdom.Run.Villager;
+using Kingdom.Run.Villager.SocialRelation;
+using Kingdom.Run.Villager.SocialRelation.Trait;
+using TPLib;
+using TPLib.Localization;
+using TPLib.Log;
+using UnityEngine;
+
+namespace Kingdom.Run.TownEvent.EventEffect
+{
+  /// <summary>
+  /// Sets the relation between two actors in both directions, with matrimony handled through
+  /// marriage and couple affection instead of social relations.
+  /// </summary>
+  [Serializable]
+  public class ChangeRelationEventEffect : EventEffect
+  {
+    [SerializeField]
+    private ActorId firstActorId;
+    [SerializeField]
+    private ActorId secondActorId;
+    [SerializeField]
+    private SocialRelationOwner.EnumCategory category;
+    /// <summary>
+    /// Level of the relation to set; for matrimony it is turned into an affection value.
+    /// </summary>
+    [SerializeField]
+    private int level = 1;
+
+    public override EventTooltipCategory TooltipCategory { get; } = EventTooltipCategory.Social;
+
+    public override string DescriptionLoca
+    {
+      get
+      {
+        Kingdom.Run.Villager.Villager villagerFromActorId1 = this.Event.GetVillagerFromActorId(this.firstActorId);
+        Kingdom.Run.Villager.Villager villagerFromActorId2 = this.Event.GetVillagerFromActorId(this.secondActorId);
+        if ((UnityEngine.Object) villagerFromActorId1 == (UnityEngine.Object) null || (UnityEngine.Object) villagerFromActorId2 == (UnityEngine.Object) null)
+          return Localizer.Get(this.DescriptionKey);
+        Relation relationWith = villagerFromActorId1.SocialRelations.GetRelationWith(villagerFromActorId2);
+        string format1;
+        // With an existing relation, the text shows its trait, level, maximum and category first,
+        // then the target trait, level, maximum and category.
+        if (relationWith != null)
+          format1 = Localizer.Format(this.DescriptionKey, (object) Localizer.Get(relationWith.GetVillager().TraitsOwner.GetTrait(relationWith.TraitId).NameLocaKey), (object) relationWith.Level, (object) relationWith.LevelMax, (object) Localizer.Get(string.Format("{0}{1}", (object) "SocialRelation_Type_", (object) relationWith.Category)), (object) Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), (object) this.level, (object) TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), (object) Localizer.Get(string.Format("{0}{1}", (object) "SocialRelation_Type_", (object) this.category)));
+        else
+          format1 = Localizer.Format(this.DescriptionKey + "NoPreviousRelation", (object) Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), (object) this.level, (object) TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), (object) Localizer.Get(string.Format("{0}{1}", (object) "SocialRelation_Type_", (object) this.category)));
+        return TPSingleton<TextFormattingManager>.Instance.Format(format1, (ITextActor) villagerFromActorId1, (ITextActor) villagerFromActorId2);
+      }
+    }
+
+    public override void Copy(EventEffect effectToCopy)
+    {
+      ChangeRelationEventEffect relationEventEffect = effectToCopy as ChangeRelationEventEffect;
+      this.firstActorId = relationEventEffect.firstActorId;
+      this.secondActorId = relationEventEffect.secondActorId;
+      this.category = relationEventEffect.category;
+      this.level = relationEventEffect.level;
+    }
+
+    public override EventEffect CreateInstance() => (EventEffect) new ChangeRelationEventEffect();
+
+    public override void Init()
+    {
+    }
+
+    public override void TriggerEffect()
+    {
+      EventSlot eventSlot1 = this.Event.Slots[this.firstActorId];
+      if (eventSlot1 == null || (UnityEngine.Object) eventSlot1.Villager == (UnityEngine.Object) null)
+      {
+        TPSingleton<TownManager>.Instance.EventOwner.LogWarning((object) string.Format("The ChangeRelationEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.firstActorId));
+      }
+      else
+      {
+        EventSlot eventSlot2 = this.Event.Slots[this.secondActorId];
+        if (eventSlot2 == null || (UnityEngine.Object) eventSlot2.Villager == (UnityEngine.Object) null)
+        {
+          TPSingleton<TownManager>.Instance.EventOwner.LogWarning((object) string.Format("The ChangeRelationEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.secondActorId));
+        }
+        else
+        {
+          if (this.category == SocialRelationOwner.EnumCategory.Matrimony)
+          {
+            float marriageAffinityPer = TPSingleton<TownManager>.Instance.SocialRelationOwner.GetAffectionFromMatrimonyLevel(this.level);
+            // If the first villager is unmarried or married to someone else, it tries to marry the
+            // pair; if they are already a couple, only the affection changes.
+            if (!eventSlot1.Villager.Family.MarriedCouple.IsMarried() || !eventSlot1.Villager.Family.MarriedCouple.IsInCouple(eventSlot2.Villager))
+              Kingdom.Run.Couple.MarriedCouple.TryMarry(eventSlot1.Villager, eventSlot2.Villager, marriageAffinityPer, true);
+            else
+              eventSlot1.Villager.Family.MarriedCouple.CoupleAffection.TryChangeAffection(marriageAffinityPer);
+          }
+          else
+          {
+            Relation relationWith = eventSlot1.Villager.SocialRelations.GetRelationWith(eventSlot2.Villager);
+            // The relation level is only set when the existing relation is in the same category;
+            // otherwise a new relation is made in the requested category.
+            if (relationWith != null && relationWith.Category == this.category)
+            {
+              eventSlot1.Villager.SocialRelations.SetLevelRelation(eventSlot2.Villager, this.level);
+              // The second call passes true, unlike the first, so the two directions are not
+              // called the same way.
+              eventSlot2.Villager.SocialRelations.SetLevelRelation(eventSlot1.Villager, this.level, true);
+            }
+            else
+            {
+              eventSlot1.Villager.SocialRelations.NewRelation(eventSlot2.Villager, this.category, level: this.level);
+              eventSlot2.Villager.SocialRelations.NewRelation(eventSlot1.Villager, this.category, true, this.level);
+            }
+          }
+        }
+      }
+    }
+
+    private bool ShowActorIdError() => this.firstActorId == ActorId.None || this.secondActorId == ActorId.None;
+
+    /// <summary>
+    /// Suffix added to DescriptionKey when there is no earlier relation.
+    /// </summary>
+    public static class Constants
+    {
+      public const string NoPreviousRelationSuffix = "NoPreviousRelation";
+    }
+  }
+}

@@ -1,16 +1,7 @@
 using Kingdom.Run.Building;
-using Kingdom.Run.Chronicle;
 using Kingdom.Run.Villager;
 using Kingdom.Run.TownEvent;
 using Kingdom.Run.Villager.Trait;
-using Kingdom.Run.Villager.VillagerCaracteristic;
-using Kingdom.Run.Villager.VillagerCaracteristic.Capacity;
-using Kingdom.Run.Villager.VillagerCaracteristic.Characteristic;
-using Kingdom.Run.Villager.VillagerCaracteristic.Skill;
-using Kingdom.Run.Villager.VillagerCategories.Clergy;
-using Kingdom.Run.Villager.VillagerCategories.Council;
-using Kingdom.Run.Villager.VillagerCategories.Warrior;
-using Kingdom.Run.Villager.VillagerCategories.Worker;
 using TPLib;
 using TPLib.Debugging.Console;
 using TPLib.Localization;
@@ -80,40 +71,40 @@ namespace Kingdom.Application.Debug
         {
             if(TPLib.Debugging.DebugManager.DebugMode)
             {
-                if (Input.GetKeyDown(KeyCode.F7))
+                if (UnityEngine.Input.GetKeyDown(KeyCode.F7))
                     ResourcesOwner.DBG_ResourceReplenishEverything(10000);
 
-                else if (Input.GetKeyDown(KeyCode.F8))
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F8))
                     BuildingOwner.DBG_BuildingUnlockNext(true);
 
-                else if (Input.GetKeyDown(KeyCode.F9) && Input.GetKey(KeyCode.LeftControl))
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F9) && UnityEngine.Input.GetKey(KeyCode.LeftControl))
                     TPSingleton<SceneLoader>.Instance.StartRestartRun();
 
-                else if (Input.GetKeyDown(KeyCode.F1) && eventToTrigger1 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger1, Input.GetKey(KeyCode.LeftControl));
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F1) && eventToTrigger1 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger1, UnityEngine.Input.GetKey(KeyCode.LeftControl));
 
-                else if (Input.GetKeyDown(KeyCode.F2) && eventToTrigger2 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger2, Input.GetKey(KeyCode.LeftControl));
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F2) && eventToTrigger2 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger2, UnityEngine.Input.GetKey(KeyCode.LeftControl));
 
-                else if (Input.GetKeyDown(KeyCode.F3) && eventToTrigger3 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger3, Input.GetKey(KeyCode.LeftControl));
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F3) && eventToTrigger3 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger3, UnityEngine.Input.GetKey(KeyCode.LeftControl));
 
-                else if (Input.GetKeyDown(KeyCode.F4) && eventToTrigger4 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger4, Input.GetKey(KeyCode.LeftControl));
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F4) && eventToTrigger4 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger4, UnityEngine.Input.GetKey(KeyCode.LeftControl));
 
-                else if (Input.GetKeyDown(KeyCode.F5) && eventToTrigger5 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger5, Input.GetKey(KeyCode.LeftControl));
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F5) && eventToTrigger5 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger5, UnityEngine.Input.GetKey(KeyCode.LeftControl));
 
-                else if (Input.GetKeyDown(KeyCode.F6) && eventToTrigger6 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger6, Input.GetKey(KeyCode.LeftControl));
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F6) && eventToTrigger6 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger6, UnityEngine.Input.GetKey(KeyCode.LeftControl));
 
-                else if (Input.GetKeyDown(KeyCode.F10))
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F10))
                     RunUIDisplayer.DBG_UIShowHide();
 
-                else if (Input.GetKeyDown(KeyCode.F11))
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F11))
                     LocalizationToggleComSetup();
 
-                else if (Input.GetKeyDown(KeyCode.F12))
+                else if (UnityEngine.Input.GetKeyDown(KeyCode.F12))
                     ToggleVillagerBarAutoHideForVillagerPopup();
             }
         }

@@ -3,7 +3,6 @@ using TPLib.Debugging;
 using Framework;
 using Framework.Steam;
 using TPLib;
-using Framework.Utils;
 using TPLib.Debugging.Console;
 using TPLib.Log;
 using Kingdom.Run.Villager;

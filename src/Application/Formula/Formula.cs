@@ -138,5 +138,10 @@ namespace Kingdom.Application.Formula
                 ((Number)Expression.Parameters[param]).Value = GetCustomParamValue(param);
             }
         }
+
+        /// <summary>
+        /// Unrounded value of an expression whose parameters the caller has already filled.
+        /// </summary>
+        public float GetResult(Expression expression) => expression.Value;
     }
 }

@@ -45,7 +45,7 @@ namespace Kingdom.Application.Formula
             }
         }
 
-        public static bool AreParamsValid(Expression expression, List<CustomParameter> customParameters = null)
+        public static bool AreParamsValid(Expression expression, List<Formula.CustomParameter> customParameters = null)
         {
             // Every parameter in the expression must either appear in the serialized validIds or
             // match the Name of one of the custom parameters. A single unknown name fails the

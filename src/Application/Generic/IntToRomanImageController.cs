@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Kingdom.Application.Save.Serializer;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Kingdom.Application.Save.Serializer;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.UI;

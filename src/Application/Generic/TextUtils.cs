@@ -1,4 +1,3 @@
-using TPLib.Localisation;
 
 namespace Kingdom.Application.Generic
 {

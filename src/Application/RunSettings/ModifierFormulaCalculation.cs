@@ -58,7 +58,7 @@ namespace Kingdom.Application.RunSettings
 
                 if (IsDebugActive)
                 {
-                    Debug.Log($">> GetModifiedValue: {modifierExpression}, baseValue: {baseValue}, modifier: {ModifierFormula.Modifier}, final value: {modifierExpression.Value}");
+                    UnityEngine.Debug.Log($">> GetModifiedValue: {modifierExpression}, baseValue: {baseValue}, modifier: {ModifierFormula.Modifier}, final value: {modifierExpression.Value}");
                 }
 
                 return (float)modifierExpression.Value;

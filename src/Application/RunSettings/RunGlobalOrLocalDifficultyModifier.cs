@@ -51,7 +51,7 @@ namespace Kingdom.Application.RunSettings
 
             if (IsDebugActive)
             {
-                Debug.Log($"GetModifiedValue, this.ModifierFormula : {ModifierFormula}, Use local modifier: {LocalDifficultyModifier.UseDifficultyModifier}, local modifier difficulty: {LocalDifficultyModifier.DifficultyModifier}");
+                UnityEngine.Debug.Log($"GetModifiedValue, this.ModifierFormula : {ModifierFormula}, Use local modifier: {LocalDifficultyModifier.UseDifficultyModifier}, local modifier difficulty: {LocalDifficultyModifier.DifficultyModifier}");
             }
 
             if (ModifierFormula != null)

@@ -141,7 +141,7 @@ namespace Kingdom.Application.RunSettings
             if(refRunPreset == null || refRunPreset.IsCustomized)
             {
                 InitDicoSystemsDifficulty(refSystemsDifficulties);
-                Debug.Log("Updated difficulty settings with refSystemsDifficulties");
+                UnityEngine.Debug.Log("Updated difficulty settings with refSystemsDifficulties");
             }
         }
         #endregion
@@ -184,7 +184,7 @@ namespace Kingdom.Application.RunSettings
             {
                 foreach (var systemId in DicoSystemsDifficulties.Keys)
                 {
-                    Debug.Log($"System: {systemId}, selected difficulty: {DicoSystemsDifficulties[systemId].Id}");
+                    UnityEngine.Debug.Log($"System: {systemId}, selected difficulty: {DicoSystemsDifficulties[systemId].Id}");
                 }
             }
         }

@@ -2,9 +2,6 @@ using Framework;
 using Framework.Steam;
 using Framework.Save;
 using Kingdom.Application.Generic;
-using Kingdom.Application.Chronicles;
-using Kingdom.Application.GameLog;
-using Kingdom.Application.Run;
 using Newtonsoft.Json;
 using System.Linq;
 using System;
@@ -16,7 +13,6 @@ using TPLib.Log;
 using TPLib.Debugging;
 using TPLib.Debugging.Console;
 using UnityEngine.SceneManagement;
-using TPLib.Serialization.JsonConverters;
 using Localization = TPLib.Localization;
 
 namespace Kingdom.Application.Save

@@ -9,10 +9,8 @@ using Kingdom.Application.Generic.Popup;
 using Kingdom.Application.Generic.Sound;
 using Kingdom.Application.Input;
 using Kingdom.Application.Option;
-using Kingdom.Application.Run.Config;
 using Kingdom.Application.RunSettings;
 using Kingdom.Application.Save;
-using Kingdom.Local.Serializer;
 using Sirenix.OdinInspector;
 using TPLib;
 using UnityEngine;
@@ -318,7 +316,7 @@ namespace Kingdom.Menu.MainMenu
             {
                 // Disabling the raycaster blocks further menu clicks while the run loads.
                 mainMenuRaycaster.enabled = false;
-                TPSingleton<SceneLoader>.Instance.StartRestartRun(loadWaitDelay: loadWaitDelay);
+                TPSingleton<SceneLoader>.Instance.StartRestartRun(delay: loadWaitDelay);
             }
         }
 

@@ -5,7 +5,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
 using Kingdom.Application.Input;
 using Kingdom.Application.RunSettings;
-using Kingdom.Local.Serializer;
 using Sirenix.OdinInspector;
 using TPLib;
 using TPLib.Localization.Fonts;

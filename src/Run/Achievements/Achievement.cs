@@ -22,7 +22,7 @@ namespace Kingdom.Run.Achievements
         {
             public string Id { get; set; }
             public bool IsCompleted { get; set; }
-            public ObjectiveCondition.ObjectiveConditions.ObjectiveConditionsSerialized ObjectiveConditionsSerialized { get; set; }
+            public Objective.ObjectiveCondition.ObjectiveConditions.ObjectiveConditionsSerialized ObjectiveConditionsSerialized { get; set; }
         }
         
         
@@ -33,7 +33,7 @@ namespace Kingdom.Run.Achievements
         [SerializeField]
         private string devId = string.Empty;
         [SerializeField]
-        private ObjectiveCondition.ObjectiveConditions objectiveConditions;
+        private Objective.ObjectiveCondition.ObjectiveConditions objectiveConditions;
 
         public string SteamId => steamId;
 
@@ -121,7 +121,7 @@ namespace Kingdom.Run.Achievements
             {
                 Id = devId,
                 IsCompleted = IsCompleted,
-                ObjectiveConditionsSerialized = objectiveConditions.Serialize() as ObjectiveCondition.ObjectiveConditions.ObjectiveConditionsSerialized
+                ObjectiveConditionsSerialized = objectiveConditions.Serialize() as Objective.ObjectiveCondition.ObjectiveConditions.ObjectiveConditionsSerialized
             };
             return serializedData;
         }

@@ -1,7 +1,6 @@
 using Framework.Save;
 using Kingdom.Application.Generic;
 using Kingdom.Run.Building.BuildingProduction;
-using Kingdom.Run.GameLoop.GameStates.MorningBuildingState;
 using Kingdom.Run.Villager;
 using System;
 using TPLib;

@@ -3,7 +3,6 @@ using Kingdom.Run.Building.BuildingProduction;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TPDebug.Console;
 using TPLib;
 using TPLib.Debugging;
 using TPLib.Debugging.Console;

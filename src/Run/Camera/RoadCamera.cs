@@ -1,6 +1,5 @@
 using System;
 using Framework;
-using Kingdom.Optimization.TPTools.Type;
 using Kingdom.Run.House;
 using Kingdom.Run.Road;
 using Kingdom.Run.Town;

@@ -3,7 +3,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Application.Input;
 using Kingdom.Run.Building.BuildingWorld;
 using Kingdom.Run.Road;
-using Kingdom.Run.Scenes.Town;
 using TPLib;
 using TPLib.Debugging.Console;
 using UnityEngine;

@@ -45,7 +45,7 @@ namespace Kingdom.Run.Couple
 			{
 				return 0f;
 			}
-			StatData statData = villager.StatsOwner.GetStatById(Stat.Id);
+			Stat.Stat statData = villager.StatsOwner.GetStatById(Stat.Id);
 			float statBonus = FormulaManager.GetStatRangeBonus(statData, StatBonusRange);
 			return BaseChance * statBonus;
 		}

@@ -9,7 +9,7 @@ using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Identity;
 using Kingdom.Run.Villager.Profiling;
 using Kingdom.Run.Villager.Slot;
-using Kingdom.Run.Villager.Stat;
+using Sex = Kingdom.Run.Villager.Identity.PhysicalIdentity.Sex;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using TPLib;
@@ -226,7 +226,7 @@ namespace Kingdom.Run.Couple
             // shuffled, so town order stays as the villager list gives it.
             if (!IsTargetingNeighbours.HasValue || IsTargetingNeighbours.Value)
             {
-                foundVillagers.AddRange(TPSingleton<NeighbourhoodManager>.Instance.NeighbourOwner.DatingPool.Neighbours.Where(neighbour => CanMatch(neighbour.Villager)).Select(neighbour => neighbour.Villager));
+                foundVillagers.AddRange(TPSingleton<Neighbourhood.NeighbourhoodManager>.Instance.NeighbourOwner.DatingPool.Neighbours.Where(neighbour => CanMatch(neighbour.Villager)).Select(neighbour => neighbour.Villager));
             }
 
             if (!IsTargetingNeighbours.HasValue || !IsTargetingNeighbours.Value)

@@ -1,10 +1,7 @@
 using System;
 using Framework.Save;
-using Kingdom.Application.Core;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Slot;
-using Kingdom.Run.Villager.Skill;
-using Kingdom.Run.Villager.Stat;
 using Sirenix.Serialization;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
-using Kingdom.Application.Core;
 using Kingdom.Application.Formula;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
-using Kingdom.Run.Villager.Stat;
 using Sirenix.Serialization;
 using TPLib;
 using UnityEngine;

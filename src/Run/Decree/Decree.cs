@@ -7,7 +7,6 @@ using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using Kingdom.Application.Generic;
-using Kingdom.Run.Villager.Needs;
 using Framework.Save;
 using Sirenix.OdinInspector;
 

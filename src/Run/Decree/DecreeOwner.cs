@@ -6,7 +6,6 @@ using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using Kingdom.Application.Generic;
-using Kingdom.Run.Villager.Needs;
 using Framework.Save;
 using static Kingdom.Run.Decree.Decree;
 using TPLib.Log;

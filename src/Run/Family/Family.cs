@@ -290,7 +290,7 @@ namespace Kingdom.Run.Family
 			{
 				if (!villager.TraitsOwner.HasTrait(homelessTrait.Id))
 				{
-					villager.TraitsOwner.AddTraits(homelessTrait);
+					villager.TraitsOwner.AddTraits(new[] { homelessTrait });
 				}
 			}
 			else if (villager.TraitsOwner.HasTrait(homelessTrait.Id))

@@ -9,7 +9,6 @@ using Kingdom.Run.Family;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Slot;
 using Kingdom.Run.Villager.Trait;
-using TP.Debugging;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI;

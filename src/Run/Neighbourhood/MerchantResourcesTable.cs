@@ -138,9 +138,9 @@ namespace Kingdom.Run.Neighbourhood
             if (this.AskedResource == null)
             {
                 this.AskedResource = new List<ResourceCost>();
-                this.AskedResource.Add(new ResourceCost(null, 0));
-                this.AskedResource.Add(new ResourceCost(null, 0));
-                this.AskedResource.Add(new ResourceCost(null, 0));
+                this.AskedResource.Add(new ResourceCost(null, 0, false));
+                this.AskedResource.Add(new ResourceCost(null, 0, false));
+                this.AskedResource.Add(new ResourceCost(null, 0, false));
             }
 
             // Reset per call; each offer in turn overwrites it with its own previous value before
@@ -232,7 +232,7 @@ namespace Kingdom.Run.Neighbourhood
                             resourceAmount = resourceAmount + 1;
                         } // The next asked amount must be different to the previous one
 
-                        this.AskedResource[j] = new ResourceCost(availableResources[i].Resource, resourceAmount);
+                        this.AskedResource[j] = new ResourceCost(availableResources[i].Resource, resourceAmount, false);
 
                         // Print into town event log
                         this.townResourceLog.Append(string.Format("\nPropose {0} {1} to give. (BaseProd = {2})", this.AskedResource[j].Amount, this.AskedResource[j].Resource.Id, baseProdResource));
@@ -252,7 +252,7 @@ namespace Kingdom.Run.Neighbourhood
         /// </summary>
         /// <param name="resource">The resource.</param>
         /// <returns>System.Single.</returns>
-        public float GetRandomMultiplier(Resource.Resource resource)
+        public float GetRandomMultiplier(Resource resource)
         {
             float x;
             float y;
@@ -320,9 +320,9 @@ namespace Kingdom.Run.Neighbourhood
             if (this.AskedResource == null)
             {
                 this.AskedResource = new List<ResourceCost>();
-                this.AskedResource.Add(new ResourceCost(null, 0));
-                this.AskedResource.Add(new ResourceCost(null, 0));
-                this.AskedResource.Add(new ResourceCost(null, 0));
+                this.AskedResource.Add(new ResourceCost(null, 0, false));
+                this.AskedResource.Add(new ResourceCost(null, 0, false));
+                this.AskedResource.Add(new ResourceCost(null, 0, false));
             }
 
             this.AskedResource[index] = resourceCost;
@@ -396,7 +396,7 @@ namespace Kingdom.Run.Neighbourhood
                             // times 8, which is 32.
                             this.GainedResource[j] = new ResourceAmount(availableResources[i].Resource, baseProdResource);
                             baseProdResource = (int)this.GetResourceFormula(this.AskedResource[j].Resource).Expression.Value;
-                            this.AskedResource[j] = new ResourceCost(this.AskedResource[j].Resource, (int)(Mathf.Ceil(1f / ratio) * baseProdResource));
+                            this.AskedResource[j] = new ResourceCost(this.AskedResource[j].Resource, (int)(Mathf.Ceil(1f / ratio) * baseProdResource), false);
                         }
                         else
                         {
@@ -448,7 +448,7 @@ namespace Kingdom.Run.Neighbourhood
         /// </summary>
         /// <param name="resource">The resource.</param>
         /// <returns>System.Int32.</returns>
-        public int GetResourceRatio(Resource.Resource resource)
+        public int GetResourceRatio(Resource resource)
         {
             // The first entry with a matching id wins; a resource missing from the table gets
             // ratio 1.
@@ -470,7 +470,7 @@ namespace Kingdom.Run.Neighbourhood
         /// </summary>
         /// <param name="resource">The resource.</param>
         /// <returns>The resource's base value formula.</returns>
-        public Kingdom.Application.Formula.Formula GetResourceFormula(Resource.Resource resource)
+        public Kingdom.Application.Formula.Formula GetResourceFormula(Resource resource)
         {
             for (int i = 0; i < this.availableTownResources.Length; i++)
             {
@@ -495,7 +495,7 @@ namespace Kingdom.Run.Neighbourhood
         /// <param name="askedResource">The resource to get from.</param>
         /// <param name="dontApplyGlobalModifier">Force no application of this global difficulty modifier.</param>
         /// <returns>The resource's consumption difficulty modifier.</returns>
-        private RunDifficultyModifierFormula GetGlobalDifficultyModifierFormula(Resource.Resource askedResource, bool dontApplyGlobalModifier)
+        private RunDifficultyModifierFormula GetGlobalDifficultyModifierFormula(Resource askedResource, bool dontApplyGlobalModifier)
         {
             RunDifficultyModifier globalDifficultyModifier = null;
 

@@ -3,11 +3,9 @@ namespace Kingdom.Run.Neighbourhood
     using System;
     using DG.Tweening;
     using Framework;
-    using Framework.Application.Command.Queue;
     using Framework.Save;
     using Kingdom.Application.Formula;
     using Kingdom.Application.Generic;
-    using Kingdom.Localization;
     using Kingdom.Run.Neighbourhood.Neighbour;
     using Kingdom.Run.Resource;
     using Kingdom.Run.Timing;

@@ -1,6 +1,5 @@
 using Kingdom.Application.Formula;
 using Kingdom.Run.Resource;
-using Kingdom.Run.RewardSystem;
 using Kingdom.Run.Town;
 using TPLib;
 using UnityEngine;

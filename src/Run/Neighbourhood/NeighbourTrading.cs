@@ -2,11 +2,9 @@ namespace Kingdom.Run.Neighbourhood
 {
     using System;
     using Framework;
-    using Framework.Application.Command.Queue;
     using Framework.Save;
     using Kingdom.Application.Formula;
     using Kingdom.Application.Generic;
-    using Kingdom.Localization;
     using Kingdom.Run.Resource;
     using Kingdom.Run.Timing;
     using Kingdom.Run.Town;

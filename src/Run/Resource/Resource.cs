@@ -6,23 +6,15 @@ using UnityEngine;
 using Framework.Expression;
 using Framework.Save;
 using Kingdom.Application.Formula;
-using Kingdom.Application.Generic.Extensions;
 using Kingdom.Application.RunSettings;
 using Kingdom.Run.Building;
 using Kingdom.Run.Town;
-using Kingdom.Run.Resource.Serialized;
-using Kingdom.Run.Time;
-using Kingdom.Run.Time.Event;
-using Kingdom.Run.Time.Event.Serialized;
 using TPLib;
-using TPLib.Collections;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
-using TPLib.Extensions;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
-using Kingdom.Application.Generic.EnumExtend;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
@@ -118,7 +110,7 @@ namespace Kingdom.Run.Resource
                 // A building whose id starts with "Castle" is booked under the castle types, so
                 // castle figures show on their own lines.
                 if (resourceProducer.UniqueId.GetComplement(0) == "Castle")
-                    type = (type == ResourceProduction.ResourceProductionType.BuildingProduction) ? ResourceProduction.ResourceProductionType.CastleProduction : ResourceProduction.ResourceProductionType.CastleConsumption;
+                    type = (type == ResourceProduction.ResourceProductionType.BuildingProduction) ? ResourceProduction.ResourceProductionType.CastleProd : ResourceProduction.ResourceProductionType.CastleConso;
             }
 
             // Events fire only when the stored production actually changed.
@@ -358,7 +350,7 @@ namespace Kingdom.Run.Resource
                 line.AppendLocalised("Resource_Tooltip_PerYear").AppendSpace();
 
                 // Total value
-                line.Append(ResourceProduction.GetTotalProduction().FormatColoredNumber());
+                line.Append(TextUtils.FormatColoredNumber(ResourceProduction.GetTotalProduction()));
                 lines.Add(line.ToImportanceString());
 
                 // Production & consumption
@@ -433,7 +425,7 @@ namespace Kingdom.Run.Resource
 
         public string GetWord()
         {
-            return "Resource_Tooltip_MultipleBar".Format(NameLocaKey.Get(), ResourceProduction.GetTotalProduction().FormatColoredNumber());
+            return "Resource_Tooltip_MultipleBar".Format(NameLocaKey.Get(), TextUtils.FormatColoredNumber(ResourceProduction.GetTotalProduction()));
         }
         #endregion
 

@@ -72,7 +72,7 @@ namespace Kingdom.Run.Road
             if (LinkedHouseLotWorld?.LinkedHouseLot == null) return;
 
             if (isOn)
-                RoadView.Instance.RoadCamera.GoToHouseLot(LinkedHouseLotWorld);
+                RoadView.Instance.RoadCamera.GoToHouseLot(LinkedHouseLotWorld, false);
         }
 
         #endregion
@@ -132,7 +132,7 @@ namespace Kingdom.Run.Road
                 // House Number
                 tempList.Add(new ImportanceString(Localizer.Format("RoadHUD_HouseLot_Tooltip_Computation_Title", i + 1), 0));
                 // Contribution by house
-                tempList.Add(new ImportanceString(House.House.GetHouseDescription(i < this.LinkedHouseLotWorld.LinkedHouseLot.Houses.Count ? this.LinkedHouseLotWorld.LinkedHouseLot.Houses[i] : null), 1));
+                tempList.Add(new ImportanceString(House.GetHouseDescription(i < this.LinkedHouseLotWorld.LinkedHouseLot.Houses.Count ? this.LinkedHouseLotWorld.LinkedHouseLot.Houses[i] : null), 1));
             }
             return tempList.ToArray();
         }

@@ -1,7 +1,6 @@
 using Kingdom.Run.Resource;
 using System.Collections.Generic;
 using Kingdom.Application.Generic.Sound;
-using Kingdom.Run.Resource.Resources;
 using TPLib.Debugging;
 using TPLib.Debugging.Console;
 using Kingdom.Run.House;

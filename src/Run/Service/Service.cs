@@ -14,9 +14,9 @@ using TPLib.UI;
 using TPLib.UI.Tooltips;
 using UnityEngine;
 using static Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions.StringExtensions;
-using static Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
+using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using static Kingdom.Run.Misc.Extensions;
-using static TPLib.UI.Tooltips.TooltipClassInterface;
+using TPLib.UI.Tooltips.TooltipClassInterface;
 
 namespace Kingdom.Run.Service
 {

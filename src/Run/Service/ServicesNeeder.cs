@@ -1,11 +1,9 @@
 using Kingdom.Application.Generic;
-using Kingdom.Run.Needs;
 using Kingdom.Run.Town;
 using TPLib;
 using TPLib.Debugging;
 using TPLib.Debugging.Console;
 using TPLib.Log;
-using TPLib.Scenes;
 using TPLib.UI;
 using UnityEngine;
 

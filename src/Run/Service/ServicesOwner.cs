@@ -4,13 +4,11 @@ using Framework;
 using Framework.Save;
 using Kingdom.Application.Generic;
 using Kingdom.Run.Town;
-using Kingdom.Run.Trigger;
 using Newtonsoft.Json;
 using TPLib;
 using TPLib.Debugging;
 using TPLib.Debugging.Console;
 using TPLib.Log;
-using TPLib.Scenes;
 using TPLib.UI;
 using UnityEngine;
 

@@ -6,6 +6,7 @@ using System.Text;
 using Framework;
 using Framework.Save;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using TooltipClientInterfaces = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Kingdom.Application.Localisation;
 using Kingdom.Application.Localisation.TextFormatting;
@@ -18,6 +19,7 @@ using Sirenix.OdinInspector;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
 
 namespace Kingdom.Run.Stat

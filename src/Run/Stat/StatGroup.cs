@@ -3,9 +3,9 @@ using System.Text;
 using Framework;
 using Framework.Save;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using TooltipClientInterfaces = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Sirenix.OdinInspector;
-using Unity.Profiling;
 using UnityEngine;
 
 namespace Kingdom.Run.Stat

@@ -15,7 +15,6 @@ namespace Kingdom.Run.Stat
 
 
     using Framework.Save;
-    using Run.Character;
     using Kingdom.Run.Town;
     using Kingdom.Run.Building;
 

@@ -21,7 +21,7 @@ namespace Kingdom.Run.Timing
 		/// </summary>
 		public class Speed
 		{
-			[SerializeField, Tooltip("This means it will only be available if the DebugManager is in DebugMode")]
+			[SerializeField, UnityEngine.Tooltip("This means it will only be available if the DebugManager is in DebugMode")]
 			private bool onlyInDebugMode;
 			[SerializeField, Range(1f, 10000f)]
 			private float hoursPerSec = 12f;

@@ -5,7 +5,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Application.Input;
 using Kingdom.Application.RunSettings;
 using Kingdom.Run.Town;
-using Kingdom.SaveSystem;
 using Sirenix.Serialization;
 using System;
 using System.Collections;
@@ -48,7 +47,7 @@ namespace Kingdom.Run.Timing
         [Range(1, 300)]
         private int refGameYearsDuration = 100;
 
-        [SerializeField, Tooltip("If true, uses Duration set in Run Settings, if false, uses Game Years Duration")]
+        [SerializeField, UnityEngine.Tooltip("If true, uses Duration set in Run Settings, if false, uses Game Years Duration")]
         private bool overrideDurationWithRunSettings;
 
         [SerializeField]

@@ -5,7 +5,7 @@ using TPLib;
 using TPLib.UI.Tooltips;
 using UnityEngine;
 using UnityEngine.UI;
-using static Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
+using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 
 
 #pragma warning disable 0414

@@ -193,6 +193,11 @@ namespace Kingdom.Run.TownEvent
             return ActorId == ActorId.None;
         }
 
+        public override ISerializedData Serialize()
+        {
+            return new EventSlotSerialized { VillagerId = Villager == null ? null : Villager.Id };
+        }
+
         public class EventSlotSerialized : VillagerSlotSerialized { }
     }
 

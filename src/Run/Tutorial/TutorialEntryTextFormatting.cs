@@ -1,5 +1,4 @@
 using System;
-using Framework.Utils;
 using Kingdom.Run.Tutorial.EntryData;
 using Kingdom.Run.Tutorial.EntryTextFormatter;
 using Newtonsoft.Json;

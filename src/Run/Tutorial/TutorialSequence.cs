@@ -122,6 +122,7 @@ namespace Kingdom.Run.Tutorial
         /// Starts with an empty handler so invoking it never needs a null check.
         /// </summary>
         public event Action<TutorialSequence, SequenceState> OnStateChanged = (a,b) => { };
+        public static event Action<TutorialSequence> OnSequenceStateChanged = (a) => { };
 
         #endregion
 
@@ -147,6 +148,7 @@ namespace Kingdom.Run.Tutorial
 
             CurrentState = newState;
             OnStateChanged?.Invoke(this, newState);
+            OnSequenceStateChanged(this);
 
             // On completion the focus is unhooked so a later focus change cannot pause or resume a
             // finished sequence.

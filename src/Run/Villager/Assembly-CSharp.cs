@@ -323,11 +323,11 @@ namespace Kingdom.Run.Villager
 				{
 					if (Family.MarriedCouple.IsPartner(this))
 					{
-						Family.MarriedCouple.BreakUp(Couple.MarriedCouple.EBreakUpSource.Death, false, true);
+						Family.MarriedCouple.BreakUp(MarriedCouple.EBreakUpSource.Death, false, true);
 					}
 					else
 					{
-						Family.MarriedCouple.BreakUp(Couple.MarriedCouple.EBreakUpSource.Death, false, true);
+						Family.MarriedCouple.BreakUp(MarriedCouple.EBreakUpSource.Death, false, true);
 					}
 				}
 
@@ -345,7 +345,7 @@ namespace Kingdom.Run.Villager
 			// An active date is stopped through the dating space; an idle slot is simply emptied.
 			if (DatingSlot != null) {
 				if (DatingSlot.IsDating()) {
-					TPSingleton<TownManager>.Instance.DatingOwner.DatingSpace.StopSeducing(Couple.DatingStopReason.VillagerExiled);
+					TPSingleton<TownManager>.Instance.DatingOwner.DatingSpace.StopSeducing(DatingStopReason.VillagerExiled);
 				} else {
 					DatingSlot.ChangeVillager(null);
 				}

@@ -197,7 +197,7 @@ namespace Kingdom.Run.Villager
 				Family.Family.DBG_FamilyProcreate(villager.Id);
 			}
 			
-			villager.Family.Liveable.GoToLiveable();
+			villager.Family.Liveable.GoToLiveable(true, true);
 		}
 		
 		[DevConsoleCommand("VillagerCreateChild", Options = DevConsoleCommandOptions.CheatProtected)]

@@ -4,7 +4,7 @@ using Kingdom.Application.Generic.Pool;
 using Kingdom.Application.Generic.Sequence;
 using Sirenix.OdinInspector;
 using TPLib;
-using TPLib.UI.FollowElement;
+using static TPLib.UI.FollowElement;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,11 +17,11 @@ namespace Kingdom.Application.Generic.Feedback
     public abstract class BubbleFeedback : SerializedMonoBehaviour, IPoolable
     {
         [SerializeField]
-        [Tooltip("This RectTransform will be used to move the bubble.")]
+        [UnityEngine.Tooltip("This RectTransform will be used to move the bubble.")]
         private RectTransform bubbleRectTransform;
 
         [SerializeField]
-        [Tooltip("This RectTransform will be used to clamp the bubble position depending on the actual size of the bubble.")]
+        [UnityEngine.Tooltip("This RectTransform will be used to clamp the bubble position depending on the actual size of the bubble.")]
         private RectTransform sizeReferenceRectTransform;
         
         [SerializeField]

@@ -1,5 +1,5 @@
 using Sirenix.OdinInspector;
-using TPLib.UI.FollowElement;
+using static TPLib.UI.FollowElement;
 using UnityEngine;
 
 namespace Kingdom.Application.Generic.Feedback

@@ -3,7 +3,7 @@ using Kingdom.Application.Generic.Pool;
 using Sirenix.OdinInspector;
 using TMPro;
 using TPLib;
-using TPLib.UI.FollowElement;
+using static TPLib.UI.FollowElement;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

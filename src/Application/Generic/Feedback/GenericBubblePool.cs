@@ -1,7 +1,7 @@
 using System;
 using TMPro;
 using TPLib;
-using TPLib.UI.FollowElement;
+using static TPLib.UI.FollowElement;
 using UnityEngine;
 
 namespace Kingdom.Application.Generic.Feedback

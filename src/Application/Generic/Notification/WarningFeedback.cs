@@ -22,7 +22,7 @@ namespace Kingdom.Application.Generic.Notification
         // ---------------------------------------------------------- //
 
 
-        private Tween warningScale;
+        private DG.Tweening.Tween warningScale;
         
         public void OnPointerEnter(PointerEventData eventData)
         {

@@ -6,7 +6,6 @@ using Sirenix.Utilities;
 
 using TMPro;
 
-using TPLib.Extensions;
 using TPLib.Localization;
 using TPLib.Localization.Fonts;
 using TPLib.UI.Tooltips;

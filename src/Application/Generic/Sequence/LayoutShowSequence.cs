@@ -7,7 +7,7 @@ namespace Kingdom.Application.Generic.Sequence
 	[Serializable]
 	public class LayoutShowSequence : GenericSequence
 	{
-		[SerializeField, Tooltip("It will determinates if the rect will move to their normal or delta position.")] private bool show = true;
+		[SerializeField, UnityEngine.Tooltip("It will determinates if the rect will move to their normal or delta position.")] private bool show = true;
 		[SerializeField] private RectMoveAnim[] rectToMove;
 		[SerializeField] private RectScaleAnim[] rectToScale;
 

@@ -7,7 +7,7 @@ namespace Kingdom.Application.Generic.Sequence
 	[Serializable]
 	public class PopupShowSequence : GenericSequence
 	{
-		[SerializeField, Tooltip("It will determinates if we fade in or out and if the rect will move to their normal or delta position.")] private bool show = true;
+		[SerializeField, UnityEngine.Tooltip("It will determinates if we fade in or out and if the rect will move to their normal or delta position.")] private bool show = true;
 		[SerializeField] private CanvasGroup canvasGroup;
 		[SerializeField] private RectMoveAnim[] rectToAnimate;
 		[SerializeField][Range(0.0f, 5.0f)] private float fadeTweenDuration = 1;

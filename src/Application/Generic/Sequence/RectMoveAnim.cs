@@ -22,14 +22,14 @@ namespace Kingdom.Application.Generic.Sequence
 			get { return rectMoveTweenDelay; }
 		}
 
-		public Tween GetInitTween()
+		public DG.Tweening.Tween GetInitTween()
 		{
 			// Zero duration snaps the rect to its start point, the delta position when showing or
 			// the captured position when hiding.
 			return rectTransform.DOAnchorPos( show ? rectDeltaPos : rectPosInit, 0 );
 		}
 		
-		public Tween GetMoveTween()
+		public DG.Tweening.Tween GetMoveTween()
 		{
 			// Animates toward the opposite end from GetInitTween: when showing it moves from the
 			// delta position back to the position captured by Init.

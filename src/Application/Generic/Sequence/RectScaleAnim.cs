@@ -20,7 +20,7 @@ namespace Kingdom.Application.Generic.Sequence
 			get { return rectScaleTweenDelay; }
 		}
 		
-		public Tween GetScaleTween()
+		public DG.Tweening.Tween GetScaleTween()
 		{
 			// Targets a uniform scale, 1 when showing or the delta scale (0 to 1) when hiding.
 			return rectTransform.DOScale( show ? 1 : rectDeltaScale, rectScaleTweenDuration ).SetEase( rectScaleTweenEasing );

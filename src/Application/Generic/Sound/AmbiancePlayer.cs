@@ -41,7 +41,7 @@ namespace Kingdom.Application.Generic.Sound {
     public void RefreshBuildingCount() {
       // Pushes the current count into the FMOD global parameter so the ambiance mix follows town
       // growth.
-      SoundManager.SetGlobalParameter(name: "BuildingNbBuilt",
+      SoundManager.SetGlobalParameter(soundParameterId: "BuildingNbBuilt",
           value: TPSingleton<TownManager>.Instance.BuildingOwner.BuildingBuildCount);
     }
 
@@ -49,7 +49,7 @@ namespace Kingdom.Application.Generic.Sound {
     /// Refresh the number of houses built in parameters for FMOD.
     /// </summary>
     public void RefreshHouseCount() {
-      SoundManager.SetGlobalParameter(name: "House_Count",
+      SoundManager.SetGlobalParameter(soundParameterId: "House_Count",
           value: TPSingleton<TownManager>.Instance.Road.Houses.Count);
     }
 

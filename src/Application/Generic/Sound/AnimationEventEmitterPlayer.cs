@@ -10,7 +10,7 @@ namespace Kingdom.Application.Generic.Sound {
     /// </summary>
     /// <param name="emitter"> The studio emitter that is suppose to play the SFX</param>
     public void PlayEventEmitter(StudioEventEmitter emitter) {
-      if (SoundManager.Instance.UISFXPlayer.IsSFXPlaying(referenceEmitter: emitter) == true) {
+      if (SoundManager.Instance.UISFXPlayer.IsSFXPlaying(uiSFXEmitter: emitter) == true) {
         return;
       }
 

@@ -9,7 +9,7 @@ namespace Kingdom.Application.Generic.Sound {
   [RequireComponent(typeof(BuildingPopupWorkerSlot))]
   public class BuildingUnlockableDisplaySFXPlayer : UnlockableDisplaySFXPlayer {
     [SerializeField]
-    [Tooltip("When we click and succeed to unlock for illegal slot.")]
+    [UnityEngine.Tooltip("When we click and succeed to unlock for illegal slot.")]
     private StudioEventEmitter unlockIllegalSuccessEmitter;
 
     protected BuildingPopupWorkerSlot BuildingPopupWorkerSlot { get; private set; }

@@ -7,8 +7,8 @@ namespace Kingdom.Application.Generic.Sound
 	[RequireComponent(typeof(IUnlockableDisplay))]
 	public class UnlockableDisplaySFXPlayer: MonoBehaviour
 	{
-		[SerializeField, Tooltip("When we click and succeed to unlock.")] private StudioEventEmitter unlockSuccessEmitter;
-		[SerializeField, Tooltip("When we click and failed to unlock.")] private StudioEventEmitter unlockFailEmitter;
+		[SerializeField, UnityEngine.Tooltip("When we click and succeed to unlock.")] private StudioEventEmitter unlockSuccessEmitter;
+		[SerializeField, UnityEngine.Tooltip("When we click and failed to unlock.")] private StudioEventEmitter unlockFailEmitter;
 		protected StudioEventEmitter UnlockFailEmitter { get => unlockFailEmitter; }
 		protected StudioEventEmitter UnlockSuccessEmitter { get => unlockSuccessEmitter; }
 		protected IUnlockableDisplay UnlockableDisplay { get; private set; }

@@ -1,6 +1,5 @@
 using System;
 
-using TPDebug;
 using UnityEngine;
 using TPLib.UI;
 

@@ -1,4 +1,3 @@
-using TPDebug;
 using UnityEngine;
 using TPLib.UI;
 using Kingdom.Run.Villager.Slot;

@@ -32,7 +32,7 @@ namespace Kingdom.Application.Generic.Tooltip
             else
             {
                 // With no target, the tooltip follows the mouse.
-                SetPosition(Input.mousePosition);
+                SetPosition(UnityEngine.Input.mousePosition);
             }
         }
 

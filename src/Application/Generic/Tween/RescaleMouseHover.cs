@@ -17,7 +17,7 @@ namespace Kingdom.Application.Generic.Tween
         [SerializeField] [Range(0, 3)] float scaleDuration = 0.3f;
         [SerializeField] Ease scaleEase = Ease.OutCubic;
 
-        Tween scale;
+        DG.Tweening.Tween scale;
 
         public void OnPointerEnter(PointerEventData eventData)
         {

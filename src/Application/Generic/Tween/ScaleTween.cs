@@ -15,7 +15,7 @@ namespace Kingdom.Application.Generic.Tween
         [SerializeField] [Range(0, 3)] float punchDuration = 0.5f;
         [SerializeField] Ease easing = Ease.InOutBack;
 
-        Tween tween;
+        DG.Tweening.Tween tween;
 
         public void PlayAnim()
         {

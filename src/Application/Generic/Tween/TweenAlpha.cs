@@ -21,7 +21,7 @@ namespace Kingdom.Application.Generic.Tween
         [SerializeField] private Ease tweenEasing = Ease.InOutBack;
         [SerializeField] bool defaultState = false;
 
-        Tween tween;
+        DG.Tweening.Tween tween;
 
         public void Display(bool state, bool force = false)
         {

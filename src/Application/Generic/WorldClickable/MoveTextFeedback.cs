@@ -21,8 +21,8 @@ namespace Kingdom.Application.Generic.WorldClickable
         [SerializeField] [Range(0, 3)] float fadeTweenDuration = 1;
         [SerializeField] Ease fadeTweenEasing = Ease.OutCubic;
 
-        Tween fadeTween;
-        Tween moveInfoCanvasTween;
+        DG.Tweening.Tween fadeTween;
+        DG.Tweening.Tween moveInfoCanvasTween;
 
         void MoveText(bool show, bool instant = false)
         {

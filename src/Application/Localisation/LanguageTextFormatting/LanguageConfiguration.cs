@@ -2,6 +2,7 @@ using System.IO;
 using Kingdom.Application.Localisation.LanguageTextFormatting;
 using Kingdom.Application.Localisation.TextFormatting;
 using TPLib;
+using TPLib.Log;
 using UnityEngine;
 
 namespace Kingdom.Application.Localisation.LanguageTextFormatting

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using TPLib;
+using TPLib.Log;
 using System;
 
 namespace Kingdom.Application.Localisation.LanguageTextFormatting

@@ -5,7 +5,6 @@ using TPLib.Localization;
 using Kingdom.Application.Input;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
-using Kingdom.Application.Gameplay.Tooltips;
 using Kingdom.Application.Generic.SelectIndexPanel;
 using System;
 using System.Collections.Generic;
@@ -70,7 +69,7 @@ namespace Kingdom.Application.Option.OptionPopup
 
         #region SelectIndexPanel
 
-        protected override TooltipClassInterface.ITooltipClient GetItemTooltipClient(int itemIndex)
+        protected override TPLib.UI.Tooltips.TooltipClassInterface.ITooltipClient GetItemTooltipClient(int itemIndex)
         {
             return languageTooltips[itemIndex];
         }

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Kingdom.Application.Save;
 using Kingdom.Application.Input;
-using Kingdom.Application.Events;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
 using System.Collections;

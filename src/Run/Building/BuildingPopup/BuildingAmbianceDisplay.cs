@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Text;
-using Framework.Utils;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Run.Building.BuildingProduction;
-using Kingdom.Run.Building.BuildingProduction.ProductionEffect;
 using Kingdom.Run.Building.Mentoring;
 using Kingdom.Run.Villager;
 using Sirenix.OdinInspector;

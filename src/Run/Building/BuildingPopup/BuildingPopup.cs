@@ -11,9 +11,7 @@ using Kingdom.Run.Resource;
 using Kingdom.Run.Resource.Display;
 using Kingdom.Run.Tutorial;
 using Kingdom.Run.Villager;
-using Kingdom.Run.Medias;
 using Kingdom.Run.Villager.FilterBar.Order;
-using Kingdom.Run.ExexcutionControl;
 using Kingdom.Run.Town;
 
 namespace Kingdom.Run.Building.BuildingPopup

@@ -3,6 +3,7 @@ using TMPro;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,11 +4,11 @@ using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Application.Localisation;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
-using Kingdom.Run.Medias;
 using TMPro;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,12 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Kingdom.Run.Villager.FilterBar;
-using Kingdom.Run.Villager.Identity.Popup.Interfaces;
 using Kingdom.Run.Misc;
-using Kingdom.Run.Misc.Radios;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
-using Kingdom.Run.Radios;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
 using TPLib;

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Kingdom.Run.Villager.Slot;
-using TPAudio.Effects;
 using Kingdom.Run.Town;
-using Kingdom.Run.Radios;
 
 namespace Kingdom.Run.Building.BuildingPopup
 {

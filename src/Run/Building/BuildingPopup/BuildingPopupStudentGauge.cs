@@ -1,5 +1,5 @@
 namespace Kingdom.Run.Building.BuildingPopup {
-    using Building.Mentoring;
+    using Run.Building.Mentoring;
     using Tooltip;
     using Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
     using TPLib.Localization;
@@ -112,7 +112,7 @@ namespace Kingdom.Run.Building.BuildingPopup {
 
         public override string GetTotalValueTooltipText() {
             StringBuilder stringBuilder = new StringBuilder();
-            Building.BuildingProduction.WorkerSlot workerSlot = BuildingSlot as Building.BuildingProduction.WorkerSlot;
+            Run.Building.BuildingProduction.WorkerSlot workerSlot = BuildingSlot as Run.Building.BuildingProduction.WorkerSlot;
             if(workerSlot != null) {
                 // Shows the final learning duration computed from the slot's mentoring effects.
                 float gaugeDuration = workerSlot.Building.BuildingEffects.MentoringEffects.GetFinalTimeToProduce(workerSlot);

@@ -1,6 +1,7 @@
 using System;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
 
 namespace Kingdom.Run.Building.BuildingPopup
@@ -17,7 +18,7 @@ namespace Kingdom.Run.Building.BuildingPopup
     public class BuildingPopupTitleClassTooltipDisplay : MonoBehaviour, TooltipClassInterface.ITooltipTitleClient, ITooltipDescriptionClient
     {
         [SerializeField] private TPGenericTooltipDisplayer tooltipDisplayer = null;
-        [SerializeField] private DataColorDictionary classColors = null;
+        [SerializeField] private TPLib.DataColorDictionary classColors = null;
 
         #region Delegates
 

@@ -9,6 +9,7 @@ using Kingdom.Run.Misc;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
 using Trait = Kingdom.Run.Villager.Trait.Trait;
 

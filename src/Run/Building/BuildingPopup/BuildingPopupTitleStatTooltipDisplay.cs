@@ -6,6 +6,7 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInte
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -46,7 +46,7 @@ namespace Kingdom.Run.Building.BuildingPopup {
         /// True only for a worker slot that has a villager and a state already computed; a None
         /// state has no colour entry to apply.
         /// </summary>
-        public virtual bool CanRefreshGaugeColor => BuildingSlot != null && BuildingSlot.Villager != null && BuildingSlot is Building.BuildingProduction.WorkerSlot && CurrentGaugeState != ProductionGaugeState.None;
+        public virtual bool CanRefreshGaugeColor => BuildingSlot != null && BuildingSlot.Villager != null && BuildingSlot is Run.Building.BuildingProduction.WorkerSlot && CurrentGaugeState != ProductionGaugeState.None;
         public ProductionGaugeState CurrentGaugeState { get; protected set; }
 
         /// <summary>
@@ -221,9 +221,9 @@ namespace Kingdom.Run.Building.BuildingPopup {
             // A castle slot with no villager, or a building whose production conditions are not
             // met, counts as a warning.
             if ((BuildingSlot.Building is Run.Building.Castle.Castle && BuildingSlot.Villager == null) ||
-                (BuildingSlot.Building.BuildingEffects.HasConditions && !BuildingSlot.Building.BuildingEffects.ProductionsEffects.ProductionConditions.CanProduce(BuildingSlot as Building.BuildingProduction.WorkerSlot))) {
+                (BuildingSlot.Building.BuildingEffects.HasConditions && !BuildingSlot.Building.BuildingEffects.ProductionsEffects.ProductionConditions.CanProduce(BuildingSlot as Run.Building.BuildingProduction.WorkerSlot))) {
                 CurrentGaugeState = ProductionGaugeState.Warning;
-            } else if (BuildingSlot.Building is Building.BuildingIllegal.IllegalBuilding) {
+            } else if (BuildingSlot.Building is IllegalBuilding) {
                 CurrentGaugeState = ProductionGaugeState.Illegal;
             } else {
                 CurrentGaugeState = ProductionGaugeState.Legal;
@@ -260,7 +260,7 @@ namespace Kingdom.Run.Building.BuildingPopup {
         #region ITooltipClient
 
         public virtual bool CanDisplayTooltip() {
-            var workerSlot = BuildingSlot as Building.BuildingProduction.WorkerSlot;
+            var workerSlot = BuildingSlot as Run.Building.BuildingProduction.WorkerSlot;
             if (workerSlot == null) {
                 return false;
             }
@@ -270,7 +270,7 @@ namespace Kingdom.Run.Building.BuildingPopup {
         } // CanDisplayTooltip()
 
         public virtual ImportanceString[] GetComputationDetailsTooltipTexts() {
-            var workerSlot = BuildingSlot as Building.BuildingProduction.WorkerSlot;
+            var workerSlot = BuildingSlot as Run.Building.BuildingProduction.WorkerSlot;
             if (workerSlot == null) {
                 return null;
             }
@@ -303,7 +303,7 @@ namespace Kingdom.Run.Building.BuildingPopup {
         public virtual string GetTotalValueTooltipText() {
             var tooltipText = new StringBuilder();
 
-            var workerSlot = BuildingSlot as Building.BuildingProduction.WorkerSlot;
+            var workerSlot = BuildingSlot as Run.Building.BuildingProduction.WorkerSlot;
             if (workerSlot != null) {
                 float workDays = BuildingSlot.Building.BuildingEffects.ProductionsEffects.GetFinalTimeToProduce(workerSlot);
                 // The empty first argument fills a prefix slot in the Number style, so only the
@@ -323,11 +323,11 @@ namespace Kingdom.Run.Building.BuildingPopup {
         #endregion // ITooltipClient
 
         public string GetEmphasisTooltipText() {
-            if (!(BuildingSlot is Building.BuildingProduction.WorkerSlot)) {
+            if (!(BuildingSlot is Run.Building.BuildingProduction.WorkerSlot)) {
                 return null;
             }
 
-            var workerSlot = (Building.BuildingProduction.WorkerSlot)BuildingSlot;
+            var workerSlot = (Run.Building.BuildingProduction.WorkerSlot)BuildingSlot;
 
             var productionConditions = workerSlot?.Building?.BuildingEffects?.ProductionsEffects?.ProductionConditions;
             if (productionConditions != null && productionConditions.HasConditions) {

@@ -124,11 +124,11 @@ namespace Kingdom.Run.Building.BuildingPopup {
             productionEffectDataDisplayGroup?.ChangeBuildingSlot(newBuildingSlot);
             // The first production effect that can affect service is passed on, or null when the
             // building has no production effects.
-            workerSlotServiceDisplay?.ChangeServiceAmount((newBuildingSlot != null && newBuildingSlot.Building.BuildingEffects.HasProdEffects ? Array.Find(newBuildingSlot.Building.BuildingEffects.ProductionsEffects.Effects, effect => effect is Building.BuildingProduction.ICanAffectService) : null) as Building.BuildingProduction.ICanAffectService);
-            workerSlotServiceDisplay?.ChangeWorkerSlot(newBuildingSlot as Building.BuildingProduction.WorkerSlot);
-            workerSlotVillagerEffectDisplay.ChangeWorkerSlot(newBuildingSlot as Building.BuildingProduction.WorkerSlot);
-            buildingSlotPopupMentoringFeedbacks?.ChangeWorkerSlot(newBuildingSlot as Building.BuildingProduction.WorkerSlot);
-            buildingWorkerAmbianceDisplay?.ChangeWorkerSlot(newBuildingSlot as Building.BuildingProduction.WorkerSlot);
+            workerSlotServiceDisplay?.ChangeServiceAmount((newBuildingSlot != null && newBuildingSlot.Building.BuildingEffects.HasProdEffects ? Array.Find(newBuildingSlot.Building.BuildingEffects.ProductionsEffects.Effects, effect => effect is Run.Building.BuildingProduction.ICanAffectService) : null) as Run.Building.BuildingProduction.ICanAffectService);
+            workerSlotServiceDisplay?.ChangeWorkerSlot(newBuildingSlot as Run.Building.BuildingProduction.WorkerSlot);
+            workerSlotVillagerEffectDisplay.ChangeWorkerSlot(newBuildingSlot as Run.Building.BuildingProduction.WorkerSlot);
+            buildingSlotPopupMentoringFeedbacks?.ChangeWorkerSlot(newBuildingSlot as Run.Building.BuildingProduction.WorkerSlot);
+            buildingWorkerAmbianceDisplay?.ChangeWorkerSlot(newBuildingSlot as Run.Building.BuildingProduction.WorkerSlot);
 
             base.ChangeVillagerSlot(newSlot);
         } // ChangeVillagerSlot()
@@ -156,10 +156,10 @@ namespace Kingdom.Run.Building.BuildingPopup {
 
             base.Refresh();
 
-            Building.BuildingIllegal.BuildingIllegalSlot buildingIllegalSlot = BuildingSlot as Building.BuildingIllegal.BuildingIllegalSlot;
+            Run.Building.BuildingIllegal.BuildingIllegalSlot buildingIllegalSlot = BuildingSlot as Run.Building.BuildingIllegal.BuildingIllegalSlot;
 
             bool isBulidingServiceBoost = BuildingSlot.Building.BuildingEffects.HasProdEffects && Array.Find(BuildingSlot.Building.BuildingEffects.ProductionsEffects.Effects,
-                effect => effect is Building.BuildingProduction.AffectServiceBuildingEffect || effect is Building.BuildingProduction.AffectSeveralServicesBuildingEffect) != null;
+                effect => effect is Run.Building.BuildingProduction.AffectServiceBuildingEffect || effect is Run.Building.BuildingProduction.AffectSeveralServicesBuildingEffect) != null;
 
             if (BuildingSlot.IsLocked) {
                 // Service-boost buildings use the illegal lock background, and mentoring buildings
@@ -205,7 +205,7 @@ namespace Kingdom.Run.Building.BuildingPopup {
 
         public override void OnUnlockClick() {
             if (UnlockableVillagerSlot.TryUnlock()) {
-                TriggerTryUnlockSucceedEvent();
+                TriggerTryUnlockSucceedEvent(true);
                 // When mentoring applies, a newly unlocked slot can change the popup's second
                 // page, so that page is rebuilt.
                 if (TPSingleton<UILinker>.Instance.BuildingPopup.HasMentoring) {

@@ -23,12 +23,12 @@ namespace Kingdom.Run.Building.BuildingPopup {
         [SerializeField] protected Image neutralIcon;
         [SerializeField] protected Image goodIcon;
         [SerializeField] protected TPGenericTooltipDisplayer tpGenericTooltipDisplayer;
-        public Building.BuildingProduction.WorkerSlot WorkerSlot {
+        public Run.Building.BuildingProduction.WorkerSlot WorkerSlot {
             get;
             set;
         }
 
-        public void ChangeWorkerSlot(Building.BuildingProduction.WorkerSlot newWorkerSlot) {
+        public void ChangeWorkerSlot(Run.Building.BuildingProduction.WorkerSlot newWorkerSlot) {
             if (newWorkerSlot == WorkerSlot) {
                 return;
             }
@@ -56,7 +56,7 @@ namespace Kingdom.Run.Building.BuildingPopup {
             neutralIcon.gameObject.SetActive(ambianceState == BuildingAmbiance.AmbianceState.Neutral);
             goodIcon.gameObject.SetActive(ambianceState == BuildingAmbiance.AmbianceState.Good);
 
-            gameObject.SetActive(ambianceState != BuildingAmbiance.AmbianceState.None);
+            gameObject.SetActive(ambianceState != BuildingAmbiance.AmbianceState.Nonexistent);
         } // Refresh()
 
         private void Start() {

@@ -1,6 +1,6 @@
 namespace Kingdom.Run.Building.BuildingPopup {
     using Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
-    using Building.BuildingProduction;
+    using Run.Building.BuildingProduction;
     using Resource;
     using Run.Town;
     using Stat;
@@ -174,7 +174,7 @@ namespace Kingdom.Run.Building.BuildingPopup {
             // with false passed, as a check rather than a payment.
             bool canBeApplied = !WorkerSlot.Building.BuildingEffects.HasConditions || WorkerSlot.Building.BuildingEffects.ProductionsEffects.ProductionConditions.TryApplyConditions(WorkerSlot, false);
          
-            Building.BuildingPopup.Tooltip.TooltipComputationLineInterpreter[] lineInterpreters = null;
+            Run.Building.BuildingPopup.Tooltip.TooltipComputationLineInterpreter[] lineInterpreters = null;
             if (ResourceCostWithBonus != null) {
                 lineInterpreters = ResourceCostWithBonus.TooltipComputationLinesInterpreter?.TooltipComputationLineInterpreters;
             } else if(ResourceAmountWithBonus != null) {

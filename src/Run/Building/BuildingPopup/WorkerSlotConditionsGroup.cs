@@ -1,5 +1,5 @@
 namespace Kingdom.Run.Building.BuildingPopup {
-    using Building.BuildingProduction;
+    using Run.Building.BuildingProduction;
     using Framework;
     using Run.Town;
     using UnityEngine;

@@ -11,13 +11,14 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInte
 
 using TMPro;
 
-using static TPLib.UI.Tooltips.TooltipClassInterface;
+using TPLib.UI.Tooltips.TooltipClassInterface;
 using Sirenix.Utilities;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Building.Building_Production;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.BuildingProduction;
+using Kingdom.Run.Building.BuildingIllegal;
 using Kingdom.Application.Generic;
 
 namespace Kingdom.Run.Building.BuildingPopup

@@ -6,7 +6,6 @@ using Kingdom.Run.Building.Building_Production;
 using Kingdom.Run.Building.BuildingIllegal;
 using Kingdom.Run.Building.BuildingProduction;
 using Kingdom.Run.Building.Castle;
-using Kingdom.Run.Building.ProductionBoosters;
 using Kingdom.Run.Service;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
@@ -98,7 +97,7 @@ namespace Kingdom.Run.Building.BuildingPopup
             {
                 // An effect with no targeted service is logged with a pause and leaves the text
                 // enabled but unchanged.
-                TownManager.Instance.ServicesOwner.LogError("There should be at least one service in the list.", Log.CLogLevel.ALWAYS_VISIBLE, shouldPause: true);
+                TownManager.Instance.ServicesOwner.LogError("There should be at least one service in the list.", TPLib.Log.CLogLevel.ALWAYS_VISIBLE, shouldPause: true);
                 return;
             }
 
@@ -142,7 +141,7 @@ namespace Kingdom.Run.Building.BuildingPopup
 
             if (ServiceEffect != null && !ServiceEffect.HasATargetedService)
             {
-                TownManager.Instance.ServicesOwner.LogError("There should be at least one service in the list.", Log.CLogLevel.ALWAYS_VISIBLE, shouldPause: true);
+                TownManager.Instance.ServicesOwner.LogError("There should be at least one service in the list.", TPLib.Log.CLogLevel.ALWAYS_VISIBLE, shouldPause: true);
                 return;
             }
             // Refresh runs before villager is updated, so it reads the slot, not this field.

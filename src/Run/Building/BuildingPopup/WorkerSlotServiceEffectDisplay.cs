@@ -5,7 +5,7 @@ using TMPro;
 using Kingdom.Run.Building.BuildingProduction;
 using Kingdom.Run.Service;
 using Kingdom.Run.Town;
-using static TPLib.UI.Tooltips.TooltipClassInterface;
+using TPLib.UI.Tooltips.TooltipClassInterface;
 using TPLib.UI.Tooltips;
 
 namespace Kingdom.Run.Building.BuildingPopup

@@ -2,7 +2,6 @@ using TPLib;
 using UnityEngine;
 using TMPro;
 using Kingdom.Run.Building.BuildingProduction;
-using Kingdom.Run.Building.ProductionBoosters;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Villager;
 using UnityEngine.UI;

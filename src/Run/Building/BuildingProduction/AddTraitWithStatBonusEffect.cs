@@ -3,8 +3,6 @@ using Framework.Save;
 using Kingdom.Application;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Run.Building.BuildingProduction.EffectData;
-using Kingdom.Run.Building.BuildingProduction.Store;
-using Kingdom.Run.Building.BuildingProduction.Store.Building;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
@@ -14,7 +12,6 @@ using Kingdom.Run.Villager.TraitSource;
 using TPLib;
 using TPLib.Log;
 using UnityEngine;
-using UnityEngine.Profiling;
 
 namespace Kingdom.Run.Building.BuildingProduction
 {

@@ -4,6 +4,7 @@ namespace Kingdom.Run.Building.BuildingProduction
     using System.Collections.Generic;
     using Framework.Save;
     using Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
+    using EffectData;
     using TPLib.Localization;
     using Service;
     using Stat;

@@ -5,9 +5,9 @@ using FMODUnity;
 using Kingdom.Application.Formula;
 using Kingdom.Application.Generic.Tooltip;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using GenericTooltipSystem = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
-using Kingdom.Run.Contract;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
@@ -16,7 +16,6 @@ using TPLib;
 using TPLib.Localization;
 using TPLib.Log;
 using UnityEngine;
-using UnityEngine.Playables;
 
 namespace Kingdom.Run.Building.BuildingProduction
 {

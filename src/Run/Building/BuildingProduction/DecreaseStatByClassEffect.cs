@@ -7,10 +7,10 @@ using Kingdom.Application.Formula;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Tooltip;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using GenericTooltipSystem = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.BuildingProduction;
-using Kingdom.Run.Contract;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Class;
@@ -18,7 +18,6 @@ using TPLib;
 using TPLib.Localization;
 using TPLib.Log;
 using UnityEngine;
-using UnityEngine.Playables;
 
 namespace Kingdom.Run.Building.BuildingProduction
 {

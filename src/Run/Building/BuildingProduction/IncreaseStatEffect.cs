@@ -2,7 +2,6 @@ using System;
 using Kingdom.Application.Formula;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Run.Stat;
-using Kingdom.UI.LogCategories;
 using Framework.Save;
 using TPLib;
 using TPLib.Localization;

@@ -8,7 +8,6 @@ using Kingdom.Run.Resource;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
-using Kingdom.UI.LogCategories;
 using TPLib;
 using TPLib.Log;
 using UnityEngine;

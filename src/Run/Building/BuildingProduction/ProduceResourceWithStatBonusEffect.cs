@@ -5,7 +5,6 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInte
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
-using Kingdom.UI.LogCategories;
 using Framework.Save;
 using TPLib;
 using TPLib.Log;

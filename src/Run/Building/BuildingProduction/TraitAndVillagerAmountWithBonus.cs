@@ -1,4 +1,3 @@
-using Kingdom.Run.Building.BuildingProduction.Store;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Profiling;

@@ -7,15 +7,9 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInte
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.BuildingProduction;
 using Kingdom.Run.Building.BuildingProduction.EffectData;
-using Kingdom.Run.Building.BuildingProduction.Formulas;
-using Kingdom.Run.Building.BuildingProduction.Store;
-using Kingdom.Run.Player.Unlockable;
-using Kingdom.Run.Player.Unlockable.Unlock;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
-using Kingdom.Run.Villager.Data.Character;
-using Kingdom.Run.Villager.Data.Name;
 using Kingdom.Run.Villager.SocialRelation;
 using Kingdom.Run.Villager.Trait;
 using Kingdom.Run.Villager.TraitSource;

@@ -9,7 +9,6 @@ using Kingdom.Run.Building.Castle.Satisfaction;
 using Kingdom.Run.Building.Mentoring;
 using Kingdom.Run.Family;
 using Kingdom.Run.House;
-using Kingdom.Run.Missions;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Service;
 using Kingdom.Run.Timing;
@@ -20,7 +19,6 @@ using Kingdom.Run.Villager.HeritableTitle;
 using Kingdom.Run.Villager.Identity;
 using Kingdom.Run.Villager.Slot;
 using Kingdom.Run.Villager.Trait;
-using Kingdom.Run.Villager.Trait.Progressing;
 using Sirenix.Serialization;
 using TPLib;
 using TPLib.Debugging.Console;
@@ -36,7 +34,7 @@ namespace Kingdom.Run.Building.Castle
             public CastleSatisfaction.CastleSatisfactionSerialized CastleSatisfactionSerialized { get; set; }
             public CastleTaxer.CastleTaxerSerialized CastleTaxerSerialized { get; set; }
             public UnlockableVillagerSlot.UnlockableSlotSerialized[] ChildSlots { get; set; }
-            public Kingdom.Run.Building.Castle.HeirSlot.HeirSlotSerialized HeirSlotSerialized { get; set; }
+            public Kingdom.Run.Building.HeirSlot.HeirSlotSerialized HeirSlotSerialized { get; set; }
         }
 
         public static event Action OnCastleChanged = () => { };
@@ -598,7 +596,7 @@ namespace Kingdom.Run.Building.Castle
                 CastleTaxerSerialized = CastleTaxer.Serialize() as CastleTaxer.CastleTaxerSerialized,
                 ChildSlots = ChildSlotSerialized,
                 IsBuilt = buildingSerializedData.IsBuilt,
-                HeirSlotSerialized = HeirSlot.Serialize() as Kingdom.Run.Building.Castle.HeirSlot.HeirSlotSerialized
+                HeirSlotSerialized = HeirSlot.Serialize() as Kingdom.Run.Building.HeirSlot.HeirSlotSerialized
             };
 
             return serialized;

@@ -5,7 +5,6 @@ using Kingdom.Run.Villager.Slot;
 using TPLib;
 using TPLib.Log;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace Kingdom.Run.Building.Castle
 {

@@ -12,8 +12,6 @@ using Kingdom.Run.Villager.Trait;
 using TPLib;
 using TPLib.Log;
 using UnityEngine;
-using UnityEngine.Assertions;
-using UnityEngine.Localization;
 
 namespace Kingdom.Run.Building.Castle
 {
@@ -166,12 +164,12 @@ namespace Kingdom.Run.Building.Castle
             if (!IsEmpty)
             {
                 TownManager.Instance.BuildingOwner.Log($"The family {Family.Id} is moving out the castle line flat.", CLogLevel.Recap);
-                Family.ChangeLiveable();
+                Family.ChangeLiveable(null);
             }
 
             if (newFamily != null)
             {
-                newFamily.Liveable?.ChangeFamily();
+                newFamily.Liveable?.ChangeFamily(null);
 
                 TownManager.Instance.BuildingOwner.Log($"The family {newFamily.Id} is moving in the castle line flat.", CLogLevel.Recap);
                 newFamily.ChangeLiveable(this);

@@ -1,6 +1,7 @@
 using System;
 using Kingdom.Run.Building.Mentoring;
 using Kingdom.Run.House;
+using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using TPLib;
 using TPLib.Log;

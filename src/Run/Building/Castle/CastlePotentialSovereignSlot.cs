@@ -1,4 +1,5 @@
 using System;
+using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Slot;
 using TPLib;

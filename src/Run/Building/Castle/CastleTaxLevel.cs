@@ -11,6 +11,7 @@ using TPLib.Localization;
 using UnityEngine;
 using Kingdom.Application.Generic;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
@@ -188,7 +189,7 @@ namespace Kingdom.Run.Building.Castle
         public string GetTotalValueTooltipText()
         {
             var goldTotalAmount = this.GetResourceAmount(out Resource.Resource goldResource);
-            return goldTotalAmount.FormatIconNumber(string.Empty, goldResource != null ? goldResource.Id : string.Empty);
+            return TextUtils.FormatIconNumber(goldTotalAmount, string.Empty, goldResource != null ? goldResource.Id : string.Empty);
         }
 
         public StringCanDisplayTrait GetDescriptionTooltipText()

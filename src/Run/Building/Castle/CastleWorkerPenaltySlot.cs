@@ -1,7 +1,7 @@
 using Kingdom.Run.Building.BuildingProduction.EffectData;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Resource;
-using Kingdom.Run.Resource.ResourceProduction;
+using static Kingdom.Run.Resource.ResourceProduction;
 using Kingdom.Run.Town;
 using System;
 using TPLib;

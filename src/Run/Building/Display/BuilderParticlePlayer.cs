@@ -2,7 +2,6 @@ using UnityEngine;
 
 using TPLib;
 
-using Kingdom.Application.Audio;
 using Kingdom.Run.Town;
 
 namespace Kingdom.Run.Building.Display

@@ -1,5 +1,6 @@
 using Framework;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using TooltipClientInterfaces = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Stat;
 using TMPro;

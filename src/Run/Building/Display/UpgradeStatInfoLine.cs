@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using Kingdom.Application.Localisation;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using TooltipClientInterfaces = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Application.Generic.Tooltip;
 using TPLib.UI.Tooltips;
 using System;

@@ -120,7 +120,7 @@ namespace Kingdom.Run.Building.Mentoring
 							val = traitSourceTemplate.GetTraitSourceInstance();
 						}
 						TPSingleton<TownManager>.Instance.MentoringOwner.Log("AddTraitFromStudentsNbEffect succeeded to add the trait " + traitToAdd.Id + " to " + workerSlot.Villager.Id + ".");
-						workerSlot.Villager.TraitsOwner.AddTraits(new Trait[1] { traitToAdd }, triggerTraitsChangedEvent: false, sendStats: false, forceAddition: false, triggerEffects: true, val);
+						workerSlot.Villager.TraitsOwner.AddTraits(new Trait[1] { traitToAdd }, false, false, false, true, val);
 					}
 				}
 				else

@@ -1,4 +1,3 @@
-using Kingdom.Main;
 
 namespace Kingdom.Run.Building.Mentoring
 {

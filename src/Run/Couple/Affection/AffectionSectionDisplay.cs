@@ -5,6 +5,7 @@ using Framework;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
 
 namespace Kingdom.Run.Couple.Affection

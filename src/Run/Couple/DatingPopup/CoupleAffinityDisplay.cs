@@ -12,8 +12,8 @@ using TPLib.UI.Tooltips;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
-using static TPLib.UI.Tooltips.TooltipClassInterface;
+using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
+using TPLib.UI.Tooltips.TooltipClassInterface;
 
 namespace Kingdom.Run.Couple.DatingPopup
 {

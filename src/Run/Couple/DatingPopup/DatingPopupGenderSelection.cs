@@ -1,9 +1,7 @@
 using Kingdom.Application.Generic.Feedback;
-using Kingdom.Run.Marriage;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Affinity;
 using Kingdom.Run.Villager.Affinity.Display;
-using Kingdom.Run.Villager.Slot.Display;
 using Sirenix.OdinInspector;
 using TPLib;
 using UnityEngine;

@@ -8,12 +8,12 @@ namespace Kingdom.Run.Couple.DatingPopup
     /// </summary>
     public class DatingPopupMatchSlot : VillagerSlotDisplay
     {
-        public override bool CanDrop(Villager droppedVillager)
+        public override bool CanDrop(Villager.Villager droppedVillager)
         {
             return false;
         }
 
-        public override bool DropVillager(Villager droppedVillager)
+        public override bool DropVillager(Villager.Villager droppedVillager)
         {
             if (!CanDrop(droppedVillager))
             {

@@ -23,14 +23,14 @@ namespace Kingdom.Run.Couple.DatingPopup
 
         public DatingSlot DatingSlot => VillagerSlot as DatingSlot;
 
-        public override bool CanDrop(Villager droppedVillager)
+        public override bool CanDrop(Villager.Villager droppedVillager)
         {
             // Refuses villagers whose DatingSlot reports an ongoing date; a villager with no
             // DatingSlot is accepted.
             return base.CanDrop(droppedVillager) && (droppedVillager.DatingSlot == null || droppedVillager.DatingSlot.IsDating() == null);
         }
 
-        public override bool DropVillager(Villager droppedVillager)
+        public override bool DropVillager(Villager.Villager droppedVillager)
         {
             if (!CanDrop(droppedVillager)) return false;
 

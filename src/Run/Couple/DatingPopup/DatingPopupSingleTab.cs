@@ -70,7 +70,7 @@ namespace Kingdom.Run.Couple.DatingPopup
         /// <summary>
         /// Also the OnVillagerChanged handler, so the argument is the slot's new villager.
         /// </summary>
-        public void Refresh(Villager newSubmittedVillager = null)
+        public void Refresh(Villager.Villager newSubmittedVillager = null)
         {
             if (!DatingSpace.Exist())
                 return;

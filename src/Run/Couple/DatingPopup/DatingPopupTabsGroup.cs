@@ -1,5 +1,6 @@
 using System;
 using DG.Tweening;
+using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
 using Kingdom.Run.Couple.DatingPopup.Meeting;
 using Kingdom.Run.Town;

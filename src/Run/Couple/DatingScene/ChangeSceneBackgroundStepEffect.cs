@@ -1,4 +1,3 @@
-using Kingdom.Configuration.Audio;
 using UnityEngine;
 
 namespace Kingdom.Run.Couple.DatingScene

@@ -1,6 +1,5 @@
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Pool;
-using Kingdom.Application.Generic.SaveDataManagement;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Topic;
 using Sirenix.OdinInspector;

@@ -2,7 +2,6 @@ using Kingdom.Application.Localisation;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Topic;
 using TPLib;
-using TPLib.DesignPattern;
 using TPLib.Localization;
 using UnityEngine;
 

@@ -3,6 +3,7 @@ using Kingdom.Run.Town;
 using TPLib;
 using TPLib.Localization;
 using UnityEngine;
+using TextFormatting = Kingdom.Application.Localisation.TextFormatting;
 
 namespace Kingdom.Run.Couple.DatingScene
 {

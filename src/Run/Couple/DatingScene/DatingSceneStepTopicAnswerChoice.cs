@@ -3,6 +3,7 @@ using TPLib;
 using TPLib.Debugging;
 using TPLib.Localization;
 using UnityEngine;
+using TextFormatting = Kingdom.Application.Localisation.TextFormatting;
 
 namespace Kingdom.Run.Couple.DatingScene
 {

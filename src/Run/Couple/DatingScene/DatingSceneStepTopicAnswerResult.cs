@@ -3,6 +3,7 @@ using Kingdom.Run.Villager.Topic;
 using TPLib;
 using TPLib.Localization;
 using UnityEngine;
+using TextFormatting = Kingdom.Application.Localisation.TextFormatting;
 
 namespace Kingdom.Run.Couple.DatingScene
 {

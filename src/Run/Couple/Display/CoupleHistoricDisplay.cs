@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Kingdom.Application.Generic.Tween;
 using Kingdom.Application.Localisation;
-using Kingdom.Configuration.Audio;
 using Kingdom.Run.Couple;
 using Kingdom.Run.Couple.DatingScene;
 using Kingdom.Run.Town;

@@ -5,7 +5,6 @@ using Kingdom.Application.Localisation;
 using Kingdom.Run.Couple;
 using Kingdom.Run.Family;
 using Kingdom.Run.Villager;
-using Kingdom.Run.Villager.Stat;
 using System;
 using System.Text;
 using TPLib;
@@ -13,6 +12,7 @@ using TPLib.Localization;
 using TPLib.UI.Tooltips;
 using UnityEngine;
 using UnityEngine.UI;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 
 namespace Kingdom.Run.House.Display
 {
@@ -225,7 +225,7 @@ namespace Kingdom.Run.House.Display
             }
             return new GenericTooltipSystem.TooltipClientInterfaces.ImportanceString[1]
             {
-                new GenericTooltipSystem.TooltipClientInterfaces.ImportanceString(computationString.ToString(), GenericTooltipSystem.TooltipClientInterfaces.ImportanceString.Importance.Low)
+                new GenericTooltipSystem.TooltipClientInterfaces.ImportanceString(computationString.ToString(), 0)
             };
         }
 

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 
 namespace Kingdom.Run.House.Display
 {

@@ -1,7 +1,5 @@
 using System;
 using Kingdom.Run.Resource.Display;
-using Kingdom.Run.Lifecycle;
-using Kingdom.Run.Resource.Display.ResourceDisplays.Events;
 using Kingdom.Run.Resource.Display.ResourceDisplays.Interfaces;
 using Kingdom.Run.Family;
 using Kingdom.Run.Resource;
@@ -34,7 +32,7 @@ namespace Kingdom.Run.House.HousePopup
         /// <summary>
         /// Clickable only for a married couple with a baby chance above zero who can pay the cost.
         /// </summary>
-        protected override bool IsInteractable => LinkedHouse?.Family != null && LinkedHouse.Family.MarriedCouple.IsMarried() && LinkedHouse.Family.MarriedCouple.GetExpectBabyChances(reduceByAgeChildren:false) > 0 && ResourceCost.IsPayable();
+        protected override bool IsInteractable => LinkedHouse?.Family != null && LinkedHouse.Family.MarriedCouple.IsMarried() && LinkedHouse.Family.MarriedCouple.GetExpectBabyChances(false) > 0 && ResourceCost.IsPayable();
         protected virtual Kingdom.Run.Resource.ResourceCost ToggleUsedCost => TPSingleton<TownManager>.Instance.DatingOwner.CoupleParenthoodSettings.ForceNoBabiesCost;
 
         [SerializeField] private TPGenericTooltipDisplayer toggleTooltipDisplayer;
@@ -212,7 +210,7 @@ namespace Kingdom.Run.House.HousePopup
         public string GetEmphasisTooltipText()
         {
             // The emphasis text appears only when the couple has no baby chance at all.
-            if (IsInteractable || (!IsInteractable && LinkedHouse.Family.MarriedCouple.GetExpectBabyChances(reduceByAgeChildren:false) > 0))
+            if (IsInteractable || (!IsInteractable && LinkedHouse.Family.MarriedCouple.GetExpectBabyChances(false) > 0))
             {
                 return null;
             }

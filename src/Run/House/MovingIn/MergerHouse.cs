@@ -1,7 +1,6 @@
 using Kingdom.Run.Building;
 using Kingdom.Run.Building.Castle;
 using Kingdom.Run.Family;
-using Kingdom.Run.Terrain;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.FilterBar.VillagerGroups;

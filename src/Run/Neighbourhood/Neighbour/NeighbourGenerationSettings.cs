@@ -4,7 +4,6 @@ namespace Kingdom.Run.Neighbourhood.Neighbour
 	using UnityEngine;
 	using Kingdom.Run.Villager;
 	using Kingdom.Run.Stat;
-	using Kingdom.Run.Traits;
 	using TPLib;
 	using Sirenix.OdinInspector;
 

@@ -9,6 +9,7 @@ using TPLib.Localization;
 using TPLib.UI.Tooltips;
 using UnityEngine;
 using UnityEngine.UI;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 
 namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 {

@@ -1,5 +1,4 @@
 using Kingdom.Run.Tutorial;
-using TPLib.UI.Views.Popups.PopupDisplayers.Implementations;
 using UnityEngine;
 
 namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup

@@ -1,6 +1,5 @@
 using Kingdom.Application.Generic.Sound.Parameters;
 using Kingdom.Run.Tutorial;
-using TPLib.UI.Views.Popups.PopupDisplayers.Implementations;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -5,8 +5,6 @@ using Kingdom.Run.Resource.Display;
 using Kingdom.Run.Resource.Display.ResourceDisplays.Interfaces;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
-using Kingdom.Run.VillagerRecruitment;
-using Kingdom.Run.VillagerRecruitment.RecruitmentResources;
 using TMPro;
 using TPLib;
 using UnityEngine;

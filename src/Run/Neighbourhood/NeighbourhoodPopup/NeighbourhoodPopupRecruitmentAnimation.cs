@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Villager;
-using Kingdom.Run.VillagerRecruitment;
 using TPLib;
 using UnityEngine;
 using Kingdom.Run.Neighbourhood.Neighbour;

@@ -2,7 +2,6 @@ using System;
 using Kingdom.Application.Localisation;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Villager;
-using Kingdom.Run.VillagerRecruitment;
 using TMPro;
 using TPLib;
 using TPLib.Localization;

@@ -1,12 +1,10 @@
 using Kingdom.Run.Neighbourhood.Neighbour;
-using Kingdom.Run.Neighbourhood.NeighbourhoodPopup.VillagerStats;
 using Kingdom.Run.Stat.Display;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Class.Display;
 using Kingdom.Run.Villager.Identity.Display;
 using Kingdom.Run.Villager.Slot;
 using Kingdom.Run.Villager.Work;
-using Kingdom.Run.VillagerRecruitment;
 using TPLib;
 using UnityEngine;
 

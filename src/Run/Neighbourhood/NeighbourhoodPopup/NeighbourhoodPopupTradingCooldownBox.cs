@@ -3,9 +3,7 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 	using System;
 	using FMODUnity;
 	using Framework.UI;
-	using Framework.UI.Popup;
 	using Kingdom.Application.Localisation;
-	using Kingdom.Run.Neighbourhood.Trading;
 	using Kingdom.Run.Resource;
 	using Kingdom.Run.Resource.Display;
 	using Kingdom.Run.Timing;
@@ -15,7 +13,6 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 	using Sirenix.Utilities;
 	using TMPro;
 	using TPLib;
-	using TPLib.Events;
 	using TPLib.UI.Tooltips;
 	using UnityEngine;
 	using UnityEngine.UI;

@@ -1,13 +1,11 @@
 namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 {
     using System;
-    using Kingdom.Run.Neighbourhood.Trading;
 	using Kingdom.Run.Tutorial;
     using UnityEngine;
     using TPLib.Localization;
     using Kingdom.Application.Generic.Sound;
     using TPLib;
-    using TPLib.Events;
     using TMPro;
     using FMODUnity;
     using Sirenix.Utilities;

@@ -2,9 +2,6 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 {
     using Framework;
     using Framework.UI;
-    using Framework.UI.Popup;
-    using Kingdom.Application.Graphic;
-    using Kingdom.Run.Neighbourhood.Trading;
     using Kingdom.Run.Resource;
     using Kingdom.Run.Resource.Display;
     using Kingdom.Run.Town;
@@ -12,8 +9,6 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
     using UnityEngine;
     using TMPro;
     using TPLib;
-    using TPLib.Events;
-    using GameEvents;
 
     /// <summary>
     /// Button that pays hearts and vegetables to call the merchant back before its cooldown ends.
@@ -74,7 +69,7 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
                  new ResourceCost(TPSingleton<NeighbourhoodManager>.Instance.NeighbourTrading.TradingSettings.CallingCostVegetable.Resource, TPSingleton<NeighbourhoodManager>.Instance.NeighbourTrading.TradingSettings.CallingCostVegetable.Amount, false),
             };
 
-            this.costsGroupDisplay.ChangeCosts(new ResourceCosts(this.resourceCostArray));
+            this.costsGroupDisplay.ChangeCosts(new ResourceCosts(this.resourceCostArray, false));
             this.costsGroupDisplay.Refresh();
 
             // If Start hasn't run yet or a resource is missing, the display is still drawn but the

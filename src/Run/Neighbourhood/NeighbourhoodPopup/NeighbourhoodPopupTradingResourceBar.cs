@@ -5,9 +5,6 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
     using System.Linq;
     using Framework.Save;
     using Framework.UI;
-    using Framework.UI.Popup;
-    using Kingdom.Application.Graphic;
-    using Kingdom.Run.Neighbourhood.Trading;
     using Kingdom.Run.Resource.Display;
     using Kingdom.Run.Town;
     using Kingdom.Run.Tutorial;
@@ -16,10 +13,7 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
-    using UnityEngine.Video;
     using TPLib;
-    using TPLib.Events;
-    using GameEvents;
 
     /// <summary>
     /// Resource bar for the trading page: hearts and vegetables, plus every resource in an open

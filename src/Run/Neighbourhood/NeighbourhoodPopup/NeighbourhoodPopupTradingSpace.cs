@@ -1,6 +1,5 @@
 namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 {
-	using Kingdom.Run.Neighbourhood.Trading;
 	using Kingdom.Run.Resource;
 	using Kingdom.Run.Resource.Display;
 	using Kingdom.Run.Tutorial;
@@ -72,7 +71,7 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 			this.resourceAsked = tradingSpaceInfo.ResourceAsked;
 			this.resourceGiven = tradingSpaceInfo.ResourceGiven;
 
-			var resourceCost = new ResourceCost(this.resourceAsked.Resource, this.resourceAsked.Amount);
+			var resourceCost = new ResourceCost(this.resourceAsked.Resource, this.resourceAsked.Amount, false);
 			this.resourceAskedDisplay.ChangeCost(resourceCost);
 			this.resourceAskedDisplay.Refresh();
 
@@ -84,7 +83,7 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 				this.animatorRollUp.gameObject.SetActive(false);
 			}
 
-			this.dealButton.ChangeCost(new ResourceCost(this.resourceAsked.Resource, this.resourceAsked.Amount));
+			this.dealButton.ChangeCost(new ResourceCost(this.resourceAsked.Resource, this.resourceAsked.Amount, false));
 			// The button refresh waits a short moment, so it runs after the cost change above has
 			// been applied.
 			this.Invoke(nameof(this.DelayRefresh), 0.01f);

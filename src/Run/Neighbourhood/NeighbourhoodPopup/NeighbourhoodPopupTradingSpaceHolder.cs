@@ -2,10 +2,6 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 {
     using Framework;
     using Framework.UI;
-    using Framework.UI.Popup;
-    using Framework.UX;
-    using Kingdom.Application.Graphic;
-    using Kingdom.Run.Neighbourhood.Trading;
     using Kingdom.Run.Resource;
     using Kingdom.Run.Resource.Display;
     using Kingdom.Run.Tutorial;
@@ -15,9 +11,8 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
     using UnityEngine.UI;
     using TMPro;
     using TPLib;
-    using TPLib.Events;
-    using GameEvents;
 	using Kingdom.Application.Generic;
+	using ResourceDisplays = Kingdom.Run.Resource.Display.ResourceDisplays;
 
     /// <summary>
     /// Holds the trade slots. The slot at index i shows TradingSpaceInfo[i], so that array needs at

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Citizen.Need;
-using Kingdom.Run.Villager.SocialClass;
 using TPLib;
 using TPLib.Log;
 using UnityEngine;

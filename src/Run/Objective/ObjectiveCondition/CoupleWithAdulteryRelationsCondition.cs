@@ -3,7 +3,6 @@ using System.Linq;
 using Kingdom.Run.Couple;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.SocialRelation;
-using Kingdom.Run.Villager.SocialRelation.Adultery;
 using UnityEngine;
 
 namespace Kingdom.Run.Objective.ObjectiveCondition

@@ -1,7 +1,6 @@
 using System.Linq;
 using Kingdom.Run.Couple;
 using Kingdom.Run.Town;
-using Kingdom.Run.Trigger;
 using Kingdom.Run.Villager.Affinity;
 using TPLib;
 using UnityEngine;

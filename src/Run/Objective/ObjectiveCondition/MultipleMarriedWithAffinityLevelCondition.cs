@@ -49,7 +49,7 @@ namespace Kingdom.Run.Objective.ObjectiveCondition
 			// progress.
 			if (isValid)
 			{
-				TPSingleton<AchievementManager>.Instance.IncreaseAchievementProgression(achievementStat, valueToAdd: 1);
+				TPSingleton<AchievementManager>.Instance.IncreaseAchievementProgression(achievementStat, 1);
 
 				LinkedObjective.Owner.Log($"Achievement/Objective {LinkedObjective.Id} : New weeding with an affinity index of {affinityIndex}, progression : " +
 							  $"{TPSingleton<AchievementManager>.Instance.GetAchievementProgression(achievementStat)}/{achievementRange.y}");

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
-using Kingdom.Application.Localisation.Localisers;
 using TPLib;
 using TPLib.Localization.Fonts;
 using UnityEngine;

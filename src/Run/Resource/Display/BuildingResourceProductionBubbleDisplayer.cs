@@ -6,7 +6,6 @@ using TPLib;
 using Kingdom.Run.Building;
 using Kingdom.Run.Building.BuildingProduction;
 using Kingdom.Application.Generic.Pool;
-using Kingdom.Application.Generic.Pool.Extensions;
 
 namespace Kingdom.Run.Resource.Display
 {

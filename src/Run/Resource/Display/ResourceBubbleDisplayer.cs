@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Kingdom.Application.Generic.Feedback;
 using Kingdom.Application.Generic.Pool;
-using Kingdom.Application.Generic.Pool.Extensions;
 using Kingdom.Run.Resource.Display.ResourceDisplays.Interfaces;
 
 namespace Kingdom.Run.Resource.Display

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using Kingdom.Application.Generic.Pool;
 
-using TPLib.UI.FollowElement;
+using static TPLib.UI.FollowElement;
 
 namespace Kingdom.Run.Resource.Display
 {

@@ -1,5 +1,4 @@
 using Kingdom.Application.Generic.ExtendedToggle;
-using Kingdom.Run.Commissioning;
 using UnityEngine;
 using UnityEngine.UI;
 

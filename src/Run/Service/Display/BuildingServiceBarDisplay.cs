@@ -1,6 +1,5 @@
 using System;
 using Kingdom.Run.Building;
-using Kingdom.Run.Service.Display.Tooltips;
 using Kingdom.Run.Town;
 using TPLib;
 using TPLib.Debugging;

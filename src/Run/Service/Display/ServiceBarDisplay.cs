@@ -208,7 +208,7 @@ namespace Kingdom.Run.Service.Display
             // indexing past the table.
             if (LinkedService.CurrentStepIndex >= stepColors._Colors.Length)
             {
-                TownManager.Instance.ServicesOwner.LogError(LinkedService.Id + " has more steps than available colors. Add more colors in " + stepColors.name + ".", Log.CLogLevel.Error);
+                TownManager.Instance.ServicesOwner.LogError(LinkedService.Id + " has more steps than available colors. Add more colors in " + stepColors.name + ".", TPLib.Log.CLogLevel.Error);
                 barImage.color = Color.white;
                 return;
             }

@@ -3,9 +3,11 @@ namespace Kingdom.Run.Stat.Display
     using System;
     using TPLib;
     using TPLib.UI.Tooltips;
+    using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
     using UnityEngine;
     using Kingdom.Application.Localisation;
     using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+    using TooltipClientInterfaces = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 
     /// <summary>
     /// Tooltip client that shows the aggregated characteristics value taken from refStat's
@@ -34,7 +36,7 @@ namespace Kingdom.Run.Stat.Display
 
         public TooltipClientInterfaces.ImportanceString[] GetComputationDetailsTooltipTexts()
         {
-            return new TooltipClientInterfaces.ImportanceString[] { new TooltipClientInterfaces.ImportanceString( "Total des Caracs : ", TooltipClientInterfaces.ImportanceString.ImportanceValue.Normal ) };
+            return new TooltipClientInterfaces.ImportanceString[] { new TooltipClientInterfaces.ImportanceString( "Total des Caracs : ", 0 ) };
         }
 
         public TooltipClientInterfaces.StringCanDisplayTrait GetDescriptionTooltipText()

@@ -1,7 +1,6 @@
 namespace Kingdom.Run.Stat.Display
 {
     using UnityEngine;
-    using TPLib.UI.Localization;
     using TPLib.Localization;
     using TMPro;
 

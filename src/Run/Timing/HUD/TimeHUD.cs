@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 using Kingdom.Application.Localisation;
 using TMPro;
 using TPLib;

@@ -3,7 +3,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Tween;
 using Kingdom.Run.Timing;
 using Sirenix.OdinInspector;
-using TPDebug.Display.Debugging;
 using TPLib;
 using TPLib.Debugging.Console;
 using UnityEngine;

@@ -4,8 +4,9 @@ using System.Text;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
-using static Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
+using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 
 #pragma warning disable 0414
 #pragma warning disable 0169

@@ -7,6 +7,6 @@ namespace Kingdom.Run.Town.TownJournal
     /// </summary>
     public interface IJournalEntryWithVillager
     {
-        Villager.Villager[] GetVillagers();
+        Run.Villager.Villager[] GetVillagers();
     }
 }

@@ -23,7 +23,7 @@ namespace Kingdom.Run.Town.TownJournal
 
         private bool textHovered;
 
-        private Camera linkedCamera;
+        private UnityEngine.Camera linkedCamera;
 
         /// <summary>
         /// -1 means no link is under the mouse, matching what

@@ -54,7 +54,7 @@ namespace Kingdom.Run.Town.YearReport
             {
                 // Directory.CreateDirectory returns the existing folder when it is already there,
                 // so repeated runs never fail here.
-                string activeReportsFolderPath = Path.Combine(Application.persistentDataPath + @"\" + folderName);
+                string activeReportsFolderPath = Path.Combine(UnityEngine.Application.persistentDataPath + @"\" + folderName);
                 activeReportDirectory = Directory.CreateDirectory(activeReportsFolderPath);
             }
 
@@ -106,7 +106,7 @@ namespace Kingdom.Run.Town.YearReport
         [ContextMenu("Show current report in explorer")]
         public void OpenActiveReportFolderInExplorer()
         {
-            string activeReportsFolderPath = Path.Combine(Path.GetDirectoryName(Application.consoleLogPath) + @"\" + folderName);
+            string activeReportsFolderPath = Path.Combine(Path.GetDirectoryName(UnityEngine.Application.consoleLogPath) + @"\" + folderName);
             DirectoryInfo directory = Directory.CreateDirectory(activeReportsFolderPath);
             if (!File.Exists(Path.Combine(directory.FullName, GetReportFileName(0))))
             {
@@ -116,7 +116,7 @@ namespace Kingdom.Run.Town.YearReport
 
         public void ClearFile()
         {
-            string activeReportsFolderPath = Path.Combine(Path.GetDirectoryName(Application.consoleLogPath) + @"\" + folderName);
+            string activeReportsFolderPath = Path.Combine(Path.GetDirectoryName(UnityEngine.Application.consoleLogPath) + @"\" + folderName);
             DirectoryInfo directory = Directory.CreateDirectory(activeReportsFolderPath);
             FileStream fileStream = new FileStream(Path.Combine(directory.FullName, GetReportFileName(0)), FileMode.Create);
             StreamWriter writer = new StreamWriter(fileStream, Encoding.UTF8);

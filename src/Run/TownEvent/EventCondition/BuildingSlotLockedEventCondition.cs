@@ -2,8 +2,6 @@ namespace Kingdom.Run.TownEvent.EventCondition
 {
     using Kingdom.Run.Building;
     using Kingdom.Run.Town;
-    using TPDebug;
-    using TPDebug.Logs;
     using TPLib;
     using TPLib.Log;
     using UnityEngine;

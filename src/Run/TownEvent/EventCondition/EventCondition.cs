@@ -1,9 +1,6 @@
 namespace Kingdom.Run.TownEvent.EventCondition
 {
-    using TPDebug;
-    using TPDebug.Logs;
     using TPLib;
-    using TPLib.Serialization;
     using UnityEngine;
     using UnityEngine.Serialization;
 

@@ -1,8 +1,6 @@
 namespace Kingdom.Run.TownEvent.EventCondition
 {
     using Kingdom.Run.Town;
-    using TPDebug;
-    using TPDebug.Logs;
     using TPLib;
     using TPLib.Log;
     using UnityEngine;

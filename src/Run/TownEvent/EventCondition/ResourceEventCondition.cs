@@ -4,8 +4,6 @@ namespace Kingdom.Run.TownEvent.EventCondition
     using Kingdom.Run.Resource;
     using Kingdom.Run.Town;
     using System.Text;
-    using TPDebug;
-    using TPDebug.Logs;
     using TPLib;
     using TPLib.Localization;
     using TPLib.Log;

@@ -3,9 +3,6 @@ namespace Kingdom.Run.TownEvent.EventCondition
     using Kingdom.Run.Resource;
     using Kingdom.Run.Town;
     using Kingdom.Run.Villager.Class;
-    using Kingdom.Run.Villager.ClassSatisfaction;
-    using TPDebug;
-    using TPDebug.Logs;
     using TPLib;
     using TPLib.Localization;
     using TPLib.Log;

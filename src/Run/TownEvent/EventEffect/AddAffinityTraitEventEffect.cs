@@ -102,7 +102,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
           this.TargetSlot.Villager.TraitsOwner.AddTraits(new Trait[1]
           {
             (Trait) this.traitToAdd
-          }, triggerEffect: false, log: false, addForbiddenInfo: false, playFeedback: true, traitSource);
+          }, false, false, false, true, traitSource);
         }
       }
     }

@@ -52,7 +52,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
         this.TargetSlot.Villager.TraitsOwner.AddTraits(new Trait[1]
         {
           this.traitToAdd
-        }, triggerEffect: false, log: false, addForbiddenInfo: false, playFeedback: true, traitSource);
+        }, false, false, false, true, traitSource);
       }
     }
   }

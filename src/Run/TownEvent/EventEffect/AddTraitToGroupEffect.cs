@@ -83,7 +83,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
           livingVillagers[index].TraitsOwner.AddTraits(new Trait[1]
           {
             this.traitToAdd
-          }, triggerEffect: false, log: false, addForbiddenInfo: false, playFeedback: true, traitSource);
+          }, false, false, false, true, traitSource);
       }
     }
   }

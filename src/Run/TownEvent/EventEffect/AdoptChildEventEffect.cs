@@ -51,7 +51,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
         return;
       Kingdom.Run.Villager.Villager villager1 = this.Event.Slots[this.parentActorId].Villager;
       Kingdom.Run.Villager.Villager villager2 = this.Event.Slots[this.childActorId].Villager;
-      Liveable liveable = villager1.Family.Liveable;
+      House.ILiveable liveable = villager1.Family.Liveable;
       // A family with no Liveable skips the free-slot check.
       if (liveable != null && liveable.GetEmptyChildSlotCount() < 1)
       {
@@ -77,7 +77,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
         VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager2.Family, (Kingdom.Run.Family.Family) null);
         VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager1.Family, (Kingdom.Run.Family.Family) null);
         VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager2);
-        villager1.Family.AddNewChildren(villager2);
+        villager1.Family.AddNewChildren(new Kingdom.Run.Villager.Villager[] { villager2 });
         if (affectedGroups == null || affectedGroups.Count <= 0)
           return;
         VillagerGroups.OnFamiliesSituationChanged?.Invoke(affectedGroups);

@@ -5,7 +5,6 @@ using Kingdom.Run.Couple;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.SocialRelation;
-using Kingdom.Run.Villager.SocialRelation.Trait;
 using TPLib;
 using TPLib.Localization;
 using TPLib.Log;

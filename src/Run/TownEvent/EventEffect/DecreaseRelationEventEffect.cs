@@ -122,7 +122,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
 			for (int i = 0; i < levelsLost; i++)
 			{
 				firstSlot.Villager.SocialRelations.DecreaseRelation(secondSlot.Villager, i == levelsLost - 1);
-				secondSlot.Villager.SocialRelations.DecreaseRelation(firstSlot.Villager, displayFeedback: false);
+				secondSlot.Villager.SocialRelations.DecreaseRelation(firstSlot.Villager, false);
 			}
 		}
 

@@ -107,7 +107,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
             for (int i = 0; i < levelsAdded; i++)
             {
                 firstSlot.Villager.SocialRelations.GrowRelation(secondSlot.Villager, i == levelsAdded-1);
-                secondSlot.Villager.SocialRelations.GrowRelation(firstSlot.Villager, displayFeedback: false);
+                secondSlot.Villager.SocialRelations.GrowRelation(firstSlot.Villager, false);
             }
             
         }

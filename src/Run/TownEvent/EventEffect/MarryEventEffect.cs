@@ -1,11 +1,8 @@
 namespace Kingdom.Run.TownEvent.EventEffect
 {
     using Kingdom.Run.Couple;
-    using Kingdom.Run.Couple.MarriedCoupleLamp;
     using Kingdom.Run.Town;
     using System.Text;
-    using TPDebug;
-    using TPDebug.Logs;
     using TPLib;
     using TPLib.Localization;
     using TPLib.Log;

@@ -8,7 +8,6 @@ namespace Kingdom.Run.TownEvent.EventEffect
     using Kingdom.Run.TownEvent.EventEffect;
     using Kingdom.Run.Villager;
     using Kingdom.Run.Villager.FilterBar.VillagerGroups;
-    using Kingdom.Run.Villager.Rumor;
     using Kingdom.Run.Villager.SocialRelation;
     using Kingdom.Run.Villager.Trait;
     using Kingdom.Run.Villager.TraitSource;
@@ -18,11 +17,8 @@ namespace Kingdom.Run.TownEvent.EventEffect
     using TPLib;
     using TPLib.Localization;
     using TPLib.Log;
-    using TPLib.Serialization;
     using UnityEngine;
     using UnityEngine.Serialization;
-    using TPDebug;
-    using TPDebug.Logs;
 
     /// <summary>
     /// Effect that removes the social relation between the villagers in two event slots.

@@ -1,7 +1,6 @@
 namespace Kingdom.Run.TownEvent.EventEffect
 {
     using Kingdom.Application.Generic;
-    using Kingdom.Run.Assets;
     using Kingdom.Run.Resource;
     using Kingdom.Run.Town;
     using Kingdom.Run.TownEvent;
@@ -15,8 +14,6 @@ namespace Kingdom.Run.TownEvent.EventEffect
     using TPLib.Log;
     using UnityEngine;
     using UnityEngine.Serialization;
-    using TPDebug;
-    using TPDebug.Logs;
 
     /// <summary>
     /// Effect that swaps one trait for another on the target villager, only if the villager has the

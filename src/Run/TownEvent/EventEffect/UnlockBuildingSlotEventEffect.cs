@@ -4,8 +4,6 @@ namespace Kingdom.Run.TownEvent.EventEffect
     using Kingdom.Run.Town;
     using Kingdom.Run.TownEvent;
     using Kingdom.Run.TownEvent.EventEffect;
-    using TPDebug;
-    using TPDebug.Logs;
     using TPLib;
     using TPLib.Localization;
     using TPLib.Log;

@@ -3,7 +3,6 @@ namespace Kingdom.Run.TownEvent.EventEffect
     using Kingdom.Run.Resource;
     using Kingdom.Run.TownEvent;
     using Kingdom.Run.TownEvent.EventEffect;
-    using TPDebug;
     using TPLib.Localization;
     using UnityEngine;
     using UnityEngine.Serialization;

@@ -1,7 +1,6 @@
 using Kingdom.Run.Family;
 using Kingdom.Run.Resource.Display;
 using Kingdom.Run.Villager;
-using Kingdom.Run.Villager.Proficiency;
 using UnityEngine;
 
 namespace Kingdom.Run.TownEvent.EventPopup

@@ -9,7 +9,6 @@ using Kingdom.Run.TownEvent.EventSound;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Profiling;
 using TMPro;
-using TPDebug.Logger;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI;

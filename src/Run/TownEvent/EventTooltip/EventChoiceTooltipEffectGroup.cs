@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Localisation;
 using Kingdom.Run.TownEvent.EventEffect;
-using Kingdom.Utilities.Extensions;
 using TMPro;
 using TPLib;
 using TPLib.Localization;

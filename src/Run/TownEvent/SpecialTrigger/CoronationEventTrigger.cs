@@ -1,7 +1,5 @@
 using Kingdom.Application.Generic;
 using Kingdom.Run.Building.Castle;
-using Kingdom.Run.Data.Wrapper;
-using Kingdom.Run.Todo;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using TPLib;
@@ -58,7 +56,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
         {
             if (sovereign == null)
             {
-                TownManager.Instance.EventOwner.Log("CoronationEventTrigger failed because the villager is null.", Log.CLogLevel.WARNING);
+                TownManager.Instance.EventOwner.Log("CoronationEventTrigger failed because the villager is null.", TPLib.Log.CLogLevel.WARNING);
 
                 return;
             }
@@ -75,7 +73,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
                 // If the slot rejects the villager, nothing is queued for this coronation.
                 if (!eventSlot.CanPopulate(sovereign))
                 {
-                    TownManager.Instance.EventOwner.Log($"CoronationEventTrigger failed because we can't populate the slot {sovereignActorIdTarget} with sovereign.", Log.CLogLevel.WARNING);
+                    TownManager.Instance.EventOwner.Log($"CoronationEventTrigger failed because we can't populate the slot {sovereignActorIdTarget} with sovereign.", TPLib.Log.CLogLevel.WARNING);
 
                     return;
                 }

@@ -1,8 +1,6 @@
 using Kingdom.Application.Generic;
 using Kingdom.Run.Couple;
 using Kingdom.Run.Couple.Affection;
-using Kingdom.Run.Data.Wrapper;
-using Kingdom.Run.Todo;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using TPLib;
@@ -66,7 +64,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
             // logs a warning.
             if (!coupleVillager.IsMarried())
             {
-                TownManager.Instance.EventOwner.Log("CoupleZeroAffectionEventTrigger failed because the couple isn't married.", Log.CLogLevel.WARNING);
+                TownManager.Instance.EventOwner.Log("CoupleZeroAffectionEventTrigger failed because the couple isn't married.", TPLib.Log.CLogLevel.WARNING);
 
                 return;
             }
@@ -81,7 +79,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
                 if (!eventSlot.CanPopulate(coupleVillager.Owner))
                 {
-                    TownManager.Instance.EventOwner.Log($"CoupleZeroAffectionEventTrigger failed because we can't populate the slot {ownerActorIdTarget} with owner.", Log.CLogLevel.WARNING);
+                    TownManager.Instance.EventOwner.Log($"CoupleZeroAffectionEventTrigger failed because we can't populate the slot {ownerActorIdTarget} with owner.", TPLib.Log.CLogLevel.WARNING);
 
                     return;
                 }
@@ -96,7 +94,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
                 if (!eventSlot.CanPopulate(coupleVillager.Partner))
                 {
-                    TownManager.Instance.EventOwner.Log($"CoupleZeroAffectionEventTrigger failed because we can't populate the slot {partnerActorIdTarget} with partner.", Log.CLogLevel.WARNING);
+                    TownManager.Instance.EventOwner.Log($"CoupleZeroAffectionEventTrigger failed because we can't populate the slot {partnerActorIdTarget} with partner.", TPLib.Log.CLogLevel.WARNING);
 
                     return;
                 }

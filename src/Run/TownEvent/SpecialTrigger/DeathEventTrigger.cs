@@ -59,7 +59,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
                 if (!eventSlot.CanPopulate(deadVillager))
                 {
-                    TownManager.Instance.EventOwner.Log($"DeathEventTrigger failed because we can't populate the slot {deadActorIdTarget} with the dead Villager.", Log.CLogLevel.WARNING);
+                    TownManager.Instance.EventOwner.Log($"DeathEventTrigger failed because we can't populate the slot {deadActorIdTarget} with the dead Villager.", TPLib.Log.CLogLevel.WARNING);
 
                     return;
                 }

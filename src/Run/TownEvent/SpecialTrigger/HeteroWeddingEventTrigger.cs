@@ -58,7 +58,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
         {
             if (!MarriedCouple.CanMarry(owner, partner))
             {
-                TownManager.Instance.EventOwner.Log("HeteroWeddingEventTrigger failed because the villagers can't marry each other.", Log.CLogLevel.WARNING);
+                TownManager.Instance.EventOwner.Log("HeteroWeddingEventTrigger failed because the villagers can't marry each other.", TPLib.Log.CLogLevel.WARNING);
 
                 return;
             }
@@ -66,7 +66,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
             // Rejects same-sex pairs before any copy is made, so no event is created for them.
             if (owner.Identity.PhysicalIdentity.Female == partner.Identity.PhysicalIdentity.Female)
             {
-                TownManager.Instance.EventOwner.Log("HeteroWeddingEventTrigger failed because the villagers have the same sex.", Log.CLogLevel.WARNING);
+                TownManager.Instance.EventOwner.Log("HeteroWeddingEventTrigger failed because the villagers have the same sex.", TPLib.Log.CLogLevel.WARNING);
 
                 return;
             }
@@ -86,7 +86,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
                 if (!eventSlot.CanPopulate(female))
                 {
-                    TownManager.Instance.EventOwner.Log($"HeteroWeddingEventTrigger failed because we can't populate the slot {femaleActorIdTarget} with female.", Log.CLogLevel.WARNING);
+                    TownManager.Instance.EventOwner.Log($"HeteroWeddingEventTrigger failed because we can't populate the slot {femaleActorIdTarget} with female.", TPLib.Log.CLogLevel.WARNING);
 
                     return;
                 }
@@ -100,7 +100,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
                 if (!eventSlot.CanPopulate(male))
                 {
-                    TownManager.Instance.EventOwner.Log($"HeteroWeddingEventTrigger failed because we can't populate the slot {maleActorIdTarget} with male.", Log.CLogLevel.WARNING);
+                    TownManager.Instance.EventOwner.Log($"HeteroWeddingEventTrigger failed because we can't populate the slot {maleActorIdTarget} with male.", TPLib.Log.CLogLevel.WARNING);
 
                     return;
                 }

@@ -75,7 +75,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
                 {
                     // Slot failures here are logged as errors, unlike the warnings used by the
                     // other triggers.
-                    TownManager.Instance.EventOwner.LogError($"NewBornEventTrigger failed because we can't populate the slot {newBornActorIdTarget} with new born.", Log.CLogLevel.ERROR, true, true);
+                    TownManager.Instance.EventOwner.LogError($"NewBornEventTrigger failed because we can't populate the slot {newBornActorIdTarget} with new born.", TPLib.Log.CLogLevel.ERROR, true, true);
 
                     return;
                 }
@@ -91,7 +91,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
                 // the parent partner.
                 if (!eventSlot.CanPopulate(newBorn.Legacy.Relative.ParentOwner))
                 {
-                    TownManager.Instance.EventOwner.LogError($"NewBornEventTrigger failed because we can't populate the slot {motherActorIdTarget} with new born's mother.", Log.CLogLevel.ERROR, true, true);
+                    TownManager.Instance.EventOwner.LogError($"NewBornEventTrigger failed because we can't populate the slot {motherActorIdTarget} with new born's mother.", TPLib.Log.CLogLevel.ERROR, true, true);
 
                     return;
                 }
@@ -105,7 +105,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
                 if (!eventSlot.CanPopulate(newBorn.Legacy.Relative.ParentPartner))
                 {
-                    TownManager.Instance.EventOwner.LogError($"NewBornEventTrigger failed because we can't populate the slot {fatherActorIdTarget} with new born's father.", Log.CLogLevel.ERROR, true, true);
+                    TownManager.Instance.EventOwner.LogError($"NewBornEventTrigger failed because we can't populate the slot {fatherActorIdTarget} with new born's father.", TPLib.Log.CLogLevel.ERROR, true, true);
 
                     return;
                 }

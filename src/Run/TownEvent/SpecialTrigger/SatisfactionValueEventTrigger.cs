@@ -1,5 +1,4 @@
 using Kingdom.Run.Building.Castle.Satisfaction;
-using Kingdom.Run.Data.Wrapper;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Class;
 using System;
@@ -116,7 +115,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
             if (!condition)
             {
-                TownManager.Instance.EventOwner.Log($"SatisfactionValueEventTrigger failed because we need the value of {classToTarget.Id} to be {(inferior ? "less" : "equal or higher")} than {satisfactionValue}.", Log.CLogLevel.WARNING);
+                TownManager.Instance.EventOwner.Log($"SatisfactionValueEventTrigger failed because we need the value of {classToTarget.Id} to be {(inferior ? "less" : "equal or higher")} than {satisfactionValue}.", TPLib.Log.CLogLevel.WARNING);
 
                 return;
             }
@@ -125,7 +124,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
             // the condition holds.
             if(wasConditionMet && canOnlyTriggerOnce)
             {
-                TownManager.Instance.EventOwner.Log("SatisfactionValueEventTrigger failed because the condition was already met before and we can trigger the event again.", Log.CLogLevel.WARNING);
+                TownManager.Instance.EventOwner.Log("SatisfactionValueEventTrigger failed because the condition was already met before and we can trigger the event again.", TPLib.Log.CLogLevel.WARNING);
 
                 return;
             }

@@ -61,7 +61,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
             // Pairs that cannot marry only log a warning, and no event is created.
             if (!MarriedCouple.CanMarry(owner, partner))
             {
-                TownManager.Instance.EventOwner.Log("WeddingEventTrigger failed because the villagers can't marry each other.", Log.CLogLevel.WARNING);
+                TownManager.Instance.EventOwner.Log("WeddingEventTrigger failed because the villagers can't marry each other.", TPLib.Log.CLogLevel.WARNING);
 
                 return;
             }
@@ -76,7 +76,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
                 if (!eventSlot.CanPopulate(owner))
                 {
-                    TownManager.Instance.EventOwner.Log($"WeddingEventTrigger failed because we can't populate the slot {ownerActorIdTarget} with owner.", Log.CLogLevel.WARNING);
+                    TownManager.Instance.EventOwner.Log($"WeddingEventTrigger failed because we can't populate the slot {ownerActorIdTarget} with owner.", TPLib.Log.CLogLevel.WARNING);
 
                     return;
                 }
@@ -90,7 +90,7 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
 
                 if (!eventSlot.CanPopulate(partner))
                 {
-                    TownManager.Instance.EventOwner.Log($"WeddingEventTrigger failed because we can't populate the slot {partnerActorIdTarget} with partner.", Log.CLogLevel.WARNING);
+                    TownManager.Instance.EventOwner.Log($"WeddingEventTrigger failed because we can't populate the slot {partnerActorIdTarget} with partner.", TPLib.Log.CLogLevel.WARNING);
 
                     return;
                 }

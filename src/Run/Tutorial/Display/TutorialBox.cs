@@ -1,5 +1,4 @@
 namespace Kingdom.Run.Tutorial.Display {
-	using Kingdom.Application.Experience.Sequence;
 	using Kingdom.Application.Input;
 	using Kingdom.Application.Localisation;
 	using Kingdom.Run.Tutorial;

@@ -11,7 +11,7 @@ namespace Kingdom.Run.Tutorial.Display {
 	/// active town or road camera.
 	/// </summary>
 	public class TutorialBoxDirectedFollowElement : DirectedFollowElement {
-		private Camera worldCamera;
+		private UnityEngine.Camera worldCamera;
 
 		public override void AutoMove() {
 			var offset = GetDirectionOffset();

@@ -1,5 +1,4 @@
 namespace Kingdom.Run.Tutorial.Display {
-	using Kingdom.Application.Experience.Sequence;
 	using Kingdom.Run.Notification;
 	using Sirenix.OdinInspector;
 	using Sirenix.Serialization;

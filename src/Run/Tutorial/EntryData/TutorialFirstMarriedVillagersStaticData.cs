@@ -1,4 +1,3 @@
-using Framework.Utils;
 using Kingdom.Run.Town;
 using System.Collections.Generic;
 using TPLib;

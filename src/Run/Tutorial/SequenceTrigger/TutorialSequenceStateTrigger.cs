@@ -20,7 +20,7 @@ namespace Kingdom.Run.Tutorial.SequenceTrigger
         protected virtual void CheckSequenceStateChanged(TutorialSequence tutorialSequence)
         {
             // Other state changes, including completion, are ignored.
-            if (tutorialSequence.CurrentState == SequenceState.Launched)
+            if (tutorialSequence.CurrentState == SequenceState.Triggered)
             {
                 LaunchTrigger();
             }

@@ -2,7 +2,6 @@ using Kingdom.Run.Villager.Identity;
 using System.Collections.Generic;
 using TPLib;
 using TPLib.Debugging;
-using TPLib.Debugging.Attributes;
 using TPLib.Debugging.Console;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ namespace Kingdom.Run.Villager.Affinity
     using Kingdom.Run.Couple;
     using Kingdom.Run.Villager;
     using Kingdom.Run.Villager.Identity;
-    using Kingdom.Run.Villager.Search;
     using TMPro;
     using Kingdom.Run.Town;
 

@@ -15,6 +15,8 @@ using TPLib.UI.Tooltips;
 using UnityEngine;
 using Framework;
 using TPLib.Debugging;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
+using TooltipClientInterfaces = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 
 namespace Kingdom.Run.Villager.Citizen
 {
@@ -270,7 +272,7 @@ namespace Kingdom.Run.Villager.Citizen
 			// With no id given, the villager shown in the popup is used.
 			var villager = villagerId == null
 				? TPSingleton<UILinker>.Instance.VillagerPopup.Villager
-				: villagerId.GetVillagerById();
+				: Identity.Identity.GetVillagerById(villagerId);
 
 			if (villager == null)
 			{
@@ -295,7 +297,7 @@ namespace Kingdom.Run.Villager.Citizen
 		{
 			var villager = villagerId == null
 				? TPSingleton<UILinker>.Instance.VillagerPopup.Villager
-				: villagerId.GetVillagerById();
+				: Identity.Identity.GetVillagerById(villagerId);
 
 			if (villager == null)
 			{
@@ -313,7 +315,7 @@ namespace Kingdom.Run.Villager.Citizen
 		{
 			var villager = villagerId == null
 				? TPSingleton<UILinker>.Instance.VillagerPopup.Villager
-				: villagerId.GetVillagerById();
+				: Identity.Identity.GetVillagerById(villagerId);
 
 			if (villager == null)
 			{
@@ -331,7 +333,7 @@ namespace Kingdom.Run.Villager.Citizen
 		{
 			var villager = villagerId == null
 				? TPSingleton<UILinker>.Instance.VillagerPopup.Villager
-				: villagerId.GetVillagerById();
+				: Identity.Identity.GetVillagerById(villagerId);
 
 			if (villager == null)
 			{

@@ -18,8 +18,9 @@ using Kingdom.Application.Localisation.TextFormatting;
 using TPLib.Debugging;
 using TPLib.Debugging.Console;
 using TPLib.Localization;
-using Kingdom.Run.Resource.ResourceProduction;
+using static Kingdom.Run.Resource.ResourceProduction;
 using Kingdom.Run.Villager.Identity;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 
 namespace Kingdom.Run.Villager.Class
 {

@@ -203,5 +203,13 @@ namespace Kingdom.Run.Villager.FilterBar
 		{
 			return true;
 		}
+
+		/// <summary>
+		/// Names the action the next click performs: fold when unfolded, unfold otherwise.
+		/// </summary>
+		public string GetWord()
+		{
+			return TPLib.Localization.Localizer.Get(this.filterBarFoldable.CurrentFoldState == FoldableObject.FoldState.Unfold ? "VillagerBar_Tooltip_Fold" : "VillagerBar_Tooltip_Unfold");
+		}
 	}
 }

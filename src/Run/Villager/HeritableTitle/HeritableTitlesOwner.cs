@@ -69,9 +69,9 @@ namespace Kingdom.Run.Villager.HeritableTitle
 			#region STATIC
 
 			[DevConsoleCommand("HeritableTitleGet")]
-			public static void DBG_HeritableTitleGet([StringConverter(typeof(Identity.Identity.StringToVillagerIdConverter))] string villagerId)
+			public static void DBG_HeritableTitleGet([StringConverter(typeof(Identity.StringToVillagerIdConverter))] string villagerId)
 			{
-				Villager villager = Identity.Identity.GetVillagerById(villagerId);
+				Villager villager = Identity.GetVillagerById(villagerId);
 				
 				if (villager == null)
 				{

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Kingdom.Run.Villager.Overlay;
 using Framework.Save;
 using Sirenix.Utilities;
 

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Sirenix.OdinInspector;
-using Kingdom.Run.Character.Twitch.ChatActions;
-using Kingdom.Run.Villager.Overlay;
-using Kingdom.Run.Villager.Interaction;
 using Kingdom.Run.Villager.Identity.Portrait;
 using Kingdom.Run.Villager.Trait;
 using Kingdom.Run.Villager.Class;

@@ -1,5 +1,4 @@
 using System;
-using Framework.Rendering;
 using Framework.Save;
 using Kingdom.Run.Family;
 using Kingdom.Run.Town;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Framework.Database;
 using Framework.Save;
 using Kingdom.Run.Town;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Kingdom.Run.Town.Event.Law;
 using Kingdom.Run.Villager.HeritableTitle;
 using Kingdom.Run.Villager.Identity.Portrait;
 using TPLib;

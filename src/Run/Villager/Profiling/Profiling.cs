@@ -1,6 +1,5 @@
 using Framework;
 using System;
-using TPDebug.DebugObject;
 using TPLib.Debugging.Console;
 using UnityEngine.Events;
 

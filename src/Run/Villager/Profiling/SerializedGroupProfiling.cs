@@ -2,7 +2,6 @@ using Framework;
 using Kingdom.Run.Town;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
-using TPDebug.DebugObject;
 using TPLib;
 using TPLib.Localization;
 using UnityEngine;

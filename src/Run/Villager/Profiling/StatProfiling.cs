@@ -1,6 +1,5 @@
 using System;
 using Kingdom.Run.Town;
-using TPDebug.DebugObject;
 using UnityEngine;
 using UnityEngine.Events;
 using static Kingdom.Run.Stat.Stat;

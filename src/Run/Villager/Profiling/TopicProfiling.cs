@@ -1,6 +1,5 @@
 using System;
 using Kingdom.Run.Town;
-using TPDebug.DebugObject;
 using TPLib.Localization;
 using UnityEngine;
 using UnityEngine.Events;

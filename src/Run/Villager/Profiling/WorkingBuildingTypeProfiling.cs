@@ -1,7 +1,6 @@
 using System;
 using Framework;
 using Kingdom.Run.Town;
-using TPDebug.DebugObject;
 using TPLib.Localization;
 using UnityEngine;
 using UnityEngine.Events;

@@ -2,7 +2,6 @@ using System;
 using Framework;
 using Kingdom.Run.Town;
 using Sirenix.OdinInspector;
-using TPDebug.DebugObject;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -4,13 +4,9 @@ using Framework.Save;
 using Kingdom;
 using Kingdom.Application.Generic;
 using Kingdom.Run.Resource.Display.ResourceDisplays.Interfaces;
-using Kingdom.Run.Tutorials;
 using Kingdom.Run.Town;
-using Kingdom.Run.Villager.DropZone;
-using Kingdom.Run.Villager.GenericDropZones;
 using Kingdom.Run.Villager.Profiling;
 using Sirenix.OdinInspector;
-using TP.UI.DragAndDrop;
 using TPLib;
 using UnityEngine;
 

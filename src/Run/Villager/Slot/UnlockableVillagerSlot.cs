@@ -4,7 +4,6 @@ using Framework.Save;
 using Kingdom.Application.Generic;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Town;
-using TP.UI.DragAndDrop;
 using TPLib;
 using UnityEngine;
 using ResourceCost = Kingdom.Run.Resource.ResourceCost;

@@ -5,7 +5,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Run.Misc;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Profiling;
-using TP.UI.DragAndDrop;
 using TPLib;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Kingdom.Run.Townhall.SocialRelation;
 using TPLib;
 using UnityEngine;
 using static Kingdom.Application.Generic.SettingsLinker;

@@ -60,8 +60,8 @@ namespace Kingdom.Run.Villager.SocialRelation
                     {
                         // Lust needs both villagers at least Young and no shared genes; otherwise
                         // the result falls through to romance.
-                        if (villagerA.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Aging.AgingStep.EnumId.Young &&
-                            villagerB.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Aging.AgingStep.EnumId.Young &&
+                        if (villagerA.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Villager.Identity.AgeStepId.Adult &&
+                            villagerB.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Villager.Identity.AgeStepId.Adult &&
                             villagerA.Legacy.HasCommonGeneWithOtherVillager(villagerB) == false)
                         {
                             // If either villager is married, the relation becomes adultery instead
@@ -93,8 +93,8 @@ namespace Kingdom.Run.Villager.SocialRelation
                     {
                         // Romance needs both at least Teenager, an accepted age gap and no shared
                         // genes; otherwise it falls through to friendship.
-                        if (villagerA.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Aging.AgingStep.EnumId.Teenager &&
-                            villagerB.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Aging.AgingStep.EnumId.Teenager &&
+                        if (villagerA.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Villager.Identity.AgeStepId.Teen &&
+                            villagerB.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Villager.Identity.AgeStepId.Teen &&
                             villagerA.Identity.PhysicalIdentity.PhysicalAging.CheckRomanceAgeGap(villagerB.Identity.PhysicalIdentity.PhysicalAging) &&
                             villagerA.Legacy.HasCommonGeneWithOtherVillager(villagerB) == false)
                         {

@@ -15,7 +15,7 @@ namespace Kingdom.Run.Villager.SocialRelation
         private static SocialRelationNodeChance[] node4AddTempTraitType;
         private static SocialRelationNodeAffinity[] node5GrowRelationType;
         private static Trait.Trait              tempTrait;
-        private static Data.Impl.SocialRelation.Relation tempRelation;
+        private static Relation tempRelation;
 
         public static void GetResult()
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Kingdom.Run.Villager.Tooltip;
 using UnityEngine;
 
 namespace Kingdom.Run.Villager.SocialRelation
@@ -49,7 +48,7 @@ namespace Kingdom.Run.Villager.SocialRelation
             }
         }
         
-        public bool IsSocialRelationFilterMatching(Data.Impl.SocialRelation.Relation relation)
+        public bool IsSocialRelationFilterMatching(Relation relation)
         {
             // Only the first ActiveTogglesNb toggles are linked. A relation passes if any enabled
             // toggle's Id equals the category name, so all toggles off rejects everything.

@@ -1,5 +1,4 @@
 using System;
-using Kingdom.Run.Villager.Tooltip;
 using UnityEngine;
 
 namespace Kingdom.Run.Villager.SocialRelation
@@ -15,7 +14,7 @@ namespace Kingdom.Run.Villager.SocialRelation
         /// <summary>
         /// With an empty filters array every relation matches.
         /// </summary>
-        public virtual bool AreSocialRelationFiltersMatching(Data.Impl.SocialRelation.Relation relation)
+        public virtual bool AreSocialRelationFiltersMatching(Relation relation)
         {
             for (int i = 0; i < filters.Length; i++)
             {

@@ -4,27 +4,19 @@ using System.Linq;
 using DG.Tweening;
 using Kingdom.Application.Generic;
 using Kingdom.Run.Building;
-using Kingdom.Run.EnumData;
-using Kingdom.Run.Loot;
-using Kingdom.Run.Minimap;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
-using Kingdom.Run.VFX;
-using Kingdom.Run.Villager.FilterBar.ChipGroups;
 using Kingdom.Run.Villager.FilterBar.VillagerGroups;
 using Kingdom.Run.Villager.Identity;
 using Kingdom.Run.Villager.Trait;
-using Kingdom.Run.Villager.Traits;
 using Sirenix.Serialization;
 using TPLib.Debugging.Console;
 using TPLib;
 using TPLib.Debugging;
-using TPLib.TextLocalization;
 using UnityEngine;
 using UnityEngine.Serialization;
 using StringToVillagerIdConverter =
 	Kingdom.Run.Villager.Identity.Identity.StringToVillagerIdConverter;
-using TraitManager = Kingdom.Run.Villager.Traits.TraitManager;
 
 namespace Kingdom.Run.Villager.SocialRelation
 {

@@ -3,7 +3,6 @@ using Kingdom.Application;
 using Kingdom.Application.Generic;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
-using Kingdom.Run.Villager.Data;
 using Kingdom.Run.Villager.Trait.TraitEffect;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;

@@ -4,7 +4,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Run.Villager.Trait;
 using Kingdom.Run.Villager.Trait.Display;
 using Kingdom.Run.Town;
-using Kingdom.Run.Villager.Trait.SocialTrait;
 using TPLib;
 using UnityEngine;
 using UnityEngine.UI;

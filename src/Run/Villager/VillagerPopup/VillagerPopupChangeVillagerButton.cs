@@ -9,6 +9,7 @@ using TPLib.UI.Tooltips;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
+using GenericTooltipSystem = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
 
 namespace Kingdom.Run.Villager.VillagerPopup
 {

@@ -13,7 +13,8 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using TPLib.Localization;
 using Kingdom.Application.Localisation.TextFormatting;
-using static Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
+using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 
 namespace Kingdom.Run.Villager.Work
 {

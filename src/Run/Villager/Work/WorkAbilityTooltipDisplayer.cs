@@ -3,7 +3,6 @@ using UnityEngine;
 using Kingdom.Run.Town.TownJournal;
 using System;
 using TPLib;
-using TPLib.Serialization;
 using Kingdom.Run.Building;
 using Sirenix.OdinInspector;
 

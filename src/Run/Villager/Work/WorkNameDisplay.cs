@@ -1,6 +1,5 @@
 using UnityEngine;
 using TPLib;
-using Kingdom.Run.Town.Worker.Slots;
 using TMPro;
 using TPLib.Localization;
 using Kingdom.Application.Localisation;

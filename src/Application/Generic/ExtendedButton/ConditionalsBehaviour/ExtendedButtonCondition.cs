@@ -12,10 +12,10 @@ namespace Kingdom.Application.Generic.ExtendedButton.ConditionalsBehaviour
     public enum ExtendedButtonCondition
     {
         None = 0b_0000,
-        PointerOn = 0b_0001,
-        PointerOff = 0b_0010,
+        MouseHover = 0b_0001,
+        MouseExit = 0b_0010,
         Interactable = 0b_0100,
-        NonInteractable = 0b_1000
+        NotInteractable = 0b_1000
     }
 
     #endregion

@@ -12,10 +12,10 @@ namespace Kingdom.Application.Generic.ExtendedToggle.ConditionalsBehaviour
     public enum ExtendedToggleConditions
     {
         None = 0b_0000,
-        PointerOn = 0b_0001,
-        PointerOff = 0b_0010,
-        ToggleOn = 0b_0100,
-        ToggleOff = 0b_1000
+        Hover = 0b_0001,
+        NotHover = 0b_0010,
+        IsOn = 0b_0100,
+        NotIsOn = 0b_1000
     }
 
     #endregion

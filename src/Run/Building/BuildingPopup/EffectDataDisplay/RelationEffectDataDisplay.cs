@@ -64,10 +64,10 @@ namespace Kingdom.Run.Building.BuildingPopup.EffectDataDisplay {
             for(int i = 0; i < interpreters.Length; i++) {
                 ImportanceString importanceString = interpreters[i].Interpret(
                     workerSlot: WorkerSlot,
-                    range: relationProductionEffectData.Range,
-                    amount: relationProductionEffectData.BaseValue,
-                    canProduce: canProduce,
-                    villagerStat: relationProductionEffectData.Skill);
+                    bonusRange: relationProductionEffectData.Range,
+                    baseAmount: relationProductionEffectData.BaseValue,
+                    conditionsHaveBeenMet: canProduce,
+                    stat: relationProductionEffectData.Skill);
 
                 // A null from an interpreter means that line does not apply, so it is left out.
                 if (importanceString != null) {

@@ -98,11 +98,11 @@ namespace Kingdom.Run.Building.BuildingPopup.EffectDataDisplay {
             for(int i = 0; i < interpreters.Length; i++) {
                 ImportanceString importanceString = interpreters[i].Interpret(
                     workerSlot: WorkerSlot,
-                    range: resourceProductionEffectData.Range,
-                    amount: resourceProductionEffectData.BaseValue,
-                    canProduce: canProduce,
-                    villagerStat: resourceProductionEffectData.Skill,
-                    resource: resourceID);
+                    bonusRange: resourceProductionEffectData.Range,
+                    baseAmount: resourceProductionEffectData.BaseValue,
+                    conditionsHaveBeenMet: canProduce,
+                    stat: resourceProductionEffectData.Skill,
+                    iconId: resourceID);
                 
                 if (importanceString != null) {
                     importanceStrings.Add(importanceString);

@@ -1,7 +1,6 @@
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.BuildingProduction.EffectData;
-using Kingdom.Run.Building.BuildingProduction.Tooltip;
 using Kingdom.Run.Misc;
 using Kingdom.Run.Villager.Trait;
 using System;

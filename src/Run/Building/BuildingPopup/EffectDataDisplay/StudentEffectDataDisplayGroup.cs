@@ -3,7 +3,6 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.BuildingProduction;
 using Kingdom.Run.Building.BuildingProduction.EffectData;
-using Kingdom.Run.Building.BuildingProduction.Tooltip;
 using Kingdom.Run.Building.Mentoring;
 using Kingdom.Run.Misc;
 using Kingdom.Run.Villager.Trait;

@@ -1,6 +1,5 @@
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.BuildingProduction.EffectData;
-using Kingdom.Run.Building.BuildingProduction.Tooltip;
 using Kingdom.Run.Building.Mentoring;
 using Kingdom.Application.Formula;
 using Kingdom.Run.Misc;

@@ -2,7 +2,6 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.BuildingProduction.EffectData;
-using Kingdom.Run.Building.BuildingProduction.Tooltip;
 using Kingdom.Run.Misc;
 using Kingdom.Run.Villager.Trait;
 using System;
@@ -59,7 +58,7 @@ namespace Kingdom.Run.Building.BuildingPopup.EffectDataDisplay
             {
                 traits[i] = trait[i].ToRefTrait(TPLib.UI.Direction.BottomCenter);
             }
-            return StringExtensions.ToCanDisplayTrait(Localizer.Format(descriptionLocaKey, Localizer.Get(productionEffectData.Trait.NameLocaKey)), traits);
+            return StringExtensions.ToCanDisplayTrait(Localizer.Format(descriptionLocaKey, Localizer.Get(productionEffectData.Trait.NameLocaKey)), traits, true);
         }
         public string GetWord()
         {
@@ -127,7 +126,7 @@ namespace Kingdom.Run.Building.BuildingPopup.EffectDataDisplay
             {
                 return null;
             }
-            string realValue = TextUtils.FormatIconNumber(productionEffectData.Value);
+            string realValue = Application.Generic.TextUtils.FormatIconNumber(productionEffectData.Value, string.Empty, string.Empty);
             return realValue;
         }
 

@@ -1,8 +1,5 @@
 using Framework;
 using Kingdom.Application.Localisation;
-using Kingdom.Application.Sound;
-using Kingdom.Application.View;
-using Kingdom.Application.View.Tooltip;
 using Kingdom.Run.Building.BuildingPopup.EffectDataDisplay;
 using Kingdom.Run.Building.BuildingProduction;
 using Kingdom.Run.Building.Mentoring;

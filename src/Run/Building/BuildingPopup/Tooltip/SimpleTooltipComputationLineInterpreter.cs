@@ -7,7 +7,6 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInte
 using Kingdom.Application.Localisation;
 using Kingdom.Run.Building.BuildingProduction;
 using Kingdom.Run.Building.Mentoring;
-using Kingdom.Run.Building.Work.Styles;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Work;

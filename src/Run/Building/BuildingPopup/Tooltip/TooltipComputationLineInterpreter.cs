@@ -1,18 +1,9 @@
 using Kingdom.Application.Formula;
-using Kingdom.Run.Big_Numbers;
 using Kingdom.Run.Building.BuildingProduction;
-using Kingdom.Run.Building.BuildingResource;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Identity.Portrait;
 using Kingdom.Run.Villager.Trait;
-using Kingdom.Run.Villager.Trait.UI;
-using Kingdom.Run.Villager.Worker;
-using Kingdom.Run.Villager.Worker.Mentoring;
-using Kingdom.Run.Villager.Worker.UI;
-using Kingdom.Run.Villager.Worker.Value;
-using Kingdom.Run.Villager.Worker.Work;
-using Kingdom.Run.Villager.Worker.Work.WorkAbility;
 using Kingdom.Application.Localisation;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Sirenix.OdinInspector;
@@ -307,6 +298,7 @@ namespace Kingdom.Run.Building.BuildingPopup.Tooltip {
         [SerializeField] private bool showSignIfNeeded;
         [SerializeField] private bool invertOriginalSign;
         [SerializeField] private bool roundToInt;
+        [SerializeField] private bool resultIsPercentage;
         [SerializeField] [FormerlySerializedAs("formatting")] private string interpretedValueFormatting;
         [SerializeField] private string formattingLocalizationKey;
         [SerializeField] private bool displayBetweenParenthesis;
@@ -328,6 +320,7 @@ namespace Kingdom.Run.Building.BuildingPopup.Tooltip {
         public int SkillNameIconSize => skillNameIconSize;
         public bool AddSuffixSwitchValue => addSuffixSwitchValue;
         public bool RoundToInt => roundToInt;
+        public bool ResultIsPercentage => resultIsPercentage;
         public string InterpretedValueFormatting => interpretedValueFormatting;
         public Kingdom.Run.Stat.Stat TargetMentorStat => targetMentorStat;
         public Kingdom.Run.Stat.Stat TargetStudentStat => targetStudentStat;
@@ -358,6 +351,15 @@ namespace Kingdom.Run.Building.BuildingPopup.Tooltip {
             // Rounding happens in float, so 2.5 becomes 2 through Mathf.RoundToInt, which rounds
             // halves to even.
             return roundToInt ? Mathf.RoundToInt((float)amountProducedFormula.Expression.Value) : (float)(amountProducedFormula.Expression.Value);
+        }
+
+        /// <summary>
+        /// Fills the formula's variables as GetFinalAmount does and gives back the filled expression
+        /// for the formula to evaluate, unrounded.
+        /// </summary>
+        public Framework.Expression.Expression GetSentenceFormulaArgument(WorkerSlot workerSlot, int baseAmount, Vector2 skillBonusRange, Kingdom.Run.Stat.Stat stat = null) {
+            GetFinalAmount(workerSlot, skillBonusRange, baseAmount, false, stat);
+            return amountProducedFormula.Expression;
         }
     }
 

@@ -2,7 +2,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
 using Kingdom.Application.Generic.Sound;
 using Kingdom.Run.Building.BuildingPopup;
-using Kingdom.Run.Libraries;
 using Kingdom.Run.Misc;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.FilterBar.Order;

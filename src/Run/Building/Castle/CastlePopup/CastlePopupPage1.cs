@@ -1,12 +1,10 @@
 using Kingdom.Run.Family;
 using Kingdom.Run.Misc;
-using Kingdom.Run.Townsperson;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.FilterBar;
 using Kingdom.Run.Villager.Slot;
 using TPLib;
 using Kingdom.Application.Generic;
-using Kingdom.Application.Generic.UI.UIGoldenLine;
 using Kingdom.Run.Town;
 using UnityEngine;
 

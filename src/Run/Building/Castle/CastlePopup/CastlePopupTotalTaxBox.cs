@@ -5,7 +5,6 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInte
 using Kingdom.Application.Localisation;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Town;
-using Kingdom.Run.Town.Ressources;
 using System;
 using System.Collections.Generic;
 using System.Text;

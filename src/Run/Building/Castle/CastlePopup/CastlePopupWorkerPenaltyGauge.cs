@@ -23,7 +23,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 			get
 			{
 				// Colour updates only for worker slots whose gauge is not unavailable.
-				return this.BuildingSlot != null && this.BuildingSlot is WorkerSlot && this.CurrentGaugeState != BuildingPopupWorkerGauge.ProductionGaugeState.Unavailable;
+				return this.BuildingSlot != null && this.BuildingSlot is WorkerSlot && this.CurrentGaugeState != BuildingPopupWorkerGauge.ProductionGaugeState.None;
 			}
 		}
 

@@ -7,7 +7,6 @@ using Kingdom.Run.Villager.Trait;
 using Sirenix.Serialization;
 using System;
 using System.Collections.Generic;
-using TPDebug.Logs;
 using TPLib;
 using TPLib.Localization;
 using TPLib.Log;

@@ -2,7 +2,6 @@ using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Class;
 using Sirenix.Serialization;
 using System;
-using TPDebug.Logs;
 
 namespace Kingdom.Run.Building.Castle.Satisfaction
 {

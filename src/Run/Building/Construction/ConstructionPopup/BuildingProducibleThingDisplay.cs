@@ -2,8 +2,9 @@ using System;
 using Framework;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using GenericTooltipSystem = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using TooltipClassInterface = TPLib.UI.Tooltips.TooltipClassInterface;
 using Kingdom.Run.Villager.Trait;
-using TPDebug;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
@@ -28,7 +29,7 @@ namespace Kingdom.Run.Building.Construction.ConstructionPopup
         [FormerlySerializedAs("singleWorldDisplayer")] [SerializeField] private TPGenericTooltipDisplayer singleWordDisplayer;
         [SerializeField] private TPGenericTooltipDisplayer traitDisplayer;
 
-        private Trait.Trait trait;
+        private Trait trait;
         private string id;
 
         public void ToggleSingleWordTooltipDisplay(bool state)
@@ -60,7 +61,7 @@ namespace Kingdom.Run.Building.Construction.ConstructionPopup
             singleWordLocaKey = newSingleWordLocaKey;
         }
 
-        public void SetTrait(Trait.Trait newTrait)
+        public void SetTrait(Trait newTrait)
         {
             trait = newTrait;
         }

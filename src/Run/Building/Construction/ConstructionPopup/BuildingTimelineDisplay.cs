@@ -4,7 +4,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Application.Localisation;
 using Kingdom.Run.Building.Display;
 using Kingdom.Run.Town;
-using TPDebug;
 using TPLib;
 using TPLib.Localization;
 using UnityEngine;

@@ -10,7 +10,6 @@ using Kingdom.Run.Service;
 using Kingdom.Run.Stat.Display;
 using Kingdom.Run.Town;
 using Sirenix.Utilities;
-using TPDebug;
 using TPLib;
 using TPLib.Localization;
 using TPLib.Localization.Fonts;

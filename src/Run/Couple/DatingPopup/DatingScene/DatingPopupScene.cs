@@ -1,8 +1,6 @@
 using Framework;
 using Kingdom.Application.Localisation;
-using Kingdom.Application.Localisation.Interfaces;
 using Kingdom.Run.Couple.DatingScene;
-using Kingdom.Run.Couple.Interfaces;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Slot;
@@ -83,7 +81,7 @@ namespace Kingdom.Run.Couple.DatingPopup.DatingScene
             // A couple without affection counts as 0 for the heart animation.
             var descoupleChance = DatingSpace.Instance.PotentialCouple.CoupleAffection?.GetAffection() ?? 0;
             var affectionLevel = Affection.CoupleAffection.GetAffectionLevel(descoupleChance);
-            datingPopupSceneGoodAnswersHeartBox.LaunchAnimation(affectionLevel);
+            datingPopupSceneGoodAnswersHeartBox.LaunchAnimation(affectionLevel, true);
         }
         
         protected void InitChoiceButtons()

@@ -1,7 +1,6 @@
 using System;
 using Framework;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
-using Kingdom.Run.Couple.Interfaces;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;

@@ -294,7 +294,7 @@ namespace Kingdom.Run.Couple.DatingPopup.Meeting
             // the break keeps each trait from being added more than once.
             foreach (var trait in villager.TraitsOwner.Traits.Values)
             {
-                if (trait.GetCategory() == Villager.Trait.Trait.CategoryEnum.Hidden || trait.TraitEffects == null || trait.TraitEffects.Length == 0)
+                if (!trait.Visible || trait.TraitEffects == null || trait.TraitEffects.Length == 0)
                 {
                     continue;
                 }

@@ -2,7 +2,6 @@ using System;
 using Framework;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Application.Localisation;
-using Kingdom.Application.Localisation.Interfaces;
 using Kingdom.Run.Town;
 using TPLib;
 using TPLib.Localization;

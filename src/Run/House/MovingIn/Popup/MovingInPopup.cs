@@ -2,7 +2,6 @@ using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
 using Kingdom.Run.Building.Castle;
 using Kingdom.Run.Couple;
-using Kingdom.Run.Event;
 using Kingdom.Run.Family;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
@@ -12,7 +11,6 @@ using TPLib;
 using UnityEngine;
 using TPLib.Localization;
 using TPLib.Localization.Fonts;
-using UnityEngine.Rendering;
 
 namespace Kingdom.Run.House.MovingIn.Popup
 {

@@ -1,4 +1,3 @@
-using Kingdom.Run.Commissioning;
 using Kingdom.Run.Resource.Display.ResourceDisplays.Interfaces;
 using Kingdom.Run.Town;
 using TPLib;

@@ -7,7 +7,6 @@ namespace Kingdom.Run.Resource.Display.ResourceDisplays {
 	using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 	using Kingdom.Run.Resource.Display.ResourceDisplays.Interfaces;
 	using TPLib.Localization;
-	using UiClassInterfaces;
 
 	/// <summary>
 	/// Lights the image only while the linked resource's stock equals its max stock, and offers a
@@ -95,7 +94,7 @@ namespace Kingdom.Run.Resource.Display.ResourceDisplays {
 
 		public IconString[] GetTooltipLines() {
 			// A single localized line with no icon and no resource figures.
-			var text1 = new IconString(resStock: null, resProd: null) {
+			var text1 = new IconString(text: null, icon: null) {
 				Text = Localizer.Get("Resource_Tooltip_ResourceMaxStock_Feedback"),
 				Icon = null
 			};

@@ -1,7 +1,6 @@
 namespace Kingdom.Run.Resource.Display.ResourceDisplays {
 	using Building;
 	using UnityEngine;
-	using Run.Resource.Producer;
 
 	/// <summary>
 	/// Only shows whether illicit building consumption exists; the amount is never displayed.

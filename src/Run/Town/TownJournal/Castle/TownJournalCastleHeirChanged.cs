@@ -20,8 +20,8 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 	{
 		#region Fields and Properties
 
-		[field: NonSerialized] public Villager.HeritableTitle.HeritableTitle HeritableTitle { get; protected set; }
-		[field: NonSerialized] public Villager.Villager Villager { get; protected set; }
+		[field: NonSerialized] public Run.Villager.HeritableTitle.HeritableTitle HeritableTitle { get; protected set; }
+		[field: NonSerialized] public Run.Villager.Villager Villager { get; protected set; }
 
 		/// <summary>
 		/// A null array matches every title type; a non-null array matches only the listed types,
@@ -35,7 +35,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 
 		public override void AddListener()
 		{
-			Villager.HeritableTitle.HeritableTitle.OnTitleDesignatedHeirChanged += CreateJournalEntry;
+			Run.Villager.HeritableTitle.HeritableTitle.OnTitleDesignatedHeirChanged += CreateJournalEntry;
 		}
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 
 		public override void RemoveListener()
 		{
-			Villager.HeritableTitle.HeritableTitle.OnTitleDesignatedHeirChanged -= CreateJournalEntry;
+			Run.Villager.HeritableTitle.HeritableTitle.OnTitleDesignatedHeirChanged -= CreateJournalEntry;
 		}
 
 		public override TownJournalEntry CreateInstance()
@@ -64,7 +64,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// The asset itself listens and spawns a fresh dated instance per event, so its own fields
 		/// stay as the template.
 		/// </summary>
-		public void CreateJournalEntry(Villager.HeritableTitle.HeritableTitle title, Villager.Villager villager)
+		public void CreateJournalEntry(Run.Villager.HeritableTitle.HeritableTitle title, Run.Villager.Villager villager)
 		{
 			// Both filters must pass; the villager filter is what separates a designated heir from
 			// a cleared one.
@@ -87,7 +87,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		
 		#region Criterion
 
-		protected abstract bool IsVillagerMatched(Villager.Villager villagerToCheck);
+		protected abstract bool IsVillagerMatched(Run.Villager.Villager villagerToCheck);
 		
 		protected virtual bool IsHeritableTitleMatched(HeritableTitle titleToCheck)
 		{
@@ -129,7 +129,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// The returned array always has one slot, which may hold null.
 		/// </summary>
-		public Villager.Villager[] GetVillagers()
+		public Run.Villager.Villager[] GetVillagers()
 		{
 			var villagers = new[]
 			{

@@ -19,7 +19,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// Set only on spawned instances, never on the asset used as the template.
 		/// </summary>
-		private Villager.Villager hiredRegent = null;
+		private Run.Villager.Villager hiredRegent = null;
 		
 		public override void AddListener()
 		{
@@ -39,7 +39,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// Every villager added to a regent slot produces an entry; there is no filter here.
 		/// </summary>
-		public void CreateJournalEntry(BuildingSlot buildingSlot, Villager.Villager newVillager)
+		public void CreateJournalEntry(BuildingSlot buildingSlot, Run.Villager.Villager newVillager)
 		{
 			var newEntry = CreateInstance() as TownJournalCastleRegentHired;
 			newEntry.Copy(this);
@@ -59,7 +59,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 			return text;        
 		}
 		
-		public Villager.Villager[] GetVillagers()
+		public Run.Villager.Villager[] GetVillagers()
 		{
 			var villagers = new[]
 			{

@@ -24,7 +24,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		[SerializeField] private string resourceTextKey = null;
 
 		private ResourceAmount[] resourceAmounts = null;
-		private Villager.Villager sovereign = null;
+		private Run.Villager.Villager sovereign = null;
 
 		#endregion
 
@@ -94,9 +94,9 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// The array always has one element, taken from the castle owner at creation time.
 		/// </summary>
-		public Villager.Villager[] GetVillagers()
+		public Run.Villager.Villager[] GetVillagers()
 		{
-			var villagers = new Villager.Villager[]
+			var villagers = new Run.Villager.Villager[]
 			{
 				sovereign
 			};

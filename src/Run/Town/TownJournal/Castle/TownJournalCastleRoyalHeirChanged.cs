@@ -13,7 +13,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// A non-null villager means an heir was designated; null is left to the emptied entry.
 		/// </summary>
-		protected override bool IsVillagerMatched(Villager.Villager villagerToCheck)
+		protected override bool IsVillagerMatched(Run.Villager.Villager villagerToCheck)
 		{
 			return villagerToCheck != null;
 		}

@@ -13,7 +13,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// Matches only when the heir was cleared, so the entry text gets a null villager.
 		/// </summary>
-		protected override bool IsVillagerMatched(Villager.Villager villagerToCheck)
+		protected override bool IsVillagerMatched(Run.Villager.Villager villagerToCheck)
 		{
 			return villagerToCheck == null;
 		}

@@ -19,7 +19,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// Assigned on spawned instances only; the template keeps null.
 		/// </summary>
-		private Villager.Villager crownedSovereign = null;
+		private Run.Villager.Villager crownedSovereign = null;
 
 		public override void AddListener()
 		{
@@ -39,7 +39,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// Fires for every villager placed in the castle owner slot, with no filter.
 		/// </summary>
-		public void CreateJournalEntry(BuildingSlot buildingSlot, Villager.Villager newVillager)
+		public void CreateJournalEntry(BuildingSlot buildingSlot, Run.Villager.Villager newVillager)
 		{
 			var newEntry = CreateInstance() as TownJournalCastleSovereignCrowned;
 			newEntry.Copy(this);
@@ -61,7 +61,7 @@ namespace Kingdom.Run.Town.TownJournal.Castle
 		/// <summary>
 		/// Always returns one element, the crowned villager.
 		/// </summary>
-		public Villager.Villager[] GetVillagers()
+		public Run.Villager.Villager[] GetVillagers()
 		{
 			var villagers = new[]
 			{

@@ -16,12 +16,12 @@ namespace Kingdom.Run.Town.TownJournal.House
     [CreateAssetMenu(fileName = "House Family Moving In", menuName = "Kingdom/Town Journal/House/Family Moving In")]
     public class TownJournalHouseFamilyMovingIn : TownJournalEntry, IJournalEntryWithVillager
     {
-        private Villager.Villager coupleOwner;
-        private Villager.Villager couplePartner;
+        private Run.Villager.Villager coupleOwner;
+        private Run.Villager.Villager couplePartner;
         public override void AddListener() => MarriedCouple.OnVillagersMarried += CreateJournalEntry;
         public override void RemoveListener() => MarriedCouple.OnVillagersMarried -= CreateJournalEntry;
         public override TownJournalEntry CreateInstance() => ScriptableObject.CreateInstance<TownJournalHouseFamilyMovingIn>();
-        protected void CreateJournalEntry(Villager.Villager owner, Villager.Villager partner)
+        protected void CreateJournalEntry(Run.Villager.Villager owner, Run.Villager.Villager partner)
         {
             // Logged only when both spouses share one family and that family has somewhere to
             // live.
@@ -48,10 +48,10 @@ namespace Kingdom.Run.Town.TownJournal.House
             return TextFormattingManager.Instance.Format(formattedText, couplePartner, coupleOwner);
         }
 
-        public Villager.Villager[] GetVillagers()
+        public Run.Villager.Villager[] GetVillagers()
         {
             // Owner comes first here, unlike the text arguments.
-            return new Villager.Villager[] { coupleOwner, couplePartner };
+            return new Run.Villager.Villager[] { coupleOwner, couplePartner };
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Kingdom.Run.Town.TownJournal.House
         {
             // Null-tolerant because the family or couple may change after the entry was made; a
             // missing owner yields an empty id.
-            Villager.Villager actor = family?.MarriedCouple?.Owner;
+            Run.Villager.Villager actor = family?.MarriedCouple?.Owner;
             string formattedText = Localizer.Format
             (
                 TextKey,
@@ -47,13 +47,13 @@ namespace Kingdom.Run.Town.TownJournal.House
             return TextFormattingManager.Instance.Format(formattedText, actor);
         }
 
-        public Villager.Villager[] GetVillagers()
+        public Run.Villager.Villager[] GetVillagers()
         {
             // Returns null rather than an empty array when there is no owner, so callers must
             // check for null.
             if (family?.MarriedCouple?.Owner == null) return null;
 
-            return new Villager.Villager[] { family?.MarriedCouple?.Owner };
+            return new Run.Villager.Villager[] { family?.MarriedCouple?.Owner };
         }
     }
 }

@@ -15,12 +15,12 @@ namespace Kingdom.Run.Town.TownJournal.IllicitBuilding
     [CreateAssetMenu(fileName = "Illicit Building Added Villager", menuName = "Kingdom/Town Journal/Illicit Building/Added Villager")]
     public class TownJournalIllicitBuildingAddedVillager : TownJournalEntry, IJournalEntryWithVillager
     {
-        private Villager.Villager villager;
+        private Run.Villager.Villager villager;
         private Building.Building building;
         public override void AddListener() => BuildingSlot.OnVillagerAddedToBuildingSlot += CreateJournalEntry;
         public override void RemoveListener() => BuildingSlot.OnVillagerAddedToBuildingSlot -= CreateJournalEntry;
         public override TownJournalEntry CreateInstance() => ScriptableObject.CreateInstance<TownJournalIllicitBuildingAddedVillager>();
-        public void CreateJournalEntry(BuildingSlot buildingSlot, Villager.Villager villager)
+        public void CreateJournalEntry(BuildingSlot buildingSlot, Run.Villager.Villager villager)
         {
             // The slot event fires for every building; anything not illegal is ignored here.
             if (buildingSlot.Building is not IllegalBuilding) return;
@@ -49,9 +49,9 @@ namespace Kingdom.Run.Town.TownJournal.IllicitBuilding
             return TextFormattingManager.Instance.Format(formattedText, villager);
         }
 
-        public Villager.Villager[] GetVillagers()
+        public Run.Villager.Villager[] GetVillagers()
         {
-            return new Villager.Villager[] { villager };
+            return new Run.Villager.Villager[] { villager };
         }
     }
 }

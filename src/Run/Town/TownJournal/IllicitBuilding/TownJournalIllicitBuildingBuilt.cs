@@ -41,7 +41,7 @@ namespace Kingdom.Run.Town.TownJournal.IllicitBuilding
             // With no service effect or no targets, the services argument is an empty string.
             if (building.BuildingEffects.ProductionsEffects.ServiceModification.ServiceEffect != null)
             {
-                Service.Service[] servicesTarget = building.BuildingEffects.ProductionsEffects.ServiceModification.ServiceEffect.GetTargetedServices();
+                Run.Service.Service[] servicesTarget = building.BuildingEffects.ProductionsEffects.ServiceModification.ServiceEffect.GetTargetedServices();
                 if (servicesTarget != null)
                 {
                     for (int i = 0; i < servicesTarget.Length; i++)

@@ -15,12 +15,12 @@ namespace Kingdom.Run.Town.TownJournal.Neighbourhood
     [CreateAssetMenu(fileName = "Neighbour Recruited Entry", menuName = "Kingdom/Town Journal/Neighbourhood/Recruited")]
     public class TownJournalNeighbourRecruited : TownJournalEntry, IJournalEntryWithVillager
     {
-        private Villager.Villager villager;
+        private Run.Villager.Villager villager;
         public override void AddListener() => Neighbour.OnNeighbourRecruited += CreateJournalEntry;
         public override void RemoveListener() => Neighbour.OnNeighbourRecruited -= CreateJournalEntry;
 
         public override TownJournalEntry CreateInstance() => ScriptableObject.CreateInstance<TownJournalNeighbourRecruited>();
-        protected void CreateJournalEntry(Villager.Villager villager)
+        protected void CreateJournalEntry(Run.Villager.Villager villager)
         {
             TownJournalNeighbourRecruited journalEntry = CreateInstance() as TownJournalNeighbourRecruited;
             journalEntry.Copy(this);
@@ -40,9 +40,9 @@ namespace Kingdom.Run.Town.TownJournal.Neighbourhood
         /// <summary>
         /// Exposes the one villager so the journal can link the entry to that villager.
         /// </summary>
-        public Villager.Villager[] GetVillagers()
+        public Run.Villager.Villager[] GetVillagers()
         {
-            return new Villager.Villager[] { villager };
+            return new Run.Villager.Villager[] { villager };
         }
     }
 }

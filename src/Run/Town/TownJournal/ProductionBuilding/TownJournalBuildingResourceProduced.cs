@@ -18,7 +18,7 @@ namespace Kingdom.Run.Town.TownJournal.ProductionBuilding
     public class TownJournalBuildingResourceProduced : TownJournalEntry, IJournalEntryWithVillager
     {
         [SerializeField] private string resourceTextKey;
-        private Villager.Villager villager;
+        private Run.Villager.Villager villager;
         private ResourceAmount[] resourceAmounts;
         public override void AddListener() => ProduceResourceWithStatBonusEffect.OnResourcesProduced += CreateJournalEntry;
         public override void Copy(TownJournalEntry entry)
@@ -61,9 +61,9 @@ namespace Kingdom.Run.Town.TownJournal.ProductionBuilding
             return TextFormattingManager.Instance.Format(formattedText, villager);
         }
 
-        public Villager.Villager[] GetVillagers()
+        public Run.Villager.Villager[] GetVillagers()
         {
-            return new Villager.Villager[] { villager };
+            return new Run.Villager.Villager[] { villager };
         }
     }
 }

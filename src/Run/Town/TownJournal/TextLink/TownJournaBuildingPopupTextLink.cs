@@ -1,7 +1,6 @@
 namespace Kingdom.Run.Town.TownJournal.TextLink
 {
     using Application.Generic;
-    using Application.Generic.Popup.Building;
     
     using UnityEngine;
     using Run.Building;

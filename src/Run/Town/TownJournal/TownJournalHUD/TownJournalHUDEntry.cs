@@ -43,7 +43,7 @@ namespace Kingdom.Run.Town.TownJournal.TownJournalHUD
             {
                 if (entryData is IJournalEntryWithVillager entryWithVillager && entryWithVillager.GetVillagers() != null)
                 {
-                    foreach (Villager.Villager linkedVillager in entryWithVillager.GetVillagers())
+                    foreach (Run.Villager.Villager linkedVillager in entryWithVillager.GetVillagers())
                     {
                         if (linkedVillager != null)
                         {
@@ -66,7 +66,7 @@ namespace Kingdom.Run.Town.TownJournal.TownJournalHUD
                 // unsubscription above must run first or handlers would stack.
                 if (journalEntryData is IJournalEntryWithVillager entryWithVillager && entryWithVillager.GetVillagers() != null)
                 {
-                    foreach (Villager.Villager linkedVillager in entryWithVillager.GetVillagers())
+                    foreach (Run.Villager.Villager linkedVillager in entryWithVillager.GetVillagers())
                     {
                         if (linkedVillager != null) 
                         {
@@ -137,7 +137,7 @@ namespace Kingdom.Run.Town.TownJournal.TownJournalHUD
                 if (entryData is IJournalEntryWithVillager entryWithVillager)
                 {
                     // GetVillagers is enumerated here without the null check used in ChangeEntry.
-                    foreach (Villager.Villager linkedVillager in entryWithVillager.GetVillagers())
+                    foreach (Run.Villager.Villager linkedVillager in entryWithVillager.GetVillagers())
                     {
                         if (linkedVillager != null)
                         {

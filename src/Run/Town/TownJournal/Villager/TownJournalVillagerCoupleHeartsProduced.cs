@@ -8,7 +8,6 @@ namespace Kingdom.Run.Town.TownJournal.Villager
     using Kingdom.Run.Villager;
     using Kingdom.Run.Villager.SocialRelation;
     using Kingdom.Run.Villager.Trait;
-    using Kingdom.UI;
     using TPLib;
     using TPLib.Localization;
     using UnityEngine;

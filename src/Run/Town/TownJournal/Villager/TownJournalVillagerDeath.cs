@@ -3,7 +3,6 @@ namespace Kingdom.Run.Town.TownJournal.Villager
     using Kingdom.Application.Localisation;
     using Kingdom.Run.Timing;
     using Kingdom.Run.Villager;
-    using Kingdom.Run.Villager.Exile;
     using Kingdom.Run.Villager.Work;
     using TPLib;
     using TPLib.Localization;

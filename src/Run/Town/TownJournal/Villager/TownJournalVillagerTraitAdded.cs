@@ -3,7 +3,6 @@ using TPLib;
 using TPLib.Localization;
 using UnityEngine;
 using Kingdom.Application.Localisation;
-using Kingdom.Run.Symbol;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town.TownJournal.TextLink;
 using Kingdom.Run.Villager;

@@ -9,8 +9,6 @@ namespace Kingdom.Run.Villager.Affinity.Display
     using TPLib.Localization;
     using TPLib.UI.Tooltips;
     using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
-    using Kingdom.Run.Couple.CouplingPolicies;
-    using Kingdom.Run.Building.Interfaces;
     using Kingdom.Run.Resource;
 
     /// <summary>

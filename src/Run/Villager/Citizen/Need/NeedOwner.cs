@@ -4,10 +4,8 @@ using TPLib;
 using TPLib.Log;
 using UnityEngine;
 using Framework.Save;
-using Kingdom.Run.Resource.ResourceProduction;
+using static Kingdom.Run.Resource.ResourceProduction;
 using Kingdom.Run.Town;
-using Kingdom.Run.Town.Decree;
-using Kingdom.Application.Generic.Audio;
 using Kingdom.Run.Resource;
 
 //Class permettant de stocker les données liées aux besoins d'un Citizen et de les mettres à jour

@@ -1,15 +1,11 @@
 using Framework.Save;
-using Kingdom.Application.Generic.Audio;
-using Kingdom.Application.Generic.GenericEffect;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces;
 using Kingdom.Application.RunSettings;
-using Kingdom.Run.Event.Manager;
 using Kingdom.Run.Resource;
-using Kingdom.Run.Resource.ResourceProduction;
+using static Kingdom.Run.Resource.ResourceProduction;
 using Kingdom.Run.Town;
-using Kingdom.Run.Established.Building;
 using Kingdom.Run.Villager.Citizen.Need.NeedEffect;
 using Kingdom.Run.Villager.Trait;
 using System;

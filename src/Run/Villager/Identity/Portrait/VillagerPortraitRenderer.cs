@@ -1,4 +1,3 @@
-using Kingdom.Run.Worker;
 using Sirenix.OdinInspector;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,8 +21,8 @@ namespace Kingdom.Run.Villager.Identity.Portrait
 
         [SerializeField] private AgeStepParent[] ageStepParents;
 
-        [SerializeField] private Camera renderCamera;
-        [SerializeField] private Camera smallRenderCamera;
+        [SerializeField] private UnityEngine.Camera renderCamera;
+        [SerializeField] private UnityEngine.Camera smallRenderCamera;
 
         public Texture RenderedTexture => renderCamera.targetTexture;
         public Texture SmallRenderedTexture => smallRenderCamera.targetTexture;

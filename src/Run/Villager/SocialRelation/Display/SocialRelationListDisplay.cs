@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using Framework;
-using Kingdom.Run.Villager.DropZone;
-using Kingdom.Run.Villager.GenericDropZones;
 using Kingdom.Run.Villager.VillagerPopup;
 using Sirenix.OdinInspector;
-using TP.UI.DragAndDrop;
 using UnityEngine;
 using Slider = UnityEngine.UI.Slider;
 using Kingdom.Run.Misc;
 using System.Linq;
-using TPLib.Collections;
 
 namespace Kingdom.Run.Villager.SocialRelation.Display
 {

@@ -2,7 +2,7 @@ using System;
 using Kingdom.Application.Generic.Pool;
 using Kingdom.Run.Town;
 using TPLib;
-using TPLib.UI.FollowElement;
+using static TPLib.UI.FollowElement;
 using UnityEngine;
 
 namespace Kingdom.Run.Villager.Trait.Display

@@ -1,6 +1,5 @@
 using System;
 using Kingdom.Application.Generic;
-using Kingdom.Application.Generic.Interaction;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using TPLib;

@@ -44,7 +44,7 @@ namespace Kingdom.Run.Villager.Trait.Display
 			// Only Remarquable subcategory traits are listed.
 			foreach (var trait in traitsOwner.Traits)
 			{
-				if(trait.Value.GetSubCategory() == Trait.EnumSubCategory.Remarquable)
+				if(trait.Value.GetSubCategory() == Trait.EnumSubCategory.Personnality)
 					ids.Add(trait.Value);
 			}
 			

@@ -74,7 +74,7 @@ namespace Kingdom.Run.Villager.Trait.Display
 
 			// Only long, non-permanent traits were subscribed, so the same condition decides what
 			// to unsubscribe.
-			if (LinkedTrait != null && LinkedTrait.TypeDuration == Need.Need.EnumNeedType.Long 
+			if (LinkedTrait != null && LinkedTrait.TypeDuration == Trait.EnumDurationType.Day 
 			                        && LinkedTrait.Permanent == false)
 			{
 				LinkedTrait.OnRemainingDaysChanged -= RefreshTraitGauge;
@@ -85,7 +85,7 @@ namespace Kingdom.Run.Villager.Trait.Display
 
 			// Long, non-permanent traits show a draining gauge; every other trait, or no trait,
 			// shows a full image.
-			if (LinkedTrait != null && LinkedTrait.TypeDuration == Need.Need.EnumNeedType.Long && LinkedTrait.Permanent == false)
+			if (LinkedTrait != null && LinkedTrait.TypeDuration == Trait.EnumDurationType.Day && LinkedTrait.Permanent == false)
 			{
 				LinkedTrait.OnRemainingDaysChanged += RefreshTraitGauge;
 				RefreshTraitGauge();

@@ -3,7 +3,6 @@ using System;
 using TPLib;
 using TPLib.Localization;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 namespace Kingdom.Run.Villager.Trait.TraitEffect
 {

@@ -58,7 +58,7 @@ namespace Kingdom.Run.Villager.Trait.TraitEffect
 		{
 			GetTarget();
 
-			if(Trait.GetCategory() == TraitCategory.RelationTrait)
+			if(Trait.GetCategory() == Trait.EnumCategory.Relation)
 			{
 				// Missing keys start at zero so the += that follows never throws on a first effect
 				// for that target.
@@ -90,7 +90,7 @@ namespace Kingdom.Run.Villager.Trait.TraitEffect
 
 			GetTarget();
 
-			if(Trait.GetCategory() == TraitCategory.RelationTrait)
+			if(Trait.GetCategory() == Trait.EnumCategory.Relation)
 			{
 				if(Trait.TraitsOwner.Villager.PassiveBonus.RelationProdSpeedBonus.ContainsKey(target))
 				{

@@ -2,7 +2,6 @@ using System;
 using Framework.Save;
 using Kingdom.Application.RunSettings;
 using Kingdom.Run.Resource;
-using Kingdom.Run.Resource.ResourceProduction;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using TPLib;

@@ -10,11 +10,11 @@ namespace Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.Extensions {
     /// string overloads.
     /// </summary>
     public static ImportanceString ToImportanceString(this StringBuilder stringBuilder, int importance = 0) {
-      return new ImportanceString(text: stringBuilder.ToString(), importance: importance);
+      return new ImportanceString(content: stringBuilder.ToString(), importance: importance);
     }
 
     public static ImportanceString ToImportanceString(this string text, int importance = 0) {
-      return new ImportanceString(text: text, importance: importance);
+      return new ImportanceString(content: text, importance: importance);
     }
 
     public static StringBuilder AppendSpace(this StringBuilder strBldr) { return strBldr.Append(" "); }

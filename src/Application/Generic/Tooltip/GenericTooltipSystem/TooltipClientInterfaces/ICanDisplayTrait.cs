@@ -1,9 +1,6 @@
-using Framework.Utils.Extensions;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces.Constants;
 using Kingdom.Run.Town;
-using Kingdom.Run.Villager.Blocker;
 using Kingdom.Run.Villager.Trait;
-using Kingdom.Run.Villager.VillagerCategories;
 using TPLib;
 using TPLib.Log;
 using TPLib.UI.Tooltips.TooltipClassInterface;

@@ -2,7 +2,6 @@ using Kingdom.Run.Building;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Trait;
-using Kingdom.Run.Villager.VillagerCategories.Regal.RegalCouncilPosts.Commodore;
 using TPLib.UI.Tooltips.TooltipClassInterface;
 
 namespace Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces

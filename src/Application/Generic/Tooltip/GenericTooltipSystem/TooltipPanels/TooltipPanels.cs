@@ -8,7 +8,6 @@ using Kingdom.Run.Villager.Trait.TraitEffect;
 using Sirenix.OdinInspector;
 using Sirenix.Utilities;
 using TMPro;
-using TPDebug;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI;
@@ -408,7 +407,7 @@ namespace Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipPanels
 			TitleLabel.text = Localizer.Get((trait ? trait : targetTrait).NameLocaKey);
 			ChangeIcon((trait ? trait : targetTrait).Id);
 			
-			PooledLineInstantiation(effectsPrefab, prefabParents, (trait ?? targetTrait).RefTraitEffects.Length, (i, o) =>
+			TPGenericTooltipPart.PooledLineInstantiation(effectsPrefab, prefabParents, (trait ?? targetTrait).RefTraitEffects.Length, (i, o) =>
 			{
 				TraitEffect traitEffect = (trait ? trait : targetTrait).RefTraitEffects[i];
 				o.SetLabel(traitEffect.EffectDescLocalised);

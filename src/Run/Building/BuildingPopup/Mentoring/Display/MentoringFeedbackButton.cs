@@ -2,6 +2,7 @@ using System;
 using Framework;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
+using GenericTooltipSystem = Kingdom.Application.Generic.Tooltip.GenericTooltipSystem;
 using Kingdom.Run.Building.BuildingProduction;
 using Kingdom.Run.Building.Mentoring;
 using Sirenix.OdinInspector;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Kingdom.Application.Generic;
 using Kingdom.Run.Building.BuildingProduction;
+using Kingdom.Run.Building.Mentoring;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

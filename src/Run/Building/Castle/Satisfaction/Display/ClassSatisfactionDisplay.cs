@@ -1,5 +1,4 @@
 using Kingdom.Application.Localisation;
-using Kingdom.Run.Libraries;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Class;
 using Kingdom.Run.Villager.Class.Display;

@@ -1,13 +1,10 @@
 using Kingdom.Application.Localisation;
-using Kingdom.Run.Libraries;
 using Kingdom.Run.Town;
 using System;
-using TPDebug.Logs;
 using TPLib;
 using TPLib.Localization;
 using TPLib.UI;
 using TMPro;
-using TPLib.UI.Error;
 using UnityEngine;
 using UnityEngine.Serialization;
 

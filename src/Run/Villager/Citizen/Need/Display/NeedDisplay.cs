@@ -7,7 +7,6 @@ using System;
 using System.Linq;
 using TMPro;
 using TPLib;
-using TPLib.Debugging.Attributes;
 using TPLib.Localization;
 using TPLib.UI.Tooltips;
 using TPLib.UI.Tooltips.TooltipClassInterface;

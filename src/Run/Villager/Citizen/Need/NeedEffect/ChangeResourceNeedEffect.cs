@@ -2,7 +2,7 @@ using System;
 using Framework;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Town;
-using Kingdom.Run.Resource.ResourceProduction;
+using static Kingdom.Run.Resource.ResourceProduction;
 using TPLib;
 using TPLib.Localization;
 using UnityEngine;

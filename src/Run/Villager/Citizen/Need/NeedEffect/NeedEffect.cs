@@ -3,7 +3,6 @@ using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Citizen.Need;
 using TPLib;
 using TPLib.Localization;
-using Framework.Localization;
 using UnityEngine;
 
 namespace Kingdom.Run.Villager.Citizen.Need.NeedEffect {

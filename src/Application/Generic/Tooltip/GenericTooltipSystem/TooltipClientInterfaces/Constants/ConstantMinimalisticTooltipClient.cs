@@ -18,7 +18,7 @@ namespace Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClient
       for (var i = 0; i < this.localizationKeys.Length; i++) {
         // Each key is resolved at call time, so the lines follow the current language rather than
         // the one active when the client was created.
-        var iconString = new IconString(localised: Localizer.Get(this.localizationKeys[i]), icon: null);
+        var iconString = new IconString(text: Localizer.Get(this.localizationKeys[i]), icon: null);
         localizedTexts[i] = iconString;
       }
 

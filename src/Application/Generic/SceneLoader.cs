@@ -2,17 +2,14 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using System.Collections.Generic;
-using Kingdom.Application.Ending;
 using Kingdom.Application.Generic;
 using Kingdom.Application.Generic.Popup;
 using Kingdom.Application.Input;
 using Kingdom.Application.MetaUnlock;
 using Kingdom.Application.RunSettings;
 using Kingdom.Application.Save;
-using Kingdom.Application.Save.Serializer;
-using Kingdom.Run.Gimmick;
 using Kingdom.Run.Neighbourhood;
-using Kingdom.Run.Resource.ResourceProduction;
+using static Kingdom.Run.Resource.ResourceProduction;
 using Kingdom.Run.Town;
 using Kingdom.Run.Tutorial;
 using Kingdom.Run.Villager.Identity.Portrait;
@@ -30,7 +27,7 @@ using Kingdom.Application.Loading;
 using Kingdom.Application.Demo;
 using Kingdom.Run.Achievements;
 
-namespace Kingdom.Application
+namespace Kingdom.Application.Generic
 {
     /// <summary>
     /// Switches between the menu, run, unlock and credits scenes, and raises a loaded(true/false)
@@ -98,7 +95,7 @@ namespace Kingdom.Application
         /// while the tutorial locks player actions.
         /// </summary>
         public bool CanSwitchRunView() => !IsMainMenuActive()
-            && Popup.OpenedPopup.Count == 0 
+            && Popup.Popup.OpenedPopup.Count == 0 
             && !TutorialManager.IsLockingPlayerActions 
             && CanGoToRoadView;
 
@@ -127,7 +124,7 @@ namespace Kingdom.Application
             // gone but remain counted in OnOpenedPopupChanged logic.
             SceneManager.LoadSceneAsync(this.mainMenuSceneIndex).completed += (asyncOp) =>
             {
-                Popup.OpenedPopup.Clear();
+                Popup.Popup.OpenedPopup.Clear();
                 InputMapManager.Instance.ChangeActionMap(InputMapManager.Maps.Menu);
 
                 OnMainMenuLoaded(true);
@@ -342,7 +339,7 @@ namespace Kingdom.Application
             {
                 DOTween.KillAll();
                 SceneManager.LoadScene(roadSceneIndex, LoadSceneMode.Additive);
-                Popup.OpenedPopup.Clear();
+                Popup.Popup.OpenedPopup.Clear();
 
                 OnTownLoaded(true);
                 OnRoadLoaded(false);
@@ -399,7 +396,7 @@ namespace Kingdom.Application
                 else
                 {
                     // A new run writes the run serializer state without the run file itself.
-                    SaveManager.Instance.Save(SaveManager.Instance.RunSerializer, saveRunFile: false);
+                    SaveManager.Instance.Save(SaveManager.Instance.RunSerializer, triggerOnBeforeQuit: false);
                 }
 
                 #endregion Deserialize Run Saved

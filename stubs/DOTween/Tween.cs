@@ -1,4 +1,4 @@
-// Stand-in for the DOTween plug-in (DG.Tweening.Tween, Tweener, Sequence): tweens that advance on the engine's frame loop.
+// Stand-in for the DOTween plug-in (DG.Tweening.Tween, Tweener, DG.Tweening.Core.TweenerCore): tweens that advance on the engine frame loop.
 using System.Collections.Generic;
 using DG.Tweening.Core;
 

@@ -219,10 +219,10 @@ namespace Kingdom.Run.Resource
 
             if (serializedData == null)
             {
-                // The value is added before the stock is set, so on a stocked good it is clamped
-                // against the stock already held, which is zero on a first init.
-                ChangeValue(startValue);
+                // The stock is set before the value, so on a stocked good the start value is
+                // clamped against the start stock.
                 ChangeMaxStock(StartMaxStock);
+                ChangeValue(startValue);
             }
 
             IsProduced = refProduced;

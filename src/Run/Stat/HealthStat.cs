@@ -114,10 +114,10 @@ namespace Kingdom.Run.Stat
                 StatsOwner.CanDieOwner.OnExiled += StopLoseValue;
             }
 
-            // For example, with a bonus range of (2, 8) and a location ratio of 0.5, the magnitude
-            // is about 8.25, so the bonus is 2 + 4 = 6. Magnitude is the vector length, not y - x.
+            // For example, with a bonus range of (2, 8) and a location ratio of 0.5, the bonus is
+            // 2 + 3 = 5.
             var locationRatio = StatsOwner.GetStatById(statStartBonus.Id).GetCurrentRatio();
-            int startValueBonus = startBonusRange.x + Mathf.RoundToInt(locationRatio * startBonusRange.magnitude);
+            int startValueBonus = startBonusRange.x + Mathf.RoundToInt(locationRatio * startBonusRange.Length());
 
             SetFlatValue(StartValue + startValueBonus);
         }

@@ -28,9 +28,8 @@ namespace Kingdom.Application.Generic.ScriptableData
 		{
 			get 
 			{ 
-				// An empty dictionary is taken as not yet built, so an empty item array runs Init
-				// on every access.
-				if (itemsDictionary.Count == 0)
+				// An empty dictionary is taken as not yet built.
+				if (itemsDictionary.Count == 0 && items.Length > 0)
 				{
 					Init();
 				} 

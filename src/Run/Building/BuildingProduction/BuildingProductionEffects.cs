@@ -230,7 +230,7 @@ namespace Kingdom.Run.Building.BuildingProduction
         {
             BuildingProdEffectsSerialized dataProdEffSlotSerialized = serializedData as BuildingProdEffectsSerialized;
 
-            if (dataProdEffSlotSerialized.ProdEffectsSerialized != null && productionsEffects != null)
+            if (dataProdEffSlotSerialized?.ProdEffectsSerialized != null && productionsEffects != null)
                 for (int i = 0; i < productionsEffects.Length; i++)
                 {
                     if (i >= dataProdEffSlotSerialized.ProdEffectsSerialized.Length)

@@ -54,7 +54,7 @@ namespace Kingdom.Run.Town.YearReport
             {
                 // Directory.CreateDirectory returns the existing folder when it is already there,
                 // so repeated runs never fail here.
-                string activeReportsFolderPath = Path.Combine(UnityEngine.Application.persistentDataPath + @"\" + folderName);
+                string activeReportsFolderPath = Path.Combine(UnityEngine.Application.persistentDataPath, folderName);
                 activeReportDirectory = Directory.CreateDirectory(activeReportsFolderPath);
             }
 
@@ -62,7 +62,7 @@ namespace Kingdom.Run.Town.YearReport
             {
                 // The old-reports folder is nested inside the active folder, so the active
                 // directory must be resolved first.
-                string oldReportsFolderPath = Path.Combine(activeReportDirectory.FullName + @"\" + oldReportsFolderName);
+                string oldReportsFolderPath = Path.Combine(activeReportDirectory.FullName, oldReportsFolderName);
                 oldReportsDirectory = Directory.CreateDirectory(oldReportsFolderPath);
             }
         }

@@ -1,7 +1,7 @@
 namespace Kingdom.Run.Tutorial.SequenceTrigger
 {
     /// <summary>
-    /// Launches whenever any tutorial sequence enters the Launched state.
+    /// Launches whenever any tutorial sequence enters the Triggered state.
     /// </summary>
     public class TutorialSequenceStateTrigger : TutorialSequenceTrigger
     {

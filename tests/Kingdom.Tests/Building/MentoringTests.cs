@@ -1,0 +1,51 @@
+using Kingdom.Run.Building;
+using Kingdom.Run.Building.Mentoring;
+using Kingdom.Run.Resource;
+using Kingdom.Run.Stat;
+using Kingdom.Run.Town;
+using UnityEngine;
+using Xunit;
+using BuildingAsset = Kingdom.Run.Building.Building;
+
+namespace Kingdom.Tests.Building
+{
+    public class MentoringTests : WorldTest
+    {
+        [Fact]
+        public void Student_LearnsTheSkillFromHisMentor_EveryGauge_NeverAboveTheMentor()
+        {
+            TownManager town = Fixture.Town();
+            Resource tickets = Fixture.Resource("Tickets", 0);
+            Fixture.Resources(town, tickets);
+            MentoringOwner mentoring = ScriptableObject.CreateInstance<MentoringOwner>();
+            mentoring.Copy(World.Set(World.Set(World.Set(ScriptableObject.CreateInstance<MentoringOwner>(), "settings", new MentoringSettings()), "mentorEffects", new MentoringEffects()), "studentEffects", new MentoringEffects()));
+            mentoring.Init();
+            World.Set(town, "<MentoringOwner>k__BackingField", mentoring);
+            Stat farming = Fixture.Stat<FloatStat>("Farming", new Vector2(0, 10));
+            BuildingAsset school = Fixture.Building<BuildingAsset>("School", null, Fixture.Slot());
+            World.Set(school, "buildingProfile", World.Set(new BuildingProfile(), "buildingPrimarySkill", farming));
+            World.Set(school, "studentSlotsPerMentor", new[] { new StudentSlot(null) });
+            var learn = Fixture.Formula(new IncreaseStudentSkillsEffect(), "primarySkillAmount", "3");
+            var mentoringEffects = Fixture.Formula(new BuildingMentoringEffects(), "timeToProduceFormula", "BaseTime");
+            World.Set(school.BuildingEffects, "buildingMentoringEffects", World.Set(mentoringEffects, "mentoringEffects", new BuildingMentoringEffect[] { learn }));
+            Builder builder = Fixture.Builder(tickets, 0.1f);
+            BuildingAsset runSchool = Fixture.Buildings(town, new[] { builder, school }, Fixture.Timeline(2, builder, school)).GetBuildingById("School");
+            StudentSlot studentSlot = runSchool.StudentSlotsGroups[0].StudentSlots[0];
+            var mentor = Fixture.Worker("Ann", Fixture.Start(farming, 9));
+            var student = Fixture.Worker("Bob", Fixture.Start(farming, 5));
+
+            studentSlot.ChangeVillager(student);
+            Assert.True(runSchool.HasMissingMentor());
+            Fixture.PassDays(30);
+            Assert.Equal(5, student.StatsOwner.GetStatById("Farming").GetFinalValue());
+
+            runSchool.BuildingSlots[0].ChangeVillager(mentor);
+            Assert.False(runSchool.HasMissingMentor());
+            Assert.True(runSchool.CheckMentoringSituation(student, mentor));
+            Fixture.PassDays(30);
+            Assert.Equal(8, student.StatsOwner.GetStatById("Farming").GetFinalValue());
+            Fixture.PassDays(30);
+            Assert.Equal(9, student.StatsOwner.GetStatById("Farming").GetFinalValue());
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using Kingdom.Application.Tutorial;
+using Kingdom.Run.Timing;
+using Kingdom.Run.Tutorial;
+using Kingdom.Run.Tutorial.Display;
+using Kingdom.Run.Tutorial.SequenceFocus;
+using Kingdom.Run.Tutorial.SequenceTrigger;
+using UnityEngine;
+using Xunit;
+
+namespace Kingdom.Tests.Town
+{
+    /// <summary>
+    /// The tutorial of a run: sequences of entries on the town map, launched by triggers, which
+    /// hold time while they run.
+    /// </summary>
+    public class TutorialTests : WorldTest
+    {
+        private readonly TimeManager time;
+
+        public TutorialTests()
+        {
+            time = TownWorld.Time();
+            TownWorld.View();
+        }
+
+        private static TutorialEntry Entry(string id)
+        {
+            TutorialEntry entry = World.Set(ScriptableObject.CreateInstance<TutorialEntry>(), "id", id);
+            return World.Set(entry, "tutorialBoxSettings", ScriptableObject.CreateInstance<TutorialBoxSettings>());
+        }
+
+        private static TutorialSequence Sequence(string id, int priority, TutorialSequenceTrigger trigger, params TutorialEntry[] entries)
+        {
+            TutorialSequence sequence = World.Set(ScriptableObject.CreateInstance<TutorialSequence>(), "id", id);
+            World.Set(sequence, "priority", priority);
+            World.Set(sequence, "focus", new TutorialTownViewFocus());
+            World.Set(sequence, "trigger", trigger);
+            return World.Set(sequence, "entries", entries);
+        }
+
+        private static TutorialManager Tutorial(params TutorialSequence[] sequences)
+        {
+            TutorialSettings settings = ScriptableObject.CreateInstance<TutorialSettings>();
+            settings.ChangeTutorialEnabled(true);
+            TutorialManager tutorial = new GameObject("TutorialManager").AddComponent<TutorialManager>();
+            World.Set(tutorial, "refTutorialSettings", settings);
+            World.Set(tutorial, "anchorItems", World.Set(ScriptableObject.CreateInstance<TutorialEntryAnchorItems>(), "items", new TutorialEntryAnchor[0]));
+            World.Set(tutorial, "refTutorialSequencesOwner", World.Set(ScriptableObject.CreateInstance<TutorialSequencesOwner>(), "refSequences", sequences));
+            tutorial.Init();
+            return tutorial;
+        }
+
+        [Fact]
+        public void A_sequence_starts_with_the_run_holds_time_through_its_entries_and_gives_it_back_when_complete()
+        {
+            TutorialSequence welcome = Sequence("Welcome", 100, new TutorialGameStartedTrigger(), Entry("Hello"), Entry("Map"));
+            Tutorial(welcome);
+            time.Play();
+            Assert.Equal(SequenceState.WaitingToTrigger, welcome.CurrentState);
+
+            TownWorld.StartRun();
+
+            Assert.Equal(SequenceState.Triggered, welcome.CurrentState);
+            Assert.Equal("Hello", welcome.CurrentNotCompletedEntry.Id);
+            Assert.Equal(SequenceState.Triggered, welcome.CurrentNotCompletedEntry.CurrentState);
+            Assert.True(time.IsLocked);
+            Assert.True(time.AvailableSpeedsList.IsPaused);
+
+            welcome.SetCurrentEntryComplete();
+            Assert.Equal(SequenceState.Triggered, welcome.Entries[1].CurrentState);
+            welcome.SetCurrentEntryComplete();
+
+            Assert.Equal(SequenceState.Complete, welcome.CurrentState);
+            Assert.False(time.IsLocked);
+            Assert.False(time.AvailableSpeedsList.IsPaused);
+        }
+
+        [Fact]
+        public void A_sequence_launched_by_another_waits_paused_behind_a_higher_priority_and_resumes_after_it()
+        {
+            TutorialSequence welcome = Sequence("Welcome", 200, new TutorialGameStartedTrigger(), Entry("Hello"));
+            TutorialSequence follow = Sequence("Follow", 100, new TutorialSequenceStateTrigger(), Entry("Next"));
+            TutorialManager tutorial = Tutorial(welcome, follow);
+
+            TownWorld.StartRun();
+
+            Assert.Equal(SequenceState.Triggered, welcome.CurrentState);
+            Assert.Equal(SequenceState.Paused, follow.CurrentState);
+            Assert.Equal(new[] { follow }, tutorial.TutorialSequencesOwner.PausedSequences);
+
+            welcome.SetCurrentEntryComplete();
+
+            Assert.Equal(SequenceState.Complete, welcome.CurrentState);
+            Assert.Equal(SequenceState.Triggered, follow.CurrentState);
+            Assert.Equal(SequenceState.Triggered, follow.Entries[0].CurrentState);
+            Assert.True(time.IsLocked);
+        }
+
+        [Fact]
+        public void A_loaded_run_restores_each_sequence_and_entry_state()
+        {
+            TutorialSequence welcome = Sequence("Welcome", 100, new TutorialGameStartedTrigger(), Entry("Hello"), Entry("Map"));
+            TutorialManager tutorial = Tutorial(welcome);
+            TownWorld.StartRun();
+            welcome.SetCurrentEntryComplete();
+            TutorialManager.TutorialManagerSerialized save = TownWorld.SaveAndLoad<TutorialManager.TutorialManagerSerialized>(tutorial.Serialize());
+
+            TownWorld.Restart();
+            tutorial.Init(save);
+            tutorial.Deserialize(save);
+
+            Assert.Equal(SequenceState.Triggered, welcome.CurrentState);
+            Assert.Equal(SequenceState.Complete, welcome.Entries[0].CurrentState);
+            Assert.Equal("Map", welcome.CurrentNotCompletedEntry.Id);
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using Kingdom.Application.Generic;
+using Kingdom.Run.Timing;
+using Kingdom.Run.Town;
+using Kingdom.Run.Villager.Trait;
+using UnityEngine;
+using Xunit;
+
+namespace Kingdom.Tests.Villager
+{
+    public class TraitTests : WorldTest
+    {
+        [Fact]
+        public void A_timed_trait_wears_off_when_its_days_have_passed()
+        {
+            TimeManager clock = Folk.Clock();
+            Folk.Town();
+            TraitsOwner traits = Folk.Villager("Ann").TraitsOwner;
+            List<string> removed = new List<string>();
+            Action<Trait, Run.Villager.Villager, Run.Villager.TraitSource.TraitSource> onRemoved = (trait, _, _) => removed.Add(trait.Id);
+            TraitsOwner.OnTraitRemoved += onRemoved;
+            try
+            {
+                traits.AddTraits(new[] { Folk.Trait("Sad", days: 10) });
+                Folk.Raise(clock, "OnAmountOfDaysPassed", 9);
+                Assert.True(traits.HasTrait("Sad"));
+
+                Folk.Raise(clock, "OnAmountOfDaysPassed", 1);
+                Assert.False(traits.HasTrait("Sad"));
+                Assert.Equal(new[] { "Sad" }, removed);
+            }
+            finally
+            {
+                TraitsOwner.OnTraitRemoved -= onRemoved;
+            }
+        }
+
+        [Fact]
+        public void A_saved_timed_trait_keeps_its_remaining_days()
+        {
+            TimeManager clock = Folk.Clock();
+            Trait sad = Folk.Trait("Sad", days: 10);
+            Folk.TraitItems(Folk.Town(), sad);
+            TraitsOwner traits = Folk.Villager("Ann").TraitsOwner;
+            traits.AddTraits(new[] { sad });
+            Folk.Raise(clock, "OnAmountOfDaysPassed", 4);
+            traits.DisableTraits();
+
+            TraitsOwner loaded = Folk.Villager("Ann").TraitsOwner;
+            loaded.Deserialize(traits.Serialize());
+
+            Assert.Equal(6, loaded.GetTrait("Sad").RemainingDays);
+            Folk.Raise(clock, "OnAmountOfDaysPassed", 6);
+            Assert.False(loaded.HasTrait("Sad"));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void A_trait_incompatible_with_a_held_one_is_refused(bool listedOnTheNewTrait)
+        {
+            Folk.Clock();
+            Folk.Town();
+            TraitsOwner traits = Folk.Villager("Ann").TraitsOwner;
+            Trait brave = Folk.Trait("Brave");
+            Trait coward = listedOnTheNewTrait ? Folk.Trait("Coward", incompatibilities: brave) : Folk.Trait("Coward");
+            if (!listedOnTheNewTrait)
+                World.Set(brave, "traitIncompatibilities", new[] { coward });
+
+            traits.AddTraits(new[] { brave });
+            traits.AddTraits(new[] { coward, Folk.Trait("Tall") });
+
+            Assert.Equal(new[] { "Brave", "Tall" }, traits.Traits.Keys.OrderBy(id => id));
+        }
+
+        [Fact]
+        public void A_personality_trait_over_the_limit_takes_the_place_of_one_held()
+        {
+            Folk.Clock();
+            Folk.Town();
+            TraitsSettings settings = World.Set(ScriptableObject.CreateInstance<TraitsSettings>(), "personalityCountLimit", 2);
+            World.Set(new GameObject("Settings").AddComponent<SettingsLinker>(), "traitsSettings", settings);
+            TraitsOwner traits = Folk.Villager("Ann").TraitsOwner;
+
+            traits.AddTraits(new[] { "Brave", "Kind", "Shy" }.Select(id => Folk.Trait(id, category: Trait.EnumCategory.Identity)).ToArray());
+
+            Assert.Equal(2, traits.Traits.Count);
+            Assert.True(traits.HasTrait("Shy"));
+        }
+    }
+}

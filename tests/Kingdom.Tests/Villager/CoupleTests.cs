@@ -37,6 +37,27 @@ namespace Kingdom.Tests.Villager
             Assert.True(ann.TraitsOwner.HasTrait("Heartbroken") && bob.TraitsOwner.HasTrait("Heartbroken"));
         }
 
+        [Theory]
+        [InlineData("minor")]
+        [InlineData("self")]
+        [InlineData("exiled")]
+        [InlineData("already married")]
+        public void Villagers_who_may_not_marry_stay_single(string reason)
+        {
+            Folk.Clock();
+            Folk.Kingdom();
+            Run.Villager.Villager ann = Folk.Resident("Ann");
+            Run.Villager.Villager bob = reason == "self" ? ann : Folk.Resident("Bob", reason == "minor" ? 15 : 30, female: false);
+            if (reason == "exiled")
+                Folk.Prop(bob, "IsExiled", true);
+            if (reason == "already married")
+                MarriedCouple.TryMarry(ann, bob, 0.5f);
+            Run.Family.Family family = bob.Family;
+
+            Assert.Null(MarriedCouple.TryMarry(ann, bob, 0.5f));
+            Assert.Same(family, bob.Family);
+        }
+
         [Fact]
         public void A_housed_couple_earns_by_its_love_level_every_production_period()
         {

@@ -59,7 +59,7 @@ namespace Kingdom.Tests.Villager
             World.Set(dating, "coupleParenthoodSettings", parenthood);
             Prop(dating, "DatingSpace", ScriptableObject.CreateInstance<DatingSpace>());
             Prop(town, "DatingOwner", dating);
-            Prop(town, "VillagerOwner", ScriptableObject.CreateInstance<VillagersOwner>());
+            Prop(town, "VillagerOwner", World.Set(ScriptableObject.CreateInstance<VillagersOwner>(), "titleHereditySettings", ScriptableObject.CreateInstance<TitleHereditySettings>()));
             Prop(town, "BuildingOwner", ScriptableObject.CreateInstance<BuildingOwner>());
             Prop(town, "Road", ScriptableObject.CreateInstance<DeterminedRoad>());
             SocialRelationOwner relations = ScriptableObject.CreateInstance<SocialRelationOwner>();
@@ -155,6 +155,16 @@ namespace Kingdom.Tests.Villager
             house.Init();
             TownManager.Instance.Road.Houses.Add(house);
             return house;
+        }
+
+        /// <summary>A resident born to these parents, as VillagersOwner.CreateNewChild welcomes a newborn.</summary>
+        public static VillagerAsset Child(string id, int age, VillagerAsset mother, VillagerAsset father)
+        {
+            VillagerAsset child = Resident(id, age);
+            child.BeWelcomedBy(mother, father, false);
+            mother.Legacy.Relative.Children.Add(child);
+            father.Legacy.Relative.Children.Add(child);
+            return child;
         }
 
         /// <summary>The town's resources, copied and initialised from these templates as TownManager.Init does.</summary>

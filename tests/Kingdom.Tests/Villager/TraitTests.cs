@@ -73,6 +73,33 @@ namespace Kingdom.Tests.Villager
         }
 
         [Fact]
+        public void A_new_villager_picks_its_start_traits_among_compatible_ones()
+        {
+            Folk.Clock();
+            TownManager town = Folk.Kingdom();
+            Trait brave = Folk.Trait("Brave", category: Trait.EnumCategory.Identity);
+            Trait[] personalities = { brave, Folk.Trait("Coward", 0, Trait.EnumCategory.Identity, brave), Folk.Trait("Kind", category: Trait.EnumCategory.Identity) };
+            Folk.TraitItems(town, personalities.Append(town.TraitItems.HomelessTrait).ToArray());
+            TraitsSettings settings = World.Set(ScriptableObject.CreateInstance<TraitsSettings>(), "aspirationTraitsSettings",
+                World.Set(ScriptableObject.CreateInstance<AspirationTraitsSettings>(), "refLinkedTraitsWithStat", new Tuple<Trait, Run.Stat.Stat[]>[0]));
+            World.Set(new GameObject("Settings").AddComponent<SettingsLinker>(), "traitsSettings", settings);
+            settings.Init();
+            TraitsOwner template = ScriptableObject.CreateInstance<TraitsOwner>();
+            World.Set(template, "randomTraitAtStart", new[] { World.Set(new TraitsRandomPicker(), "amountRange", new Vector2Int(2, 2)) });
+            for (int seed = 0; seed < 5; seed++)
+            {
+                TraitsOwner traits = Folk.Resident("Ann" + seed).TraitsOwner;
+                traits.Copy(template);
+                UnityEngine.Random.InitState(seed);
+
+                traits.PickStartTraits();
+
+                Assert.Equal(2, traits.Traits.Count);
+                Assert.False(traits.HasTrait("Brave") && traits.HasTrait("Coward"));
+            }
+        }
+
+        [Fact]
         public void A_personality_trait_over_the_limit_takes_the_place_of_one_held()
         {
             Folk.Clock();

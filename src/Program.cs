@@ -7,6 +7,7 @@ using Framework.Steam;
 using Kingdom.Application;
 using Kingdom.Application.Formula;
 using Kingdom.Application.Generic;
+using Kingdom.Application.Generic.Sound;
 using Kingdom.Application.Input;
 using Kingdom.Application.MetaUnlock;
 using Kingdom.Application.RunSettings;
@@ -14,6 +15,7 @@ using Kingdom.Application.Save;
 using Kingdom.Run.Achievements;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
+using Kingdom.Run.Tutorial;
 using TPLib;
 using TPLib.Debugging;
 using UnityEngine;
@@ -29,19 +31,17 @@ namespace Kingdom
     /// </summary>
     public static class Program
     {
-        const float FrameDuration = 1f / 60f;
-
         /// <summary>
-        /// The serialized asset references that the start-up code uses without a null check. There are
-        /// no asset files: each of these gets a plain, empty asset; every other reference stays unset.
+        /// The serialized asset references that the start-up code uses without a null check. With no asset files, each
+        /// of these gets a plain, empty asset; every other reference stays unset.
         /// </summary>
         static readonly HashSet<string> startUpAssets = new HashSet<string>
         {
             "ApplicationVersionLinker.applicationVersionConfig", "MetaUnlockManager.metaUnlock", "RunSettingsManager.refRunSettings", "TownManager.traitItems",
-            "SettingsLinker.buildingGlobalSettings", "SettingsLinker.topicGlobalSettings", "SettingsLinker.adultWorkItems", "SettingsLinker.allWorkItems",
-            "SettingsLinker.runAllSettingsItems", "SettingsLinker.traitsSettings", "SettingsLinker.traitSourceItems", "SettingsLinker.tutorialSettings",
-            "TopicGlobalSettings.allTopicItems", "TraitsSettings.aspirationTraitsSettings", "RunAllSettingsItems.difficultySettingsItems",
-            "RunAllSettingsItems.difficultyModifierSettingsItems", "RunAllSettingsItems.presetSettingsItems",
+            "TutorialManager.refTutorialSettings", "SettingsLinker.optionSettings", "SettingsLinker.buildingGlobalSettings", "SettingsLinker.topicGlobalSettings",
+            "SettingsLinker.adultWorkItems", "SettingsLinker.allWorkItems", "SettingsLinker.runAllSettingsItems", "SettingsLinker.traitsSettings",
+            "SettingsLinker.traitSourceItems", "SettingsLinker.tutorialSettings", "TopicGlobalSettings.allTopicItems", "TraitsSettings.aspirationTraitsSettings",
+            "RunAllSettingsItems.difficultySettingsItems", "RunAllSettingsItems.difficultyModifierSettingsItems", "RunAllSettingsItems.presetSettingsItems",
             "RunAllSettingsItems.runDurationSettingsItems", "RunAllSettingsItems.systemSettingsItems",
         };
 
@@ -53,7 +53,7 @@ namespace Kingdom
 
             while (true)
             {
-                EngineLoop.Step(FrameDuration);
+                EngineLoop.Step(1f / 60f);
                 while (typedLines.TryDequeue(out string line))
                 {
                     if (line.Trim().Equals("quit", StringComparison.OrdinalIgnoreCase))
@@ -61,7 +61,7 @@ namespace Kingdom
                     else
                         TPSingleton<DebugManager>.Instance.ExecuteCommand(line);
                 }
-                Thread.Sleep(TimeSpan.FromSeconds(FrameDuration));
+                Thread.Sleep(1000 / 60);
             }
         }
 
@@ -74,11 +74,14 @@ namespace Kingdom
             Add<SteamManager>();
             Add<DebugManager>();
             Add<SaveManager>();
-            // Reached from SceneLoader.Awake: the run serializer listens to the TimeManager, the settings' formulas
-            // parse with the FormulaManager, the traits settings read the TownManager's trait items.
+            // Reached from SceneLoader.Awake and SaveManager.Start: the run serializer listens to the TimeManager, the settings'
+            // formulas parse with the FormulaManager, the traits settings read the TownManager's trait items, and an option
+            // save loads into the SoundManager and the TutorialManager's settings.
             Add<FormulaManager>();
             Add<TimeManager>();
             Add<TownManager>();
+            Add<SoundManager>();
+            Add<TutorialManager>();
             Add<SettingsLinker>();
             Add<AchievementManager>();
             Add<MetaUnlockManager>();
@@ -112,9 +115,8 @@ namespace Kingdom
         static void Set(object target, string name, object value) => target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
         /// <summary>
-        /// Gives the unset serialized fields the values a loaded scene gives them: empty strings, arrays
-        /// and lists, new serializable objects (to Unity's depth of 10), input actions behind their
-        /// references, and the start-up assets.
+        /// Gives the unset serialized fields the values a loaded scene gives them: empty strings, arrays and lists, new
+        /// serializable objects (to Unity's depth of 10), input actions behind their references, and the start-up assets.
         /// </summary>
         static T Fill<T>(T target, int depth)
         {

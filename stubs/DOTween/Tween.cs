@@ -18,7 +18,6 @@ namespace DG.Tweening
     /// </summary>
     public abstract class Tween
     {
-        public object id;
         public object target;
 
         internal float delay;

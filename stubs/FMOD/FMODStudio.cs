@@ -1,5 +1,4 @@
-// Stand-in for the FMOD Studio API (FMOD, FMOD.Studio): sound is a device here, so nothing is heard; handles keep the state the game sets and reads back.
-using System.Collections.Generic;
+// Stand-in for the FMOD Studio API (FMOD, FMOD.Studio): sound is a device here, so nothing is heard; handles keep the state the game reads back (playing, volume).
 
 namespace FMOD
 {
@@ -12,13 +11,11 @@ namespace FMOD
 
 namespace FMOD.Studio
 {
-    /// <summary>A playing (or stopped) occurrence of an event: its parameters, user data and playing flag.</summary>
+    /// <summary>A playing (or stopped) occurrence of an event.</summary>
     public struct EventInstance
     {
         internal sealed class State
         {
-            internal readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
-            internal global::System.IntPtr userData;
             internal bool playing;
             internal bool released;
         }
@@ -28,21 +25,9 @@ namespace FMOD.Studio
         /// <summary>Valid until released and stopped.</summary>
         public bool isValid() => state != null && (state.playing || !state.released);
 
-        public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
-        {
-            if (!isValid())
-                return RESULT.ERR_INVALID_HANDLE;
-            state.parameters[name] = value;
-            return RESULT.OK;
-        }
+        public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
 
-        public RESULT setUserData(global::System.IntPtr userdata)
-        {
-            if (!isValid())
-                return RESULT.ERR_INVALID_HANDLE;
-            state.userData = userdata;
-            return RESULT.OK;
-        }
+        public RESULT setUserData(global::System.IntPtr userdata) => isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
 
         /// <summary>Marks the instance for destruction once it has stopped.</summary>
         public RESULT release()
@@ -85,23 +70,11 @@ namespace FMOD.Studio
         }
     }
 
-    /// <summary>The Studio system: keeps the global parameters, by value or by label.</summary>
+    /// <summary>The Studio system: its global parameters only change what would be heard.</summary>
     public struct System
     {
-        internal static readonly Dictionary<string, float> Parameters = new Dictionary<string, float>();
-        internal static readonly Dictionary<string, string> ParameterLabels = new Dictionary<string, string>();
+        public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => RESULT.OK;
 
-        public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
-        {
-            Parameters[name] = value;
-            ParameterLabels.Remove(name);
-            return RESULT.OK;
-        }
-
-        public RESULT setParameterByNameWithLabel(string name, string label, bool ignoreseekspeed = false)
-        {
-            ParameterLabels[name] = label;
-            return RESULT.OK;
-        }
+        public RESULT setParameterByNameWithLabel(string name, string label, bool ignoreseekspeed = false) => RESULT.OK;
     }
 }

@@ -1,5 +1,4 @@
 // Replacement for the studio's Framework library (Framework.Manager<T>): the base of the game's managers, one valid instance per type, with logging.
-using System;
 using TPLib;
 using TPLib.Log;
 using UnityEngine;
@@ -54,8 +53,5 @@ namespace Framework
         public void LogError(object message, CLogLevel logLevel = CLogLevel.Error, bool forcePrintInUnity = false, bool printStackTrace = false,
             bool pushOnScreen = false, bool pushInCrashlytics = false)
             => CLoggerManager.Log(message, LogType.Error, logLevel, forcePrintInUnity || pushOnScreen, typeof(T).Name, printStackTrace);
-
-        public void LogException(Exception exception)
-            => CLoggerManager.Log(exception, LogType.Exception, CLogLevel.Error, true, typeof(T).Name);
     }
 }

@@ -9,7 +9,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
         EaseInOut,
         EaseOut,
         EaseIn,
-        Linear,
     }
 
     /// <summary>The camera rig: it moves and zooms the orthographic Camera on its GameObject.</summary>

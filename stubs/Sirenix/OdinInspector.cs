@@ -16,20 +16,13 @@ namespace Sirenix.OdinInspector
     public enum TitleAlignments
     {
         Left,
-        Centered,
-        Right,
         Split,
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class BoxGroupAttribute : Attribute
     {
-        public string GroupID;
-
-        public BoxGroupAttribute(string group = "_DefaultBoxGroup")
-        {
-            GroupID = group;
-        }
+        public BoxGroupAttribute(string group = "_DefaultBoxGroup") { }
     }
 
     [AttributeUsage(AttributeTargets.All)]
@@ -50,13 +43,6 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.All)]
     public class TitleAttribute : Attribute
     {
-        public string Title;
-        public TitleAlignments TitleAlignment;
-
-        public TitleAttribute(string title, TitleAlignments titleAlignment = TitleAlignments.Left)
-        {
-            Title = title;
-            TitleAlignment = titleAlignment;
-        }
+        public TitleAttribute(string title, TitleAlignments titleAlignment = TitleAlignments.Left) { }
     }
 }

@@ -9,7 +9,6 @@ namespace TMPro
     [System.Flags]
     public enum TMP_VertexDataUpdateFlags
     {
-        None = 0,
         All = 255,
     }
 

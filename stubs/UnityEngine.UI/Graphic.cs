@@ -29,9 +29,6 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => transform as RectTransform;
 
-        /// <summary>The nearest Canvas among this object and its parents.</summary>
-        public Canvas canvas => GetComponentInParent<Canvas>();
-
         public CanvasRenderer canvasRenderer
         {
             get
@@ -46,22 +43,13 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Type m_Type;
         [SerializeField] private float m_FillAmount = 1f;
 
         public Sprite sprite
         {
             get => m_Sprite;
             set => m_Sprite = value;
-        }
-
-        public Type type
-        {
-            get => m_Type;
-            set => m_Type = value;
         }
 
         public float fillAmount

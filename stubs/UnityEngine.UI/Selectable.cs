@@ -42,8 +42,6 @@ namespace UnityEngine.UI
             set => m_SpriteState = value;
         }
 
-        private bool isPointerInside;
-
         /// <summary>Interactable, and no CanvasGroup above it (up to one that ignores its parents) forbids interaction.</summary>
         public virtual bool IsInteractable()
         {
@@ -62,15 +60,9 @@ namespace UnityEngine.UI
             return true;
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
 
-        public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
-
-        protected override void OnDisable()
-        {
-            isPointerInside = false;
-            base.OnDisable();
-        }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler

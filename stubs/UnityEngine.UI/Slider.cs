@@ -12,16 +12,9 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
 
         public SliderEvent onValueChanged = new SliderEvent();
-
-        public float minValue
-        {
-            get => m_MinValue;
-            set { m_MinValue = value; Set(m_Value); }
-        }
 
         public float maxValue
         {
@@ -29,30 +22,19 @@ namespace UnityEngine.UI
             set { m_MaxValue = value; Set(m_Value); }
         }
 
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set { m_WholeNumbers = value; Set(m_Value); }
-        }
-
         public virtual float value
         {
-            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            get => m_Value;
             set => Set(value);
         }
 
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        protected virtual void Set(float input, bool sendCallback = true)
+        protected virtual void Set(float input)
         {
             float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers)
-                newValue = Mathf.Round(newValue);
             if (m_Value == newValue)
                 return;
             m_Value = newValue;
-            if (sendCallback)
-                onValueChanged.Invoke(newValue);
+            onValueChanged.Invoke(newValue);
         }
     }
 
@@ -110,8 +92,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private Scrollbar m_HorizontalScrollbar;
-        [SerializeField] private Scrollbar m_VerticalScrollbar;
 
         private Vector2 position;
 
@@ -133,7 +113,14 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition
         {
             get => position;
-            set => SetNormalizedPosition(new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y)), true);
+            set
+            {
+                Vector2 newPosition = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
+                if (newPosition == position)
+                    return;
+                position = newPosition;
+                onValueChanged.Invoke(position);
+            }
         }
 
         public float horizontalNormalizedPosition
@@ -146,43 +133,6 @@ namespace UnityEngine.UI
         {
             get => position.y;
             set => normalizedPosition = new Vector2(position.x, value);
-        }
-
-        private void SetNormalizedPosition(Vector2 newPosition, bool updateScrollbars)
-        {
-            if (newPosition == position)
-                return;
-            position = newPosition;
-            if (updateScrollbars)
-            {
-                if (m_HorizontalScrollbar != null)
-                    m_HorizontalScrollbar.SetValueWithoutNotify(position.x);
-                if (m_VerticalScrollbar != null)
-                    m_VerticalScrollbar.SetValueWithoutNotify(position.y);
-            }
-            onValueChanged.Invoke(position);
-        }
-
-        private void OnHorizontalScrollbarChanged(float value) => SetNormalizedPosition(new Vector2(value, position.y), false);
-
-        private void OnVerticalScrollbarChanged(float value) => SetNormalizedPosition(new Vector2(position.x, value), false);
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            if (m_HorizontalScrollbar != null)
-                m_HorizontalScrollbar.onValueChanged.AddListener(OnHorizontalScrollbarChanged);
-            if (m_VerticalScrollbar != null)
-                m_VerticalScrollbar.onValueChanged.AddListener(OnVerticalScrollbarChanged);
-        }
-
-        protected override void OnDisable()
-        {
-            if (m_HorizontalScrollbar != null)
-                m_HorizontalScrollbar.onValueChanged.RemoveListener(OnHorizontalScrollbarChanged);
-            if (m_VerticalScrollbar != null)
-                m_VerticalScrollbar.onValueChanged.RemoveListener(OnVerticalScrollbarChanged);
-            base.OnDisable();
         }
     }
 }

@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Animator, RuntimeAnimatorController, ParticleSystem): an animator keeps its parameters and the state it was told to play, a particle system whether it plays; nothing moves or is drawn.
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine (UnityEngine.Animator, RuntimeAnimatorController, ParticleSystem): animation and particles are visual devices here; they are told to play, and nothing moves or is drawn.
 namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object { }
@@ -9,48 +7,23 @@ namespace UnityEngine
     {
         [SerializeField] private RuntimeAnimatorController m_Controller;
 
-        private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get => m_Controller;
             set => m_Controller = value;
         }
 
-        public float speed { get; set; } = 1f;
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 
-        private string currentStateName;
+        public void SetTrigger(string name) { }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => currentStateName = stateName;
-
-        /// <summary>The state last given to <see cref="Play"/>.</summary>
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(currentStateName);
-
-        public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters[name] = false;
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object value) && value is bool set && set;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object value) && value is float number ? number : 0f;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object value) && value is int number ? number : 0;
-    }
-
-    public struct AnimatorStateInfo
-    {
-        private readonly string stateName;
-
-        public AnimatorStateInfo(string stateName) => this.stateName = stateName;
-
-        public bool IsName(string name) => stateName == name;
+        public void SetBool(string name, bool value) { }
     }
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
+        public void Play() { }
 
-        public void Play(bool withChildren = true) => isPlaying = true;
-
-        public void Stop(bool withChildren = true) => isPlaying = false;
+        public void Stop() { }
     }
 }

@@ -1,11 +1,9 @@
-// Stand-in for the Unity engine (UnityEngine.Camera, RectTransformUtility): a camera's view (position, rotation, orthographic size or field of view, target texture) mapping world points to screen points and back, and screen points onto UI rects; nothing is rendered.
+// Stand-in for the Unity engine (UnityEngine.Camera, RectTransformUtility): an orthographic camera's view (position, rotation, orthographic size, target texture) mapping world points to screen points and back, and screen points onto UI rects; nothing is rendered.
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        [SerializeField] private bool m_Orthographic = true;
         [SerializeField] private float m_OrthographicSize = 5f;
-        [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private RenderTexture m_TargetTexture;
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
@@ -22,24 +20,11 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic
-        {
-            get => m_Orthographic;
-            set => m_Orthographic = value;
-        }
-
         /// <summary>Half the height of the view, in world units.</summary>
         public float orthographicSize
         {
             get => m_OrthographicSize;
             set => m_OrthographicSize = value;
-        }
-
-        /// <summary>Vertical field of view, in degrees.</summary>
-        public float fieldOfView
-        {
-            get => m_FieldOfView;
-            set => m_FieldOfView = value;
         }
 
         public RenderTexture targetTexture
@@ -52,15 +37,11 @@ namespace UnityEngine
         public int pixelHeight => m_TargetTexture != null ? m_TargetTexture.height : Screen.height;
         public float aspect => pixelHeight == 0 ? 1f : pixelWidth / (float)pixelHeight;
 
-        /// <summary>Half the height of the view at <paramref name="depth"/> in front of the camera.</summary>
-        private float HalfHeightAt(float depth)
-            => m_Orthographic ? m_OrthographicSize : depth * Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad);
-
         /// <summary>Screen pixels (0,0 bottom left) of a world point; z is its distance in front of the camera.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float halfHeight = HalfHeightAt(local.z);
+            float halfHeight = m_OrthographicSize;
             float halfWidth = halfHeight * aspect;
             return new Vector3(
                 (local.x / halfWidth + 1f) * 0.5f * pixelWidth,
@@ -71,7 +52,7 @@ namespace UnityEngine
         /// <summary>World point of screen pixels, at the distance z in front of the camera.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            float halfHeight = HalfHeightAt(position.z);
+            float halfHeight = m_OrthographicSize;
             float halfWidth = halfHeight * aspect;
             Vector3 local = new Vector3(
                 (position.x / pixelWidth * 2f - 1f) * halfWidth,
@@ -103,15 +84,10 @@ namespace UnityEngine
                 origin = new Vector3(screenPoint.x, screenPoint.y, rect.position.z - 100f);
                 direction = Vector3.forward;
             }
-            else if (cam.orthographic)
+            else
             {
                 origin = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
                 direction = cam.transform.rotation * Vector3.forward;
-            }
-            else
-            {
-                origin = cam.transform.position;
-                direction = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 1f)) - origin;
             }
 
             Vector3 normal = rect.rotation * Vector3.back;

@@ -56,10 +56,6 @@ namespace UnityEngine
 
     public sealed class CanvasRenderer : Component
     {
-        private float alpha = 1f;
-
-        public void SetAlpha(float alpha) => this.alpha = alpha;
-
-        public float GetAlpha() => alpha;
+        public void SetAlpha(float alpha) { }
     }
 }

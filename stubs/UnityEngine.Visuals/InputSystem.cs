@@ -1,16 +1,11 @@
-// Stand-in for Unity's Input System package (UnityEngine.InputSystem): actions in action maps that a caller triggers (there are no devices), raising started/performed/canceled while enabled; PlayerInput switches the enabled map.
+// Stand-in for Unity's Input System package (UnityEngine.InputSystem): actions in action maps, enabled or not; there are no devices, so no action is ever actuated; PlayerInput switches the enabled map.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.InputSystem
 {
-    public class InputControl
-    {
-        public InputControl(string path) => this.path = path;
-
-        public string path { get; }
-    }
+    public class InputControl { }
 
     /// <summary>The controls a path matched; released by Dispose.</summary>
     public struct InputControlList<TControl> : IDisposable where TControl : InputControl
@@ -26,10 +21,8 @@ namespace UnityEngine.InputSystem
 
     public struct InputBinding
     {
-        public InputBinding(string path) => this.path = path;
-
         /// <summary>Control path, e.g. "&lt;Keyboard&gt;/space".</summary>
-        public string path { get; set; }
+        public string path { get; }
 
         public enum DisplayStringOptions { }
 
@@ -45,83 +38,35 @@ namespace UnityEngine.InputSystem
     {
         public struct CallbackContext
         {
-            internal CallbackContext(InputAction action) => this.action = action;
-
             public InputAction action { get; }
         }
 
-        private readonly List<InputBinding> bindingList = new List<InputBinding>();
-        private object value;
-
-        public InputAction(string name = null, string binding = null)
-        {
-            this.name = name;
-            if (binding != null)
-                bindingList.Add(new InputBinding(binding));
-        }
-
         public string name { get; }
-        public bool enabled { get; private set; }
-        public IReadOnlyList<InputBinding> bindings => bindingList;
+
+        /// <summary>No control is bound here.</summary>
+        public IReadOnlyList<InputBinding> bindings => Array.Empty<InputBinding>();
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
-        public void AddBinding(string path) => bindingList.Add(new InputBinding(path));
+        public void Enable() { }
 
-        public void Enable() => enabled = true;
+        public void Disable() { }
 
-        public void Disable()
-        {
-            if (enabled && value != null)
-                Release();
-            enabled = false;
-        }
-
-        public TValue ReadValue<TValue>() where TValue : struct => value is TValue typed ? typed : default;
-
-        /// <summary>A control bound to this action is actuated: started then performed, with the given value (a button press if none).</summary>
-        public void Trigger(object value = null)
-        {
-            if (!enabled)
-                return;
-            bool wasActuated = this.value != null;
-            this.value = value ?? 1f;
-            if (!wasActuated)
-                started?.Invoke(new CallbackContext(this));
-            performed?.Invoke(new CallbackContext(this));
-        }
-
-        /// <summary>The control goes back to rest: canceled, and the value is reset.</summary>
-        public void Release()
-        {
-            if (!enabled || value == null)
-                return;
-            value = null;
-            canceled?.Invoke(new CallbackContext(this));
-        }
+        /// <summary>No control is ever actuated: the value at rest.</summary>
+        public TValue ReadValue<TValue>() where TValue : struct => default;
     }
 
     public class InputActionMap
     {
-        private readonly List<InputAction> actionList = new List<InputAction>();
-
         public InputActionMap(string name = null) => this.name = name;
 
         public string name { get; }
-        public IReadOnlyList<InputAction> actions => actionList;
 
-        public InputAction AddAction(string name, string binding = null)
-        {
-            InputAction action = new InputAction(name, binding);
-            actionList.Add(action);
-            return action;
-        }
+        public void Enable() { }
 
-        public void Enable() => actionList.ForEach(action => action.Enable());
-
-        public void Disable() => actionList.ForEach(action => action.Disable());
+        public void Disable() { }
     }
 
     public class InputActionAsset : ScriptableObject
@@ -152,11 +97,10 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    /// <summary>Enables the actions of its current action map only; the default map (or the first) is current once actions are given.</summary>
+    /// <summary>Enables the actions of its current action map only; the first map is current once actions are given.</summary>
     public class PlayerInput : MonoBehaviour
     {
         [SerializeField] private InputActionAsset m_Actions;
-        [SerializeField] private string m_DefaultActionMap;
 
         public InputActionAsset actions
         {
@@ -166,12 +110,6 @@ namespace UnityEngine.InputSystem
                 m_Actions = value;
                 SwitchToDefaultActionMap();
             }
-        }
-
-        public string defaultActionMap
-        {
-            get => m_DefaultActionMap;
-            set => m_DefaultActionMap = value;
         }
 
         public InputActionMap currentActionMap { get; private set; }
@@ -189,7 +127,7 @@ namespace UnityEngine.InputSystem
         private void SwitchToDefaultActionMap()
         {
             if (m_Actions != null && m_Actions.actionMaps.Count > 0)
-                SwitchCurrentActionMap(string.IsNullOrEmpty(m_DefaultActionMap) ? m_Actions.actionMaps[0].name : m_DefaultActionMap);
+                SwitchCurrentActionMap(m_Actions.actionMaps[0].name);
         }
 
         private void OnEnable()

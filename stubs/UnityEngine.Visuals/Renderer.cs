@@ -1,11 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine.Renderer, SpriteRenderer): what a renderer shows (material, sprite, colour, sorting) kept as plain values; nothing is drawn.
+// Stand-in for the Unity engine (UnityEngine.Renderer, SpriteRenderer): what a renderer shows (material, sprite, colour) kept as plain values; nothing is drawn.
 namespace UnityEngine
 {
     public class Renderer : Component
     {
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material m_Material;
-        [SerializeField] private int m_SortingOrder;
 
         public bool enabled
         {
@@ -23,12 +22,6 @@ namespace UnityEngine
         {
             get => m_Material;
             set => m_Material = value;
-        }
-
-        public int sortingOrder
-        {
-            get => m_SortingOrder;
-            set => m_SortingOrder = value;
         }
     }
 

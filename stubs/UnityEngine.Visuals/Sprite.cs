@@ -1,19 +1,14 @@
-// Stand-in for the Unity engine (UnityEngine.Sprite, Texture, Texture2D, RenderTexture, Material, Shader): image and look assets as named data with their sizes; no pixels are kept.
+// Stand-in for the Unity engine (UnityEngine.Sprite, Texture, Texture2D, RenderTexture, Material): image and look assets as named data with their sizes; no pixels are kept.
 namespace UnityEngine
 {
     public sealed class Sprite : Object
     {
         public Rect rect { get; private set; }
-        public Texture2D texture { get; private set; }
 
         /// <summary>A sprite cut from <paramref name="rect"/> of the texture (pivot and scale only matter to drawing).</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite
-            {
-                texture = texture,
-                rect = rect,
-            };
+            return new Sprite { rect = rect };
         }
     }
 
@@ -23,14 +18,7 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public sealed class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-    }
+    public sealed class Texture2D : Texture { }
 
     public sealed class RenderTexture : Texture
     {
@@ -47,18 +35,5 @@ namespace UnityEngine
         public int depth { get; set; }
     }
 
-    public class Material : Object
-    {
-        public Material(Shader shader) => this.shader = shader;
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-        }
-
-        public Shader shader { get; set; }
-    }
-
-    public sealed class Shader : Object { }
+    public class Material : Object { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Application, RuntimePlatform, SystemLanguage): folders on this machine, product data, system language, Quit.
+// Stand-in for the Unity engine (UnityEngine.Application, SystemLanguage): folders on this machine, product data, system language, Quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -6,8 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsPlayer = 2, OSXPlayer = 1, LinuxPlayer = 13 }
-
     public enum SystemLanguage
     {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
@@ -41,12 +39,7 @@ namespace UnityEngine
             }
         }
 
-        public static bool isPlaying => true;
-
         public static int targetFrameRate { get; set; } = -1;
-
-        public static RuntimePlatform platform =>
-            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
         /// <summary>The player's data folder, beside the program.</summary>
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, productName + "_Data");

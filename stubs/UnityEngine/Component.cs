@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Component, Behaviour, MonoBehaviour): components attached to a GameObject, enabled state, coroutines and Invoke.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -18,12 +17,6 @@ namespace UnityEngine
         {
             get => owner != null ? owner.name : base.name;
             set { if (owner != null) owner.name = value; else base.name = value; }
-        }
-
-        public string tag
-        {
-            get => owner.tag;
-            set => owner.tag = value;
         }
 
         public bool CompareTag(string tag) => owner.CompareTag(tag);
@@ -44,29 +37,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() => owner.GetComponent<T>();
 
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-
         public T[] GetComponents<T>() => owner.GetComponents<T>();
 
-        public void GetComponents<T>(List<T> results) => owner.GetComponents(results);
-
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => owner.GetComponentInChildren(type, includeInactive);
 
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => owner.GetComponentsInChildren(includeInactive, results);
-
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-
-        public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -124,20 +103,12 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => CoroutineRunner.Stop(this, routine);
 
-        public void StopCoroutine(IEnumerator routine) => CoroutineRunner.Stop(this, routine);
-
         public void StopAllCoroutines() => CoroutineRunner.StopAll(this);
 
-        public void Invoke(string methodName, float time) => InvokeScheduler.Add(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => InvokeScheduler.Add(this, methodName, time, repeatRate);
+        public void Invoke(string methodName, float time) => InvokeScheduler.Add(this, methodName, time);
 
         public void CancelInvoke() => InvokeScheduler.Cancel(this, null);
 
         public void CancelInvoke(string methodName) => InvokeScheduler.Cancel(this, methodName);
-
-        public bool IsInvoking() => InvokeScheduler.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => InvokeScheduler.IsInvoking(this, methodName);
     }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.unscaledTime += deltaTime;
-            Time.realtimeSinceStartup += deltaTime;
 
             RunFrameTasks();
             for (int i = timedDestroys.Count - 1; i >= 0; i--)
@@ -210,7 +209,7 @@ namespace UnityEngine
                 object yielded = top.Current;
                 if (yielded is IEnumerator nested)
                 {
-                    // Nested routines and CustomYieldInstructions run inside this coroutine.
+                    // Nested routines run inside this coroutine.
                     co.Stack.Push(nested);
                     continue;
                 }
@@ -262,13 +261,6 @@ namespace UnityEngine
                 Finish(coroutine);
         }
 
-        public static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in running.ToArray())
-                if (co.Owner == owner && co.Routine == routine)
-                    Finish(co);
-        }
-
         public static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine co in running.ToArray())
@@ -277,7 +269,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>MonoBehaviour.Invoke and InvokeRepeating, on scaled time.</summary>
+    /// <summary>MonoBehaviour.Invoke, on scaled time.</summary>
     internal static class InvokeScheduler
     {
         private sealed class Entry
@@ -285,14 +277,13 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Method;
             public float Time;
-            public float Repeat;
             public bool Cancelled;
         }
 
         private static readonly List<Entry> entries = new List<Entry>();
 
-        public static void Add(MonoBehaviour owner, string method, float delay, float repeat) =>
-            entries.Add(new Entry { Owner = owner, Method = method, Time = UnityEngine.Time.time + delay, Repeat = repeat });
+        public static void Add(MonoBehaviour owner, string method, float delay) =>
+            entries.Add(new Entry { Owner = owner, Method = method, Time = UnityEngine.Time.time + delay });
 
         public static void Cancel(MonoBehaviour owner, string method)
         {
@@ -306,19 +297,13 @@ namespace UnityEngine
             }
         }
 
-        public static bool IsInvoking(MonoBehaviour owner, string method) =>
-            entries.Exists(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
-
         public static void Run()
         {
             foreach (Entry e in entries.ToArray())
             {
                 if (e.Cancelled || e.Time > UnityEngine.Time.time) continue;
                 if (e.Owner.isDestroyed) { entries.Remove(e); continue; }
-                if (e.Repeat > 0f)
-                    e.Time += e.Repeat;
-                else
-                    entries.Remove(e);
+                entries.Remove(e);
                 MessageDispatcher.Invoke(e.Owner, e.Method);
             }
         }

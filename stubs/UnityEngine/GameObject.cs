@@ -17,8 +17,6 @@ namespace UnityEngine
         internal int sceneHandle;
         internal Transform transformComponent;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
         public GameObject(string name, params Type[] components) : this(name, true)
@@ -120,11 +118,9 @@ namespace UnityEngine
                 throw new ArgumentException($"Cannot add component of type {componentType}");
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (needed != null && !needed.IsInterface && !needed.IsAbstract && GetComponent(needed) == null)
-                        AddComponent(needed);
-                }
+                Type needed = require.m_Type0;
+                if (needed != null && !needed.IsInterface && !needed.IsAbstract && GetComponent(needed) == null)
+                    AddComponent(needed);
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
             component.Attach(this);
@@ -150,29 +146,14 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => ComponentList.Where(c => !c.isDestroyed).OfType<T>().ToArray();
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) =>
-            SelfAndDescendants(includeInactive).Select(go => go.GetComponent(type)).FirstOrDefault(c => c != null);
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             SelfAndDescendants(includeInactive).SelectMany(go => go.GetComponents<T>()).ToArray();
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 

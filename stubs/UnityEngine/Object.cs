@@ -63,13 +63,9 @@ namespace UnityEngine
         }
 
         #region Instantiate
-        public static T Instantiate<T>(T original) where T : Object => (T)InstantiateInternal(original, null, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)InstantiateInternal(original, parent);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)InstantiateInternal(original, parent, false);
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)InstantiateInternal(original, parent, worldPositionStays);
-
-        private static Object InstantiateInternal(Object original, Transform parent, bool worldPositionStays)
+        private static Object InstantiateInternal(Object original, Transform parent)
         {
             if (IsNull(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -84,8 +80,8 @@ namespace UnityEngine
             GameObject rootClone = GameObjectCloner.Clone(sourceObject, map);
             rootClone.name = sourceObject.name + "(Clone)";
             Transform t = rootClone.transform;
-            // At the root the copy takes the original's world pose; under a parent its local one, unless asked to keep world space.
-            if (worldPositionStays || parent == null)
+            // At the root the copy takes the original's world pose; under a parent its local one.
+            if (parent == null)
             {
                 Vector3 position = sourceObject.transform.position;
                 Quaternion rotation = sourceObject.transform.rotation;

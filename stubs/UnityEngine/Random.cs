@@ -5,13 +5,12 @@ namespace UnityEngine
 {
     public static class Random
     {
-        [Serializable]
-        public struct State
+        private struct State
         {
-            [SerializeField] private uint s0;
-            [SerializeField] private uint s1;
-            [SerializeField] private uint s2;
-            [SerializeField] private uint s3;
+            private uint s0;
+            private uint s1;
+            private uint s2;
+            private uint s3;
 
             internal State(uint s0, uint s1, uint s2, uint s3) { this.s0 = s0; this.s1 = s1; this.s2 = s2; this.s3 = s3; }
 
@@ -34,12 +33,6 @@ namespace UnityEngine
             uint s2 = s1 * 1812433253u + 1u;
             uint s3 = s2 * 1812433253u + 1u;
             return new State(s0, s1, s2, s3);
-        }
-
-        public static State state
-        {
-            get => current;
-            set => current = value;
         }
 
         public static void InitState(int seed) => current = Seeded(seed);

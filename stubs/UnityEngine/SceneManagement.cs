@@ -16,7 +16,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex => SceneManager.Data(handle)?.BuildIndex ?? -1;
         public string name => SceneManager.Data(handle)?.Name;
-        public bool IsValid() => SceneManager.Data(handle) != null;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -93,8 +92,6 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-
         /// <summary>Loads at once: Single unloads every loaded scene (destroying its objects not kept by DontDestroyOnLoad) and makes the new one active.</summary>
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
@@ -130,10 +127,7 @@ namespace UnityEngine.SceneManagement
             EngineLoop.AddFrameTask(() =>
             {
                 if (!operation.allowSceneActivation)
-                {
-                    operation.progress = 0.9f;
                     return false;
-                }
                 LoadScene(sceneBuildIndex, mode);
                 operation.Complete();
                 return true;

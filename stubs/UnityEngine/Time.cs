@@ -9,7 +9,5 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        /// <summary>Sum of the stepped frame durations, so that runs are reproducible.</summary>
-        public static float realtimeSinceStartup { get; internal set; }
     }
 }

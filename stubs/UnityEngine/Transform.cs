@@ -105,20 +105,6 @@ namespace UnityEngine
             return false;
         }
 
-        public Transform Find(string n)
-        {
-            Transform current = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform found = null;
-                foreach (Transform child in current.ChildList)
-                    if (child.name == part) { found = child; break; }
-                if (found == null) return null;
-                current = found;
-            }
-            return current;
-        }
-
         public int GetSiblingIndex() => parentTransform != null ? parentTransform.ChildList.IndexOf(this) : 0;
 
         public void SetSiblingIndex(int index)
@@ -184,12 +170,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
-
-        public Vector3 forward => rotation * Vector3.forward;
-
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 inParent = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, point);
@@ -218,26 +198,10 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-
-        public enum Edge { Left, Right, Top, Bottom }
-
         private Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
         private Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
         private Vector2 pivotValue = new Vector2(0.5f, 0.5f);
         private Vector2 sizeDeltaValue = new Vector2(100f, 100f);
-
-        public Vector2 anchorMin
-        {
-            get => anchorMinValue;
-            set { Vector2 p = anchoredPosition; anchorMinValue = value; anchoredPosition = p; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get => anchorMaxValue;
-            set { Vector2 p = anchoredPosition; anchorMaxValue = value; anchoredPosition = p; }
-        }
 
         public Vector2 pivot
         {

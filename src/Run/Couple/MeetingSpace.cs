@@ -441,6 +441,7 @@ namespace Kingdom.Run.Couple
 
         private void UpdateDatingProfileSlot()
         {
+            resourceDatingNopeCost.ChangeDatingProfile(DatingSpace.Instance.SingleVillagerSlot.Villager.DatingProfile);
             DatingSpace.Instance.SingleVillagerSlot.Villager.DatingProfile.AddToSeenProfilesHistory(datableVillagers[datableIndex]);
             DatingSpace.Instance.DatingProfileVillagerSlot.ChangeVillager(datableVillagers[datableIndex]);
         }

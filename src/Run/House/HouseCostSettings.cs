@@ -92,7 +92,7 @@ namespace Kingdom.Run.House
 
             // Rounded down after the difficulty modifier, so 12.9 becomes 12. The modifier is
             // cleared because it is already applied to the amount.
-            var resourceCost = new ResourceCost(resource, Mathf.FloorToInt(cost), true);
+            var resourceCost = new ResourceCost(resource, Mathf.FloorToInt(cost), false);
             resourceCost.SetGlobalOrLocalDifficultyModifier(null);
             return resourceCost;
         }

@@ -26,8 +26,6 @@ namespace TPLib.Debugging
         }
 
         readonly Dictionary<string, Command> commands = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
-        readonly List<string> consoleLines = new List<string>();
-        readonly List<string> history = new List<string>();
         bool consoleVisible;
 
         /// <summary>Raised with the console's new visibility when it is shown or hidden.</summary>
@@ -52,29 +50,11 @@ namespace TPLib.Debugging
             }
         }
 
-        /// <summary>Every line the console printed, oldest first.</summary>
-        public IReadOnlyList<string> ConsoleLines => consoleLines;
+        public void LogDevConsole(object message) => Debug.Log("[DevConsole] " + message);
 
-        /// <summary>The typed lines that ran, oldest first (commands marked DontSave are left out).</summary>
-        public IReadOnlyList<string> History => history;
+        public void LogDevConsoleWarning(object message) => Debug.LogWarning("[DevConsole] " + message);
 
-        public void LogDevConsole(object message)
-        {
-            consoleLines.Add(message?.ToString());
-            Debug.Log("[DevConsole] " + message);
-        }
-
-        public void LogDevConsoleWarning(object message)
-        {
-            consoleLines.Add(message?.ToString());
-            Debug.LogWarning("[DevConsole] " + message);
-        }
-
-        public void LogDevConsoleError(object message)
-        {
-            consoleLines.Add(message?.ToString());
-            Debug.LogError("[DevConsole] " + message);
-        }
+        public void LogDevConsoleError(object message) => Debug.LogError("[DevConsole] " + message);
 
         /// <summary>Finds the [DevConsoleCommand] members of every loaded assembly that can hold them.</summary>
         public void RegisterAssemblyCommands()
@@ -142,20 +122,15 @@ namespace TPLib.Debugging
             }
 
             List<string> arguments = words.GetRange(1, words.Count - 1);
-            bool ran;
             try
             {
-                ran = command.Member is MethodInfo method ? RunMethod(command, method, arguments) : RunValue(command, arguments);
+                return command.Member is MethodInfo method ? RunMethod(command, method, arguments) : RunValue(command, arguments);
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                LogDevConsoleError($"Command {command.Id} failed: {e.InnerException}");
-                ran = false;
+                LogDevConsoleError($"Command {command.Id} failed: {(e as TargetInvocationException)?.InnerException ?? e}");
+                return false;
             }
-
-            if (ran && (command.Options & DevConsoleCommandOptions.DontSave) == 0)
-                history.Add(line.Trim());
-            return ran;
         }
 
         /// <summary>Lists the commands, except the hidden ones.</summary>
@@ -296,9 +271,11 @@ namespace TPLib.Debugging
                     value = text == "1" || (text != "0" && bool.Parse(text));
                 else if (target.IsEnum)
                 {
-                    if (!Enum.TryParse(target, text, true, out value))
+                    if (!Enum.TryParse(target, text, true, out value) || !Enum.IsDefined(target, value) && !target.IsDefined(typeof(FlagsAttribute), false))
                         throw new FormatException($"'{text}' is not one of: {string.Join(", ", Enum.GetNames(target))}.");
                 }
+                else if (target == typeof(float) || target == typeof(double))
+                    value = Convert.ChangeType(double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture), target, CultureInfo.InvariantCulture);
                 else
                     value = Convert.ChangeType(text, target, CultureInfo.InvariantCulture);
                 return true;

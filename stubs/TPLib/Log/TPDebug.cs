@@ -6,7 +6,5 @@ namespace TPLib.Log
         public static void Log(object message, UnityEngine.Object context = null) => UnityEngine.Debug.Log(message, context);
 
         public static void LogWarning(object message, UnityEngine.Object context = null) => UnityEngine.Debug.LogWarning(message, context);
-
-        public static void LogError(object message, UnityEngine.Object context = null) => UnityEngine.Debug.LogError(message, context);
     }
 }

@@ -14,12 +14,15 @@ using Kingdom.Run.Villager.Citizen.Need;
 using Kingdom.Run.Villager.Topic;
 using Kingdom.Run.Villager;
 using Kingdom.Run.Villager.Legacy;
+using Kingdom.Run.Villager.Affinity;
 using Kingdom.Run.Villager.SocialRelation;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Identity;
 using Kingdom.Run.Villager.Identity.Portrait;
 using Kingdom.Run.Villager.Trait;
+using Kingdom.Run.Villager.Profiling;
+using Kingdom.Run.Couple.DatingScene;
 using UnityEngine;
 using Stat = Kingdom.Run.Stat.Stat;
 using Resource = Kingdom.Run.Resource.Resource;
@@ -173,6 +176,82 @@ namespace Kingdom.Tests.Villager
             EnumSubCategoryExtension.InitEnumSubcategories(typeof(ResourceProduction.ResourceProductionType));
             Resource[] templates = ids.Select(id => World.Set(World.Set(ScriptableObject.CreateInstance<Resource>(), "id", id), "startValue", 0)).ToArray();
             ResourcesOwner owner = Prop(town, "ResourcesOwner", ScriptableObject.CreateInstance<ResourcesOwner>()).ResourcesOwner;
+            owner.Copy(World.Set(ScriptableObject.CreateInstance<ResourcesOwner>(), "resourceReferences", templates));
+            owner.Init();
+            return owner;
+        }
+
+        /// <summary>
+        /// The affinity settings as the inspector's defaults give them, morale being the stat bonus
+        /// and charisma the charisma bonus.
+        /// </summary>
+        public static AffinitySettings Affinity(TownManager town)
+        {
+            World.Set(town.DatingOwner, "charismaBonusSettings", World.Set(new CharismaBonusSettings(), "stat", Stat("Charisma")));
+            return World.Set(town.DatingOwner, "affinitySettings", World.Set(new AffinitySettings(), "statBonus", Stat("Morale"))).AffinitySettings;
+        }
+
+        /// <summary>
+        /// A resident peasant with a sexual orientation and topics (id, liked), holding what
+        /// Villager.Copy gives for affinity (its own affinities owner).
+        /// </summary>
+        public static VillagerAsset Single(string id, int age, bool female, PhysicalIdentity.Sex orientation, params (string id, bool liked)[] topics)
+        {
+            VillagerAsset villager = Resident(id, age, female);
+            Prop(villager.Identity, "SexualOrientation", orientation);
+            Prop(villager, "AffinitiesOwner", new AffinitiesOwner());
+            Prop(villager.ClassesOwner, "CurrentClass", World.Set(ScriptableObject.CreateInstance<Class>(), "id", "Peasant"));
+            villager.TopicsOwner.Villager = villager;
+            foreach ((string topicId, bool liked) in topics)
+            {
+                Topic topic = World.Set(ScriptableObject.CreateInstance<Topic>(), "id", topicId);
+                topic.Init(liked);
+                villager.TopicsOwner.AddTopic(topic);
+            }
+            return villager;
+        }
+
+        /// <summary>A runtime dating owner built from its template as TownManager.Init does, then loaded from a save; the meeting space searches women, men or both.</summary>
+        public static DatingOwner Dating(DatingOwner.DatingOwnerSerialized save = null)
+        {
+            DatingOwner settings = TownManager.Instance.DatingOwner;
+            DatingOwner template = ScriptableObject.CreateInstance<DatingOwner>();
+            World.Set(template, "coupleAffectionSettings", settings.CoupleAffectionSettings);
+            World.Set(template, "coupleHistorySettings", settings.CoupleHistorySettings);
+            World.Set(template, "coupleParenthoodSettings", settings.CoupleParenthoodSettings);
+            DatingLocationItems locations = World.Set(ScriptableObject.CreateInstance<DatingLocationItems>(), "items",
+                new[] { "Park", "Lake" }.Select(id => World.Set(ScriptableObject.CreateInstance<DatingLocation>(), "id", id)).ToArray());
+            DatingSpace space = World.Set(ScriptableObject.CreateInstance<DatingSpace>(), "leftDatingSlot", new DatingSlot());
+            World.Set(space, "rightDatingSlot", new DatingSlot());
+            World.Set(space, "datingLocationItems", locations);
+            World.Set(space, "datingLocationPool", World.Set(ScriptableObject.CreateInstance<DatingLocationPool>(), "locationItems", locations));
+            World.Set(space, "refDatingScenesPlayer", ScriptableObject.CreateInstance<DatingScenesPlayer>());
+            World.Set(template, "datingSpace", space);
+            MeetingSpace meeting = World.Set(ScriptableObject.CreateInstance<MeetingSpace>(), "availablePickupLinesLocaKey", new[] { "Hi", "Hey", "Yo" });
+            World.Set(meeting, "resourceDatingNopeCost", World.Set(new ResourceDatingNopeCost(null, 0, false), "costFormula", Formula("1")));
+            World.Set(meeting, "availableSexes", new[] { PhysicalIdentity.Sex.Female, PhysicalIdentity.Sex.Male, PhysicalIdentity.Sex.Both });
+            World.Set(meeting, "sexProfiles", new Dictionary<PhysicalIdentity.Sex, Run.Villager.Profiling.Profiling>
+            {
+                { PhysicalIdentity.Sex.Female, World.Set(new SexProfiling(), "isFemale", true) },
+                { PhysicalIdentity.Sex.Male, new SexProfiling() },
+                { PhysicalIdentity.Sex.Both, new GroupOrProfiling() },
+            });
+            World.Set(template, "meetingSpace", meeting);
+
+            DatingOwner owner = ScriptableObject.CreateInstance<DatingOwner>();
+            owner.Copy(template);
+            Prop(TownManager.Instance, "DatingOwner", owner);
+            owner.Init(save);
+            if (save != null)
+                owner.Deserialize(save);
+            return owner;
+        }
+
+        /// <summary>A villager's own resources (or any owner's), copied and initialised from these templates.</summary>
+        public static ResourcesOwner Stock(params string[] ids)
+        {
+            Resource[] templates = ids.Select(id => World.Set(World.Set(ScriptableObject.CreateInstance<Resource>(), "id", id), "startValue", 0)).ToArray();
+            ResourcesOwner owner = ScriptableObject.CreateInstance<ResourcesOwner>();
             owner.Copy(World.Set(ScriptableObject.CreateInstance<ResourcesOwner>(), "resourceReferences", templates));
             owner.Init();
             return owner;

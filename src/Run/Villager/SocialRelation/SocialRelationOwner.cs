@@ -160,13 +160,14 @@ namespace Kingdom.Run.Villager.SocialRelation
 
 		/// <summary>
 		/// Lists and arrays are assigned by reference, so the copy shares the same tuning data as
-		/// the source. The frequency tuning ints and encounterNeededVillagerCount are not copied.
+		/// the source. The frequency tuning ints are not copied.
 		/// </summary>
 		public override void Copy(Framework.Owner ownerToCopy)
 		{
 			base.Copy(ownerToCopy);
 
 			SocialRelationOwner ownerSource = ownerToCopy as SocialRelationOwner;
+			encounterNeededVillagerCount = ownerSource.encounterNeededVillagerCount;
 			socialRelationCategory = ownerSource.socialRelationCategory;
 			encounterFrequency = ownerSource.encounterFrequency;
 			node1PartnerType = ownerSource.node1PartnerType;

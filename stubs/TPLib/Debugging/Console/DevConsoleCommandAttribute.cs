@@ -10,8 +10,6 @@ namespace TPLib.Debugging.Console
     [Flags]
     public enum DevConsoleCommandOptions
     {
-        None = 0,
-
         /// <summary>Refused until cheats are activated (DebugManager.CheatsActivated).</summary>
         CheatActivationRequired = 1 << 0,
         Cheat = CheatActivationRequired,
@@ -38,7 +36,7 @@ namespace TPLib.Debugging.Console
         AcceptEmptyParameter = 1 << 4,
         Optional = AcceptEmptyParameter,
 
-        /// <summary>The typed line is not kept in the console history.</summary>
+        /// <summary>The typed line is not kept in the console history (this console keeps none).</summary>
         DontSave = 1 << 5,
         DontRepeat = DontSave,
 

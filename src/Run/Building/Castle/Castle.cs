@@ -314,7 +314,7 @@ namespace Kingdom.Run.Building.Castle
             {
                 TPSingleton<TimeManager>.Instance.Play(!gamePreviouslyPaused);
             }
-            refPotentialSovereignSlot.RemovePotentialSovereign();
+            PotentialSovereignSlot.RemovePotentialSovereign();
             // A partner being crowned becomes the owner of the couple first, so ChangeFamily seats
             // that partner as sovereign.
             if (newSovereign.Family.MarriedCouple.IsPartner(newSovereign))

@@ -201,11 +201,11 @@ namespace Kingdom.Run.Villager.Citizen
 				// generate needs.
 				CurrentLevel += Mathf.Clamp(refStartLevel, 0, CitizenLevels.Length - 1);
 
-				// Counts the cost of levels 0 to CurrentLevel-1; entry 0's cost is included
-				// although level 0 is never bought. With start level 2 and every cost at 100,
+				// Counts the cost of levels 1 to CurrentLevel, as GainXP pays them, so a load
+				// replays the same levels. With start level 2 and every cost at 100,
 				// AccumulatedXP is 200.
 				for (var i = 0; i < CurrentLevel; i++)
-					AccumulatedXP += CitizenLevels[i].XPNeeded;
+					AccumulatedXP += CitizenLevels[i + 1].XPNeeded;
 			}
 
 			StartGainingXP();

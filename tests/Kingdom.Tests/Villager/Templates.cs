@@ -15,6 +15,7 @@ using Kingdom.Run.Villager.Identity;
 using Kingdom.Run.Villager.Identity.Portrait;
 using Kingdom.Run.Villager.Legacy;
 using Kingdom.Run.Villager.Profiling;
+using Kingdom.Run.Villager.SocialRelation;
 using Kingdom.Run.Villager.Topic;
 using Kingdom.Run.Villager.Trait;
 using Kingdom.Run.Villager.Trait.TraitEffect;
@@ -38,10 +39,11 @@ namespace Kingdom.Tests.Villager
     internal static class Templates
     {
         /// <summary>
-        /// Folk's kingdom plus what villager creation reads: gold (the class production), health (the
-        /// class service), a name pool of Ann, Bob and the last names Smith, Jones and Brown (each drawn once before any
-        /// comes again), a portrait prefab, a need of bread at
-        /// level 1, the start traits Brave and Kind, and the topics Music and Hunting.
+        /// Folk's kingdom plus what villager creation reads: gold (the class production), health
+        /// (the class service), a name pool of Ann, Bob and the last names Smith, Jones and Brown
+        /// (each drawn once before any comes again), a portrait prefab, a need of bread from level
+        /// 1, the personality traits Brave and Kind, YoungParent and the matrimony relations among
+        /// the town's traits, and the topics Music and Hunting.
         /// </summary>
         public static TownManager Town()
         {
@@ -71,7 +73,10 @@ namespace Kingdom.Tests.Villager
             World.Set(town, "needLevelDistribution", World.Set(ScriptableObject.CreateInstance<NeedLevelDistribution>(), "needLevels", new[] { level }));
 
             Trait homeless = town.TraitItems.HomelessTrait;
-            World.Set(Folk.TraitItems(town, homeless, Folk.Trait("Brave", category: Trait.EnumCategory.Identity), Folk.Trait("Kind", category: Trait.EnumCategory.Identity)), "homelessTrait", homeless);
+            List<RelationTrait> matrimony = World.Get<List<RelationTrait>>(World.Get<List<SocialRelationCategory>>(town.SocialRelationOwner, "socialRelationCategory")[0], "trait");
+            Trait[] items = { homeless, Folk.Trait("Brave", category: Trait.EnumCategory.Identity), Folk.Trait("Kind", category: Trait.EnumCategory.Identity), Folk.Trait("YoungParent") };
+            World.Set(Folk.TraitItems(town, items.Concat(matrimony).ToArray()), "homelessTrait", homeless);
+            town.TraitItems.Init();
             TraitsSettings traits = World.Set(ScriptableObject.CreateInstance<TraitsSettings>(), "aspirationTraitsSettings",
                 World.Set(ScriptableObject.CreateInstance<AspirationTraitsSettings>(), "refLinkedTraitsWithStat", new Tuple<Trait, Stat[]>[0]));
             TopicGlobalSettings topics = World.Set(ScriptableObject.CreateInstance<TopicGlobalSettings>(), "allTopicItems",
@@ -88,10 +93,12 @@ namespace Kingdom.Tests.Villager
 
         /// <summary>
         /// A villager template holding one of each part: a Peasant class producing 5 gold a month
-        /// and needing 2 health, charisma (start value 3) and morale (5), one random start trait,
-        /// one liked and one disliked topic, two citizen levels (the second at 50 xp) starting at
-        /// startLevel, ages in ageRange, of the given sex (else random), an adult portrait step, a dating profile hiding charisma,
-        /// and a generation score giving +1 charisma to villagers scoring at least 1.
+        /// and needing 2 health, charisma (start value 3), morale (5) and health (100, losing 1 a
+        /// month), one random personality trait at start, one liked and one disliked topic, two
+        /// citizen levels (the second at 50 xp) starting at startLevel, ages in ageRange, the given
+        /// sex (else random), a portrait step for each age step (babies, children at 6, teens at
+        /// 13, adults at 16), a dating profile hiding charisma, and a generation score giving +1
+        /// charisma to villagers scoring at least 1 (a point per trait).
         /// </summary>
         public static VillagerAsset Villager(string id, Vector2Int ageRange, int startLevel = 0, bool? female = null)
         {
@@ -104,10 +111,11 @@ namespace Kingdom.Tests.Villager
             World.Set(template, "classesOwner", World.Set(ScriptableObject.CreateInstance<DeterminedClassOwner>(), "defaultClasses",
                 new[] { World.Set(World.Set(new ClassesOwner.DefaultClass(), "villagerClass", peasant), "isDefault", true) }));
 
-            Stat charisma = Fixture.Stat<IntStat>("Charisma", new Vector2(0, 10));
+            Stat charisma = Fixture.Stat<IntStat>("Charisma", new Vector2(0, 10)), morale = Fixture.Stat<IntStat>("Morale", new Vector2(0, 10));
+            HealthStat health = World.Set(World.Set(ScriptableObject.CreateInstance<HealthStat>(), "id", "Health"), "lostValue", Folk.Formula("1"));
             StatsOwner stats = World.Set(ScriptableObject.CreateInstance<StatsOwner>(), "customizedStats",
-                new[] { Fixture.Start(charisma, 3), Fixture.Start(Fixture.Stat<IntStat>("Morale", new Vector2(0, 10)), 5) });
-            World.Set(stats, "customizedSkills", new CustomizedStatGroup());
+                new[] { Fixture.Start(charisma, 3), Fixture.Start(morale, 5), Fixture.Start(World.Set(health, "statStartBonus", morale), 100) });
+            World.Set(World.Set(stats, "customizedSkills", new CustomizedStatGroup()), "healthStat", health);
             World.Set(template, "statsOwner", World.Set(stats, "groupedStatsReferences", new StatGroup[0]));
 
             TraitsOwner traits = World.Set(ScriptableObject.CreateInstance<TraitsOwner>(), "randomTraitAtStart",
@@ -123,8 +131,9 @@ namespace Kingdom.Tests.Villager
                 new[] { new CitizenLevel(), World.Set(new CitizenLevel(), "refXPNeeded", 50f) }), "refStartLevel", startLevel));
 
             PhysicalAging aging = World.Set(new PhysicalAging(), "ageRange", ageRange);
-            World.Set(aging, "ageSteps", new[] { Folk.Step(AgeStepId.Baby, 0), Folk.Step(AgeStepId.Child, 6), Folk.Step(AgeStepId.Teen, 13), Folk.Step(AgeStepId.Adult, 16) });
-            PortraitIdentity portrait = World.Set(new PortraitIdentity(), "ageSteps", new[] { World.Set(new PortraitAgeStep(), "id", AgeStepId.Adult) });
+            AgeStep[] steps = { Folk.Step(AgeStepId.Baby, 0), Folk.Step(AgeStepId.Child, 6), Folk.Step(AgeStepId.Teen, 13), Folk.Step(AgeStepId.Adult, 16) };
+            World.Set(aging, "ageSteps", steps);
+            PortraitIdentity portrait = World.Set(new PortraitIdentity(), "ageSteps", steps.Select(step => World.Set(new PortraitAgeStep(), "id", step.Id)).ToArray());
             PhysicalIdentity physical = World.Set(ScriptableObject.CreateInstance<PhysicalIdentity>(), "physicalAging", aging);
             World.Set(World.Set(physical, "isSexDetermined", female != null), "female", female ?? false);
             Identity identity = World.Set(ScriptableObject.CreateInstance<Identity>(), "refPhysicalIdentity", World.Set(physical, "portraitIdentity", portrait));
@@ -158,6 +167,17 @@ namespace Kingdom.Tests.Villager
             return owner;
         }
 
+        /// <summary>The villagers owner of a loaded game: copied from the same template, then filled from the save.</summary>
+        public static VillagersOwner Load(VillagersOwner template, VillagersOwner.VillagerOwnerSerialized save)
+        {
+            VillagersOwner owner = ScriptableObject.CreateInstance<VillagersOwner>();
+            owner.Copy(template);
+            Folk.Prop(TownManager.Instance, "VillagerOwner", owner);
+            owner.Init(save);
+            owner.Deserialize(save);
+            return owner;
+        }
+
         /// <summary>
         /// The procreation pregnancy of the town's parenthood settings: a baby comes after these
         /// days, and both parents become YoungParent.
@@ -167,7 +187,7 @@ namespace Kingdom.Tests.Villager
             ExpectBabyTrait pregnancy = World.Set(ScriptableObject.CreateInstance<ExpectBabyTrait>(), "id", "ExpectingBabyProcreate");
             World.Set(pregnancy, "permanent", true);
             ProcreateTraitEffect birth = World.Set(World.Set(new ProcreateTraitEffect(), "instant", false), "daysPeriod", days);
-            World.Set(pregnancy, "refTraitEffects", new TraitEffect[] { World.Set(birth, "youngParentTrait", Folk.Trait("YoungParent")) });
+            World.Set(pregnancy, "refTraitEffects", new TraitEffect[] { World.Set(birth, "youngParentTrait", TownManager.Instance.TraitItems.GetItem("YoungParent")) });
             World.Set(TownManager.Instance.DatingOwner.CoupleParenthoodSettings, "expectingBabyProcreate", pregnancy);
         }
 

@@ -1,4 +1,7 @@
+using Framework.Save;
 using Kingdom.Application.Save;
+using Kingdom.Run.Couple;
+using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
 using Newtonsoft.Json;
@@ -10,11 +13,11 @@ namespace Kingdom.Tests.Villager
 {
     public class VillagerSaveTests : WorldTest
     {
-        /// <summary>A villager's save as the save file holds it (JSON, as SaveManager writes it).</summary>
-        private static VillagerAsset.VillagerSerialized Saved(VillagerAsset villager)
+        /// <summary>A save as the save file holds it (JSON, as SaveManager writes it).</summary>
+        private static T Saved<T>(ISerializable saved)
         {
             SaveManager.InitJsonSettings();
-            return JsonConvert.DeserializeObject<VillagerAsset.VillagerSerialized>(JsonConvert.SerializeObject(villager.Serialize()));
+            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(saved.Serialize()));
         }
 
         [Fact]
@@ -28,7 +31,7 @@ namespace Kingdom.Tests.Villager
             ann.StatsOwner.SetStat("Morale", 7);
 
             VillagerAsset loaded = ScriptableObject.CreateInstance<VillagerAsset>();
-            loaded.Deserialize(Saved(ann));
+            loaded.Deserialize(Saved<VillagerAsset.VillagerSerialized>(ann));
 
             Assert.Equal((ann.Id, ann.Identity.FullName, true), (loaded.Id, loaded.Identity.FullName, loaded.Identity.PhysicalIdentity.Female));
             Assert.Equal(ann.Identity.SexualOrientation, loaded.Identity.SexualOrientation);
@@ -43,6 +46,33 @@ namespace Kingdom.Tests.Villager
             Assert.True(loaded.DatingProfile.HasAlreadyDated(owner.LivingVillagers[1]));
             Assert.False(loaded.DatingProfile.IsLocked("Charisma"));
             Assert.False(loaded.IsDead || loaded.IsExiled);
+        }
+
+        [Fact]
+        public void A_saved_town_loads_its_living_and_dead_villagers_with_their_families()
+        {
+            Templates.Town();
+            Templates.Pregnancy(9);
+            VillagersOwner owner = Templates.Owner(Templates.Villager("Baby", new Vector2Int(0, 0)), Templates.Villager("Mother", new Vector2Int(30, 30), female: true),
+                Templates.Villager("Father", new Vector2Int(30, 30), female: false), Templates.Villager("Elder", new Vector2Int(70, 70), female: false));
+            VillagerAsset ann = owner.LivingVillagers[0], bob = owner.LivingVillagers[1];
+            MarriedCouple.TryMarry(ann, bob, 0.5f);
+            Folk.House(false).ChangeFamily(ann.Family);
+            ann.Family.TryExpectBaby();
+            Folk.Raise(TimeManager.Instance, "OnAmountOfDaysPassed", 9);
+            owner.LivingVillagers[2].Die();
+
+            VillagersOwner loaded = Templates.Load(owner, Saved<VillagersOwner.VillagerOwnerSerialized>(owner));
+
+            Assert.Equal(owner.VillagersHistory.Select(villager => (villager.Id, villager.IsDead)), loaded.VillagersHistory.Select(villager => (villager.Id, villager.IsDead)));
+            Assert.Equal(new[] { ann.Id, bob.Id, owner.LivingVillagers[2].Id }, loaded.LivingVillagers.Select(villager => villager.Id));
+            Assert.False(loaded.VillagersHistory[2].Identity.PhysicalIdentity.PhysicalAging.IsAging || loaded.VillagersHistory[2].Citizen.IsGainingXPOverTime);
+            VillagerAsset mother = loaded.LivingVillagers[0], father = loaded.LivingVillagers[1], baby = loaded.LivingVillagers[2];
+            Assert.Equal((mother, father), (mother.Family.MarriedCouple.Owner, mother.Family.MarriedCouple.Partner));
+            Assert.Equal(new[] { baby }, mother.Family.Children);
+            Assert.Same(mother.Family, baby.Family);
+            Assert.Equal((mother, father), (baby.Legacy.Relative.ParentOwner, baby.Legacy.Relative.ParentPartner));
+            Assert.Equal(new[] { baby }, mother.Legacy.Relative.Children);
         }
     }
 }

@@ -70,9 +70,9 @@ namespace Kingdom.Run.Villager.Trait
         {
             this.traitsOwner = traitsOwner;
             weightType = EnumWeight.Weight;
-            // Cached on the first call only; later calls on this instance keep the first
-            // villager's Relative even for another owner.
-            if (genetic == null) genetic = traitsOwner.Villager.Legacy.Relative;
+            // The picker is shared by every villager of the template, so the Relative is taken
+            // from the villager picking now.
+            genetic = traitsOwner.Villager.Legacy.Relative;
             // Life traits sit under their own category with no sub-category; the others are looked
             // up as Identity by sub-category. Each call returns fresh copies, so writing
             // TransmissionCoef or Level below leaves the settings lists untouched.

@@ -3,7 +3,6 @@ using Kingdom.Application.Generic.Pool;
 using Sirenix.OdinInspector;
 using TMPro;
 using TPLib;
-using static TPLib.UI.FollowElement;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

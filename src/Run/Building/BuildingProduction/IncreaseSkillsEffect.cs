@@ -57,7 +57,7 @@ namespace Kingdom.Run.Building.BuildingProduction
             // prints as 2.
             formatBuilder.AppendFormat("<style=\"Number\">{0}{1}</style>", value <= 0 ? string.Empty : "+", value.ToString("0.###"));
             formatBuilder.Append("%");
-            return new []{formatBuilder.ToImportanceString(PrioritySetting.Low)};
+            return new []{formatBuilder.ToImportanceString(1)};
         }
         /// <summary>
         /// Binds the formula's stats and building data to this slot before reading it, so the value

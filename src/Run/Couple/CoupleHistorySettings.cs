@@ -59,22 +59,22 @@ namespace Kingdom.Run.Couple
 		public Trait[] TraitsToGiveNormalBreakUp => traitsToGiveNormalBreakUp;
 		public Trait[] TraitsToGiveDeathBreakUp => traitsToGiveDeathBreakUp;
 
-		[SerializeField] [Range(0f, 1f)] private float affectionRiskValue = 0.25f;
-		[SerializeField] [Range(0f, 1f)] private float affinityRiskValue = 0.25f;
+		[SerializeField] [Range(0f, 1f)] private float affectionRiskValue;
+		[SerializeField] [Range(0f, 1f)] private float affinityRiskValue;
 
-		[SerializeField] [Tooltip("Days between two couple events.")]
-		private int coupleEventDelay = 90;
+		[SerializeField]
+		private int coupleEventDelay;
 
-		[SerializeField] [Range(0f, 1f)] private float coupleEventMaximumAffectionLost = 0.1f;
-		[SerializeField] [Range(0f, 1f)] private float coupleEventMaximumAffectionEarned = 0.1f;
+		[SerializeField] [Range(0f, 1f)] private float coupleEventMaximumAffectionLost;
+		[SerializeField] [Range(0f, 1f)] private float coupleEventMaximumAffectionEarned;
 
-		[SerializeField] [Range(0f, 1f)] private float criticalFailMaximumValue = 0.05f;
-		[SerializeField] [Range(0f, 1f)] private float criticalSuccessMinimumValue = 0.95f;
+		[SerializeField] [Range(0f, 1f)] private float criticalFailMaximumValue;
+		[SerializeField] [Range(0f, 1f)] private float criticalSuccessMinimumValue;
 
 		[SerializeField] private Formula coupleEventReferenceFormula;
 
-		[SerializeField] [Range(0f, 1f)] private float positiveHighChances = 0.2f;
-		[SerializeField] [Range(0f, 1f)] private float negativeHighChances = 0.2f;
+		[SerializeField] [Range(0f, 1f)] private float positiveHighChances;
+		[SerializeField] [Range(0f, 1f)] private float negativeHighChances;
 
 		[SerializeField] private CoupleEvent.CoupleEvent criticalFailCoupleEvent;
 		[SerializeField] private CoupleEvent.CoupleEvent criticalSuccessCoupleEvent;
@@ -91,9 +91,9 @@ namespace Kingdom.Run.Couple
 		[SerializeField] private Trait[] traitsToGiveNormalBreakUp;
 		[SerializeField] private Trait[] traitsToGiveDeathBreakUp;
 
-		[SerializeField] private Color topicColor = Color.white;
-		[SerializeField] private Color goodColor = Color.green;
-		[SerializeField] private Color badColor = Color.red;
+		[SerializeField] private Color topicColor;
+		[SerializeField] private Color goodColor;
+		[SerializeField] private Color badColor;
 
 		#endregion
 

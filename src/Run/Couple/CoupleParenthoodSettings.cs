@@ -63,22 +63,22 @@ namespace Kingdom.Run.Couple
 		public ResourceCost ForceExpectBabyCost => forceExpectBabyCost;
 		public ResourceCost ForceNoBabiesCost => forceNoBabiesCost;
 
-		[SerializeField] [Tooltip("Days between two tries of a family to expect a baby.")]
-		private int tryToExpectABabyTime = 30;
+		[SerializeField]
+		private int tryToExpectABabyTime;
 
 		[SerializeField] private Formula babyProbabilityFormula;
 
-		[SerializeField] private Vector2 loveBonusRange = new Vector2(-0.1f, 0.1f);
+		[SerializeField] private Vector2 loveBonusRange;
 
 		[SerializeField] private Stat.Stat linkedStat;
 
 		[SerializeField] private int minAgeMalus = 40;
 		[SerializeField] private int maxAgeMalus = 50;
-		[SerializeField] [Range(0f, 1f)] private float minAgeMalusMultiplier = 0.5f;
-		[SerializeField] [Range(0f, 1f)] private float maxAgeMalusMultiplier = 0f;
-		[SerializeField] [Range(0f, 1f)] private float noAgeMalusMultiplier = 0.5f;
+		[SerializeField] [Range(0f, 1f)] private float minAgeMalusMultiplier;
+		[SerializeField] [Range(0f, 1f)] private float maxAgeMalusMultiplier;
+		[SerializeField] [Range(0f, 1f)] private float noAgeMalusMultiplier;
 
-		[SerializeField] [Range(0f, 2f)] private float forceBabyAgeMultiplierDisabled = 0f;
+		[SerializeField] [Range(0f, 2f)] private float forceBabyAgeMultiplierDisabled;
 
 		[SerializeField] private Trait[] cantHaveBabiesTraits;
 

@@ -39,7 +39,7 @@ namespace Kingdom.Tests.Villager
     /// </summary>
     internal static class Folk
     {
-        public static TownManager Town() => new GameObject("Town").AddComponent<TownManager>();
+        public static TownManager Town() => TownManager.Instance ?? new GameObject("Town").AddComponent<TownManager>();
 
         /// <summary>
         /// The town's owners as TownManager.Init leaves them, each with the settings the couple,
@@ -53,7 +53,14 @@ namespace Kingdom.Tests.Villager
             World.Set(dating, "coupleHistorySettings", World.Set(new CoupleHistorySettings(), "traitsToGiveNormalBreakUp", new[] { Trait("Heartbroken") }));
             World.Set(dating.CoupleHistorySettings, "coupleEventReferenceFormula", Formula("0.5"));
             World.Set(dating.CoupleHistorySettings, "traitsToGiveDeathBreakUp", new[] { Trait("Widowed") });
+            foreach ((string name, object value) in new (string, object)[] { ("affectionRiskValue", 0.25f), ("affinityRiskValue", 0.25f), ("coupleEventDelay", 90),
+                ("coupleEventMaximumAffectionLost", 0.1f), ("coupleEventMaximumAffectionEarned", 0.1f), ("criticalFailMaximumValue", 0.05f), ("criticalSuccessMinimumValue", 0.95f),
+                ("positiveHighChances", 0.2f), ("negativeHighChances", 0.2f), ("topicColor", Color.white), ("goodColor", Color.green), ("badColor", Color.red) })
+                World.Set(dating.CoupleHistorySettings, name, value);
             CoupleParenthoodSettings parenthood = new CoupleParenthoodSettings();
+            foreach ((string name, object value) in new (string, object)[] { ("tryToExpectABabyTime", 30), ("loveBonusRange", new Vector2(-0.1f, 0.1f)),
+                ("minAgeMalusMultiplier", 0.5f), ("noAgeMalusMultiplier", 0.5f) })
+                World.Set(parenthood, name, value);
             World.Set(parenthood, "expectingBaby", Trait("ExpectingBaby"));
             World.Set(parenthood, "expectingBabyProcreate", World.Set(ScriptableObject.CreateInstance<ExpectBabyTrait>(), "id", "ExpectingBabyProcreate"));
             World.Set(parenthood, "expectingBabyAdopt", World.Set(ScriptableObject.CreateInstance<ExpectBabyTrait>(), "id", "ExpectingBabyAdopt"));
@@ -93,8 +100,9 @@ namespace Kingdom.Tests.Villager
         /// <summary>The clock and the scene loader every timed owner subscribes to.</summary>
         public static TimeManager Clock(int year = 1001, int month = 1, int day = 1)
         {
-            new GameObject("SceneLoader").AddComponent<SceneLoader>();
-            TimeManager clock = new GameObject("Time").AddComponent<TimeManager>();
+            if (SceneLoader.Instance == null)
+                new GameObject("SceneLoader").AddComponent<SceneLoader>();
+            TimeManager clock = TimeManager.Instance ?? new GameObject("Time").AddComponent<TimeManager>();
             return SetDate(clock, new DateTime(year, month, day));
         }
 

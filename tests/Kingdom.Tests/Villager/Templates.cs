@@ -83,7 +83,7 @@ namespace Kingdom.Tests.Villager
                 World.Set(ScriptableObject.CreateInstance<ScriptableObjectsTopicItems>(), "items", new[] { Topic("Music"), Topic("Hunting") }));
             World.Set(topics, "likedTopicWeightSettings", Weights());
             World.Set(topics, "dislikedTopicWeightSettings", Weights());
-            SettingsLinker settings = new GameObject("Settings").AddComponent<SettingsLinker>();
+            SettingsLinker settings = SettingsLinker.Instance ?? new GameObject("Settings").AddComponent<SettingsLinker>();
             World.Set(settings, "traitsSettings", traits);
             World.Set(settings, "topicGlobalSettings", topics);
             traits.Init();
@@ -156,15 +156,21 @@ namespace Kingdom.Tests.Villager
         /// </summary>
         public static VillagersOwner Owner(VillagerAsset newBorn, params VillagerAsset[] atStart)
         {
-            VillagersOwner template = World.Set(ScriptableObject.CreateInstance<VillagersOwner>(), "villagersGeneratedAtStart", atStart);
-            World.Set(template, "newBornVillager", newBorn);
-            World.Set(template, "titleHereditySettings", TownManager.Instance.VillagerOwner.TitleHereditySettings);
-            World.Set(template, "villagerItems", World.Set(ScriptableObject.CreateInstance<ScriptableObjectsVillagerItems>(), "items", atStart.Append(newBorn).Distinct().ToArray()));
+            VillagersOwner template = OwnerTemplate(newBorn, atStart);
             VillagersOwner owner = ScriptableObject.CreateInstance<VillagersOwner>();
             owner.Copy(template);
             Folk.Prop(TownManager.Instance, "VillagerOwner", owner);
             owner.Init();
             return owner;
+        }
+
+        /// <summary>The town's villagers owner template: the villagers generated at start, the newborn template, every template by id.</summary>
+        public static VillagersOwner OwnerTemplate(VillagerAsset newBorn, params VillagerAsset[] atStart)
+        {
+            VillagersOwner template = World.Set(ScriptableObject.CreateInstance<VillagersOwner>(), "villagersGeneratedAtStart", atStart);
+            World.Set(template, "newBornVillager", newBorn);
+            World.Set(template, "titleHereditySettings", TownManager.Instance.VillagerOwner.TitleHereditySettings);
+            return World.Set(template, "villagerItems", World.Set(ScriptableObject.CreateInstance<ScriptableObjectsVillagerItems>(), "items", atStart.Append(newBorn).Distinct().ToArray()));
         }
 
         /// <summary>The villagers owner of a loaded game: copied from the same template, then filled from the save.</summary>

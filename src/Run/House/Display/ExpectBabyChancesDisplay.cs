@@ -225,7 +225,7 @@ namespace Kingdom.Run.House.Display
             }
             return new GenericTooltipSystem.TooltipClientInterfaces.ImportanceString[1]
             {
-                new GenericTooltipSystem.TooltipClientInterfaces.ImportanceString(computationString.ToString(), 0)
+                new GenericTooltipSystem.TooltipClientInterfaces.ImportanceString(computationString.ToString(), 1)
             };
         }
 

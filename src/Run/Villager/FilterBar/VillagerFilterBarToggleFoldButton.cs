@@ -31,6 +31,12 @@ namespace Kingdom.Run.Villager.FilterBar
 		[SerializeField]
 		private FoldableObject filterBarFoldable;
 
+		[SerializeField]
+		private string foldTooltipLocaKey;
+
+		[SerializeField]
+		private string unfoldTooltipLocaKey;
+
 		/// <summary>
 		/// Hidden and Fold both open the bar; any other state is left as is.
 		/// </summary>
@@ -209,7 +215,7 @@ namespace Kingdom.Run.Villager.FilterBar
 		/// </summary>
 		public string GetWord()
 		{
-			return TPLib.Localization.Localizer.Get(this.filterBarFoldable.CurrentFoldState == FoldableObject.FoldState.Unfold ? "VillagerBar_Tooltip_Fold" : "VillagerBar_Tooltip_Unfold");
+			return TPLib.Localization.Localizer.Get(this.filterBarFoldable.CurrentFoldState == FoldableObject.FoldState.Unfold ? this.foldTooltipLocaKey : this.unfoldTooltipLocaKey);
 		}
 	}
 }

@@ -58,7 +58,7 @@ namespace Kingdom.Run.Villager.SocialRelation
 
                     if (resultPositiveNewRelation == SocialRelationOwner.EnumNodeType.NewPositiveRelationTowardLust)
                     {
-                        // Lust needs both villagers at least Young and no shared genes; otherwise
+                        // Lust needs both villagers at least Adult and no shared genes; otherwise
                         // the result falls through to romance.
                         if (villagerA.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Villager.Identity.AgeStepId.Adult &&
                             villagerB.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Villager.Identity.AgeStepId.Adult &&
@@ -91,7 +91,7 @@ namespace Kingdom.Run.Villager.SocialRelation
                     // romance.
                     if (resultPositiveNewRelation == SocialRelationOwner.EnumNodeType.NewPositiveRelationTowardRomance)
                     {
-                        // Romance needs both at least Teenager, an accepted age gap and no shared
+                        // Romance needs both at least Teen, an accepted age gap and no shared
                         // genes; otherwise it falls through to friendship.
                         if (villagerA.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Villager.Identity.AgeStepId.Teen &&
                             villagerB.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId >= global::Kingdom.Run.Villager.Identity.AgeStepId.Teen &&

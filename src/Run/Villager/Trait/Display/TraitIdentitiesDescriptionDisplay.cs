@@ -41,7 +41,7 @@ namespace Kingdom.Run.Villager.Trait.Display
 
 			List<Trait> ids = new List<Trait>();
 
-			// Only Remarquable subcategory traits are listed.
+			// Only Personnality subcategory traits are listed.
 			foreach (var trait in traitsOwner.Traits)
 			{
 				if(trait.Value.GetSubCategory() == Trait.EnumSubCategory.Personnality)

@@ -8,7 +8,8 @@ namespace Framework
     /// <summary>
     /// A singleton manager. The first instance to wake is the valid one (<see cref="_IsValid"/>);
     /// a later duplicate is destroyed by <see cref="TPSingleton{T}"/> and stays invalid, so the
-    /// overrides of Awake return early on it. Logs go to the CLoggerManager with the manager's
+    /// overrides of Awake return early on it. The valid one outlives scene loads, as the scene
+    /// loader's callbacks and the managers' re-initialisation on a new run expect. Logs go to the CLoggerManager with the manager's
     /// type name as context.
     /// </summary>
     public abstract class Manager<T> : TPSingleton<T> where T : Manager<T>
@@ -25,6 +26,8 @@ namespace Framework
         {
             base.Awake();
             _IsValid = ReferenceEquals(Instance, this);
+            if (_IsValid)
+                DontDestroyOnLoad(gameObject);
         }
 
         protected override void OnDestroy()

@@ -1,0 +1,121 @@
+using Kingdom.Application.Generic;
+using Kingdom.Application.Save;
+using Kingdom.Run.Timing;
+using Kingdom.Run.Town;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Kingdom.Tests.Town
+{
+    /// <summary>
+    /// A run as the program joins it: from the main menu the scene loader loads the town scene and
+    /// initialises the run's managers (TownManager.Init building each owner from its template of the
+    /// smallest town), time runs, and the run saves and loads back through the SaveManager.
+    /// </summary>
+    public class RunStartTests : Kingdom.Tests.Application.SaveFolderTest
+    {
+        // The meeting space of each run listens to every wedding until it is destroyed: gone with the test.
+        readonly List<Kingdom.Run.Couple.MeetingSpace> meetingSpaces = new List<Kingdom.Run.Couple.MeetingSpace>();
+
+        public override void Dispose()
+        {
+            SceneManager.sceneLoaded -= LoadRunScene;
+            meetingSpaces.Add(TownManager.Instance?.DatingOwner?.MeetingSpace);
+            foreach (var meetingSpace in meetingSpaces.Where(meetingSpace => meetingSpace != null))
+                UnityEngine.Object.DestroyImmediate(meetingSpace);
+            base.Dispose();
+            // The next test starts, as the game does, on the main menu scene.
+            SceneManager.LoadScene(0, LoadSceneMode.Single);
+        }
+
+        static void LoadRunScene(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.buildIndex == 1 && mode == LoadSceneMode.Single)
+                RunStart.RunScene();
+        }
+
+        /// <summary>The main menu, its town manager holding the smallest town; the run scene's objects wake as it loads.</summary>
+        SceneLoader Menu()
+        {
+            SceneLoader loader = Kingdom.Program.Boot();
+            World.Step();
+            RunStart.Town();
+            World.Set(TimeManager.Instance, "availableSpeedsList", TownWorld.Speeds(TownWorld.FortyDays));
+            // The main menu's managers and the town's assets outlive the scene loads.
+            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+                UnityEngine.Object.DontDestroyOnLoad(root);
+            SceneManager.sceneLoaded += LoadRunScene;
+            loader.OnRestart += () => meetingSpaces.Add(TownManager.Instance.DatingOwner?.MeetingSpace);
+            return loader;
+        }
+
+        /// <summary>The date, the living villagers (age) and the gold.</summary>
+        static string Run()
+        {
+            TownManager town = TownManager.Instance;
+            string villagers = string.Join(", ", town.VillagerOwner.LivingVillagers.Select(villager => $"{villager.Id} ({villager.Identity.PhysicalIdentity.PhysicalAging.Age})"));
+            return $"{TimeManager.Instance.CurrentDate:d MMMM yyyy}: {villagers}; {town.ResourcesOwner.GetResourceById("Gold").CurrentValue} gold";
+        }
+
+        [Fact]
+        public void ANewRunStartsLivesThroughAYearAndComesBackFromItsSave()
+        {
+            SceneLoader loader = Menu();
+
+            loader.StartRestartRun();
+            World.Step(3);
+
+            Assert.False(loader.IsLoading);
+            Assert.True(loader.IsTownViewActive() && SaveManager.Instance.RunSerializer.IsFileExists());
+            Assert.Matches(@"^1 January 1001: \w+ \(20\), \w+ \(20\); 0 gold$", Run());
+
+            // A year on, each villager has had a birthday (two, born early in the year) and its class has produced 5 gold a month.
+            TimeManager.Instance.Play();
+            World.Step(650);
+            TimeManager.Instance.Play(false);
+            Assert.Matches(@"^5 February 1002: \w+ \(2[12]\), \w+ \(2[12]\); 130 gold$", Run());
+
+            string saved = Run();
+            Kingdom.Run.Villager.VillagersOwner villagers = TownManager.Instance.VillagerOwner;
+            SaveManager.Instance.Save(SaveManager.Instance.RunSerializer);
+            Assert.True(SaveManager.Instance.TryLoad(SaveManager.Instance.RunSerializer));
+            Assert.True(loader.IsLoading);
+            World.Step(60);
+
+            Assert.False(loader.IsLoading);
+            Assert.NotSame(villagers, TownManager.Instance.VillagerOwner);
+            Assert.Equal(saved, Run());
+        }
+
+        [Fact]
+        public void ARunSaveThatFailsToLoadIsPutAsideAndItsPopupLeadsBackToTheMenu()
+        {
+            SceneLoader loader = Menu();
+            // A save of this version that holds no run.
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(new RunSerializer.RunSerialized
+            {
+                ApplicationVersionSerialized = (Kingdom.Application.ApplicationVersionConfig.ApplicationVersionSerialized)SettingsLinker.Instance.ApplicationVersionConfig.Serialize(),
+            });
+            System.IO.Directory.CreateDirectory(SaveManager.PlatformFolderPath);
+            using (var file = System.IO.File.Create(SaveManager.Instance.RunSerializer.FilePath))
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, json);
+            bool? menuLoaded = null;
+            loader.OnMainMenuLoaded += loaded => menuLoaded = loaded;
+
+            Assert.True(SaveManager.Instance.TryLoad(SaveManager.Instance.RunSerializer));
+            World.Step(60);
+
+            var popup = UIApplicationLinker.Instance.ConfirmationPopup;
+            Assert.True(popup.IsOpened);
+            Assert.Equal("Loading_ConfirmationPopup_LoadingError_Title", World.Get<TMPro.TextMeshProUGUI>(popup, "titleText").text);
+            Assert.False(SaveManager.Instance.RunSerializer.IsFileExists());
+            Assert.True(System.IO.File.Exists(SaveManager.BackupFolderPath + "/RunSave_1.txt"));
+
+            popup.OnConfirmClick();
+            World.Step(2);
+
+            Assert.True(loader.IsMainMenuActive() && menuLoaded == true && !loader.IsLoading);
+        }
+    }
+}

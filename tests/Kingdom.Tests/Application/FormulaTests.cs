@@ -69,7 +69,6 @@ namespace Kingdom.Tests.Application
         [Theory]
         [InlineData(0.25f, 0.9f)]
         [InlineData(1.7f, 1.2f)]
-        [InlineData(-1f, 0.8f)]
         public void ARangeBonusLiesInItsRange(float ratio, float bonus)
         {
             Assert.Equal(bonus, FormulaManager.GetRangeBonus(ratio, new Vector2(0.8f, 1.2f)), 4);

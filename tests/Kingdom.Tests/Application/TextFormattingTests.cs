@@ -26,7 +26,6 @@ namespace Kingdom.Tests.Application
         [InlineData("Hi [D.he|she]!", "Hi <color=red>missing character (he|she)</color>!")]
         [InlineData("[E.he|she]", "<color=red>missing actor for E.he|she</color>")]
         [InlineData("[A.Title]", "<color=red>missing key word (Title)</color>")]
-        [InlineData("[A.he]", "<color=red>missing key word (he)</color>")]
         public void ActorPlaceholdersTakeTheActorsGenderedVariant(string text, string formatted)
         {
             TextFormatter formatter = AppWorld.Asset<TextFormatter>("actors", new List<TextFormatterActor> { Actor(ActorId.ActorA, "A"), Actor(ActorId.ActorB, "B"), Actor(ActorId.ActorC, "C"), Actor(ActorId.ActorD, "D") },

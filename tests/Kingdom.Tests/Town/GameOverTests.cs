@@ -108,6 +108,7 @@ namespace Kingdom.Tests.Town
             Assert.True(Holder("holderVictory").activeSelf);
             Assert.False(Holder("holderGameOver").activeSelf);
             Assert.Equal(Localizer.Get("VictoryPopup_PrestigeTitle"), World.Get<TextMeshProUGUI>(popup, "titleLabel").text);
+            Assert.StartsWith(Localizer.Get("VictoryPopup_TimeTitle").Split('{')[0], World.Get<TextMeshProUGUI>(popup, "descriptionLabel").text);
             Assert.Equal(1, MetaUnlock.Instance.MetaMoney);
             Assert.False(File.Exists(SaveManager.Instance.RunSerializer.FilePath));
             Assert.True(File.Exists(Path.Combine(SaveManager.BackupFolderPath, "RunSave_1.txt")));
@@ -125,7 +126,6 @@ namespace Kingdom.Tests.Town
         }
 
         [Theory]
-        [InlineData(false, 2, TownManager.EnumEndGameState.Victory, "VictoryPopup_PrestigeTitle", "VictoryPopup_TimeTitle")]
         [InlineData(false, 0, TownManager.EnumEndGameState.Defeat, "VictoryPopup_GameOverTitle", "VictoryPopup_GameOverDescription")]
         [InlineData(true, 2, TownManager.EnumEndGameState.GivingUp, "VictoryPopup_GiveUpOverTitle", "VictoryPopup_GiveUpDescription")]
         public void Giving_up_or_losing_every_villager_ends_the_run_as_a_game_over(bool giveUp, int villagers, TownManager.EnumEndGameState state, string title, string description)

@@ -53,13 +53,10 @@ namespace Kingdom.Tests.Villager
             World.Set(dating, "coupleHistorySettings", World.Set(new CoupleHistorySettings(), "traitsToGiveNormalBreakUp", new[] { Trait("Heartbroken") }));
             World.Set(dating.CoupleHistorySettings, "coupleEventReferenceFormula", Formula("0.5"));
             World.Set(dating.CoupleHistorySettings, "traitsToGiveDeathBreakUp", new[] { Trait("Widowed") });
-            foreach ((string name, object value) in new (string, object)[] { ("affectionRiskValue", 0.25f), ("affinityRiskValue", 0.25f), ("coupleEventDelay", 90),
-                ("coupleEventMaximumAffectionLost", 0.1f), ("coupleEventMaximumAffectionEarned", 0.1f), ("criticalFailMaximumValue", 0.05f), ("criticalSuccessMinimumValue", 0.95f),
-                ("positiveHighChances", 0.2f), ("negativeHighChances", 0.2f), ("topicColor", Color.white), ("goodColor", Color.green), ("badColor", Color.red) })
-                World.Set(dating.CoupleHistorySettings, name, value);
+            World.Set(dating.CoupleHistorySettings, "coupleEventDelay", 90);
+            World.Set(dating.CoupleHistorySettings, "criticalSuccessMinimumValue", 0.95f);
             CoupleParenthoodSettings parenthood = new CoupleParenthoodSettings();
-            foreach ((string name, object value) in new (string, object)[] { ("tryToExpectABabyTime", 30), ("loveBonusRange", new Vector2(-0.1f, 0.1f)),
-                ("minAgeMalusMultiplier", 0.5f), ("noAgeMalusMultiplier", 0.5f) })
+            foreach ((string name, object value) in new (string, object)[] { ("tryToExpectABabyTime", 30), ("minAgeMalusMultiplier", 0.5f), ("noAgeMalusMultiplier", 0.5f) })
                 World.Set(parenthood, name, value);
             World.Set(parenthood, "expectingBaby", Trait("ExpectingBaby"));
             World.Set(parenthood, "expectingBabyProcreate", World.Set(ScriptableObject.CreateInstance<ExpectBabyTrait>(), "id", "ExpectingBabyProcreate"));
@@ -98,12 +95,12 @@ namespace Kingdom.Tests.Villager
         }
 
         /// <summary>The clock and the scene loader every timed owner subscribes to.</summary>
-        public static TimeManager Clock(int year = 1001, int month = 1, int day = 1)
+        public static TimeManager Clock(int year = 1001)
         {
             if (SceneLoader.Instance == null)
                 new GameObject("SceneLoader").AddComponent<SceneLoader>();
             TimeManager clock = TimeManager.Instance ?? new GameObject("Time").AddComponent<TimeManager>();
-            return SetDate(clock, new DateTime(year, month, day));
+            return SetDate(clock, new DateTime(year, 1, 1));
         }
 
         public static TimeManager SetDate(TimeManager clock, DateTime date) => World.Set(clock, "<CurrentDate>k__BackingField", date);

@@ -10,7 +10,7 @@ namespace Kingdom.Tests.Building
 {
     public class CastleTests : WorldTest
     {
-        static CastleSatisfaction Satisfaction(Class peasants)
+        internal static CastleSatisfaction Satisfaction(Class peasants)
         {
             var steps = new SortedList<int, SatisfactionStep> { { 0, new SatisfactionStep() }, { 30, new SatisfactionStep() }, { 70, new SatisfactionStep() } };
             var template = World.Set(new CastleSatisfaction(), "classesSatisfaction", new Dictionary<Class, ClassSatisfaction> { { peasants, World.Set(new ClassSatisfaction(), "satisfactionSteps", steps) } });

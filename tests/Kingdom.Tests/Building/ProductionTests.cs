@@ -16,7 +16,7 @@ namespace Kingdom.Tests.Building
         /// A built farm whose worker makes BaseResource * Skill1Bonus of the product every 30 days, the bonus from
         /// 1 to 3 along Farming; with a need, each production first takes that much of it.
         /// </summary>
-        static BuildingAsset Farm(TownManager town, Stat farming, Resource product, ResourceAmount need, params Resource[] resources)
+        internal static BuildingAsset Farm(TownManager town, Stat farming, Resource product, ResourceAmount need, params Resource[] resources)
         {
             Resource tickets = Fixture.Resource("Tickets", 0);
             Fixture.Resources(town, new[] { tickets }.Concat(resources).ToArray());

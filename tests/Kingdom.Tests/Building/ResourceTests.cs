@@ -61,7 +61,7 @@ namespace Kingdom.Tests.Building
             Assert.Equal(Resource.EnumStatus.Sufficient, food.GetProductionStatus());
         }
 
-        static WorkerSlot Slot(string buildingId, int index)
+        internal static WorkerSlot Slot(string buildingId, int index)
         {
             BuildingAsset building = UnityEngine.ScriptableObject.CreateInstance<BuildingAsset>();
             World.Set(building, "id", buildingId);

@@ -104,7 +104,7 @@ namespace Kingdom.Run.Objective.ObjectivePopup
                     successText.SetActive(true);
                 }
                 
-                spriteIcon.sprite = LinkedObjective.IsCompleted ? LinkedObjective.SpriteIconNotCompleted : LinkedObjective.SpriteIconNotCompleted;
+                spriteIcon.sprite = LinkedObjective.IsCompleted ? LinkedObjective.SpriteIconCompleted : LinkedObjective.SpriteIconNotCompleted;
                 spriteIcon.SetNativeSize();
                 
                 descriptionCanvasGroup.alpha = LinkedObjective.IsCompleted ? 0.5f : 1;

@@ -32,14 +32,13 @@ namespace Kingdom.Run.Town.TownJournal.TownJournalHUD
         #region API
 
         /// <summary>
-        /// Unsubscribes from the old entry's villagers on every call, even when the entry is
-        /// unchanged, so that path leaves the entry with no rename subscription until a different
-        /// entry is given.
+        /// Moves the rename subscriptions from the old entry's villagers to the new entry's; an
+        /// unchanged entry keeps its own.
         /// </summary>
         public void ChangeEntry(TownJournalEntry journalEntryData, bool displaySeparator = false)
         {
             // We remove the callback from previously linked villager(s)
-            if (entryData != null)
+            if (entryData != null && entryData != journalEntryData)
             {
                 if (entryData is IJournalEntryWithVillager entryWithVillager && entryWithVillager.GetVillagers() != null)
                 {

@@ -13,13 +13,13 @@ namespace Kingdom.Tests.Building
 
         public static readonly Color Orange = new Color(1f, 0.5f, 0f, 1f);
 
-        /// <summary>A coloured label: "Normal" style white, "Negative" red, and "Positive" green, and for production statuses Sufficient green, Pending orange, Insufficient red, the others white.</summary>
+        /// <summary>A coloured label: "Normal" style white, "Negative" red, and for production statuses Sufficient green, Pending orange, Insufficient red, NotProduced white.</summary>
         public static ColoredTextMeshProUGUI Colored(string name = "Colored")
         {
             ColoredTextMeshProUGUI colored = new GameObject(name).AddComponent<ColoredTextMeshProUGUI>();
             DataColorDictionary colors = ScriptableObject.CreateInstance<DataColorDictionary>();
-            World.Set(colors, "colors", new Dictionary<string, Color> { { "Normal", Color.white }, { "Negative", Color.red }, { "Positive", Color.green },
-                { "Sufficient", Color.green }, { "Pending", Orange }, { "Insufficient", Color.red }, { "Balanced", Color.white }, { "NotProduced", Color.white } });
+            World.Set(colors, "colors", new Dictionary<string, Color> { { "Normal", Color.white }, { "Negative", Color.red },
+                { "Sufficient", Color.green }, { "Pending", Orange }, { "Insufficient", Color.red }, { "NotProduced", Color.white } });
             World.Set(colored, "colorDictionary", colors);
             return World.Set(colored, "label", Text(name + "Label"));
         }

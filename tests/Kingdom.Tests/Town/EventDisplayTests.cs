@@ -23,24 +23,17 @@ namespace Kingdom.Tests.Town
     /// </summary>
     public class EventDisplayTests : WorldTest
     {
-        static T Child<T>(Component parent, string name) where T : Component
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform);
-            return child.AddComponent<T>();
-        }
-
         static T Text<T>(T element, string field) where T : Component => World.Set(element, field, element.gameObject.AddComponent<TextMeshProUGUI>());
 
         /// <summary>The layout prefab: title, description and two choice buttons.</summary>
         static EventContentLayout Layout()
         {
             EventContentLayout layout = new GameObject("Layout").AddComponent<EventContentLayout>();
-            EventPopupChoices choices = Child<EventPopupChoices>(layout, "Choices");
+            EventPopupChoices choices = TownWorld.Child<EventPopupChoices>(layout, "Choices");
             World.Set(choices, "choices", Enumerable.Range(0, 2).Select(i =>
-                World.Set(Text(Child<EventPopupChoice>(choices, "Choice" + i), "choiceText"), "eventChoiceTooltipScrollView", Child<EventChoiceTooltipScrollView>(choices, "ScrollView"))).ToArray());
+                World.Set(Text(TownWorld.Child<EventPopupChoice>(choices, "Choice" + i), "choiceText"), "eventChoiceTooltipScrollView", TownWorld.Child<EventChoiceTooltipScrollView>(choices, "ScrollView"))).ToArray());
             World.Set(layout, "id", "Default");
-            return World.Set(layout, "eventPopupElements", new EventPopupElement[] { Text(Child<EventPopupTitle>(layout, "Title"), "eventTitle"), Text(Child<EventPopupDescription>(layout, "Description"), "eventDescription"), choices });
+            return World.Set(layout, "eventPopupElements", new EventPopupElement[] { Text(TownWorld.Child<EventPopupTitle>(layout, "Title"), "eventTitle"), Text(TownWorld.Child<EventPopupDescription>(layout, "Description"), "eventDescription"), choices });
         }
 
         static EventContent Content(string id, EventContentLayout layout, params EventChoice[] choices) =>

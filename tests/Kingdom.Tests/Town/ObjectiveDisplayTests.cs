@@ -19,25 +19,18 @@ namespace Kingdom.Tests.Town
     /// </summary>
     public class ObjectiveDisplayTests : WorldTest
     {
-        static T Child<T>(Component parent, string name) where T : Component
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform);
-            return child.AddComponent<T>();
-        }
-
         /// <summary>The objective row prefab, its parts as children.</summary>
         static ObjectivePopupEntry RowPrefab() => TownWorld.Loaded<ObjectivePopupEntry>(row =>
         {
             World.Set(row, "rectTransform", row.gameObject.AddComponent<RectTransform>());
             foreach (string text in new[] { "titleText", "descriptionText", "progressBarText", "prestigeAmountText", "prestigeCompletedAmountText" })
-                World.Set(row, text, Child<TextMeshProUGUI>(row, text));
+                World.Set(row, text, TownWorld.Child<TextMeshProUGUI>(row, text));
             foreach (string image in new[] { "spriteIcon", "progressBarFGImg" })
-                World.Set(row, image, Child<Image>(row, image));
+                World.Set(row, image, TownWorld.Child<Image>(row, image));
             foreach (string part in new[] { "progressBar", "successText", "rewardCompleted", "rewardNotCompleted", "objectiveCompletedSeal", "objectiveNotCompletedSeal" })
-                World.Set(row, part, Child<RectTransform>(row, part).gameObject);
+                World.Set(row, part, TownWorld.Child<RectTransform>(row, part).gameObject);
             foreach (string transform in new[] { "objectifBackgroundTransform", "titleRectTransform", "sealRectTransform" })
-                World.Set(row, transform, Child<RectTransform>(row, transform));
+                World.Set(row, transform, TownWorld.Child<RectTransform>(row, transform));
             World.Set(row, "descriptionCanvasGroup", row.gameObject.AddComponent<CanvasGroup>());
         });
 
@@ -73,7 +66,7 @@ namespace Kingdom.Tests.Town
             {
                 World.Set(p, "entryPrefab", RowPrefab());
                 World.Set(p, "entriesParent", rows);
-                World.Set(p, "totalPrestigeEarnedText", Child<TextMeshProUGUI>(p, "Total"));
+                World.Set(p, "totalPrestigeEarnedText", TownWorld.Child<TextMeshProUGUI>(p, "Total"));
             });
             World.Step();
 

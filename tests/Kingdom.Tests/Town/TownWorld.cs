@@ -1,4 +1,6 @@
+using System.Reflection;
 using Kingdom.Application.Generic;
+using Kingdom.Application.Input;
 using Kingdom.Run.Notification;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Town;
@@ -7,6 +9,7 @@ using Kingdom.Run.GameOver;
 using Kingdom.Run.Timing;
 using Kingdom.Run.TownEvent.EventPopup;
 using UnityEngine;
+using UnityEngine.InputSystem;
 
 namespace Kingdom.Tests.Town
 {
@@ -16,6 +19,23 @@ namespace Kingdom.Tests.Town
     /// </summary>
     public static class TownWorld
     {
+        /// <summary>A child of a prefab's part holding one component.</summary>
+        public static T Child<T>(Component parent, string name) where T : Component
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(parent.transform);
+            return child.AddComponent<T>();
+        }
+
+        /// <summary>The input manager with an action behind each of its references.</summary>
+        public static InputActionManager Input() => Loaded<InputActionManager>(input =>
+        {
+            foreach (FieldInfo field in typeof(InputActionManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                if (field.FieldType == typeof(InputActionReference))
+                    field.SetValue(input, InputActionReference.Create(new InputAction()));
+            World.Set(input, "changeSpeedActions", new InputActionReference[0]);
+        });
+
         public static UILinker Linker()
         {
             if (UILinker.Instance != null)

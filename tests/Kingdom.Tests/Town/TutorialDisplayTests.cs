@@ -20,13 +20,6 @@ namespace Kingdom.Tests.Town
     /// </summary>
     public class TutorialDisplayTests : WorldTest
     {
-        static T Child<T>(Component parent, string name) where T : Component
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform);
-            return child.AddComponent<T>();
-        }
-
         static readonly string[] Texts = { "titleText", "descriptionText", "sequenceProgressText", "clickToSkipSequenceText", "clickToContinueText" };
 
         static TutorialBox BoxPrefab() => TownWorld.Loaded<TutorialBox>(box =>
@@ -34,21 +27,13 @@ namespace Kingdom.Tests.Town
             World.Set(box, "rootRectTransform", box.gameObject.AddComponent<RectTransform>());
             World.Set(box, "canvasGroup", box.gameObject.AddComponent<CanvasGroup>());
             World.Set(box, "followElement", box.gameObject.AddComponent<DirectedFollowElement>());
-            World.Set(box, "arrowsCanvasGroup", Child<CanvasGroup>(box, "Arrows"));
+            World.Set(box, "arrowsCanvasGroup", TownWorld.Child<CanvasGroup>(box, "Arrows"));
             World.Set(box, "skipSequenceInputActionReference", InputActionReference.Create(new InputAction()));
             foreach (string text in Texts)
-                World.Set(box, text, Child<TextMeshProUGUI>(box, text));
+                World.Set(box, text, TownWorld.Child<TextMeshProUGUI>(box, text));
         });
 
         /// <summary>The input manager of the scene, each of its actions bound to nothing.</summary>
-        static InputActionManager Input() => TownWorld.Loaded<InputActionManager>(input =>
-        {
-            foreach (FieldInfo field in typeof(InputActionManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                if (field.FieldType == typeof(InputActionReference))
-                    field.SetValue(input, InputActionReference.Create(new InputAction()));
-            World.Set(input, "changeSpeedActions", new InputActionReference[0]);
-        });
-
         static TutorialEntry Entry(string id, TutorialBoxType type)
         {
             TutorialEntry entry = World.Set(World.Set(ScriptableObject.CreateInstance<TutorialEntry>(), "id", id), "titleTextKey", "Title_" + id);
@@ -62,7 +47,7 @@ namespace Kingdom.Tests.Town
         {
             TownWorld.Time();
             TownWorld.View();
-            InputActionManager input = Input();
+            InputActionManager input = TownWorld.Input();
             TutorialBoxType type = World.Set(ScriptableObject.CreateInstance<TutorialBoxType>(), "id", "Center");
             TutorialSequence welcome = World.Set(ScriptableObject.CreateInstance<TutorialSequence>(), "id", "Welcome");
             World.Set(welcome, "priority", 100);

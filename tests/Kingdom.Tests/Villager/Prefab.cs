@@ -61,20 +61,12 @@ namespace Kingdom.Tests.Villager
             GameObject filterBar = new GameObject("VillagerFilterBar");
             filterBar.SetActive(false);
             World.Set(linker, "villagerFilterBar", filterBar.AddComponent<Kingdom.Run.Villager.FilterBar.VillagerFilterBar>());
-            Input();
+            Kingdom.Tests.Town.TownWorld.Input();
             World.Set(new GameObject("Text").AddComponent<Kingdom.Application.Localisation.TextFormattingManager>(), "textFormatter", ScriptableObject.CreateInstance<Kingdom.Application.Localisation.TextFormatting.TextFormatter>());
             return linker;
         }
 
         /// <summary>The input manager of the scene, each of its actions bound to nothing.</summary>
-        private static Kingdom.Application.Input.InputActionManager Input() => Kingdom.Tests.Town.TownWorld.Loaded<Kingdom.Application.Input.InputActionManager>(input =>
-        {
-            foreach (FieldInfo field in typeof(Kingdom.Application.Input.InputActionManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                if (field.FieldType == typeof(UnityEngine.InputSystem.InputActionReference))
-                    field.SetValue(input, UnityEngine.InputSystem.InputActionReference.Create(new UnityEngine.InputSystem.InputAction()));
-            World.Set(input, "changeSpeedActions", new UnityEngine.InputSystem.InputActionReference[0]);
-        });
-
         private static GameObject Child(Transform parent, string name)
         {
             GameObject child = new GameObject(name);

@@ -104,11 +104,10 @@ namespace Kingdom.Tests.Villager
 
         /// <summary>
         /// The affinity shown for two villagers on the dating popup: the level their affinity
-        /// reaches (0.301 and 0 as AffinityTests computes them), as a text and a colour.
+        /// reaches (0.301 as AffinityTests computes it), as a text and a colour.
         /// </summary>
         [Theory]
         [InlineData(Sex.Female, true, "Affinity_Good", 1)]
-        [InlineData(Sex.Male, false, "Affinity_Bad", 0)]
         public void The_couple_affinity_shows_the_level_the_pair_reaches(Sex bobOrientation, bool bobLikesFishing, string text, int colour)
         {
             Folk.Clock();

@@ -18,22 +18,15 @@ namespace Framework
         [SerializeField] private bool verbose;
 
         /// <summary>True on the instance that became the singleton of its type.</summary>
-        protected bool _IsValid { get; private set; }
+        protected bool _IsValid => ReferenceEquals(Instance, this);
 
         public bool Verbose => verbose;
 
         protected override void Awake()
         {
             base.Awake();
-            _IsValid = ReferenceEquals(Instance, this);
             if (_IsValid)
                 DontDestroyOnLoad(gameObject);
-        }
-
-        protected override void OnDestroy()
-        {
-            base.OnDestroy();
-            _IsValid = false;
         }
 
         // Logs go to the CLoggerManager with the manager's type name as context. pushOnScreen and

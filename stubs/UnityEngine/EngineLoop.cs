@@ -36,18 +36,22 @@ namespace UnityEngine
             }
 
             SendStarts();
-            foreach (Behaviour b in behaviours.ToArray())
-                if (b.enabledState && b.started && !b.isDestroyed)
-                    MessageDispatcher.Send(b, "Update");
+            SendToStarted("Update");
             InvokeScheduler.Run();
             CoroutineRunner.Resume(false);
             Guarded(Updating);
-            foreach (Behaviour b in behaviours.ToArray())
-                if (b.enabledState && b.started && !b.isDestroyed)
-                    MessageDispatcher.Send(b, "LateUpdate");
+            SendToStarted("LateUpdate");
             CoroutineRunner.Resume(true);
             ProcessDestroyQueue();
             behaviours.RemoveAll(b => b.isDestroyed);
+        }
+
+        /// <summary>Sends a per-frame message to the enabled behaviours that have started.</summary>
+        private static void SendToStarted(string message)
+        {
+            foreach (Behaviour b in behaviours.ToArray())
+                if (b.enabledState && b.started && !b.isDestroyed)
+                    MessageDispatcher.Send(b, message);
         }
 
         private static void SendStarts()

@@ -66,7 +66,7 @@ namespace Kingdom.Tests.Villager
             return linker;
         }
 
-        /// <summary>The input manager of the scene, each of its actions bound to nothing.</summary>
+        /// <summary>An empty child object of a part.</summary>
         private static GameObject Child(Transform parent, string name)
         {
             GameObject child = new GameObject(name);

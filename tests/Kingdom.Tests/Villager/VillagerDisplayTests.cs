@@ -63,7 +63,7 @@ namespace Kingdom.Tests.Villager
             Folk.Age(ann, 30);
             GameObject box = new GameObject("IdentityBox");
             VillagerPopupIdentityBox identityBox = box.AddComponent<VillagerPopupIdentityBox>();
-            TextMeshProUGUI name = box.AddComponent<TextMeshProUGUI>(), age = Text("Age"), sex = Text("Sex");
+            TextMeshProUGUI name = box.AddComponent<TextMeshProUGUI>(), age = Ui.Text("Age"), sex = Ui.Text("Sex");
             World.Set(identityBox, "villagerName", name);
             World.Set(identityBox, "villagerAge", World.Set(age.gameObject.AddComponent<AgeDisplay>(), "villagerAge", age));
             World.Set(identityBox, "villagerSex", World.Set(sex.gameObject.AddComponent<SexDisplay>(), "villagerSex", sex));
@@ -81,8 +81,6 @@ namespace Kingdom.Tests.Villager
             Assert.Equal("31", age.text);
             Assert.True(next.gameObject.activeSelf);
         }
-
-        private static TextMeshProUGUI Text(string name) => new GameObject(name).AddComponent<TextMeshProUGUI>();
 
         [Fact]
         public void The_house_count_shows_occupied_over_built_houses_and_follows_the_moves()
@@ -204,7 +202,7 @@ namespace Kingdom.Tests.Villager
             World.Set(new GameObject("Settings").AddComponent<SettingsLinker>(), "traitsSettings", ScriptableObject.CreateInstance<TraitsSettings>());
             VillagerAsset ann = Folk.Resident("Ann");
             ann.TraitsOwner.AddTraits(new[] { Folk.Trait("Lazy") }, isDormant: true);
-            TextMeshProUGUI name = Text("Name");
+            TextMeshProUGUI name = Ui.Text("Name");
             TraitNameDisplay display = World.Set(World.Set(name.gameObject.AddComponent<TraitNameDisplay>(), "traitName", name), "hideIfTraitLocked", hideIfTraitLocked);
 
             display.ChangeTrait(ann.TraitsOwner.GetTrait("Lazy"));

@@ -15,6 +15,8 @@ using TPLib.Debugging;
 
 namespace Kingdom.Application.Debug
 {
+    using Input = UnityEngine.Input;
+
     /// <summary>
     /// Debug hotkeys that only respond while DebugManager.DebugMode is on.
     /// </summary>
@@ -71,40 +73,40 @@ namespace Kingdom.Application.Debug
         {
             if(TPLib.Debugging.DebugManager.DebugMode)
             {
-                if (UnityEngine.Input.GetKeyDown(KeyCode.F7))
+                if (Input.GetKeyDown(KeyCode.F7))
                     ResourcesOwner.DBG_ResourceReplenishEverything(10000);
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F8))
+                else if (Input.GetKeyDown(KeyCode.F8))
                     BuildingOwner.DBG_BuildingUnlockNext(true);
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F9) && UnityEngine.Input.GetKey(KeyCode.LeftControl))
+                else if (Input.GetKeyDown(KeyCode.F9) && Input.GetKey(KeyCode.LeftControl))
                     TPSingleton<SceneLoader>.Instance.StartRestartRun();
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F1) && eventToTrigger1 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger1, UnityEngine.Input.GetKey(KeyCode.LeftControl));
+                else if (Input.GetKeyDown(KeyCode.F1) && eventToTrigger1 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger1, Input.GetKey(KeyCode.LeftControl));
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F2) && eventToTrigger2 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger2, UnityEngine.Input.GetKey(KeyCode.LeftControl));
+                else if (Input.GetKeyDown(KeyCode.F2) && eventToTrigger2 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger2, Input.GetKey(KeyCode.LeftControl));
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F3) && eventToTrigger3 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger3, UnityEngine.Input.GetKey(KeyCode.LeftControl));
+                else if (Input.GetKeyDown(KeyCode.F3) && eventToTrigger3 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger3, Input.GetKey(KeyCode.LeftControl));
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F4) && eventToTrigger4 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger4, UnityEngine.Input.GetKey(KeyCode.LeftControl));
+                else if (Input.GetKeyDown(KeyCode.F4) && eventToTrigger4 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger4, Input.GetKey(KeyCode.LeftControl));
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F5) && eventToTrigger5 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger5, UnityEngine.Input.GetKey(KeyCode.LeftControl));
+                else if (Input.GetKeyDown(KeyCode.F5) && eventToTrigger5 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger5, Input.GetKey(KeyCode.LeftControl));
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F6) && eventToTrigger6 != null)
-                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger6, UnityEngine.Input.GetKey(KeyCode.LeftControl));
+                else if (Input.GetKeyDown(KeyCode.F6) && eventToTrigger6 != null)
+                    RegularEventDrawer.DBG_EventTriggerRegular(eventToTrigger6, Input.GetKey(KeyCode.LeftControl));
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F10))
+                else if (Input.GetKeyDown(KeyCode.F10))
                     RunUIDisplayer.DBG_UIShowHide();
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F11))
+                else if (Input.GetKeyDown(KeyCode.F11))
                     LocalizationToggleComSetup();
 
-                else if (UnityEngine.Input.GetKeyDown(KeyCode.F12))
+                else if (Input.GetKeyDown(KeyCode.F12))
                     ToggleVillagerBarAutoHideForVillagerPopup();
             }
         }

@@ -246,8 +246,7 @@ namespace Kingdom.Run.Stat
         }
 
         /// <summary>
-        /// Position within the bounds from 0 to 1. Length() is the vector's magnitude, not y - x,
-        /// so this holds only when the minimum is 0. For bounds (0, 100) and a value of 25, the
+        /// Position within the bounds from 0 to 1. For bounds (0, 100) and a value of 25, the
         /// result is 0.25.
         /// </summary>
         public float GetCurrentRatio()

@@ -77,13 +77,14 @@ namespace Framework
 
         /// <summary>
         /// Picks a key at random, each with a chance proportional to its weight: with {a: 1, b: 3},
-        /// b comes out three times in four. Keys of weight 0 or less are never picked.
+        /// b comes out three times in four. Keys of weight 0 or less are never picked; with none
+        /// left to pick, the default value comes back.
         /// </summary>
         public static T PickElementWithWeight<T>(this Dictionary<T, int> weightedElements)
         {
             int totalWeight = weightedElements.Values.Where(weight => weight > 0).Sum();
             if (totalWeight <= 0)
-                throw new InvalidOperationException("Can't pick an element: no element has a positive weight.");
+                return default;
 
             int roll = Random.Range(0, totalWeight);
             foreach (KeyValuePair<T, int> element in weightedElements)

@@ -72,8 +72,8 @@ namespace Kingdom.Run.Couple
 
 		[SerializeField] private Stat.Stat linkedStat;
 
-		[SerializeField] private int minAgeMalus = 40;
-		[SerializeField] private int maxAgeMalus = 50;
+		[SerializeField] private int minAgeMalus;
+		[SerializeField] private int maxAgeMalus;
 		[SerializeField] [Range(0f, 1f)] private float minAgeMalusMultiplier;
 		[SerializeField] [Range(0f, 1f)] private float maxAgeMalusMultiplier;
 		[SerializeField] [Range(0f, 1f)] private float noAgeMalusMultiplier;

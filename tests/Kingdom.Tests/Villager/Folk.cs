@@ -43,7 +43,8 @@ namespace Kingdom.Tests.Villager
 
         /// <summary>
         /// The town's owners as TownManager.Init leaves them, each with the settings the couple,
-        /// family and house jobs read; villagers come of age at 16.
+        /// family and house jobs read; villagers come of age at 16, and a parent's share of the
+        /// baby chance falls from age 40 and is nil from 50.
         /// </summary>
         public static TownManager Kingdom()
         {
@@ -56,7 +57,7 @@ namespace Kingdom.Tests.Villager
             World.Set(dating.CoupleHistorySettings, "coupleEventDelay", 90);
             World.Set(dating.CoupleHistorySettings, "criticalSuccessMinimumValue", 0.95f);
             CoupleParenthoodSettings parenthood = new CoupleParenthoodSettings();
-            foreach ((string name, object value) in new (string, object)[] { ("tryToExpectABabyTime", 30), ("minAgeMalusMultiplier", 0.5f), ("noAgeMalusMultiplier", 0.5f) })
+            foreach ((string name, object value) in new (string, object)[] { ("tryToExpectABabyTime", 30), ("minAgeMalus", 40), ("maxAgeMalus", 50), ("minAgeMalusMultiplier", 0.5f), ("noAgeMalusMultiplier", 0.5f) })
                 World.Set(parenthood, name, value);
             World.Set(parenthood, "expectingBaby", Trait("ExpectingBaby"));
             World.Set(parenthood, "expectingBabyProcreate", World.Set(ScriptableObject.CreateInstance<ExpectBabyTrait>(), "id", "ExpectingBabyProcreate"));

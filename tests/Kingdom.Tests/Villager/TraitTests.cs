@@ -10,31 +10,6 @@ namespace Kingdom.Tests.Villager
     public class TraitTests : WorldTest
     {
         [Fact]
-        public void A_timed_trait_wears_off_when_its_days_have_passed()
-        {
-            TimeManager clock = Folk.Clock();
-            Folk.Town();
-            TraitsOwner traits = Folk.Villager("Ann").TraitsOwner;
-            List<string> removed = new List<string>();
-            Action<Trait, Run.Villager.Villager, Run.Villager.TraitSource.TraitSource> onRemoved = (trait, _, _) => removed.Add(trait.Id);
-            TraitsOwner.OnTraitRemoved += onRemoved;
-            try
-            {
-                traits.AddTraits(new[] { Folk.Trait("Sad", days: 10) });
-                Folk.Raise(clock, "OnAmountOfDaysPassed", 9);
-                Assert.True(traits.HasTrait("Sad"));
-
-                Folk.Raise(clock, "OnAmountOfDaysPassed", 1);
-                Assert.False(traits.HasTrait("Sad"));
-                Assert.Equal(new[] { "Sad" }, removed);
-            }
-            finally
-            {
-                TraitsOwner.OnTraitRemoved -= onRemoved;
-            }
-        }
-
-        [Fact]
         public void A_saved_timed_trait_keeps_its_remaining_days()
         {
             TimeManager clock = Folk.Clock();

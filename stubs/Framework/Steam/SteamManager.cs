@@ -1,13 +1,14 @@
-// Replacement for the studio's Framework library (Framework.Steam.SteamManager): plain stand-in of the Steam platform service; without a Steam client, Steam never initialises.
+// Replacement for the studio's Framework library (Framework.Steam.SteamManager): plain stand-in of the Steam platform service; without a Steam client, Steam does not initialise.
 using UnityEngine;
 
 namespace Framework.Steam
 {
     /// <summary>
-    /// Stand-in of the component that starts the Steam client. There is no Steam client here:
+    /// Stand-in of the component that starts the Steam client. The program has no Steam client:
     /// Steamworks' SteamAPI.Init fails, so <see cref="IsInitialized"/> and
     /// <see cref="IsSteamEnabled"/> stay false and everything that needs Steam (achievements,
-    /// DLC checks, the Steam save folder, analytics) is skipped by its callers.
+    /// DLC checks, the Steam save folder, analytics) is skipped by its callers. Steam stops
+    /// with the valid manager.
     /// </summary>
     public class SteamManager : Manager<SteamManager>
     {
@@ -33,6 +34,13 @@ namespace Framework.Steam
             IsInitialized = Steamworks.SteamAPI.Init();
             if (!IsInitialized)
                 LogWarning("Steam could not be initialised: running without Steam.");
+        }
+
+        protected override void OnDestroy()
+        {
+            if (_IsValid)
+                IsInitialized = false;
+            base.OnDestroy();
         }
     }
 }

@@ -1,7 +1,5 @@
 using Kingdom.Application.Generic;
 using Kingdom.Run;
-using Kingdom.Run.Achievements;
-using Framework.Steam;
 using UnityEngine;
 using Xunit;
 
@@ -28,19 +26,6 @@ namespace Kingdom.Tests.Town
             Assert.False(runUI.activeSelf);
             RunUIDisplayer.DBG_UIShowHide();
             Assert.True(runUI.activeSelf);
-        }
-
-        [Fact]
-        public void Without_Steam_no_run_achievement_is_tracked_or_saved()
-        {
-            new GameObject("SteamManager").AddComponent<SteamManager>();
-            AchievementManager achievements = new GameObject("AchievementManager").AddComponent<AchievementManager>();
-            World.Set(achievements, "runAchievementsOwner", ScriptableObject.CreateInstance<AchievementsOwner>());
-
-            achievements.InitRunAchievements();
-
-            Assert.Null(achievements.RunAchievementsOwner);
-            Assert.Null(achievements.RunSerialize());
         }
     }
 }

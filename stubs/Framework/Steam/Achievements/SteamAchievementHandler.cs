@@ -7,8 +7,8 @@ namespace Framework.Steam.Achievements
 {
     /// <summary>
     /// The Steam achievement handler without Steam: unlocked achievements and stat values are kept
-    /// in memory for the session, by SteamId. Steam defines no progress ranges here, so every
-    /// range is (0, 0).
+    /// in memory for the session, by SteamId. An achievement's progress range is the one Steam's
+    /// settings give it, (0, 0) when they give none.
     /// </summary>
     public class SteamAchievementHandler : AAchievementHandler
     {
@@ -68,7 +68,8 @@ namespace Framework.Steam.Achievements
 
         public override Vector2 GetAchievementProgressRange(IAchievement achievement)
         {
-            return Vector2.zero;
+            return achievement != null && Steamworks.SteamUserStats.GetAchievementProgressLimits(achievement.SteamId, out int minProgress, out int maxProgress)
+                ? new Vector2(minProgress, maxProgress) : Vector2.zero;
         }
 
         public override void ClearAchievements()

@@ -2,11 +2,12 @@ using Framework.Steam;
 using Kingdom.Run.Achievements;
 using Kingdom.Run.Neighbourhood;
 using Kingdom.Run.Objective.ObjectiveCondition;
+using Kingdom.Run.Resource;
 using Kingdom.Run.TrackedData;
+using Kingdom.Run.Town;
 using Kingdom.Tests.Villager;
 using Steamworks;
 using Xunit;
-using Resource = Kingdom.Run.Resource.Resource;
 
 namespace Kingdom.Tests.Town
 {
@@ -27,8 +28,13 @@ namespace Kingdom.Tests.Town
         static ResourcesAmountFromTradingCondition Traded(Resource resource) =>
             World.Set(World.Set(new ResourcesAmountFromTradingCondition(), "targetedResource", resource), "achievementStat", RunStart.Asset<AchievementStat>("steamId", "STAT_" + resource.Id));
 
-        /// <summary>A deal paid to the merchant, as TradingSpaceInfo.Pay tells it.</summary>
-        static void Paid(Resource resource, int amount) => Folk.Raise(new TradingSpaceInfo(), "OnResourcePaid", resource, amount);
+        /// <summary>A deal with the merchant that gives the amount of the resource, paid.</summary>
+        static void Paid(Resource resource, int amount)
+        {
+            TradingSpaceInfo space = NeighbourhoodManager.Instance.NeighbourTrading.TradingSpaceInfo[0];
+            space.ChangeResources(new ResourceCost(resource, 0, false), new ResourceAmount(resource, amount));
+            space.Pay();
+        }
 
         [Fact]
         public void Deals_with_the_merchant_unlock_the_achievement_on_Steam_and_the_run_save_keeps_its_progress()
@@ -36,7 +42,12 @@ namespace Kingdom.Tests.Town
             SteamAPI.IsClientRunning = true;
             SteamUserStats.AchievementProgressLimits["ACH_TRADER"] = (0, 75);
             RunStart.Add<SteamManager>();
-            Resource gold = TownWorld.Resource("Gold"), wood = TownWorld.Resource("Wood");
+            Folk.Clock();
+            TownManager town = Folk.Kingdom();
+            ResourcesOwner resources = Folk.Resources(town, "Gold", "Wood", "Stone", "Clay");
+            Folk.Formula("0");
+            TradingTests.Merchant(town, resources);
+            Resource gold = resources.GetResourceById("Gold"), wood = resources.GetResourceById("Wood");
             Achievement trader = RunStart.Asset<Achievement>("steamId", "ACH_TRADER", "devId", "Trader",
                 "objectiveConditions", World.Set(new ObjectiveConditions(), "conditions", new ObjectiveCondition[] { Traded(gold), Traded(wood) }));
             TownWorld.Loader();

@@ -18,7 +18,7 @@ namespace Kingdom.Tests.Villager
         /// open 30 days, then back after "50 + 10 * NbTradingDeal" days; it asks 10 wood, stone or clay and
         /// gives gold at twice their worth; the trader building is not built.
         /// </summary>
-        private static NeighbourTrading Merchant(TownManager town, ResourcesOwner resources, NeighbourTrading.NeighbourTradingSerialized save = null)
+        internal static NeighbourTrading Merchant(TownManager town, ResourcesOwner resources, NeighbourTrading.NeighbourTradingSerialized save = null)
         {
             Folk.Prop(town, "EventOwner", ScriptableObject.CreateInstance<EventOwner>());
             TownBuilding trader = World.Set(ScriptableObject.CreateInstance<TownBuilding>(), "id", "Trader");

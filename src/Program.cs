@@ -67,13 +67,16 @@ namespace Kingdom
 
         /// <summary>
         /// Builds the main menu scene's managers, each woken once its serialized fields are set, in the
-        /// order their Awake reaches one another; the first frame then sends their Start.
+        /// order their Awake reaches one another, and kept across scene loads, since every scene uses
+        /// them (the console, the settings); the first frame then sends their Start.
         /// </summary>
         public static SceneLoader Boot()
         {
             Add<SteamManager>();
             Add<DebugManager>();
             Add<SaveManager>();
+            // The TimeManager's Awake listens to the InputActionManager's speed shortcuts.
+            Add<InputActionManager>();
             // Reached from SceneLoader.Awake and SaveManager.Start: the run serializer listens to the TimeManager, the settings'
             // formulas parse with the FormulaManager, the traits settings read the TownManager's trait items, and an option
             // save loads into the SoundManager and the TutorialManager's settings.
@@ -86,7 +89,6 @@ namespace Kingdom
             Add<AchievementManager>();
             Add<MetaUnlockManager>();
             Add<RunSettingsManager>();
-            Add<InputActionManager>();
             SceneLoader sceneLoader = Add<SceneLoader>(loader => Set(loader, "applicationVersionWriter", Add<ApplicationVersionLinker>()));
             Add<InputMapManager>(manager =>
             {
@@ -109,6 +111,7 @@ namespace Kingdom
             T component = Fill(gameObject.AddComponent<T>(), 0);
             setUp?.Invoke(component);
             gameObject.SetActive(true);
+            UnityEngine.Object.DontDestroyOnLoad(gameObject);
             return component;
         }
 

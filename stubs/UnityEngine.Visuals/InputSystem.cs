@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input System package (UnityEngine.InputSystem): actions in action maps, enabled or not; there are no devices, so no action is ever actuated; PlayerInput switches the enabled map.
+// Stand-in for Unity's Input System package (UnityEngine.InputSystem): actions in action maps, enabled or not; there are no devices, so an action is performed only through Perform, standing for a control actuated; PlayerInput switches the enabled map.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +38,8 @@ namespace UnityEngine.InputSystem
     {
         public struct CallbackContext
         {
+            internal CallbackContext(InputAction action) => this.action = action;
+
             public InputAction action { get; }
         }
 
@@ -53,6 +55,9 @@ namespace UnityEngine.InputSystem
         public void Enable() { }
 
         public void Disable() { }
+
+        /// <summary>As a bound control actuated to the end of its interaction: raises performed with a context naming this action.</summary>
+        public void Perform() => performed?.Invoke(new CallbackContext(this));
 
         /// <summary>No control is ever actuated: the value at rest.</summary>
         public TValue ReadValue<TValue>() where TValue : struct => default;

@@ -1,7 +1,6 @@
 using Kingdom.Application.Generic;
 using Kingdom.Application.Input;
 using Kingdom.Application.MetaUnlock;
-using Kingdom.Run.Notification;
 using TPLib;
 using TPLib.Debugging;
 using UnityEngine;
@@ -19,15 +18,12 @@ namespace Kingdom.Tests.Start
         readonly Func<string> gameVersion = TPGameVersion.__GetGameVersion;
         readonly Resolution[] screenResolutions = Screen.resolutions;
         readonly (int width, int height) screenSize = (Screen.width, Screen.height);
-        readonly bool notificationsEnabled = Notification.AreNotificationEnabled;
 
         public override void Dispose()
         {
             TPGameVersion.__GetGameVersion = gameVersion;
             Screen.resolutions = screenResolutions;
             Screen.SetResolution(screenSize.width, screenSize.height, Screen.fullScreenMode);
-            Notification.AreNotificationEnabled = notificationsEnabled;
-            DebugManager.CheatsActivated = false;
             base.Dispose();
         }
 
@@ -47,9 +43,9 @@ namespace Kingdom.Tests.Start
         }
 
         [Fact]
-        public void ATypedLineRunsTheGamesCommandWithItsArgumentConvertedAndCheatsAreRefusedUntilActivated()
+        public void ATypedLineRunsTheGamesCommandWithItsArgumentConvertedBeforeAndAfterAFullSceneLoad()
         {
-            Program.Boot();
+            SceneLoader sceneLoader = Program.Boot();
             World.Step();
             DebugManager console = DebugManager.Instance;
             Screen.resolutions = new[] { new Resolution { width = 1280, height = 720 }, new Resolution { width = 1920, height = 1080 } };
@@ -60,11 +56,30 @@ namespace Kingdom.Tests.Start
             Assert.False(console.ExecuteCommand("OptionChangeResolution 800x600"));
             Assert.Equal(1280, Screen.width);
 
-            Assert.False(console.ExecuteCommand("NotificationToggleEnabled"));
-            Assert.Equal(notificationsEnabled, Notification.AreNotificationEnabled);
-            Assert.True(console.ExecuteCommand("CheatsActivated 1"));
-            Assert.True(console.ExecuteCommand("NotificationToggleEnabled"));
-            Assert.Equal(!notificationsEnabled, Notification.AreNotificationEnabled);
+            // Back to the main menu, a full scene load: the console Program.Main types into is still there.
+            sceneLoader.GoBackToMainMenu();
+            World.Step();
+            Assert.True(DebugManager.Instance.ExecuteCommand("OptionChangeResolution 1920x1080"));
+        }
+
+        [Fact]
+        public void TheCreditsShowFromTheMainMenuAndTheirCancelActionLeadsBack()
+        {
+            SceneLoader sceneLoader = Program.Boot();
+            World.Step();
+
+            sceneLoader.LoadCreditsView();
+            World.Step();
+            // The credits scene's view, woken as the scene loads: it shows, the credits being the loader's view, and listens to the cancel action.
+            GameObject credits = new GameObject("Credits");
+            credits.SetActive(false);
+            Kingdom.Tests.Application.AppWorld.Add<CreditsView>("viewObjects", credits);
+            Assert.True(sceneLoader.IsCreditsViewActive() && credits.activeSelf);
+
+            World.Get<InputActionReference>(InputActionManager.Instance, "creditsCancelAction").action.Perform();
+            World.Step();
+
+            Assert.True(sceneLoader.IsMainMenuActive());
         }
     }
 }

@@ -40,10 +40,13 @@ namespace Kingdom.Tests.Town
         {
             SceneLoader loader = Kingdom.Program.Boot();
             World.Step();
+            GameObject[] menu = SceneManager.GetActiveScene().GetRootGameObjects();
             RunStart.Town();
             World.Set(TimeManager.Instance, "availableSpeedsList", TownWorld.Speeds(TownWorld.FortyDays));
-            // The main menu's managers and the town's assets outlive the scene loads.
-            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+            // Program.Boot keeps the main menu's managers; what RunStart.Town built is left in the menu scene. The run reaches it
+            // after the loads, so it is kept: the portrait prefab (with its render cameras) stands for an asset, in no scene; the
+            // portraits' parent and the ambiance player serve the town and sound managers, which outlive the loads.
+            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Except(menu))
                 UnityEngine.Object.DontDestroyOnLoad(root);
             SceneManager.sceneLoaded += LoadRunScene;
             loader.OnRestart += () => meetingSpaces.Add(TownManager.Instance.DatingOwner?.MeetingSpace);
@@ -86,6 +89,26 @@ namespace Kingdom.Tests.Town
             Assert.False(loader.IsLoading);
             Assert.NotSame(villagers, TownManager.Instance.VillagerOwner);
             Assert.Equal(saved, Run());
+        }
+
+        [Fact]
+        public void ThePausePlayAndChangeViewActionsPlayAndPauseTheRunAndSwitchItsView()
+        {
+            SceneLoader loader = Menu();
+            loader.StartRestartRun();
+            World.Step(3);
+            // As a key bound to the action would, through the Input System.
+            void Perform(string action) => World.Get<UnityEngine.InputSystem.InputActionReference>(Kingdom.Application.Input.InputActionManager.Instance, action).action.Perform();
+
+            Perform("pausePlaySpeedAction");
+            Assert.False(TimeManager.Instance.AvailableSpeedsList.IsPaused);
+            Perform("pausePlaySpeedAction");
+            Assert.True(TimeManager.Instance.AvailableSpeedsList.IsPaused);
+
+            Perform("changeViewAction");
+            Assert.True(loader.IsRoadViewActive());
+            Perform("changeViewAction");
+            Assert.True(loader.IsTownViewActive());
         }
 
         [Fact]

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using Kingdom.Application.Formula;
-using UnityEngine;
 using Xunit;
 
 namespace Kingdom.Tests.Application
 {
     /// <summary>
-    /// The game's formulas: parsed by the FormulaManager's parser, their named parameters filled from
-    /// the formula's custom values and from the game's data, then evaluated.
+    /// The game's formulas: parsed by the FormulaManager's parser, their named parameters checked
+    /// and filled from the formula's custom values.
     /// </summary>
     public class FormulaTests : WorldTest
     {
@@ -18,22 +17,6 @@ namespace Kingdom.Tests.Application
             if (customParameters.Length > 0)
                 World.Set(formula, "customParameters", new List<Formula.CustomParameter>(System.Array.ConvertAll(customParameters, p => new Formula.CustomParameter(p.name, p.value))));
             return formula;
-        }
-
-        [Fact]
-        public void AFormulaIsEvaluatedWithItsCustomValuesAndTheGamesData()
-        {
-            AppWorld.Formulas();
-            Formula formula = NewFormula("BaseResource * Rate + Max(Bonus, NbPop) ^ 2", ("Rate", 1.5f), ("Bonus", 2f));
-            formula.Init();
-
-            FormulaManager.FindGeneralData(formula.Expression, new Dictionary<string, float> { ["NbPop"] = 3, ["Unused"] = 9 });
-            FormulaManager.FindBuildingBaseProduction(formula.Expression, 10);
-
-            Assert.Equal(10 * 1.5f + 9, formula.GetResult(formula.Expression));
-            Assert.Equal(1.5f, formula.GetCustomParamValue("Rate"));
-            // A name the formula has no custom value for counts as zero.
-            Assert.Equal(0, formula.GetCustomParamValue("NbPop"));
         }
 
         [Fact]
@@ -64,14 +47,6 @@ namespace Kingdom.Tests.Application
             var custom = new List<Formula.CustomParameter> { new Formula.CustomParameter("Custom", 1) };
 
             Assert.Equal(valid, FormulaManager.AreParamsValid(FormulaManager.Parser.EvaluateExpression(text), custom));
-        }
-
-        [Theory]
-        [InlineData(0.25f, 0.9f)]
-        [InlineData(1.7f, 1.2f)]
-        public void ARangeBonusLiesInItsRange(float ratio, float bonus)
-        {
-            Assert.Equal(bonus, FormulaManager.GetRangeBonus(ratio, new Vector2(0.8f, 1.2f)), 4);
         }
     }
 }

@@ -6,9 +6,14 @@ using Kingdom.Application.Option.OptionPopup;
 using Kingdom.Application.RunSettings;
 using Kingdom.Application.Save;
 using Kingdom.Menu.MainMenu;
+using Kingdom.Run.Timing;
+using Kingdom.Run.Town;
+using Kingdom.Run.Tutorial;
+using Kingdom.Tests.Town;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -23,10 +28,38 @@ namespace Kingdom.Tests.Application
         GraphicRaycaster raycaster;
         GameObject continueButton;
 
-        MainMenu Menu(bool hasRunSave)
+        public override void Dispose()
+        {
+            SceneManager.sceneLoaded -= LoadRunScene;
+            // A run's meeting space listens to every wedding until it is destroyed.
+            if (TownManager.Instance?.DatingOwner?.MeetingSpace != null)
+                UnityEngine.Object.DestroyImmediate(TownManager.Instance.DatingOwner.MeetingSpace);
+            base.Dispose();
+            SceneManager.LoadScene(0, LoadSceneMode.Single);
+        }
+
+        static void LoadRunScene(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.buildIndex == 1 && mode == LoadSceneMode.Single)
+                RunStart.RunScene();
+        }
+
+        /// <summary>
+        /// The main menu; a run can start from it when its town manager holds the smallest town,
+        /// the menu's managers outlive the scene load and the run scene's objects wake as it loads.
+        /// </summary>
+        MainMenu Menu(bool hasRunSave, bool runCanStart = false)
         {
             SceneLoader loader = Kingdom.Program.Boot();
             World.Step();
+            if (runCanStart)
+            {
+                RunStart.Town();
+                World.Set(TimeManager.Instance, "availableSpeedsList", TownWorld.Speeds(TownWorld.FortyDays));
+                foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+                    UnityEngine.Object.DontDestroyOnLoad(root);
+                SceneManager.sceneLoaded += LoadRunScene;
+            }
             if (hasRunSave)
             {
                 Directory.CreateDirectory(SaveManager.PlatformFolderPath);
@@ -68,9 +101,11 @@ namespace Kingdom.Tests.Application
         static bool normalLogoShown(MainMenu menu) => World.Get<Image>(menu, "normalLogo").enabled && !World.Get<Image>(menu, "supporterLogo").enabled;
 
         [Fact]
-        public void ACorruptRunSaveOffersANewRunWhichStartsFromTheMenusSettings()
+        public void ACorruptRunSaveOffersANewRunWhichStartsWithTheMenusDurationAndTutorialChoice()
         {
-            MainMenu menu = Menu(true);
+            MainMenu menu = Menu(true, runCanStart: true);
+            // As the time manager of the scene: the run lasts the duration chosen in the menu.
+            World.Set(TimeManager.Instance, "overrideDurationWithRunSettings", true);
             Assert.True(continueButton.activeSelf);
 
             menu.OnContinueClick();
@@ -82,14 +117,22 @@ namespace Kingdom.Tests.Application
             var run = new RunData();
             RunSettingsManager.Instance.MainMenuRunSettings.ChangeRunDuration(run.longRun);
             RunSettingsManager.Instance.MainMenuRunSettings.ChangeRunPreset(run.customized);
+            // The tutorial's one sequence; the menu's toggle chooses to play the tutorial.
+            TutorialSequence welcome = RunStart.Asset<TutorialSequence>("id", "Welcome");
+            World.Set(TutorialManager.Instance, "refTutorialSequencesOwner", RunStart.Asset<TutorialSequencesOwner>("refSequences", new[] { welcome }));
+            new GameObject("PlayTutorial").AddComponent<RunSettingsPlayTutorialToggle>().OnToggleValueChanged(true);
 
             confirmation.OnConfirmClick();
-
-            Assert.Same(run.longRun, RunSettingsManager.Instance.RunSettings.RunDuration);
 
             Assert.True(SceneLoader.Instance.IsLoading);
             Assert.False(raycaster.enabled);
             Assert.True(SaveManager.Instance.ApplicationSerializer.IsFileExists());
+            World.Step(60);
+
+            Assert.True(SceneLoader.Instance.IsTownViewActive() && !SceneLoader.Instance.IsLoading);
+            Assert.Same(run.longRun, RunSettingsManager.Instance.RunSettings.RunDuration);
+            Assert.Equal(new System.DateTime(1001 + run.longRun.MaxDuration, 1, 1), TimeManager.Instance.EndDate);
+            Assert.Equal(SequenceState.WaitingToTrigger, welcome.CurrentState);
         }
 
         [Fact]

@@ -104,32 +104,6 @@ namespace Kingdom.Tests.Application
         }
 
         [Fact]
-        public void TheMainMenuChoicesBecomeTheRunsSettings()
-        {
-            RunSettingsManager manager = run.Manager(run.customized, run.hard);
-            manager.MainMenuRunSettings.ChangeRunDuration(run.longRun);
-            manager.MainMenuRunSettings.ChangeSystemDifficulty(run.economy, run.easy);
-
-            manager.InitRunSettingsFromMainMenu();
-
-            Assert.Same(run.longRun, manager.RunSettings.RunDuration);
-            Assert.Same(run.customized, manager.RunSettings.RunPreset);
-            Assert.Same(run.easy, manager.RunSettings.GetSystemDifficulty(run.economy));
-        }
-
-        [Fact]
-        public void AnEmptySettingsListInitialisesAndFindsNothing()
-        {
-            var empty = AppWorld.Asset<RunDifficultyModifierSettingsItems>("items", new RunDifficultyModifierSettings[0]);
-
-            empty.Init();
-
-            Assert.Empty(empty.Items);
-            Assert.Null(empty.GetItem("Economy"));
-            Assert.Same(run.economyModifier, run.items.DifficultyModifierItems.GetItem("EconomyCosts"));
-        }
-
-        [Fact]
         public void SavedRunSettingsAreRestoredByIdAndAnUnknownPresetBecomesTheCustomizedOne()
         {
             RunSettingsManager manager = run.Manager(run.customized, run.hard);

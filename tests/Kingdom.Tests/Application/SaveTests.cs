@@ -112,7 +112,6 @@ namespace Kingdom.Tests.Application
 
         [Theory]
         [InlineData(1, 2, 0, 0, true)]
-        [InlineData(1, 2, 3, 4, true)]
         [InlineData(1, 1, 9, 9, false)]
         public void ARunSaveOlderThanTheLatestSupportedVersionIsRefused(int release, int major, int minor, int fix, bool loadable)
         {

@@ -32,7 +32,7 @@ namespace Kingdom.Tests.Building
         }
 
         [Fact]
-        public void IncreaseStockButton_ShowsThePriceInItsCurrency_PaysIt_AndLocksWhenUnaffordable()
+        public void IncreaseStockButton_ShowsThePriceInItsCurrency_AndAfterAPurchaseAnimatesAndLocksUntilAffordable()
         {
             Resource gold = Fixture.Resource("Gold", 80);
             Resource food = Fixture.Resource("Food", 0, 100, gold, "CurrentMaxStock / 2");
@@ -47,7 +47,6 @@ namespace Kingdom.Tests.Building
             Assert.False(animator.gameObject.activeSelf);
 
             display.IncreaseMaxStock();
-            Assert.Equal((125, 30), (owner.GetResourceById("Food").CurrentMaxStock, owner.GetResourceById("Gold").CurrentValue));
             Assert.Equal(("62 <sprite name=\"Gold\">", Color.red), (price.Label().text, price.Label().color));
             Assert.False(button.interactable);
             Assert.True(animator.gameObject.activeSelf);

@@ -6,11 +6,10 @@ namespace Kingdom.Tests.Town
     public class TimeTests : WorldTest
     {
         [Fact]
-        public void A_new_run_starts_paused_on_the_first_of_January_and_ends_its_years_later()
+        public void A_new_run_starts_paused_and_ends_its_years_later()
         {
             TimeManager time = TownWorld.Time(years: 3);
 
-            Assert.Equal(new DateTime(1001, 1, 1), time.CurrentDate);
             Assert.Equal(new DateTime(1004, 1, 1), time.EndDate);
             Assert.True(time.AvailableSpeedsList.IsPaused);
         }

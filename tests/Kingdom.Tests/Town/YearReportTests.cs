@@ -2,6 +2,8 @@ using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using Kingdom.Run.Town.YearReport;
 using Kingdom.Run.Town.YearReport.Part;
+using Kingdom.Run.Town.YearReport.Part.CsvPart;
+using Kingdom.Tests.Villager;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +11,7 @@ namespace Kingdom.Tests.Town
 {
     /// <summary>
     /// The year report: at each new year the town's figures are written to the report log and
-    /// kept for the save.
+    /// kept for the save; the CSV exporter turns the log into one column per year.
     /// </summary>
     public class YearReportTests : WorldTest
     {
@@ -25,19 +27,23 @@ namespace Kingdom.Tests.Town
 
         public override void Dispose()
         {
+            // The villagers part listens to every birth and wedding until its listeners go.
+            town.YearReportOwner?.RemoveAllPartsListeners();
             base.Dispose();
-            string directory = Path.Combine(UnityEngine.Application.persistentDataPath, folder);
-            if (Directory.Exists(directory))
-                Directory.Delete(directory, true);
+            if (Directory.Exists(Folder))
+                Directory.Delete(Folder, true);
         }
 
-        private string[] ReportLines => File.ReadAllLines(Path.Combine(UnityEngine.Application.persistentDataPath, folder, "YearReport.txt"));
+        private string Folder => Path.Combine(UnityEngine.Application.persistentDataPath, folder);
 
-        private YearReportOwner Report()
+        private string[] ReportLines => File.ReadAllLines(Path.Combine(Folder, "YearReport.txt"));
+
+        private YearReportOwner Report(params YearReportPart[] otherParts)
         {
             YearReportTextsOwner texts = World.Set(ScriptableObject.CreateInstance<YearReportTextsOwner>(), "textsDictionary", new Dictionary<string, string>
             {
-                ["NewGame"] = "New game", ["NewYear"] = "Year {0}", ["Resources"] = "Resources:", ["Amount"] = "{0}: {1}"
+                ["NewGame"] = "New game", ["NewYear"] = "Year {0}", ["Resources"] = "Resources:", ["Amount"] = "{0}: {1}",
+                ["Villagers"] = "Villagers:", ["VillagersNb"] = "Villagers"
             });
             YearReportResourcesPart resources = World.Set(ScriptableObject.CreateInstance<YearReportResourcesPart>(), "id", "Resources");
             World.Set(resources, "headerTextId", "Resources");
@@ -48,7 +54,7 @@ namespace Kingdom.Tests.Town
             YearReportOwner template = ScriptableObject.CreateInstance<YearReportOwner>();
             World.Set(template, "newGameTextId", "NewGame");
             World.Set(template, "newYearTextId", "NewYear");
-            World.Set(template, "partsReferences", new YearReportPart[] { resources });
+            World.Set(template, "partsReferences", otherParts.Prepend(resources).ToArray());
             World.Set(template, "textsOwner", texts);
             World.Set(template, "fileWriter", writer);
 
@@ -101,6 +107,35 @@ namespace Kingdom.Tests.Town
             Assert.Equal(new[] { true, true }, loaded.AllYearsData.Select(year => year.ReportComplete));
             Assert.Contains("Year 2", ReportLines);
             Assert.Contains("Wood: 15", ReportLines);
+        }
+
+        [Fact]
+        public void The_csv_export_of_the_report_holds_the_years_figures()
+        {
+            Folk.Prop(town, "VillagerOwner", ScriptableObject.CreateInstance<Kingdom.Run.Villager.VillagersOwner>());
+            foreach (string id in new[] { "Ann", "Bob" })
+            {
+                town.VillagerOwner.LivingVillagers.Add(Folk.Villager(id));
+                town.VillagerOwner.VillagersHistory.Add(town.VillagerOwner.LivingVillagers.Last());
+            }
+            YearReportOwner report = Report(RunStart.Asset<YearReportVillagersPart>("id", "Villagers", "headerTextId", "Villagers"));
+            town.ResourcesOwner.IncreaseResource("Wood", 12);
+            PassTime(10);
+
+            YearReportCsvExporter exporter = RunStart.Asset<YearReportCsvExporter>("exportCsvFilesFolderPath", Folder, "yearNbTextId", "NewYear",
+                "yearReportOwner", report, "yearReportTextsOwner", report.TextsOwner, "csvTextsOwner", report.TextsOwner, "csvParts", new YearReportCsvPart[]
+                {
+                    RunStart.Asset<YearReportCsvResourcesPart>("linkedReportPart", report.Parts[0]),
+                    RunStart.Asset<YearReportCsvVillagersPart>("linkedReportPart", report.Parts[1], "villagersNbTextId", "VillagersNb"),
+                });
+            // The editor's export button picks the report file to import; the editor is not here.
+            typeof(YearReportCsvExporter).GetMethod("ImportReportAndRetrieveData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(exporter, new object[] { Path.Combine(Folder, "YearReport.txt") });
+
+            string[] csv = File.ReadAllLines(Path.Combine(Folder, "YearReport.csv"));
+            Assert.Equal("|Year 1", csv[0]);
+            Assert.Contains("Wood|12", csv);
+            Assert.Contains("Villagers|2", csv);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Kingdom.Tests.Application
 
         public override void Dispose()
         {
-            SceneManager.sceneLoaded -= LoadRunScene;
+            SceneManager.sceneLoaded -= RunStart.LoadRunScene;
             // A run's meeting space listens to every wedding until it is destroyed.
             if (TownManager.Instance?.DatingOwner?.MeetingSpace != null)
                 UnityEngine.Object.DestroyImmediate(TownManager.Instance.DatingOwner.MeetingSpace);
@@ -38,27 +38,18 @@ namespace Kingdom.Tests.Application
             SceneManager.LoadScene(0, LoadSceneMode.Single);
         }
 
-        static void LoadRunScene(Scene scene, LoadSceneMode mode)
-        {
-            if (scene.buildIndex == 1 && mode == LoadSceneMode.Single)
-                RunStart.RunScene();
-        }
-
         /// <summary>
-        /// The main menu; a run can start from it when its town manager holds the smallest town,
-        /// the menu's managers outlive the scene load and the run scene's objects wake as it loads.
+        /// The main menu as the game starts it; a run can start from it when its town manager holds
+        /// the smallest town.
         /// </summary>
         MainMenu Menu(bool hasRunSave, bool runCanStart = false)
         {
-            SceneLoader loader = Kingdom.Program.Boot();
-            World.Step();
             if (runCanStart)
+                RunStart.Menu();
+            else
             {
-                RunStart.Town();
-                World.Set(TimeManager.Instance, "availableSpeedsList", TownWorld.Speeds(TownWorld.FortyDays));
-                foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
-                    UnityEngine.Object.DontDestroyOnLoad(root);
-                SceneManager.sceneLoaded += LoadRunScene;
+                Kingdom.Program.Boot();
+                World.Step();
             }
             if (hasRunSave)
             {

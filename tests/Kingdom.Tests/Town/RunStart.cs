@@ -9,6 +9,7 @@ using Kingdom.Run.Building.Castle;
 using Kingdom.Run.Neighbourhood;
 using Kingdom.Run.Neighbourhood.Neighbour;
 using Kingdom.Run.Road;
+using Kingdom.Run.Timing;
 using Kingdom.Run.TrackedData;
 using Kingdom.Run.Town;
 using Kingdom.Run.Tutorial;
@@ -18,6 +19,7 @@ using Kingdom.Tests.Application;
 using Kingdom.Tests.Building;
 using Kingdom.Tests.Villager;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using BuildingAsset = Kingdom.Run.Building.Building;
 using CastleAsset = Kingdom.Run.Building.Castle.Castle;
 using VillagerAsset = Kingdom.Run.Villager.Villager;
@@ -140,6 +142,32 @@ namespace Kingdom.Tests.Town
             GameObject filterBar = new GameObject("VillagerFilterBar");
             filterBar.SetActive(false);
             World.Set(TownWorld.Linker(), "villagerFilterBar", filterBar.AddComponent<VillagerFilterBar>());
+        }
+
+        /// <summary>
+        /// The main menu as Program.Boot opens it, its town manager holding the smallest town: a run can start from it,
+        /// the run scene's objects waking as it loads (until the test takes <see cref="LoadRunScene"/> off).
+        /// </summary>
+        public static SceneLoader Menu()
+        {
+            SceneLoader loader = Kingdom.Program.Boot();
+            World.Step();
+            GameObject[] menu = SceneManager.GetActiveScene().GetRootGameObjects();
+            Town();
+            World.Set(TimeManager.Instance, "availableSpeedsList", TownWorld.Speeds(TownWorld.FortyDays));
+            // Program.Boot keeps the main menu's managers; what Town built is left in the menu scene. The run reaches it
+            // after the loads, so it is kept: the portrait prefab (with its render cameras) stands for an asset, in no scene; the
+            // portraits' parent and the ambiance player serve the town and sound managers, which outlive the loads.
+            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Except(menu))
+                UnityEngine.Object.DontDestroyOnLoad(root);
+            SceneManager.sceneLoaded += LoadRunScene;
+            return loader;
+        }
+
+        public static void LoadRunScene(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.buildIndex == 1 && mode == LoadSceneMode.Single)
+                RunScene();
         }
 
         /// <summary>A component of the run scene, its fields set before it wakes.</summary>

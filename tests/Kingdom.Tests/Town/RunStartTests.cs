@@ -20,7 +20,7 @@ namespace Kingdom.Tests.Town
 
         public override void Dispose()
         {
-            SceneManager.sceneLoaded -= LoadRunScene;
+            SceneManager.sceneLoaded -= RunStart.LoadRunScene;
             meetingSpaces.Add(TownManager.Instance?.DatingOwner?.MeetingSpace);
             foreach (var meetingSpace in meetingSpaces.Where(meetingSpace => meetingSpace != null))
                 UnityEngine.Object.DestroyImmediate(meetingSpace);
@@ -29,26 +29,10 @@ namespace Kingdom.Tests.Town
             SceneManager.LoadScene(0, LoadSceneMode.Single);
         }
 
-        static void LoadRunScene(Scene scene, LoadSceneMode mode)
-        {
-            if (scene.buildIndex == 1 && mode == LoadSceneMode.Single)
-                RunStart.RunScene();
-        }
-
         /// <summary>The main menu, its town manager holding the smallest town; the run scene's objects wake as it loads.</summary>
         SceneLoader Menu()
         {
-            SceneLoader loader = Kingdom.Program.Boot();
-            World.Step();
-            GameObject[] menu = SceneManager.GetActiveScene().GetRootGameObjects();
-            RunStart.Town();
-            World.Set(TimeManager.Instance, "availableSpeedsList", TownWorld.Speeds(TownWorld.FortyDays));
-            // Program.Boot keeps the main menu's managers; what RunStart.Town built is left in the menu scene. The run reaches it
-            // after the loads, so it is kept: the portrait prefab (with its render cameras) stands for an asset, in no scene; the
-            // portraits' parent and the ambiance player serve the town and sound managers, which outlive the loads.
-            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Except(menu))
-                UnityEngine.Object.DontDestroyOnLoad(root);
-            SceneManager.sceneLoaded += LoadRunScene;
+            SceneLoader loader = RunStart.Menu();
             loader.OnRestart += () => meetingSpaces.Add(TownManager.Instance.DatingOwner?.MeetingSpace);
             return loader;
         }

@@ -40,7 +40,7 @@ namespace Kingdom
             "ApplicationVersionLinker.applicationVersionConfig", "MetaUnlockManager.metaUnlock", "RunSettingsManager.refRunSettings", "TownManager.traitItems",
             "TutorialManager.refTutorialSettings", "SettingsLinker.optionSettings", "SettingsLinker.buildingGlobalSettings", "SettingsLinker.topicGlobalSettings",
             "SettingsLinker.adultWorkItems", "SettingsLinker.allWorkItems", "SettingsLinker.runAllSettingsItems", "SettingsLinker.traitsSettings",
-            "SettingsLinker.traitSourceItems", "SettingsLinker.tutorialSettings", "TopicGlobalSettings.allTopicItems", "TraitsSettings.aspirationTraitsSettings",
+            "SettingsLinker.traitSourceItems", "TopicGlobalSettings.allTopicItems", "TraitsSettings.aspirationTraitsSettings",
             "RunAllSettingsItems.difficultySettingsItems", "RunAllSettingsItems.difficultyModifierSettingsItems", "RunAllSettingsItems.presetSettingsItems",
             "RunAllSettingsItems.runDurationSettingsItems", "RunAllSettingsItems.systemSettingsItems",
         };
@@ -84,8 +84,9 @@ namespace Kingdom
             Add<TimeManager>();
             Add<TownManager>();
             Add<SoundManager>();
-            Add<TutorialManager>();
-            Add<SettingsLinker>();
+            TutorialManager tutorialManager = Add<TutorialManager>();
+            // One tutorial settings asset, which the settings linker initialises and the tutorial manager reads.
+            Add<SettingsLinker>(linker => Set(linker, "tutorialSettings", tutorialManager.TutorialSettings));
             Add<AchievementManager>();
             Add<MetaUnlockManager>();
             Add<RunSettingsManager>();

@@ -108,10 +108,10 @@ namespace Kingdom.Tests.Application
             var run = new RunData();
             RunSettingsManager.Instance.MainMenuRunSettings.ChangeRunDuration(run.longRun);
             RunSettingsManager.Instance.MainMenuRunSettings.ChangeRunPreset(run.customized);
-            // The tutorial's one sequence; the menu's toggle chooses to play the tutorial.
+            // The tutorial's one sequence, enabled by default; the menu's toggle chooses not to play the tutorial.
             TutorialSequence welcome = RunStart.Asset<TutorialSequence>("id", "Welcome");
             World.Set(TutorialManager.Instance, "refTutorialSequencesOwner", RunStart.Asset<TutorialSequencesOwner>("refSequences", new[] { welcome }));
-            new GameObject("PlayTutorial").AddComponent<RunSettingsPlayTutorialToggle>().OnToggleValueChanged(true);
+            new GameObject("PlayTutorial").AddComponent<RunSettingsPlayTutorialToggle>().OnToggleValueChanged(false);
 
             confirmation.OnConfirmClick();
 
@@ -123,7 +123,7 @@ namespace Kingdom.Tests.Application
             Assert.True(SceneLoader.Instance.IsTownViewActive() && !SceneLoader.Instance.IsLoading);
             Assert.Same(run.longRun, RunSettingsManager.Instance.RunSettings.RunDuration);
             Assert.Equal(new System.DateTime(1001 + run.longRun.MaxDuration, 1, 1), TimeManager.Instance.EndDate);
-            Assert.Equal(SequenceState.WaitingToTrigger, welcome.CurrentState);
+            Assert.Equal(SequenceState.None, welcome.CurrentState);
         }
 
         [Fact]

@@ -7,7 +7,6 @@ using Kingdom.Application.RunSettings;
 using Kingdom.Application.Save;
 using Kingdom.Menu.MainMenu;
 using Kingdom.Run.Timing;
-using Kingdom.Run.Town;
 using Kingdom.Run.Tutorial;
 using Kingdom.Tests.Town;
 using TMPro;
@@ -30,10 +29,7 @@ namespace Kingdom.Tests.Application
 
         public override void Dispose()
         {
-            SceneManager.sceneLoaded -= RunStart.LoadRunScene;
-            // A run's meeting space listens to every wedding until it is destroyed.
-            if (TownManager.Instance?.DatingOwner?.MeetingSpace != null)
-                UnityEngine.Object.DestroyImmediate(TownManager.Instance.DatingOwner.MeetingSpace);
+            RunStart.Leave();
             base.Dispose();
             SceneManager.LoadScene(0, LoadSceneMode.Single);
         }

@@ -146,7 +146,7 @@ namespace Kingdom.Tests.Town
 
         /// <summary>
         /// The main menu as Program.Boot opens it, its town manager holding the smallest town: a run can start from it,
-        /// the run scene's objects waking as it loads (until the test takes <see cref="LoadRunScene"/> off).
+        /// the run scene's objects waking as it loads, until <see cref="Leave"/>.
         /// </summary>
         public static SceneLoader Menu()
         {
@@ -161,10 +161,24 @@ namespace Kingdom.Tests.Town
             foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Except(menu))
                 UnityEngine.Object.DontDestroyOnLoad(root);
             SceneManager.sceneLoaded += LoadRunScene;
+            loader.OnRestart += () => meetingSpaces.Add(TownManager.Instance.DatingOwner?.MeetingSpace);
             return loader;
         }
 
-        public static void LoadRunScene(Scene scene, LoadSceneMode mode)
+        // The meeting space of each run listens to every wedding until it is destroyed.
+        static readonly List<Kingdom.Run.Couple.MeetingSpace> meetingSpaces = new List<Kingdom.Run.Couple.MeetingSpace>();
+
+        /// <summary>At the test's end, before the world is emptied: the run scene's objects no longer wake, and each run's meeting space goes.</summary>
+        public static void Leave()
+        {
+            SceneManager.sceneLoaded -= LoadRunScene;
+            meetingSpaces.Add(TownManager.Instance?.DatingOwner?.MeetingSpace);
+            foreach (var meetingSpace in meetingSpaces.Where(meetingSpace => meetingSpace != null))
+                UnityEngine.Object.DestroyImmediate(meetingSpace);
+            meetingSpaces.Clear();
+        }
+
+        static void LoadRunScene(Scene scene, LoadSceneMode mode)
         {
             if (scene.buildIndex == 1 && mode == LoadSceneMode.Single)
                 RunScene();

@@ -15,26 +15,12 @@ namespace Kingdom.Tests.Town
     /// </summary>
     public class RunStartTests : Kingdom.Tests.Application.SaveFolderTest
     {
-        // The meeting space of each run listens to every wedding until it is destroyed: gone with the test.
-        readonly List<Kingdom.Run.Couple.MeetingSpace> meetingSpaces = new List<Kingdom.Run.Couple.MeetingSpace>();
-
         public override void Dispose()
         {
-            SceneManager.sceneLoaded -= RunStart.LoadRunScene;
-            meetingSpaces.Add(TownManager.Instance?.DatingOwner?.MeetingSpace);
-            foreach (var meetingSpace in meetingSpaces.Where(meetingSpace => meetingSpace != null))
-                UnityEngine.Object.DestroyImmediate(meetingSpace);
+            RunStart.Leave();
             base.Dispose();
             // The next test starts, as the game does, on the main menu scene.
             SceneManager.LoadScene(0, LoadSceneMode.Single);
-        }
-
-        /// <summary>The main menu, its town manager holding the smallest town; the run scene's objects wake as it loads.</summary>
-        SceneLoader Menu()
-        {
-            SceneLoader loader = RunStart.Menu();
-            loader.OnRestart += () => meetingSpaces.Add(TownManager.Instance.DatingOwner?.MeetingSpace);
-            return loader;
         }
 
         /// <summary>The date, the living villagers (age) and the gold.</summary>
@@ -48,7 +34,7 @@ namespace Kingdom.Tests.Town
         [Fact]
         public void ANewRunStartsLivesThroughAYearAndComesBackFromItsSave()
         {
-            SceneLoader loader = Menu();
+            SceneLoader loader = RunStart.Menu();
 
             loader.StartRestartRun();
             World.Step(3);
@@ -78,7 +64,7 @@ namespace Kingdom.Tests.Town
         [Fact]
         public void ThePausePlayAndChangeViewActionsPlayAndPauseTheRunAndSwitchItsView()
         {
-            SceneLoader loader = Menu();
+            SceneLoader loader = RunStart.Menu();
             loader.StartRestartRun();
             World.Step(3);
             // As a key bound to the action would, through the Input System.
@@ -98,7 +84,7 @@ namespace Kingdom.Tests.Town
         [Fact]
         public void ARunSaveThatFailsToLoadIsPutAsideAndItsPopupLeadsBackToTheMenu()
         {
-            SceneLoader loader = Menu();
+            SceneLoader loader = RunStart.Menu();
             // A save of this version that holds no run.
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(new RunSerializer.RunSerialized
             {

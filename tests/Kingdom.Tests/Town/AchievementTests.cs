@@ -4,7 +4,6 @@ using Kingdom.Run.Neighbourhood;
 using Kingdom.Run.Objective.ObjectiveCondition;
 using Kingdom.Run.Resource;
 using Kingdom.Run.TrackedData;
-using Kingdom.Run.Town;
 using Kingdom.Tests.Villager;
 using Steamworks;
 using Xunit;
@@ -42,11 +41,7 @@ namespace Kingdom.Tests.Town
             SteamAPI.IsClientRunning = true;
             SteamUserStats.AchievementProgressLimits["ACH_TRADER"] = (0, 75);
             RunStart.Add<SteamManager>();
-            Folk.Clock();
-            TownManager town = Folk.Kingdom();
-            ResourcesOwner resources = Folk.Resources(town, "Gold", "Wood", "Stone", "Clay");
-            Folk.Formula("0");
-            TradingTests.Merchant(town, resources);
+            ResourcesOwner resources = TradingTests.Market().resources;
             Resource gold = resources.GetResourceById("Gold"), wood = resources.GetResourceById("Wood");
             Achievement trader = RunStart.Asset<Achievement>("steamId", "ACH_TRADER", "devId", "Trader",
                 "objectiveConditions", World.Set(new ObjectiveConditions(), "conditions", new ObjectiveCondition[] { Traded(gold), Traded(wood) }));

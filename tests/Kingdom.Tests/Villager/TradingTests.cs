@@ -18,7 +18,7 @@ namespace Kingdom.Tests.Villager
         /// open 30 days, then back after "50 + 10 * NbTradingDeal" days; it asks 10 wood, stone or clay and
         /// gives gold at twice their worth; the trader building is not built.
         /// </summary>
-        internal static NeighbourTrading Merchant(TownManager town, ResourcesOwner resources, NeighbourTrading.NeighbourTradingSerialized save = null)
+        private static NeighbourTrading Merchant(TownManager town, ResourcesOwner resources, NeighbourTrading.NeighbourTradingSerialized save = null)
         {
             Folk.Prop(town, "EventOwner", ScriptableObject.CreateInstance<EventOwner>());
             TownBuilding trader = World.Set(ScriptableObject.CreateInstance<TownBuilding>(), "id", "Trader");
@@ -47,16 +47,22 @@ namespace Kingdom.Tests.Villager
             return trading;
         }
 
-        private static Kingdom.Application.Formula.Formula Formula(string text) => World.Set(new Kingdom.Application.Formula.Formula(), "formula", text);
-
-        [Fact]
-        public void The_merchant_comes_after_the_first_cooldown_trades_wood_for_gold_and_leaves()
+        /// <summary>A kingdom of gold, wood, stone and clay on the first of January, the merchant readied for it.</summary>
+        internal static (TimeManager clock, TownManager town, ResourcesOwner resources, NeighbourTrading trading) Market()
         {
             TimeManager clock = Folk.Clock();
             TownManager town = Folk.Kingdom();
             ResourcesOwner resources = Folk.Resources(town, "Gold", "Wood", "Stone", "Clay");
             Folk.Formula("0");
-            NeighbourTrading trading = Merchant(town, resources);
+            return (clock, town, resources, Merchant(town, resources));
+        }
+
+        private static Kingdom.Application.Formula.Formula Formula(string text) => World.Set(new Kingdom.Application.Formula.Formula(), "formula", text);
+
+        [Fact]
+        public void The_merchant_comes_after_the_first_cooldown_trades_wood_for_gold_and_leaves()
+        {
+            var (clock, _, resources, trading) = Market();
             Folk.Raise(clock, "OnAmountOfDaysPassed", 9);
             Assert.False(trading.IsTradingAvailable);
 
@@ -80,11 +86,7 @@ namespace Kingdom.Tests.Villager
         [Fact]
         public void Once_the_trader_is_built_the_merchant_opens_every_stall_asks_each_resource_once_and_stays_after_a_deal()
         {
-            TimeManager clock = Folk.Clock();
-            TownManager town = Folk.Kingdom();
-            ResourcesOwner resources = Folk.Resources(town, "Gold", "Wood", "Stone", "Clay");
-            Folk.Formula("0");
-            NeighbourTrading trading = Merchant(town, resources);
+            var (clock, _, resources, trading) = Market();
             TownBuilding trader = trading.TradingSettings.TraderBuilding;
             trader.IsBuilt = true;
             Folk.Raise(trader, "OnBuildingConstruction");
@@ -102,11 +104,7 @@ namespace Kingdom.Tests.Villager
         [Fact]
         public void A_saved_merchant_comes_back_with_its_offers_and_keeps_counting_down()
         {
-            TimeManager clock = Folk.Clock();
-            TownManager town = Folk.Kingdom();
-            ResourcesOwner resources = Folk.Resources(town, "Gold", "Wood", "Stone", "Clay");
-            Folk.Formula("0");
-            NeighbourTrading trading = Merchant(town, resources);
+            var (clock, town, resources, trading) = Market();
             Folk.Raise(clock, "OnAmountOfDaysPassed", 10);
             TradingSpaceInfo offer = trading.TradingSpaceInfo[0];
 

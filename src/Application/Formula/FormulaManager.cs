@@ -301,7 +301,7 @@ namespace Kingdom.Application.Formula
                 {
                     Constants.BuildingTraitProdBonus => workerSlot.Villager.PassiveBonus.GetProdSpeedBonus(workerSlot.LinkedWork.Id),
                     Constants.BuildingRelationTraitProdBonus => workerSlot.Villager.PassiveBonus.GetRelationProdSpeedBonus(workerSlot.LinkedWork.Id),
-                    Constants.CharismaMentor => (workerSlot is StudentSlot studentSlot && studentSlot.LinkedMentorSlot is WorkerSlot mentorSlot)
+                    Constants.CharismaMentor => (workerSlot is StudentSlot studentSlot && studentSlot.LinkedMentorSlot is WorkerSlot mentorSlot && mentorSlot.Villager != null)
                                                     ? mentorSlot.Villager.StatsOwner.GetStatById("Charisma").GetFinalValue()
                                                     : workerSlot.Villager.StatsOwner.GetStatById("Charisma").GetFinalValue(),
 

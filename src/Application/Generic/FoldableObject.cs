@@ -61,13 +61,13 @@ namespace Kingdom.Application.Generic
             {
                 if (this.localMove == false)
                 {
-                    // Both branches read the destination's world position y. In the local branch
-                    // it is used as an anchored position.
+                    // The world branch reads the destination's world position y. The local branch
+                    // reads the destination's anchored position y.
                     this.foldTween = this.target.DOMoveY(foldingData.TweenMoveToSettings.DestinationRectTransform.position.y, foldingData.TweenMoveToSettings.TweenDuration).SetEase(foldingData.TweenMoveToSettings.TweenEasing);
                 }
                 else
                 {
-                    this.foldTween = this.target.DOAnchorPosY(foldingData.TweenMoveToSettings.DestinationRectTransform.position.y, foldingData.TweenMoveToSettings.TweenDuration).SetEase(foldingData.TweenMoveToSettings.TweenEasing);
+                    this.foldTween = this.target.DOAnchorPosY(foldingData.TweenMoveToSettings.DestinationRectTransform.anchoredPosition.y, foldingData.TweenMoveToSettings.TweenDuration).SetEase(foldingData.TweenMoveToSettings.TweenEasing);
                 }
 
                 if (onCompleteCallback != null)

@@ -93,8 +93,9 @@ namespace Kingdom.Application.Generic.Popup
         public virtual void SetValues(Dictionary<Toggle, Canvas> togglePages)
         {
             // Replaces the source dictionary and the toggle order. TogglePagesCopy, which
-            // ChangePage reads, is left untouched.
+            // ChangePage reads, is rebuilt from the new dictionary.
             this.togglePages = togglePages;
+            TogglePagesCopy = new Dictionary<Toggle, Canvas>(this.togglePages);
             Toggles = this.togglePages.Keys.ToArray();
             // Has no effect if CurrentPageIndex is unchanged, because of the equality guard.
             ChangePage(CurrentPageIndex);

@@ -49,9 +49,11 @@ namespace Kingdom.Application.Generic.Sound {
 
       // The old instance is released and its user data cleared before it stops, and only then is
       // the new track taken as current.
-      this.currentMusic?.EventInstance.release();
-      this.currentMusic?.EventInstance.setUserData(userdata: IntPtr.Zero);
-      this.currentMusic?.Stop();
+      if (this.currentMusic != this.musicEmitters[key: actualMusicId]) {
+        this.currentMusic?.EventInstance.release();
+        this.currentMusic?.EventInstance.setUserData(userdata: IntPtr.Zero);
+        this.currentMusic?.Stop();
+      }
       this.currentMusic = this.musicEmitters[key: actualMusicId];
 
       // Play refuses when the track is already playing, so switching to the current track leaves

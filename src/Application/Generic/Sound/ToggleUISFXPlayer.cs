@@ -24,7 +24,7 @@ namespace Kingdom.Application.Generic.Sound
 			if (LinkedSelectable.IsInteractable())
 			{
 				// IsOn is in its final state, allow switching off if it's applicable or if it's being switched on.
-				if (!Toggle.isOn || Toggle.group == null || Toggle.group.allowSwitchOff)
+				if (Toggle.isOn || Toggle.group == null || Toggle.group.allowSwitchOff)
 				{
 					this.OnPointerClickUnityEvent?.Invoke();
 				}
@@ -53,7 +53,7 @@ namespace Kingdom.Application.Generic.Sound
 			if (LinkedSelectable.IsInteractable())
 			{
 				// IsOn is in its final state, allow switching off if it's applicable or if it's being switched on.
-				if (!Toggle.isOn || Toggle.group == null || Toggle.group.allowSwitchOff)
+				if (Toggle.isOn || Toggle.group == null || Toggle.group.allowSwitchOff)
 				{
 					this.onToggleOn?.Invoke();
 				}

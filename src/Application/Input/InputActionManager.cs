@@ -110,6 +110,12 @@ namespace Kingdom.Application.Input
         /// </summary>
         private bool isTrackingMove;
 
+        /// <summary>
+        /// Removes every callback registered on the input actions.
+        /// </summary>
+        private Action unregisterCallbacks = delegate
+        { };
+
         #endregion
 
 
@@ -208,23 +214,30 @@ namespace Kingdom.Application.Input
 
             // Each lambda logs and then raises the event; the events start with an empty delegate,
             // so they can be invoked without a null check.
-            changeViewAction.action.performed += context => { LogPerformedAction(context); OnChangeViewPerformed(); };
-            openVillagerPopupAction.action.performed += context => { LogPerformedAction(context); OnOpenVillagerPopupPerformed(); };
-            cancelAction.action.performed += context => { LogPerformedAction(context); OnCancelPerformed(); };
-            confirmAction.action.performed += context => { LogPerformedAction(context); OnConfirmPerformed(); };
+            AddPerformed(changeViewAction, context => { LogPerformedAction(context); OnChangeViewPerformed(); });
+            AddPerformed(openVillagerPopupAction, context => { LogPerformedAction(context); OnOpenVillagerPopupPerformed(); });
+            AddPerformed(cancelAction, context => { LogPerformedAction(context); OnCancelPerformed(); });
+            AddPerformed(confirmAction, context => { LogPerformedAction(context); OnConfirmPerformed(); });
             // Confirm raises one event when the press starts and another when it is performed, so
             // listeners can react to both.
-            confirmAction.action.started += context => { LogStartedAction(context); OnConfirmStarted(); };
-            increaseSpeedAction.action.performed += context => { LogPerformedAction(context); OnIncreaseSpeedPerformed(); };
-            decreaseSpeedAction.action.performed += context => { LogPerformedAction(context); OnDecreaseSpeedPerformed(); };
-            pausePlaySpeedAction.action.performed += context => { LogPerformedAction(context); OnPausePlayPerformed(); };
+            InputAction confirmInput = confirmAction.action;
+            Action<InputAction.CallbackContext> confirmStarted = context => { LogStartedAction(context); OnConfirmStarted(); };
+            confirmInput.started += confirmStarted;
+            unregisterCallbacks += () => confirmInput.started -= confirmStarted;
+            AddPerformed(increaseSpeedAction, context => { LogPerformedAction(context); OnIncreaseSpeedPerformed(); });
+            AddPerformed(decreaseSpeedAction, context => { LogPerformedAction(context); OnDecreaseSpeedPerformed(); });
+            AddPerformed(pausePlaySpeedAction, context => { LogPerformedAction(context); OnPausePlayPerformed(); });
             // Move is not forwarded from its callbacks; Update polls the value every frame while
             // the action is held.
-            moveAction.action.started += context => { StartTrackingMove(); };
-            moveAction.action.canceled += context => { StopTrackingMove(); };
-            selectPreviousAction.action.performed += context => { LogPerformedAction(context); OnSelectPreviousPerformed(); };
-            selectNextAction.action.performed += context => { LogPerformedAction(context); OnSelectNextPerformed(); };
-            skipAction.action.performed += context => { LogPerformedAction(context); OnSkipPerformed(); };
+            InputAction moveInput = moveAction.action;
+            Action<InputAction.CallbackContext> moveStarted = context => { StartTrackingMove(); };
+            Action<InputAction.CallbackContext> moveCanceled = context => { StopTrackingMove(); };
+            moveInput.started += moveStarted;
+            moveInput.canceled += moveCanceled;
+            unregisterCallbacks += () => { moveInput.started -= moveStarted; moveInput.canceled -= moveCanceled; };
+            AddPerformed(selectPreviousAction, context => { LogPerformedAction(context); OnSelectPreviousPerformed(); });
+            AddPerformed(selectNextAction, context => { LogPerformedAction(context); OnSelectNextPerformed(); });
+            AddPerformed(skipAction, context => { LogPerformedAction(context); OnSkipPerformed(); });
             for (int i = 0; i < changeSpeedActions.Length; i++)
             {
                 // A per-iteration copy is captured, so each lambda keeps its own index and not the
@@ -232,12 +245,19 @@ namespace Kingdom.Application.Input
                 int currentActionSpeedIndex = i;
                 // The event carries the action's position in the array, so the array order defines
                 // the speed indices.
-                changeSpeedActions[i].action.performed += context => { LogPerformedAction(context); OnSpeedChangedPerformed(currentActionSpeedIndex); };
+                AddPerformed(changeSpeedActions[i], context => { LogPerformedAction(context); OnSpeedChangedPerformed(currentActionSpeedIndex); });
             }
             // The main menu and credits cancel actions raise the same event as the game Cancel
             // action.
-            mainMenuCancelAction.action.performed += context => { LogPerformedAction(context); OnCancelPerformed(); };
-            creditsCancelAction.action.performed += context => { LogPerformedAction(context); OnCancelPerformed(); };
+            AddPerformed(mainMenuCancelAction, context => { LogPerformedAction(context); OnCancelPerformed(); });
+            AddPerformed(creditsCancelAction, context => { LogPerformedAction(context); OnCancelPerformed(); });
+        }
+
+        private void AddPerformed(InputActionReference reference, Action<InputAction.CallbackContext> callback)
+        {
+            InputAction action = reference.action;
+            action.performed += callback;
+            unregisterCallbacks += () => action.performed -= callback;
         }
 
         private void Start()
@@ -308,6 +328,10 @@ namespace Kingdom.Application.Input
         protected override void OnDestroy()
         {
             base.OnDestroy();
+
+            unregisterCallbacks();
+            unregisterCallbacks = delegate
+            { };
 
             // Unsubscribing is guarded because the UILinker or its portrait may already be
             // destroyed.

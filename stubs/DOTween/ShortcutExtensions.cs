@@ -31,6 +31,9 @@ namespace DG.Tweening
             return new TweenerCore<Vector2>(getter, setter, endValue, duration, Lerp) { target = target };
         }
 
+        /// <summary>Kills the running tweens whose target is this component and returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false) => target == null ? 0 : TweenManager.KillTarget(target, complete);
+
         // Transform
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)

@@ -282,6 +282,14 @@ namespace DG.Tweening.Core
                 sequence.KillChildren();
         }
 
+        internal static int KillTarget(object target, bool complete)
+        {
+            Tween[] all = tweens.FindAll(t => t.sequenceParent == null && t.target == target).ToArray();
+            foreach (Tween tween in all)
+                Kill(tween, complete);
+            return all.Length;
+        }
+
         internal static int KillAll(bool complete)
         {
             Tween[] all = tweens.FindAll(t => t.sequenceParent == null).ToArray();

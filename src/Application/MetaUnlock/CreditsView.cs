@@ -55,6 +55,18 @@ namespace Kingdom.Application.MetaUnlock
         {
             base.Display(show);
 
+            // Any earlier launch is cleared so hiding stops the credits and showing starts them once.
+            CancelInvoke(nameof(LaunchScroll));
+            CancelInvoke(nameof(LaunchCastleTween));
+            CancelInvoke(nameof(LaunchButterflyTween));
+            rectContent.DOKill();
+            transCastle.DOKill();
+            transHolderButterfly.DOKill();
+            transButterfly.DOKill();
+
+            if (!show)
+                return;
+
             // The short delay lets the layout settle, so rect heights are measured after the first
             // layout pass rather than before it.
             Invoke(nameof(LaunchScroll), 0.1f);
@@ -116,7 +128,7 @@ namespace Kingdom.Application.MetaUnlock
         {
             transHolderButterfly.DOLocalMove(tweenHolderButterflyPosition, tweenHolderButterflyMoveDuration).SetEase(tweenHolderButterflyMoveEase);
 
-            // The loop count of -1 repeats forever, back and forth; only Quit's KillAll stops it.
+            // The loop count of -1 repeats forever, back and forth; only Quit's KillAll or a later Display stops it.
             transButterfly.DOLocalMove(tweenButterflyPosition, tweenButterflyMoveDuration).SetEase(tweenButterflyMoveEase).SetLoops(-1, LoopType.Yoyo);
         }
     }

@@ -119,6 +119,7 @@ namespace Kingdom.Application.Option.OptionPopup
 
             // Subscribed on Show and removed on Hide, so save completion only matters while the
             // popup is open.
+            TPLib.TPSingleton<SaveManager>.Instance.OnSaveComplete -= CheckSaveComplete;
             TPLib.TPSingleton<SaveManager>.Instance.OnSaveComplete += CheckSaveComplete;
         }
 

@@ -29,7 +29,7 @@ namespace Kingdom.Application.Option.OptionPopup
             }
             // Becomes interactable only after the slide ends, so it cannot be clicked while
             // moving.
-            rectTransform.DOAnchorPos(displayedCoordinates, moveTweenDuration).SetEase(Ease.InOutQuad).OnComplete(OnShowComplete);
+            moveTween = rectTransform.DOAnchorPos(displayedCoordinates, moveTweenDuration).SetEase(Ease.InOutQuad).OnComplete(OnShowComplete);
         }
         public void Hide(bool useTween)
         {
@@ -38,7 +38,7 @@ namespace Kingdom.Application.Option.OptionPopup
             SetInteractable(false);
             if (useTween)
             {
-                rectTransform.DOAnchorPos(hiddenCoordinates, moveTweenDuration).SetEase(Ease.InOutQuad).OnComplete(() => { moveTween = null; });
+                moveTween = rectTransform.DOAnchorPos(hiddenCoordinates, moveTweenDuration).SetEase(Ease.InOutQuad).OnComplete(() => { moveTween = null; });
             }
         }
 

@@ -107,8 +107,9 @@ namespace Kingdom.Run.Building
         public void UseAssignedTickets()
         {
             // Spends the assigned count, reports it, then resets the assignment to zero.
-            TownManager.Instance.ResourcesOwner.UseResource(refTicketsResource.Id, this.AssignedTickets);
-            OnTicketsConsumed?.Invoke(this.AssignedTickets);
+            int usedTickets = this.AssignedTickets;
+            TownManager.Instance.ResourcesOwner.UseResource(refTicketsResource.Id, usedTickets);
+            OnTicketsConsumed?.Invoke(usedTickets);
             this.ResetAssignedTickets();
         }
 

@@ -33,6 +33,7 @@ namespace Kingdom.Run.Building.BuildingPassive
             // The bonus already applied is withdrawn before it is reset, so the building bonus
             // returns to what it was before.
             StatBonus.ChangeBuildingBonus(affectedStat.Id, -currentBonus);
+            RemoveRefreshByStat();
             currentBonus = 0;
         }
 

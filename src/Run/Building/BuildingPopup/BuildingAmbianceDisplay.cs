@@ -179,7 +179,7 @@ namespace Kingdom.Run.Building.BuildingPopup
                 sb.Append(workerSlot.Villager.Identity.FullName).AppendSpace().Append(":").AppendSpace();
                 // The colour depends only on sign: negative values use one colour, and zero or
                 // positive values share the other. Only positive values get a "+".
-                sb.AppendFormat("<style=\"Number\"><color=#{0}>{1}{2}</color></style>", sympathyIndices < 0 ? "C2A65E" : "EE6150", sympathyIndices > 0 ? "+" : string.Empty, sympathyIndices + "%");
+                sb.AppendFormat("<style=\"Number\"><color=#{0}>{1}{2}</color></style>", sympathyIndices < 0 ? "EE6150" : "C2A65E", sympathyIndices > 0 ? "+" : string.Empty, sympathyIndices + "%");
 
                 importanceStrings.Add(sb.ToImportanceString(1));
             }

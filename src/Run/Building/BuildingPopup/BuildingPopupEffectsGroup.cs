@@ -36,10 +36,17 @@ namespace Kingdom.Run.Building.BuildingPopup
             if (newBuilding == Building)
                 return;
 
+            if (Building != null)
+                Building.BuildingUpgrades.UnlockProduction.OnUnlockProductionChanged -= Refresh;
             Building = newBuilding;
-            // Subscribes to the unlock change of each new building and never unsubscribes, so
-            // earlier buildings stay subscribed.
+            // Subscribes to the unlock change of the new building after leaving the previous one.
             Building.BuildingUpgrades.UnlockProduction.OnUnlockProductionChanged += Refresh;
+        }
+
+        private void OnDestroy()
+        {
+            if (Building != null)
+                Building.BuildingUpgrades.UnlockProduction.OnUnlockProductionChanged -= Refresh;
         }
 
         public void Refresh()

@@ -82,10 +82,10 @@ namespace Kingdom.Run.Building.BuildingPopup
             }
 
             // These flags repeat the branch logic above, so exactly one canvas is enabled. For
-            // example, a non-service illegal building gets the default page in the branch but
-            // disables defaultPage1Canvas here.
-            defaultPage1Canvas.enabled = nobleBuilding == null && illegalBuilding == null && !isService;
-            noblePage1Canvas.enabled = nobleBuilding != null;
+            // example, a non-service illegal building gets the default page in the branch and
+            // enables defaultPage1Canvas here.
+            defaultPage1Canvas.enabled = nobleBuilding == null && !isService;
+            noblePage1Canvas.enabled = nobleBuilding != null && !isService;
             illegalPage1Canvas.enabled = illegalBuilding!= null && isService;
             servicePage1Canvas.enabled = illegalBuilding == null && isService;
         }

@@ -92,11 +92,10 @@ namespace Kingdom.Run.Building.BuildingPopup
         {
             StringBuilder descriptionTooltipTextBuilder = new StringBuilder();
 
-            // Unlike the name getter, this dereferences the main class directly, so it assumes the
-            // building has one.
+            // Like the name getter, a missing main class yields an empty id.
             descriptionTooltipTextBuilder.AppendFormatLocalised("BuildingPopupTitle_ClassTooltip_Description",
                                                                 GetClassLocalizedName(plural: true),
-                                                                this.LinkedBuilding.BuildingProfile.BuildingMainClass.Id);
+                                                                this.LinkedBuilding.BuildingProfile.BuildingMainClass?.Id ?? string.Empty);
             descriptionTooltipTextBuilder.AppendLine();
             descriptionTooltipTextBuilder.AppendLine();
 
@@ -106,14 +105,14 @@ namespace Kingdom.Run.Building.BuildingPopup
             {
                 descriptionTooltipTextBuilder.AppendFormatLocalised("BuildingPopupTitle_ClassTooltip_Description_NobleSuffix",
                                                                            GetClassLocalizedName(plural: true),
-                                                                           this.LinkedBuilding.BuildingProfile.BuildingMainClass.Id);
+                                                                           this.LinkedBuilding.BuildingProfile.BuildingMainClass?.Id ?? string.Empty);
             }
             else
             {
                 descriptionTooltipTextBuilder.AppendFormatLocalised("BuildingPopupTitle_ClassTooltip_Description_DefaultSuffix",
                                                                            GetClassLocalizedName(plural: true),
                                                                            this.LinkedBuilding.BuildingProfile.LinkedWork.MainClassTransitionTime,
-                                                                           this.LinkedBuilding.BuildingProfile.BuildingMainClass.Id);
+                                                                           this.LinkedBuilding.BuildingProfile.BuildingMainClass?.Id ?? string.Empty);
 
             }
 

@@ -71,8 +71,9 @@ namespace Kingdom.Run.Building.BuildingPopup
                         this.legalBarDisplay?.Refresh();
                     }
 
-                    // Subscribes before the previous building is unsubscribed below, so refreshing
-                    // the same building again removes the handler just added.
+                    // Subscribes before the previous building is unsubscribed below; any earlier
+                    // handler on this building is removed first so it is never added twice.
+                    building.OnSlotLockedChanged -= RefreshServiceBar;
                     building.OnSlotLockedChanged += RefreshServiceBar;
                 }
             }
@@ -84,7 +85,7 @@ namespace Kingdom.Run.Building.BuildingPopup
                 this.illicitPopupTitle.gameObject.SetActive(false);
             }
 
-            if (this.currentBuilding != null)
+            if (this.currentBuilding != null && this.currentBuilding != building)
             {
                 // Only service buildings were subscribed, so only they are unsubscribed.
                 if (this.currentBuilding?.BuildingEffects?.ProductionsEffects?.ServiceModification?.ServiceEffect != null)

@@ -155,14 +155,15 @@ namespace Kingdom.Run.Building.BuildingPopup {
         } // Awake()
 
         /// <summary>
-        /// Only the gauge time and condition handlers are detached here; the completed and villager
-        /// handlers added in ChangeBuildingSlot stay on the slot.
+        /// Detaches every handler added in ChangeBuildingSlot from the current slot.
         /// </summary>
         protected override void OnDestroy() {
             base.OnDestroy();
 
             if (BuildingSlot != null) {
                 BuildingSlot.OnGaugeTimeChanged -= RefreshGaugeCompletion;
+                BuildingSlot.OnGaugeCompleted -= RefreshOnGaugeCompleted;
+                BuildingSlot.OnVillagerChanged -= RefreshOnVillagerChanged;
 
                 if (BuildingSlot.Building.BuildingEffects.HasConditions) {
                     BuildingSlot.Building.BuildingEffects.ProductionsEffects.ProductionConditions.OnCanProduceChanged -= RefreshGaugeState;

@@ -217,6 +217,16 @@ namespace Kingdom.Run.Building.BuildingPopup {
         private void OnDestroy() {
             if (BuildingSlot != null) {
                 BuildingSlot.OnGaugeCompleted -= VillagerWorkAbilityPortrait.StarsPanel.RefreshStars;
+
+                if (BuildingSlot.Building.BuildingEffects.HasProdEffects && BuildingSlot.Building.BuildingEffects.ProductionsEffects.ResourceProduction.ProduceEffect != null) {
+                    BuildingSlot.Building.BuildingEffects.ProductionsEffects.ResourceProduction.ProduceEffect.OnWorkerResourcesProduced -= TriggerResourceProduceEvent;
+                }
+
+                if (BuildingSlot.Building.HasMentoring) {
+                    foreach (var studentSlot in BuildingSlot.Building.GetStudentSlotGroup(BuildingSlot).StudentSlots) {
+                        studentSlot.OnLockedChanged -= RefreshMentoring;
+                    }
+                }
             }
         } // OnDestroy()
 

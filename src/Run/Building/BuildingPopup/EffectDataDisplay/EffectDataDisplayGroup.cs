@@ -68,7 +68,8 @@ namespace Kingdom.Run.Building.BuildingPopup.EffectDataDisplay {
                 this.Building.BuildingUpgrades.UnlockProduction.OnUnlockProductionChanged -= this.Refresh;
             }
             this.building = newBuilding;
-            this.Building.BuildingUpgrades.UnlockProduction.OnUnlockProductionChanged += this.Refresh;
+            if (this.Building != null)
+                this.Building.BuildingUpgrades.UnlockProduction.OnUnlockProductionChanged += this.Refresh;
         }
 
         public virtual void ChangeBuildingSlot(BuildingSlot newBuildingSlot) {

@@ -114,8 +114,8 @@ namespace Kingdom.Run.Building.BuildingPopup.EffectDataDisplay {
                                 }
 
                                 break;
-                            // Stat displays are filled here but never hidden by the loops below,
-                            // so stale stat displays can stay visible.
+                            // Stat displays are filled here; unused ones are hidden by the loops
+                            // below.
                             case StatEffectData statEffectData:
                                 if (TryAffectDataDisplay(statEffectData, StatEffectDataDisplays, StatDisplayIndex)) {
                                     StatDisplayIndex++;
@@ -150,6 +150,11 @@ namespace Kingdom.Run.Building.BuildingPopup.EffectDataDisplay {
             while (RelationDisplayIndex < RelationEffectDataDisplays.Length) {
                 RelationEffectDataDisplays[RelationDisplayIndex].gameObject.SetActive(false);
                 RelationDisplayIndex++;
+            }
+
+            while (StatDisplayIndex < StatEffectDataDisplays.Length) {
+                StatEffectDataDisplays[StatDisplayIndex].gameObject.SetActive(false);
+                StatDisplayIndex++;
             }
         }
     }

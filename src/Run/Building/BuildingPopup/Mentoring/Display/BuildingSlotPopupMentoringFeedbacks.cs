@@ -62,7 +62,7 @@ namespace Kingdom.Run.Building.BuildingPopup.Mentoring.Display
                 ? errorBg
                 : normalBg;
 
-            if (mentoringIntToRomanImageController != null)
+            if (mentoringIntToRomanImageController != null && WorkerSlot != null)
             {
                 // The marker number is the slot's 1-based position in the building's slots. For
                 // example, index 2 shows as 3.
@@ -71,7 +71,10 @@ namespace Kingdom.Run.Building.BuildingPopup.Mentoring.Display
             }
 
             mentoringFeedbackGroup?.Refresh();
-            mentoringIntToRomanImageController?.Refresh();
+            if (WorkerSlot != null)
+            {
+                mentoringIntToRomanImageController?.Refresh();
+            }
         }
     }
 }

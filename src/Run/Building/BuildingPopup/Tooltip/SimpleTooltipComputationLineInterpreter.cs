@@ -252,8 +252,13 @@ namespace Kingdom.Run.Building.BuildingPopup.Tooltip
                             continue;
                         }
 
-                        // Mentor slot and villager are not checked here; this needs a student slot
-                        // whose mentor slot is filled. Ability is scaled by 5 to a star rating and
+                        // Without a mentor in the linked slot, the section writes nothing.
+                        if (studentSlot2.LinkedMentorSlot?.Villager == null)
+                        {
+                            continue;
+                        }
+
+                        // Ability is scaled by 5 to a star rating and
                         // rounded by RoundToLowestMid; with "#.#" a rating of 0 prints as an empty
                         // string.
                         float mentorAbility = Run.Villager.Work.Work.GetVillagerWorkAbility(workerSlot.Building, studentSlot2.LinkedMentorSlot.Villager);
@@ -278,8 +283,11 @@ namespace Kingdom.Run.Building.BuildingPopup.Tooltip
                         break;
                     
                     case SentenceSection.ContentTypeEnum.MoraleBonusName:
-                        // Needs a villager in the slot, even though other sections allow
-                        // workerSlot to be null.
+                        // Without a villager in the slot, the section writes nothing.
+                        if (workerSlot?.Villager == null)
+                        {
+                            continue;
+                        }
                         Stat.Stat morale = workerSlot.Villager.StatsOwner.GetStatById(Kingdom.Run.Town.TownManager.MoraleStat.Id);
                         stringBuilder.Append(morale.StylizedLocalizedName).AppendSpace();
                         break;
@@ -291,9 +299,13 @@ namespace Kingdom.Run.Building.BuildingPopup.Tooltip
                             continue;
                         }
 
-                        // In the non-noble case the villager's own morale is read, so an occupied
-                        // slot is required. Noble buildings average over all slots, counting empty
-                        // slots as 0.
+                        // In the non-noble case the villager's own morale is read; without an
+                        // occupied slot the section writes nothing. Noble buildings average over
+                        // all slots, counting empty slots as 0.
+                        if (workerSlot == null || workerSlot.Villager == null && !NobleBuilding.NobleIds.Contains(workerSlot.Building.Id))
+                        {
+                            continue;
+                        }
                         float moraleValue = (workerSlot != null && NobleBuilding.NobleIds.Contains(workerSlot.Building.Id)) ? workerSlot.Building.BuildingSlots.Average(slot => slot.Villager != null ? slot.Villager.StatsOwner.GetStatById(TownManager.MoraleStat.Id).GetFinalValue() : 0) : workerSlot.Villager.StatsOwner.GetStatById(TownManager.MoraleStat.Id).GetFinalValue();
 
                         stringBuilder.OpenParenthesis()

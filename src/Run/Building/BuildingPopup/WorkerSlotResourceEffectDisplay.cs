@@ -65,10 +65,11 @@ namespace Kingdom.Run.Building.BuildingPopup
                 newWorkerSlot.Building.BuildingUpgrades.GetProductionAtIndex(1).OnBoostProductionChanged += AdaptResourceValue;
                 newWorkerSlot.OnVillagerChanged += AddVillagerEvent;
             }
-            // Runs before WorkerSlot is reassigned, so the skill unsubscribe reads the old slot's
-            // primary skill; with a null old slot the stat events are not hooked at all.
-            AddVillagerEvent(newWorkerSlot?.Villager);
+            // Unhooks the stored villager from the old slot's primary skill before WorkerSlot is
+            // reassigned, then hooks the new villager to the new slot's primary skill.
+            AddVillagerEvent(null);
             WorkerSlot = newWorkerSlot;
+            AddVillagerEvent(newWorkerSlot?.Villager);
             // Recomputed after the switch so the text matches the new slot immediately.
             AdaptResourceValue();
         }
@@ -129,6 +130,10 @@ namespace Kingdom.Run.Building.BuildingPopup
                 WorkerSlot.Building.BuildingUpgrades.GetProductionAtIndex(0).OnBoostProductionChanged -= AdaptResourceValue;
                 WorkerSlot.Building.BuildingUpgrades.GetProductionAtIndex(1).OnBoostProductionChanged -= AdaptResourceValue;
                 WorkerSlot.OnVillagerChanged -= AddVillagerEvent;
+                if (villager != null)
+                {
+                    villager.StatsOwner.GetStatById(WorkerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).OnStatChanged -= AdaptResourceValue;
+                }
             }
         }
 

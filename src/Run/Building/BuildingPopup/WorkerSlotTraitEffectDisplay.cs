@@ -45,10 +45,11 @@ namespace Kingdom.Run.Building.BuildingPopup
                 newWorkerSlot.Building.BuildingUpgrades.GetProductionAtIndex(1).OnBoostProductionChanged += AdaptResourceValue;
                 newWorkerSlot.OnVillagerChanged += AddVillagerEvent;
             }
-            // Called before WorkerSlot changes, so stat unsubscription uses the old slot's skill
+            // Cleared before WorkerSlot changes, so stat unsubscription uses the old slot's skill
             // id.
-            AddVillagerEvent(newWorkerSlot?.Villager);
+            AddVillagerEvent(null);
             WorkerSlot = newWorkerSlot;
+            AddVillagerEvent(newWorkerSlot?.Villager);
             AdaptResourceValue();
         }
 
@@ -99,6 +100,7 @@ namespace Kingdom.Run.Building.BuildingPopup
         {
             if (WorkerSlot != null)
             {
+                AddVillagerEvent(null);
                 WorkerSlot.Building.BuildingUpgrades.GetProductionAtIndex(0).OnBoostProductionChanged -= AdaptResourceValue;
                 WorkerSlot.Building.BuildingUpgrades.GetProductionAtIndex(1).OnBoostProductionChanged -= AdaptResourceValue;
                 WorkerSlot.OnVillagerChanged -= AddVillagerEvent;

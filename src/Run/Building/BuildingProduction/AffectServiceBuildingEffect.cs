@@ -280,7 +280,7 @@ namespace Kingdom.Run.Building.BuildingProduction
                 if (!HasATargetedService)
                     return null;
                 
-                return ServicesAffected[0].StatBonus.Id;
+                return ServicesAffected[0].StatBonus != null ? ServicesAffected[0].StatBonus.Id : null;
             }
         }
 

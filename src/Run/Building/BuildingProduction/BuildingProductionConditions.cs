@@ -122,6 +122,9 @@ namespace Kingdom.Run.Building.BuildingProduction
         /// </summary>
         public void Init()
         {
+            if (conditions == null)
+                return;
+
             for (int i = 0; i < conditions.Length; i++)
             {
                 conditions[i].BuildingProductionConditions = this;

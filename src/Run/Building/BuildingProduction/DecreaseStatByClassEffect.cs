@@ -102,7 +102,7 @@ namespace Kingdom.Run.Building.BuildingProduction
             // With an empty formula, the raw class amount is returned unchanged.
             if (this.formula != string.Empty)
             {
-                formulaToEval = formulaToEval.Replace("#", string.Empty + baseValue);
+                formulaToEval = formulaToEval.Replace("#", baseValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 Expression expression = FormulaManager.Parser.EvaluateExpression(formulaToEval);
                 FormulaManager.FindBuildingDatas(expression, workerSlot);
                 FormulaManager.FindBuildingUpgradeDatas(expression, workerSlot);

@@ -173,6 +173,7 @@ namespace Kingdom.Run.Building.BuildingProduction
                 return;
 
             FormulaManager.FindStats(amount.Expression, workerSlot.Villager.StatsOwner);
+            FormulaManager.FindBuildingDatas(amount.Expression, workerSlot);
             FormulaManager.FindBuildingUpgradeDatas(amount.Expression, workerSlot);
 
             // Only positive results lower the stat. A result of zero or less does nothing, so this

@@ -118,10 +118,10 @@ namespace Kingdom.Run.Building
             if (hadVillager && Villager == null)
                 this.CheckVillagerRemoved();
 
+            if (oldVillager != null)
+                OnVillagerRemovedFromBuildingSlot.Invoke(this, oldVillager);
             if (newVillager != null)
                 OnVillagerAddedToBuildingSlot.Invoke(this, newVillager);
-            else if (oldVillager != null)
-                OnVillagerRemovedFromBuildingSlot.Invoke(this, oldVillager);
         }
 
         public override void Copy(VillagerSlot refSlot)

@@ -419,9 +419,8 @@ namespace Kingdom.Run.Building.BuildingUpgrade
                     {
                         TownManager.Instance.BuildingOwner.LogError(
                             $"Failed to deserialize upgrade {buildingUpgradesSerialized.UpgradesSerialized[i].Id} because the building {Building.Id} does not contain this upgrade.");
-                        // The first unknown id stops the loop, so entries after it are not loaded
-                        // either.
-                        return;
+                        // An unknown id is skipped, so entries after it are still loaded.
+                        continue;
                     }
 
                     Upgrades[buildingUpgradesSerialized.UpgradesSerialized[i].Id].Deserialize(buildingUpgradesSerialized.UpgradesSerialized[i]);

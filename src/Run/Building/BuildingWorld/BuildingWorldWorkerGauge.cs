@@ -161,15 +161,11 @@ namespace Kingdom.Run.Building.BuildingWorld
         }
 
         /// <summary>
-        /// Only the gauge-time and villager handlers are removed here.
+        /// All slot and building handlers are removed here.
         /// </summary>
         private void OnDestroy()
         {
-            if (buildingSlot != null)
-            {
-                buildingSlot.OnGaugeTimeChanged -= RefreshGauge;
-                buildingSlot.OnVillagerChanged -= Display;
-            }
+            ChangeBuildingSlot(null);
         }
 
         private void RefreshGauge(float newWorkTime)

@@ -50,8 +50,11 @@ namespace Kingdom.Run.Building.BuildingWorld
                 castleBuilding.OnFamilyChanged -= RefreshFamilyChanged;
                 castleBuilding.OnSovereignBecameAnAdult -= TriggerRefresh;
                 castleBuilding.RegentSlot.OnVillagerChanged -= CheckVillagerChanged;
-                castleBuilding.LinkedHeritableTitle.OnDesignatedHeirChanged -= CheckVillagerChanged;
-                castleBuilding.LinkedHeritableTitle.OnDefaultHeirChanged -= TriggerRefresh;
+                if (castleBuilding.LinkedHeritableTitle != null)
+                {
+                    castleBuilding.LinkedHeritableTitle.OnDesignatedHeirChanged -= CheckVillagerChanged;
+                    castleBuilding.LinkedHeritableTitle.OnDefaultHeirChanged -= TriggerRefresh;
+                }
             }
         }
 
@@ -63,8 +66,11 @@ namespace Kingdom.Run.Building.BuildingWorld
                 castleBuilding.OnFamilyChanged += RefreshFamilyChanged;
                 castleBuilding.OnSovereignBecameAnAdult += TriggerRefresh;
                 castleBuilding.RegentSlot.OnVillagerChanged += CheckVillagerChanged;
-                castleBuilding.LinkedHeritableTitle.OnDesignatedHeirChanged += CheckVillagerChanged;
-                castleBuilding.LinkedHeritableTitle.OnDefaultHeirChanged += TriggerRefresh;
+                if (castleBuilding.LinkedHeritableTitle != null)
+                {
+                    castleBuilding.LinkedHeritableTitle.OnDesignatedHeirChanged += CheckVillagerChanged;
+                    castleBuilding.LinkedHeritableTitle.OnDefaultHeirChanged += TriggerRefresh;
+                }
             }
         }
 

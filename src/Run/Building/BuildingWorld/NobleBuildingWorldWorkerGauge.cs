@@ -72,6 +72,7 @@ namespace Kingdom.Run.Building.BuildingWorld
                         newBuilding.BuildingEffects.ProductionsEffects.ResourceNeed.RandomResourceProductionConditions[i].OnWorkerResourcesConsumed += TriggerResourceProduceEvent;
                     }
                 }
+                nobleBuilding = newBuilding;
                 RefreshGauge(newBuilding.CurrentGaugeTime);
             }
 

@@ -247,9 +247,9 @@ namespace Kingdom.Run.Building.Castle
             if (GetEmptyChildSlots() != null &&
                 OwnerSlot != null)
             {
-                // Reserves one slot while the owner is expecting; this throws if the owner slot is
-                // empty.
-                return GetEmptyChildSlots().Length - (OwnerSlot.Villager.TraitsOwner.IsExpectingABaby() ? 1 : 0);
+                // Reserves one slot while the owner is expecting; nothing is reserved if the owner
+                // slot is empty.
+                return GetEmptyChildSlots().Length - (OwnerSlot.Villager != null && OwnerSlot.Villager.TraitsOwner.IsExpectingABaby() ? 1 : 0);
             }
 
             return 0;

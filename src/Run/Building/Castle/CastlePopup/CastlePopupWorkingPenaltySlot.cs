@@ -32,7 +32,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 			base.ChangeVillagerSlot(newSlot);
 
 			penaltyResourceDisplay?.ChangeWorkerSlot(CastlePenaltySlot);
-			penaltyResourceDisplay?.ChangeProductionEffectData(CastlePenaltySlot.PenaltyProductionEffectData);
+			penaltyResourceDisplay?.ChangeProductionEffectData(CastlePenaltySlot?.PenaltyProductionEffectData);
 		}
 
 		/// <summary>

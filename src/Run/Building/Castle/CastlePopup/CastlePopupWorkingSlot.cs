@@ -116,14 +116,24 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		}
 
 		/// <summary>
-		/// Only the gauge handler is removed here; the production-effect handlers stay attached to
-		/// their effects.
+		/// The gauge handler and the production-effect handlers are removed here.
 		/// </summary>
 		private void OnDestroy()
 		{
 			if (WorkerSlot != null)
 			{
 				WorkerSlot.OnGaugeCompleted -= VillagerWorkAbilityPortrait.StarsPanel.RefreshStars;
+
+				if (WorkerSlot.Building.BuildingEffects.HasProdEffects)
+				{
+					for (int i = 0; i < WorkerSlot.Building.BuildingEffects.ProductionsEffects.Effects.Length; i++)
+					{
+						if (WorkerSlot.Building.BuildingEffects.ProductionsEffects.Effects[i] is ProduceResourceWithStatBonusEffect produceResourceWithStatBonusEffect)
+						{
+							produceResourceWithStatBonusEffect.OnWorkerResourcesProduced -= TriggerResourceProduceEvent;
+						}
+					}
+				}
 			}
 		}
 

@@ -104,6 +104,7 @@ namespace Kingdom.Run.Building.Construction.ConstructionPopup
             // With no next building the timeline is complete and the active display is hidden.
             if (currentBuilding != null)
             {
+                activeBuildingConstructionDisplay.gameObject.SetActive(true);
                 activeBuildingConstructionDisplay.ChangeBuilding(currentBuilding, buildingsTimeline);
                 activeBuildingConstructionDisplay.Refresh();
 

@@ -145,10 +145,10 @@ namespace Kingdom.Run.Building.Construction.ConstructionPopup
             {
                 ConstructionResourcesProductionDisplay.BuildingProducibleThings resourcesNeed =
                     new ConstructionResourcesProductionDisplay.BuildingProducibleThings();
-                // ResourceNeed is dereferenced without a null check, unlike the
+                // ResourceNeed is null-checked, like the
                 // MultipleNeedConditions lookup below.
                 List<ResourceProductionCondition> resourceNeedConditions = newBuilding.BuildingEffects
-                    ?.ProductionsEffects?.ResourceNeed.NeedConditions;
+                    ?.ProductionsEffects?.ResourceNeed?.NeedConditions;
                 if (resourceNeedConditions != null)
                 {
                     foreach (ResourceProductionCondition productionCondition in resourceNeedConditions)

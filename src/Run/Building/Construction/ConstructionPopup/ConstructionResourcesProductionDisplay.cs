@@ -118,6 +118,10 @@ namespace Kingdom.Run.Building.Construction.ConstructionPopup
                         // The same key is passed as both the text key and the id of the entry.
                         var localizationKey = "AllServices";
                         {
+                            if (!thingsDisplays[index].gameObject.activeSelf)
+                            {
+                                thingsDisplays[index].gameObject.SetActive(true);
+                            }
                             thingsDisplays[index].ToggleSingleWordTooltipDisplay(true);
                             thingsDisplays[index].ToggleTraitTooltipDisplay(false);
                             thingsDisplays[index].SetSingleWordLocaKey(localizationKey);

@@ -100,6 +100,14 @@ namespace Kingdom.Run.Building.Display
 		void OnDestroy()
 		{
 			Localizer.onLocalize -= RefreshText;
+
+			if (LinkedBuilding != null && TownManager.Exist())
+			{
+				for (var i = 0; i < LinkedBuilding.ResourceCosts.Costs.Length; i++)
+				{
+					TownManager.Instance.ResourcesOwner.GetResourceById(LinkedBuilding.ResourceCosts.Costs[i].Resource.Id).OnResourceChanged -= Refresh;
+				}
+			}
 		}
 
 

@@ -89,6 +89,8 @@ namespace Kingdom.Run.Building.Display
             if (TownManager.Exist())
             {
                 TownManager.Instance.BuildingOwner.OnBuildingUnlocked -= UseNextBuilding;
+                for (var i = 0; LinkedBuildings != null && i < LinkedBuildings.Length; i++)
+                    ChangeBuilding(i, null);
             }
         }
 

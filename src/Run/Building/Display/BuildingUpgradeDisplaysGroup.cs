@@ -23,19 +23,19 @@ namespace Kingdom.Run.Building.Display
             if (newUpgrades == LinkedUpgrades) return;
 
             // Before Awake the id list is null and the panels are left untouched.
-            if (newUpgrades != null && upgradeDisplayIds != null) {
+            if (upgradeDisplayIds != null) {
                 for (int i = 0; i < upgradeDisplayIds.Count; i++) {
-                    bool haveUpgrade = newUpgrades.HasUpgrades && newUpgrades.Upgrades.ContainsKey(upgradeDisplayIds[i]);
+                    bool haveUpgrade = newUpgrades != null && newUpgrades.HasUpgrades && newUpgrades.Upgrades.ContainsKey(upgradeDisplayIds[i]);
 
                     upgradeDisplays[upgradeDisplayIds[i]].gameObject.SetActive(haveUpgrade);
                     upgradeDisplays[upgradeDisplayIds[i]].ChangeUpgrade(haveUpgrade ? newUpgrades.Upgrades[upgradeDisplayIds[i]] : null);
                 }
             }
 
+            if (LinkedUpgrades != null) LinkedUpgrades.UnlockProduction.OnUnlockProductionChanged -= Refresh;
             LinkedUpgrades = newUpgrades;
-            // Each call with a different set adds another Refresh handler and never removes the
-            // old one. A null set throws here.
-            LinkedUpgrades.UnlockProduction.OnUnlockProductionChanged += Refresh;
+            // The Refresh handler moves from the old set to the new one. A null set gets none.
+            if (LinkedUpgrades != null) LinkedUpgrades.UnlockProduction.OnUnlockProductionChanged += Refresh;
         }
         public virtual void Refresh() {
             if (upgradeDisplayIds == null) return;

@@ -63,9 +63,10 @@ namespace Kingdom.Run.Building.Display {
 
             statInfoLines[lineIndex].StatIconName = isHealth ? "Health" : "MoraleGood";
 
-            // When maxed, or when the next level has no matching effect, NewMultiplier keeps its
-            // last value.
+            // When maxed, or when the next level has no matching effect, NewMultiplier equals the
+            // current value.
             float nextDecreasePercent = 0;
+            statInfoLines[lineIndex].NewMultiplier = statInfoLines[lineIndex].CurrentMultiplier;
             int newLevel = WorkConditionBuildingUpgrade.FindNextLevel();
 
             if (newLevel != -1) {

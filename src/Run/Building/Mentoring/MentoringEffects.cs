@@ -35,8 +35,8 @@ namespace Kingdom.Run.Building.Mentoring
         {
             for (int i = 0; i < mentoringEffects.Length; i++)
             {
-                // Null entries from the inspector are skipped here. TriggerEffects and the save
-                // code do not skip them.
+                // Null entries from the inspector are skipped here, as in TriggerEffects and the
+                // save code.
                 if(mentoringEffects[i] == null)
                     continue;
 
@@ -51,6 +51,9 @@ namespace Kingdom.Run.Building.Mentoring
         {
             for (int i = 0; i < mentoringEffects.Length; i++)
             {
+                if(mentoringEffects[i] == null)
+                    continue;
+
                 mentoringEffects[i].TriggerEffect(workerSlot);
             }
         }
@@ -69,6 +72,9 @@ namespace Kingdom.Run.Building.Mentoring
                     if (i >= specialSerializedData.EffectsSerialized.Length)
                         break;
 
+                    if (mentoringEffects[i] == null)
+                        continue;
+
                     mentoringEffects[i].Deserialize(specialSerializedData.EffectsSerialized[i]);
                 }
             }
@@ -84,7 +90,7 @@ namespace Kingdom.Run.Building.Mentoring
             {
                 for (int i = 0; i < mentoringEffects.Length; i++)
                 {
-                    serializedEffects[i] = (BuildingMentoringEffect.BuildingMentoringEffectSerialized)mentoringEffects[i].Serialize();
+                    serializedEffects[i] = mentoringEffects[i] != null ? (BuildingMentoringEffect.BuildingMentoringEffectSerialized)mentoringEffects[i].Serialize() : null;
                 }
             }
 

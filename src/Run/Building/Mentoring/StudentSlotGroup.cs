@@ -42,8 +42,8 @@ namespace Kingdom.Run.Building.Mentoring
         {
             get
             {
-                // If StudentSlots is null, this throws.
-                if (StudentSlots.Length > 0)
+                // If StudentSlots is null, there is no active student.
+                if (StudentSlots != null && StudentSlots.Length > 0)
                 {
                     return Array.Find(StudentSlots, (studentSlot) => studentSlot.CanVillagerBeMentored(studentSlot.Villager)) != null;
                 }
@@ -56,7 +56,7 @@ namespace Kingdom.Run.Building.Mentoring
         {
             int currentActiveStudentNb = 0;
 
-            for (int i=0; i<StudentSlots.Length; i++)
+            for (int i=0; StudentSlots != null && i<StudentSlots.Length; i++)
             {
 				if (StudentSlots[i].CanVillagerBeMentored(StudentSlots[i].Villager))
 				{
@@ -69,7 +69,7 @@ namespace Kingdom.Run.Building.Mentoring
 
         public bool HasVillagerAsStudent(Villager.Villager villager)
         {
-	        for (int i = 0; i < StudentSlots.Length; i++)
+	        for (int i = 0; StudentSlots != null && i < StudentSlots.Length; i++)
 	        {
 		        if (StudentSlots[i].Villager == villager)
 		        {

@@ -104,9 +104,8 @@ namespace Kingdom.Run.Building
             TownManager.Instance.VillagerOwner.OnVillagerListChanged += CheckOnVillagersListChanged;
             TimeManager.Instance.OnAmountOfDaysPassed += UpdateGaugeToday;
 
-            // Subscribes to a shared produce effect, so UpdateTotalProduction counts every
-            // prestige amount that effect reports, not just the ones tied to this building's
-            // workers.
+            // Subscribes to a shared produce effect, so UpdateTotalProduction only counts the
+            // prestige amounts tied to this building's workers.
             BuildingEffects.ProductionsEffects.ResourceProduction.ProduceEffect.OnWorkerResourcesProduced += UpdateTotalProduction;
         }
 
@@ -333,6 +332,8 @@ namespace Kingdom.Run.Building
             base.CheckOnRestart();
 
             SceneLoader.Instance.OnRestart -= CheckOnRestart;
+            OnOneWorkerSlotChanged -= CheckOnOneWorkerSlotChanged;
+            TownManager.Instance.VillagerOwner.OnVillagerListChanged -= CheckOnVillagersListChanged;
             TimeManager.Instance.OnAmountOfDaysPassed -= UpdateGaugeToday;
             BuildingEffects.ProductionsEffects.ResourceProduction.ProduceEffect.OnWorkerResourcesProduced -= UpdateTotalProduction;
         }
@@ -421,6 +422,9 @@ namespace Kingdom.Run.Building
 
         private void UpdateTotalProduction(Villager.Villager worker, ResourceAmount[] resourceAmounts)
         {
+            if (worker == null || !BuildingSlots.Any(slot => slot.Villager == worker))
+                return;
+
             foreach(ResourceAmount ra in resourceAmounts)
             {
                 // Matches on resource Id, so the prestige resource's Id must equal PrestigeName.

@@ -60,5 +60,15 @@ namespace Kingdom.Run.Couple.Affection
             AddCoupleEvent(LinkedCouple);
             Refresh();
         }
+
+        protected virtual void OnDestroy()
+        {
+            if (LinkedCouple != null) {
+                LinkedCouple.OnMaritalSituationChanged -= ChangeEventAndRefresh;
+            }
+            if (LinkedAffection != null) {
+                LinkedAffection.OnAffectionChanged -= Refresh;
+            }
+        }
     }
 }

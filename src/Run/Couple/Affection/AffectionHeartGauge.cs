@@ -81,6 +81,14 @@ namespace Kingdom.Run.Couple.Affection
             Refresh();
         }
 
+        private void OnDestroy()
+        {
+            if (LinkedCouple != null) {
+                LinkedCouple.OnMaritalSituationChanged -= ChangeEventAndRefresh;
+            }
+            AddCoupleEvent(null);
+        }
+
         /// <summary>
         /// Starts with an empty delegate so invoking is valid with no subscribers.
         /// </summary>

@@ -371,8 +371,8 @@ namespace Kingdom.Run.Couple.Affection
             // that period's income is lost.
             if (this.daysRemaining <= 0)
             {
-                // Unlike UpdateResourceProduction there is no null guard on Family.
-                if (Couple.Owner.Family.Liveable != null)
+                // As in UpdateResourceProduction, a missing Family earns nothing.
+                if (Couple.Owner.Family?.Liveable != null)
                 {
                     EarnResources();
                 }

@@ -34,14 +34,14 @@ namespace Kingdom.Run.Couple.DatingPopup.Dating
 
             if (LinkedTopicsOwner != null)
             {
-                LinkedTopicsOwner.OnTopicsChanged -= Refresh;
+                LinkedTopicsOwner.OnTopicsChanged -= RefreshTopics;
             }
 
             LinkedTopicsOwner = newTopicsOwner;
             
             if (newTopicsOwner != null)
             {
-                newTopicsOwner.OnTopicsChanged += Refresh;
+                newTopicsOwner.OnTopicsChanged += RefreshTopics;
             }
 
             InitCards();

@@ -107,6 +107,7 @@ namespace Kingdom.Run.Couple.DatingPopup.Meeting
             {
                 int neededLinesCount = 0;
                 int infoBoxCurrentLineIndex = 0;
+                CheckEnoughLines((haveAlreadyDated || haveAlreadyBeenMarried ? 1 : 0) + (coupleRelation != null ? 1 : 0) + singleTraitsToDisplay.Count + suitorTraitsToDisplay.Count + (needToUnlockChildSlots ? 1 : 0));
 
                 // The marriage text wins over the dating text, so at most one line is used for
                 // both.
@@ -145,8 +146,8 @@ namespace Kingdom.Run.Couple.DatingPopup.Meeting
                     infoBoxCurrentLineIndex++;
                 }
 
-                // Lines already written are counted, then everything still to come, so
-                // CheckEnoughLines can create enough lines before any index is used.
+                // Lines already written are counted, then everything still to come, so the
+                // leftover lines past this count are hidden below.
                 neededLinesCount = neededLinesCount + singleTraitsToDisplay.Count + suitorTraitsToDisplay.Count + (needToUnlockChildSlots ? 1 : 0);
 
                 CheckEnoughLines(neededLinesCount);

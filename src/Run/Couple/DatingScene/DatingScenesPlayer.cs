@@ -248,7 +248,7 @@ namespace Kingdom.Run.Couple.DatingScene
         protected void GoToNextStep()
         {
             CurrentSceneStepIndex++;
-            if (CurrentSceneStepIndex < CurrentScene.Steps.Length)
+            if (CurrentScene != null && CurrentSceneStepIndex < CurrentScene.Steps.Length)
             {
                 if (!CurrentSceneStep.MustBeSkipped)
                 {

@@ -259,7 +259,7 @@ public class MarriedCouple : Couple, ISerializable
         }
 
         // Only one pregnancy trait is removed, the owner's first and otherwise the partner's.
-        if (Owner.TraitsOwner.IsExpectingABaby())
+        if (Owner.TraitsOwner.IsExpectingABaby() || Partner.TraitsOwner.IsExpectingABaby())
         {
             if (Owner.TraitsOwner.HasTrait(Owner.TraitsOwner.ParenthoodSettings.ExpectingBaby.Id))
             {

@@ -276,7 +276,10 @@ namespace Kingdom.Run.Couple
                 return false;
             }
 
-            ResetCurrentNeighbour();
+            if (datableIndex < datableVillagers.Count && datableVillagers[datableIndex] == DatingSpace.Instance.DatingProfileVillagerSlot.Villager)
+            {
+                ResetCurrentNeighbour();
+            }
 
             if (canIncrement)
             {

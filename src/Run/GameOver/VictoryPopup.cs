@@ -198,6 +198,8 @@ namespace Kingdom.Run.GameOver
                     this.descriptionLabel.text = Localizer.Format("VictoryPopup_GiveUpDescription", TimeManager.Instance.CurrentDate.Year - TimeManager.Instance.StartingYear);
                     break;
             }
+
+            this.RefreshDescriptionText();
         }
 
         protected override void OnDestroy()

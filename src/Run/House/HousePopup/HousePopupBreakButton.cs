@@ -110,7 +110,7 @@ namespace Kingdom.Run.House.HousePopup
             tooltipDatas.Add(new EffectsTooltipData(Localizer.Format("HousePopup_Tooltip_BreakUpButton_EffectRelation",
                                                                      LinkedCouple.Owner.Identity.FullName,
                                                                      LinkedCouple.Partner.Identity.FullName,
-                                                                     Localizer.Get(relation.NameLocaKey)))
+                                                                     relation != null ? Localizer.Get(relation.NameLocaKey) : string.Empty))
                              {
                                  ShouldDisplayTrait = relation != null,
                                  Traits = new[] { new RefTrait { Alignment = 1f, Direction = Direction.Top,  Trait = relation } }

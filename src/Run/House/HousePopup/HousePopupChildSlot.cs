@@ -75,7 +75,7 @@ namespace Kingdom.Run.House.HousePopup
             RefreshUnlockGroupDisplay();
             RefreshLockGroupDisplay();
 
-            if (CanDisplayUnlockGroup)
+            if (CanDisplayUnlockGroup && expectBabyButtonCanvasGroup != null)
             {
                 expectBabyButtonCanvasGroup.Display(false);
             }

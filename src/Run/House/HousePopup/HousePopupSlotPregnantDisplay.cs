@@ -53,10 +53,11 @@ namespace Kingdom.Run.House.HousePopup
         {
             base.OnDestroy();
 
-            // Only the day handler is removed here; OnRemoved stays subscribed.
+            // Both trait handlers are removed here.
             if(this.expectingBabyTrait != null)
             {
                 this.expectingBabyTrait.OnRemainingDaysChanged -= this.RefreshDueDateDisplay;
+                this.expectingBabyTrait.OnRemoved -= this.Hide;
             }
         }
 
@@ -84,11 +85,10 @@ namespace Kingdom.Run.House.HousePopup
             this.dueDateDaysCount.text = remainingMonth.ToString(CultureInfo.InvariantCulture);
 
             remainingMonth = Mathf.FloorToInt(this.expectingBabyTrait.RemainingDays / 30f);
-            // The months group shows from 30 days on; the count text is set only above one month,
-            // so a one-month value keeps whatever text the group already holds.
+            // The months group shows from 30 days on, and its count text is set whenever it shows.
             this.dueDateMonthsParent.SetActive(remainingMonth >= 1);
 
-            if(remainingMonth > 1)
+            if(remainingMonth >= 1)
             {
                 this.dueDateMonthsCount.text = remainingMonth.ToString(CultureInfo.InvariantCulture);
             }

@@ -198,6 +198,7 @@ namespace Kingdom.Run.House
         private void OnDestroy()
         {
             UnSubscribeEvents();
+            if (LinkedHouse != null) LinkedHouse.OnFamilyChanged -= RefreshFamily;
             Localizer.onLocalize -= RefreshText;
 
             // Singletons may be torn down before this object at scene unload, so they are checked

@@ -37,6 +37,13 @@ namespace Kingdom.Run.House
                 newHouse.OnLiveableSizeChanged += RefreshSize;
             }
 
+            if (currentSize != -1)
+            {
+                usedHousesWorld[currentSize].ChangeHouse(null);
+                usedHousesWorld[currentSize].gameObject.SetActive(false);
+                currentSize = -1;
+            }
+
             LinkedHouse = newHouse;
             RefreshSize();
         }

@@ -111,6 +111,8 @@ namespace Kingdom.Run.House.MovingIn
 
             Orphans.Clear();
 
+            MoveChildren(Family != null ? Family.Children : null);
+
             if (FamilyToMerge != null)
             {
                 // Youngest first, so younger children claim free slots before older ones.

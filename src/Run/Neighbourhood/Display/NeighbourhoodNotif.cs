@@ -39,8 +39,8 @@ namespace Kingdom.Run.Neighbourhood.Display
 
         /// <summary>
         /// Each manager is checked before unsubscribing, since either may be gone when this is
-        /// destroyed. The resource lookup still reads the neighbourhood manager inside the town
-        /// check.
+        /// destroyed. The resource lookup inside the town check also needs the neighbourhood
+        /// manager.
         /// </summary>
         private void OnDestroy()
         {
@@ -51,7 +51,8 @@ namespace Kingdom.Run.Neighbourhood.Display
             }
             if (TPSingleton<Kingdom.Run.Town.TownManager>.Exist())
             {
-                TPSingleton<Kingdom.Run.Town.TownManager>.Instance.ResourcesOwner.GetResourceById(TPSingleton<Kingdom.Run.Neighbourhood.NeighbourhoodManager>.Instance.NeighbourRecruitment.RecruitmentSettings.RecruitCost.Resource.Id).OnResourceChanged -= RefreshNotification;
+                if (TPSingleton<Kingdom.Run.Neighbourhood.NeighbourhoodManager>.Exist())
+                    TPSingleton<Kingdom.Run.Town.TownManager>.Instance.ResourcesOwner.GetResourceById(TPSingleton<Kingdom.Run.Neighbourhood.NeighbourhoodManager>.Instance.NeighbourRecruitment.RecruitmentSettings.RecruitCost.Resource.Id).OnResourceChanged -= RefreshNotification;
                 TPSingleton<Kingdom.Run.Town.TownManager>.Instance.VillagerOwner.OnVillagerListChanged -= RefreshNotification;
             }
         }

@@ -158,7 +158,7 @@ namespace Kingdom.Run.Neighbourhood
                 TPHelpers.Shuffle(availableResources);
 
                 // Stock asked resource
-                if (this.AskedResource[j].Resource != null)
+                if (this.AskedResource[j] != null && this.AskedResource[j].Resource != null)
                 {
                     // Remembered so the new amount for this slot can differ from the one it
                     // replaces.
@@ -203,9 +203,8 @@ namespace Kingdom.Run.Neighbourhood
 
                             for (int k = 0; k < j; k++)
                             {
-                                // Earlier slots are read by Resource.Id, so each must have been
-                                // filled.
-                                if (availableResources[i].Resource.Id == this.AskedResource[k].Resource.Id)
+                                // An earlier slot left empty asks for nothing.
+                                if (this.AskedResource[k] != null && availableResources[i].Resource.Id == this.AskedResource[k].Resource.Id)
                                 {
                                     resourceStillValid = false;
                                 }
@@ -354,6 +353,12 @@ namespace Kingdom.Run.Neighbourhood
 
                 // Reset the resource
                 this.GainedResource[j] = null;
+
+                // No offer can be given when no resource is asked for this slot.
+                if (this.AskedResource[j] == null || this.AskedResource[j].Resource == null)
+                {
+                    continue;
+                }
 
                 // Create log
                 this.townResourceLog = this.townResourceLog.NewOrClear();

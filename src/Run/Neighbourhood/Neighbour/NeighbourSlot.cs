@@ -149,14 +149,14 @@ namespace Kingdom.Run.Neighbourhood.Neighbour
         }
 
         /// <summary>
-        /// Reads Neighbour.Villager, so Neighbour must be set before serializing. The id written
+        /// An empty slot writes no id. The id written
         /// comes from the slot's own Villager.
         /// </summary>
         public override Framework.Save.ISerializedData Serialize()
         {
             return new NeighbourSlotSerialized()
             {
-                VillagerId = Neighbour.Villager != null ? Villager.Id : null,
+                VillagerId = Villager != null ? Villager.Id : null,
             };
         }
 

@@ -121,9 +121,9 @@ namespace Kingdom.Run.Neighbourhood.Neighbour
             }
 
             RerollAvailableCount = serializedAsExpected.RerollCount;
-            // Requires a RecruitmentNeighbour after the lookup above; a failed lookup leaves it
-            // null.
-            RecruitmentNeighbour.ChangeMustBeReset(serializedAsExpected.MustBeReset);
+            // Applied only when the lookup above found a RecruitmentNeighbour; a failed lookup
+            // leaves it null.
+            RecruitmentNeighbour?.ChangeMustBeReset(serializedAsExpected.MustBeReset);
         }
 
         public override ISerializedData Serialize()
@@ -132,7 +132,7 @@ namespace Kingdom.Run.Neighbourhood.Neighbour
             {
                 MustBeReset = MustBeReset,
                 RerollCount = RerollAvailableCount,
-                VillagerId = (Neighbour.Villager != null ? Villager.Id : null),
+                VillagerId = (Neighbour?.Villager != null ? Neighbour.Villager.Id : null),
             };
         }
 

@@ -79,6 +79,8 @@ namespace Kingdom.Run.Neighbourhood
 
             femaleRecruitmentSlot = neighbourRecruitmentToCopy.femaleRecruitmentSlot;
             maleRecruitmentSlot = neighbourRecruitmentToCopy.maleRecruitmentSlot;
+
+            needThreshold = neighbourRecruitmentToCopy.needThreshold;
         }
 
         public void IncreaseUsesCount()

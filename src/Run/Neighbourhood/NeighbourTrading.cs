@@ -118,6 +118,7 @@ namespace Kingdom.Run.Neighbourhood
         /// </summary>
         public void ForceResetCooldown()
         {
+            IsTradingAvailable = false;
             TradingCooldown = 0;
             UpdateTimers(0);
             CheckTradeAvailability();
@@ -173,8 +174,8 @@ namespace Kingdom.Run.Neighbourhood
         
         /// <summary>
         /// A single countdown drives both states. When it expires, new resources are drawn and
-        /// trading opens for the proposal duration. When that duration expires, fresh resources are
-        /// drawn again, because the timer never switches to the closed formula cooldown.
+        /// trading opens for the proposal duration. When that duration expires, the merchant leaves
+        /// and the closed formula cooldown starts.
         /// </summary>
         protected void UpdateTimers(int daysPassed)
         {
@@ -182,6 +183,13 @@ namespace Kingdom.Run.Neighbourhood
 
             if (TradingCooldown <= 0) 
             {
+                if (IsTradingAvailable)
+                {
+                    OnMerchantLeaving.Invoke();
+                    ResetCooldown(false);
+                    return;
+                }
+
                 tradingSettings.MerchantResourcesTable.InitAskedResource();
                 tradingSettings.MerchantResourcesTable.InitGivenResource();
                 ResetCooldown(true, true);
@@ -237,11 +245,10 @@ namespace Kingdom.Run.Neighbourhood
 
                 if (tradingSettings.TraderBuilding.IsBuilt || i == 0)
                 {
-                    if (IsTradingAvailable)
+                    // A space the table left without an offer waits for the next merchant.
+                    if (IsTradingAvailable && TradingSpaceInfo[i].ResourceAsked != null)
                     {
                         TradingSpaceInfo[i].ChangeStatus(EnumStatus.Available);
-                        // This assumes ChangeResources left a non-null ResourceAsked. A null entry
-                        // from the table throws here.
                         TPSingleton<TownManager>.Instance.ResourcesOwner.GetResourceById(TradingSpaceInfo[i].ResourceAsked.Resource.Id).OnValueChanged += CheckTradeAvailability;
                     }
                     else

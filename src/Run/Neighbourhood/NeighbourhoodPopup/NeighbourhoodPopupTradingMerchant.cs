@@ -75,15 +75,15 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
         }
 
         /// <summary>
-        /// Keys are numbered from 1 to MerchantMonologueCount. With a count of 1 the loop never
-        /// ends after the first call, because the only index equals the previous one.
+        /// Keys are numbered from 1 to MerchantMonologueCount. With a count of 1 the only index is
+        /// reused, even though it equals the previous one.
         /// </summary>
         public void ChangeText()
         {
             do
             {
                 newBarkIndex = UnityEngine.Random.Range(0, TPSingleton<NeighbourhoodManager>.Instance.NeighbourTrading.TradingSettings.MerchantMonologueCount) + 1;
-            } while (newBarkIndex == oldBarkIndex);
+            } while (newBarkIndex == oldBarkIndex && TPSingleton<NeighbourhoodManager>.Instance.NeighbourTrading.TradingSettings.MerchantMonologueCount > 1);
 
             // Builds a key such as the prefix followed by "3".
             this.titleText.text = Localizer.Get(Constants.MerchantBark + string.Empty + newBarkIndex);

@@ -203,6 +203,7 @@ namespace Kingdom.Run.Notification
             // raised exactly once.
             if (!this.openedEventTriggered)
             {
+                this.openedEventTriggered = true;
                 this.currentContent?.OnNotificationOpened();
                 this.OnNotificationOpened.Invoke();
             }
@@ -322,6 +323,11 @@ namespace Kingdom.Run.Notification
         {
             // Order matters: content callbacks first, then the timer, then listeners, and the flag
             // last so OnClick does not repeat these.
+            if (this.openedEventTriggered)
+            {
+                return;
+            }
+
             this.currentContent?.OnNotificationOpened();
             this.LaunchDelayCloseCouroutine();
             this.OnNotificationOpened();

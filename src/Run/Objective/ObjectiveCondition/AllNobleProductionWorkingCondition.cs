@@ -32,7 +32,7 @@ namespace Kingdom.Run.Objective.ObjectiveCondition
 
                 if (nobleBuilding.IsProducing)
                 {
-                    UnregisterBuilding(nobleBuilding.Id);
+                    RegisterBuilding(nobleBuilding.Id);
                     UpdateConditionProgress();
                 }
             }

@@ -66,6 +66,8 @@ namespace Kingdom.Run.Objective.ObjectiveCondition
 
                 this.LinkedObjective.Owner.Log($"Achievement/Objective {this.LinkedObjective.Id}, a sovereign has been overthrown after {timeSpan.Days} days in power !");
 
+                this.sovereignAlreadyExists = false;
+
                 UpdateConditionProgress();
             }
 

@@ -208,6 +208,16 @@ namespace Kingdom.Run.Resource.Display
             }
         }
 
+        private void OnDestroy()
+        {
+            ChangeCost(null);
+
+            if (FocusableContainer != null)
+            {
+                FocusableContainer.OnFocusChanged -= CheckOnFocusedChanged;
+            }
+        }
+
         private void CheckOnFocusedChanged()
         {
             if (!ResourceDisplay.ResourceDisplayDisabled && !IsNullOrEmpty())

@@ -123,7 +123,7 @@ namespace Kingdom.Run.Resource.Display
             if (ResourceCosts != null)
             {
                 // Unlike ResourceCostsGroupDisplay, this rebinds every slot on each refresh. When
-                // ResourceCosts is null, the slots keep their previous state.
+                // ResourceCosts is null, every slot is hidden.
                 for (int i = 0; i < resourceCostDisplays.Length; i++)
                 {
                     bool validIndex = ResourceCosts?.Costs != null && i < ResourceCosts.Costs.Length;
@@ -136,6 +136,11 @@ namespace Kingdom.Run.Resource.Display
                         resourceCostDisplays[i].Refresh();
                     }
                 }
+            }
+            else
+            {
+                for (int i = 0; i < resourceCostDisplays.Length; i++)
+                    resourceCostDisplays[i].gameObject.SetActive(false);
             }
         }
         #endregion

@@ -46,6 +46,15 @@ namespace Kingdom.Run.Resource.Display.ResourceDisplays
             TownManager.Instance.BuildingOwner.Builder.OnAssignedTicketsChanged += RefreshAssignedMaxFeedback;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (TownManager.Instance != null)
+            {
+                TownManager.Instance.BuildingOwner.Builder.OnAssignedTicketsChanged -= RefreshAssignedMaxFeedback;
+            }
+        }
+
         protected override void RegisterEvents(Kingdom.Run.Resource.Resource newResource)
         {
             base.RegisterEvents(newResource);

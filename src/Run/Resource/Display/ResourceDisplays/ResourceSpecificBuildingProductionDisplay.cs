@@ -132,12 +132,12 @@ namespace Kingdom.Run.Resource.Display.ResourceDisplays
         #region Events
 
         /// <summary>
-        /// Only building production changes trigger a refresh, so a change under the castle
-        /// production type does not reach this display through this handler.
+        /// Only building and castle production changes trigger a refresh.
         /// </summary>
         protected void CheckProductionChanged(ResourceProduction.ResourceProductionType productionType)
         {
-            if (productionType != ResourceProduction.ResourceProductionType.BuildingProduction)
+            if (productionType != ResourceProduction.ResourceProductionType.BuildingProduction
+                && productionType != ResourceProduction.ResourceProductionType.CastleProd)
             {
                 return;
             }

@@ -54,7 +54,8 @@ namespace Kingdom.Run.Road
             }
             LinkedHouseLotWorld = newHouseLotWorld;
 
-            // A null lot reaches these refreshes and dereferences LinkedHouseLotWorld.
+            // A null lot leaves the toggle unlinked and skips these refreshes.
+            if (LinkedHouseLotWorld == null) return;
             this.RefreshOnHouseLotUnlocked();
             this.RefreshHousesFeedback();
         }
@@ -110,6 +111,7 @@ namespace Kingdom.Run.Road
         private void OnDestroy()
         {
             if (RoadView.Exist()) RoadView.Instance.RoadCamera.OnFocusedLotChanged -= this.RefreshOnOnFocusedLotChanged;
+            this.ChangeLinkedHouseLotWorld(null);
         }
 
         #endregion

@@ -128,7 +128,7 @@ namespace Kingdom.Run.Service.Display
             }
             else if (sectionsRect.Count > LinkedService.ServiceSteps.Count - 2)
             {
-                for (var i = 0; i < LinkedService.ServiceSteps.Count - 1; i++)
+                for (var i = 0; i < initSectionsRect.Count; i++)
                 {
                     if (sectionsRect.Count == LinkedService.ServiceSteps.Count - 2)
                         break;
@@ -155,7 +155,7 @@ namespace Kingdom.Run.Service.Display
             }
             else if (displayersRect.Count > LinkedService.ServiceSteps.Count - 1)
             {
-                for (var i = 0; i < LinkedService.ServiceSteps.Count - 1; i++)
+                for (var i = 0; i < initDisplayersRect.Count; i++)
                 {
                     if (displayersRect.Count == LinkedService.ServiceSteps.Count - 1)
                         break;

@@ -72,9 +72,8 @@ namespace Kingdom.Run.Service.Display
         }
         private void RefreshText()
         {
-            // Requires at least index + 2 keys, so the last step never refreshes; with 3 steps
-            // only indices 0 and 1 fill the text.
-            if (this.LinkedService == null || this.serviceStepKeys == null || this.serviceStepKeys.Count <= LinkedServiceStepIndex + 1) return;
+            // Requires at least index + 1 keys, so every step, the last included, fills the text.
+            if (this.LinkedService == null || this.serviceStepKeys == null || this.serviceStepKeys.Count <= LinkedServiceStepIndex) return;
             string effectsDescription = string.Empty;
 
             if (this.LinkedService.ServiceSteps[this.serviceStepKeys[this.LinkedServiceStepIndex]] != null)
@@ -84,7 +83,7 @@ namespace Kingdom.Run.Service.Display
                 {
                     // Only the first effect is checked for a trait; a random-trait effect at a
                     // later position leaves the trait displays untouched.
-                    if (serviceEffects[0] is RandomAddTraitServiceEffect randomEffect)
+                    if (serviceEffects.Length > 0 && serviceEffects[0] is RandomAddTraitServiceEffect randomEffect)
                     {
                         this.traitIconDisplay.ChangeTrait(randomEffect.TraitToAdd);
                         this.traitIconDisplay.Refresh();

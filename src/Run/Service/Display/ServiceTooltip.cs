@@ -102,7 +102,7 @@ namespace Kingdom.Run.Service.Display
                     // newline because IndexOf returns its first position.
                     Array.ForEach(serviceEffects, (effect) => { effectsDescription += ((Array.IndexOf(serviceEffects, effect) > 0 ? "\n" : string.Empty) + effect.DescriptionLoca); });
                     // Only the first effect is checked for a random trait.
-                    if (serviceEffects[0] is RandomAddTraitServiceEffect randomEffect)
+                    if (serviceEffects.Length > 0 && serviceEffects[0] is RandomAddTraitServiceEffect randomEffect)
                     {
                         this.traitDescriptionDisplay.ChangeTrait(randomEffect.TraitToAdd);
                         this.traitDescriptionDisplay.Refresh();

@@ -375,10 +375,10 @@ namespace Kingdom.Run.Service
             }
 
             // CurrentValue is reset and ChangeValue then recomputes from the restored sources,
-            // with empty source text. The saved value only gates the early return on zero. If the
-            // saved value is 0, no recompute runs and FinalValue keeps its pre-load value.
+            // with empty source text. The saved value only gates the early return on zero, so a
+            // saved value of 0 passes a nonzero stand-in to keep the recompute running.
             CurrentValue = 0;
-            ChangeValue(serializedService.CurrentValue);
+            ChangeValue(serializedService.CurrentValue != 0 ? serializedService.CurrentValue : float.Epsilon);
             // Groups are skipped because their SetActivated would forward to member services,
             // which restore their own state.
             if (this is not ServiceGroup)
@@ -562,12 +562,11 @@ namespace Kingdom.Run.Service
                         {
                             if (effect is RandomAddTraitServiceEffect randomAddTraitServiceEffect)
                             {
-                                // TraitToAdd is dereferenced here before the ShouldDisplayTrait
-                                // null check runs.
-                                EffectsTooltipData returnData = new(Localizer.Format(descriptionToUse, randomAddTraitServiceEffect.ChancesToAdd * 100, Localizer.Get(randomAddTraitServiceEffect.TraitToAdd.NameLocaKey), randomAddTraitServiceEffect.DaysPeriod))
+                                // TraitToAdd may be unassigned, so it is only dereferenced when set.
+                                EffectsTooltipData returnData = new(Localizer.Format(descriptionToUse, randomAddTraitServiceEffect.ChancesToAdd * 100, randomAddTraitServiceEffect.TraitToAdd != null ? Localizer.Get(randomAddTraitServiceEffect.TraitToAdd.NameLocaKey) : string.Empty, randomAddTraitServiceEffect.DaysPeriod))
                                 {
                                     ShouldDisplayTrait = randomAddTraitServiceEffect.TraitToAdd != null,
-                                    Traits = new RefTrait[] { randomAddTraitServiceEffect.TraitToAdd.ToRefTrait(TPLib.UI.Direction.Left) }
+                                    Traits = randomAddTraitServiceEffect.TraitToAdd != null ? new RefTrait[] { randomAddTraitServiceEffect.TraitToAdd.ToRefTrait(TPLib.UI.Direction.Left) } : Array.Empty<RefTrait>()
                                 };
                                 returnSet.Add(returnData);
                             }

@@ -55,6 +55,8 @@ namespace Kingdom.Run.Service
             if (Duration != -1) ResetModifier();
             this.valueToAdd = valueToAdd;
             Duration = duration;
+            TPSingleton<TimeManager>.Instance.OnAmountOfDaysPassed -= UpdateTimerToday;
+            TPSingleton<SceneLoader>.Instance.OnRestart -= CheckOnRestart;
             TPSingleton<TimeManager>.Instance.OnAmountOfDaysPassed += UpdateTimerToday;
             TPSingleton<SceneLoader>.Instance.OnRestart += CheckOnRestart;
         }

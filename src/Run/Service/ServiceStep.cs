@@ -168,10 +168,10 @@ namespace Kingdom.Run.Service
                         // 25.
                         EffectsTooltipData refServiceEffectTooltipData = new EffectsTooltipData(Localizer.Format("Service_Effect_Description_" +
                             nameof(RandomAddTraitServiceEffect), randomAddTraitEffect.ChancesToAdd * 100,
-                            Localizer.Get(randomAddTraitEffect.TraitToAdd.NameLocaKey), randomAddTraitEffect.DaysPeriod))
+                            randomAddTraitEffect.TraitToAdd != null ? Localizer.Get(randomAddTraitEffect.TraitToAdd.NameLocaKey) : string.Empty, randomAddTraitEffect.DaysPeriod))
                         {
                             ShouldDisplayTrait = randomAddTraitEffect.TraitToAdd != null,
-                            Traits = new[] {randomAddTraitEffect.TraitToAdd.ToRefTrait(Direction.Right)}
+                            Traits = randomAddTraitEffect.TraitToAdd != null ? new[] {randomAddTraitEffect.TraitToAdd.ToRefTrait(Direction.Right)} : null
                         };
 
                         tooltip.Add(refServiceEffectTooltipData);

@@ -42,7 +42,9 @@ namespace Kingdom.Run.Stat.CustomizedStat
 			for(int i = 0; i < customizedStats.Length; i++)
 			{
 				customizedStatsList.Add(customizedStats[i].SpecifiedStat);
-				dicoStats.Add(customizedStats[i], customizedStats[i].Weight);
+				// A stat whose minimum is already at a cap is never picked.
+				if(customizedStats[i].MinMaxValue.x < customizedStats[i].MinMaxValue.y && customizedStats[i].MinMaxValue.x < customizedStats[i].SpecifiedStat.Stat.Boundaries.y)
+					dicoStats.Add(customizedStats[i], customizedStats[i].Weight);
 				customizedStats[i].SpecifiedStat.StartValue = customizedStats[i].MinMaxValue.x;
 				// The pool left to spend is pool minus the sum of minimums: a pool of 21 with
 				// three minimums of 2 leaves 15; a negative result spends nothing.
@@ -61,9 +63,8 @@ namespace Kingdom.Run.Stat.CustomizedStat
 				pickedStat.StartValue++;
 
 				// A stat stops being picked at the stat's upper boundary or the setting's maximum,
-				// whichever comes first; the checks use equality, so a minimum already above a cap
-				// is not caught.
-				if(pickedStat.StartValue == pickedStat.Stat.Boundaries.y || pickedStat.StartValue == pickedStatWithWeight.MinMaxValue.y)
+				// whichever comes first.
+				if(pickedStat.StartValue >= pickedStat.Stat.Boundaries.y || pickedStat.StartValue >= pickedStatWithWeight.MinMaxValue.y)
 					dicoStats.Remove(pickedStatWithWeight);
 			}
 

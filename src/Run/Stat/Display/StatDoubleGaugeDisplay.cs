@@ -24,14 +24,13 @@ namespace Kingdom.Run.Stat.Display
             this.negativeGauge.gameObject.SetActive( newValue < midValue );
             if ( newValue > midValue )
             {
-                // The fill is newValue over half the length, not an offset from midValue. It
-                // therefore matches the midpoint only for ranges centred on zero, such as -50..50
-                // with length 100, where 25 gives a fill of 0.5.
-                positiveGauge.fillAmount = ( newValue / (length/2f) );
+                // The fill is the offset from midValue over half the length, so for a range
+                // such as -50..50 with length 100, 25 gives a fill of 0.5.
+                positiveGauge.fillAmount = ( (newValue - midValue) / (length/2f) );
             }
             else if ( newValue < midValue )
             {
-                negativeGauge.fillAmount = Mathf.Abs( newValue / (length/2f) );
+                negativeGauge.fillAmount = Mathf.Abs( (newValue - midValue) / (length/2f) );
             }
         }
 

@@ -58,7 +58,7 @@ namespace Kingdom.Run.Stat.Display
 		{
 			base.OnDestroy();
 
-			if(currentDatingProfile != null && currentDatingProfile.IsLocked(LinkedStat.Id))
+			if(currentDatingProfile != null && LinkedStat != null && currentDatingProfile.IsLocked(LinkedStat.Id))
 			{
 				currentDatingProfile.HiddenStats[LinkedStat.Id].OnLockedChanged -= RefreshOnReveal;
 			}

@@ -57,7 +57,7 @@ namespace Kingdom.Run.Stat
         /// </summary>
         public float GetAverageCurrentRatio()
         {
-            return (GetFinalValue() / GroupedStats.Length - Boundaries.x) / (Boundaries.Length() / GroupedStats.Length);
+            return (GetFinalValue() / GroupedStats.Length - Boundaries.x / GroupedStats.Length) / (Boundaries.Length() / GroupedStats.Length);
         }
 
         public override float GetFinalValue()

@@ -26,6 +26,7 @@ namespace Kingdom.Run.Timing.HUD
             {
                 TimeManager.Instance.AvailableSpeedsList.OnPauseChanged -= SetUnlockedTextColor;
             }
+            base.OnDestroy();
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace Kingdom.Run.Town.YearReport.Part.CsvPart {
 	[CreateAssetMenu( fileName = "Csv Resources", menuName = "Kingdom/Year Report/Csv/Resources" )]
 	public class YearReportCsvResourcesPart : YearReportCsvPart {
 		/// <summary>
-		/// One row per resource, labelled from the first year's entries; later years are matched by
+		/// One row per resource, labelled from the first year that has it; later years are matched by
 		/// position, not by name.
 		/// </summary>
 		public override void CompileCsvPart( string separator ) {
@@ -19,7 +19,7 @@ namespace Kingdom.Run.Town.YearReport.Part.CsvPart {
 					resourcesData = YearsData[year] as YearReportResourcesCsvData;
 
 					// Later years need the same resources in the same order: more entries than the
-					// first year throw, fewer leave the row short.
+					// first year add rows, fewer leave the row short.
 					for( int j = 0; j < resourcesData.ResourcesAmounts.Count; j++ ) {
 						// First year we create the lines
 						if( year == 0 ) {
@@ -28,6 +28,12 @@ namespace Kingdom.Run.Town.YearReport.Part.CsvPart {
 
 						// then we add the values
 						else {
+							if( j >= lines.Count ) {
+								lines.Add( new CsvLineUnformatted( resourcesData.ResourcesAmounts[j].Text, string.Empty ) );
+								for( int k = 1; k < year; k++ ) {
+									lines[j].AddValue( string.Empty );
+								}
+							}
 							lines[j].AddValue( resourcesData.ResourcesAmounts[j].Amount.ToString() );
 						}
 					}

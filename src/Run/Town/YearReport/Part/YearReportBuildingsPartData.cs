@@ -117,9 +117,9 @@ namespace Kingdom.Run.Town.YearReport.Part
             if(data != null)
             {
                 Id = data.Id;
-                // A save without the list leaves BuildingsBuilt null, which DebugInfo and the
-                // report code would fail on.
-                BuildingsBuilt = data.BuildingsBuilt;
+                // A save without the list gets an empty one, since DebugInfo and the
+                // report code read it.
+                BuildingsBuilt = data.BuildingsBuilt ?? new List<string>();
             }
         }
         #endregion

@@ -146,6 +146,7 @@ namespace Kingdom.Run.Town.YearReport
         public void ResetForNewGame()
         {
             yearsLoggedNb = 0;
+            AllYearsData.Clear();
             ClearCurrentReport();
             for (int i = 0; i < Parts.Length; i++)
             {

@@ -129,11 +129,11 @@ namespace Kingdom.Run.TownEvent
                 EventContent[] validSubEvents = Array.FindAll(ChoiceSubEvents, (content) => content.CanTriggerSubEvent());
 
 
-                // When no sub-event qualifies, the method returns without resolving the current
-                // event.
+                // When no sub-event qualifies, the method resolves the current event and returns.
                 if (validSubEvents.Length == 0)
                 {
                     TPSingleton.Instance.EventOwner.Log("Can not find any sub-event to trigger.");
+                    TPSingleton.Instance.EventOwner.ResolveCurrentEvent();
                     return;
                 }
 

@@ -36,9 +36,9 @@ namespace Kingdom.Run.TownEvent.EventEffect
     {
       get
       {
-        // Assumes workTarget is set whenever isTargetingByWork is on; a null work target (meaning
-        // unemployed) would throw here.
-        return Localizer.Format(this.DescriptionKey, (object) Localizer.Get(this.traitToAdd.NameLocaKey), this.isTargetingByWork ? (object) Localizer.Format("EventEffect_Description_AddTraitToGroupWorkDetail", (object) TPSingleton<TextFormattingManager>.Instance.Format(this.workTarget.BuildingProfile.LinkedWork.GetLocalizedWorkName(), (ITextActor) new EmptyTextActor(TextGender.Male))) : (object) string.Empty, (UnityEngine.Object) this.classTarget != (UnityEngine.Object) null ? (object) Localizer.Format("EventEffect_Description_AddTraitToGroupClassDetail", (object) Localizer.Get(this.classTarget.NameLocaKey)) : (object) string.Empty);
+        // The work detail is only shown when workTarget is set; a null work target (meaning
+        // unemployed) adds no work detail.
+        return Localizer.Format(this.DescriptionKey, (object) Localizer.Get(this.traitToAdd.NameLocaKey), this.isTargetingByWork && (UnityEngine.Object) this.workTarget != (UnityEngine.Object) null ? (object) Localizer.Format("EventEffect_Description_AddTraitToGroupWorkDetail", (object) TPSingleton<TextFormattingManager>.Instance.Format(this.workTarget.BuildingProfile.LinkedWork.GetLocalizedWorkName(), (ITextActor) new EmptyTextActor(TextGender.Male))) : (object) string.Empty, (UnityEngine.Object) this.classTarget != (UnityEngine.Object) null ? (object) Localizer.Format("EventEffect_Description_AddTraitToGroupClassDetail", (object) Localizer.Get(this.classTarget.NameLocaKey)) : (object) string.Empty);
       }
     }
 

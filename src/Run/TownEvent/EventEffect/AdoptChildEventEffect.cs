@@ -47,8 +47,11 @@ namespace Kingdom.Run.TownEvent.EventEffect
 
     public override void TriggerEffect()
     {
-      if (this.Event.Slots[this.parentActorId] == null || this.Event.Slots[this.childActorId] == null)
+      if (this.Event.Slots[this.parentActorId]?.Villager == null || this.Event.Slots[this.childActorId]?.Villager == null)
+      {
+        TPSingleton<TownManager>.Instance.EventOwner.LogError((object) "The AdoptChildEventEffect was canceled because a slot holds no villager.");
         return;
+      }
       Kingdom.Run.Villager.Villager villager1 = this.Event.Slots[this.parentActorId].Villager;
       Kingdom.Run.Villager.Villager villager2 = this.Event.Slots[this.childActorId].Villager;
       House.ILiveable liveable = villager1.Family.Liveable;

@@ -268,12 +268,17 @@ namespace Kingdom.Run.TownEvent
             {
                 UILinker.Instance.VillagerPopup.Close();
             }
+            bool eventPopupWasOpened = UILinker.Instance.EventPopup.IsOpened;
             eventToTrigger.Content.ShowContent();
             UILinker.Instance.EventPopup.Open();
 
             // Read before pausing; reading it after Play(false) would always report paused and
             // time would never resume.
-            gamePreviouslyPaused = TimeManager.Instance.AvailableSpeedsList.IsPaused;
+            // A follow-up event keeps the state recorded when the popup first opened.
+            if (!eventPopupWasOpened)
+            {
+                gamePreviouslyPaused = TimeManager.Instance.AvailableSpeedsList.IsPaused;
+            }
             TimeManager.Instance.Play(false);
 
             OnEventTriggered(eventToTrigger);

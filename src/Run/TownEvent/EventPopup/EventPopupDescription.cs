@@ -19,6 +19,8 @@ namespace Kingdom.Run.TownEvent.EventPopup
 		{
 			// The text is run through the content's Formatter after localization so placeholders
 			// get resolved.
+			if (ContentLayout == null || ContentLayout.EventContent == null)
+				return;
 			string loca = Localizer.Get(ContentLayout.EventContent.DescriptionLocaKey);
 			eventDescription.text = ContentLayout.EventContent.Formatter.Format(loca);
 		}

@@ -17,6 +17,10 @@ namespace Kingdom.Run.TownEvent.EventPopup
 		{
 			// The title text is rendered the same way as the description: it is localized, then
 			// formatted.
+			if (ContentLayout == null || ContentLayout.EventContent == null)
+			{
+				return;
+			}
 			string loca = Localizer.Get(ContentLayout.EventContent.TitleLocaKey);
 			eventTitle.text = ContentLayout.EventContent.Formatter.Format(loca);
 		}

@@ -225,7 +225,7 @@ namespace Kingdom.Run.TownEvent
                 }
 
                 List<ActorId> allFoundSlotIds = new();
-                List<ActorId> targetedSlots = eventSlot.SlotConnectionTargets;
+                List<ActorId> targetedSlots = eventSlot.SlotConnectionTargets != null ? new List<ActorId>(eventSlot.SlotConnectionTargets) : null;
 
                 // Walks the targets breadth-first; reaching the starting slot again means a loop,
                 // and the order is refused.
@@ -248,8 +248,8 @@ namespace Kingdom.Run.TownEvent
                         }
                     }
 
-                    // The list cleared here is the slot's own SlotConnectionTargets, so walking
-                    // the chain empties those lists for later use.
+                    // The list cleared here is a working copy, so the slots' own
+                    // SlotConnectionTargets stay intact for later use.
                     targetedSlots.Clear();
 
                     for (int j = 0; j < newTargetedSlots.Count; j++)

@@ -115,10 +115,9 @@ namespace Kingdom.Run.TownEvent.EventTooltip
                     return;
                 }
                 
-                // Indexes the slots by actor id directly. The slot must exist for this id, or the
-                // dictionary lookup fails.
+                // Looks up the slot by actor id. A missing slot leaves the fallback title.
                 if (TPSingleton<UILinker>.Instance.EventPopup.EventContent != null)
-                    linkedSlot = TPSingleton<UILinker>.Instance.EventPopup.EventContent.Event.Slots[(ActorId)linkedActor];
+                    TPSingleton<UILinker>.Instance.EventPopup.EventContent.Event.Slots.TryGetValue((ActorId)linkedActor, out linkedSlot);
 
                 effectsGroupTitle.text = Localizer.Format("EventTooltip_Actor", linkedSlot != null && linkedSlot.Villager != null ? linkedSlot.Villager.Identity.FullName : Constants.MissingActor);
             }

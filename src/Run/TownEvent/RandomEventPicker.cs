@@ -79,17 +79,22 @@ namespace Kingdom.Run.TownEvent
             {
                 // A villager is placed only when its index matches an existing slot that accepts
                 // it; non-matching slots keep whatever villager they held before.
+                bool allPlaced = true;
                 for(int j = 0; j<villagers.Length; j++)
                 {
                     if (EventsAvailable[i].Slots.ContainsKey((ActorId)j) && EventsAvailable[i].Slots[(ActorId)j].CanPopulate(villagers[j]))
                     {
                         EventsAvailable[i].Slots[(ActorId)j].ChangeVillager(villagers[j]);
                     }
+                    else if (EventsAvailable[i].Slots.ContainsKey((ActorId)j))
+                    {
+                        allPlaced = false;
+                    }
                 }
 
                 // Events that fail here keep the villagers just assigned to them, because slots
                 // are not cleared.
-                if (EventsAvailable[i].CanTriggerEvent())
+                if (allPlaced && EventsAvailable[i].CanTriggerEvent())
                 {
                     EventOwner.Log($"{EventOwner.name} RandomEventPicker draws an event {EventsAvailable[i].Id}");
                     return EventOwner.TryAddUpcomingEvent(EventsAvailable[i]);

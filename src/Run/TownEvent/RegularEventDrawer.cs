@@ -376,8 +376,8 @@ namespace Kingdom.Run.TownEvent
         #region Interface ISerializable
 
         /// <summary>
-        /// Ids with no matching available event are dropped silently. RegularEventsAvailable must
-        /// be set before this runs.
+        /// Ids with no matching available event are dropped silently. RegularEventsAvailable is
+        /// built from the pools here if it is not set yet.
         /// </summary>
         public void Deserialize(ISerializedData serializedData)
         {
@@ -389,6 +389,7 @@ namespace Kingdom.Run.TownEvent
             RemainingDaysReset = eventDrawerSerialized.DaysReset;
 
             RegularEventDeck = new List<RegularEvent>();
+            RegularEventsAvailable = RegularEventsAvailable ?? GetPoolsInArray();
             for (int eventIndex = 0; eventIndex < eventDrawerSerialized.Deck.Count; eventIndex++)
             {
                 RegularEvent refEvent = Array.Find(RegularEventsAvailable, regularEvent=> regularEvent.Id == eventDrawerSerialized.Deck[eventIndex]);

@@ -91,11 +91,10 @@ namespace Kingdom.Run.TrackedData.DataTracker.VillagerDataTracker
             if (!CanRegisterData)
                 return;
 
-            // Leaving town alone does not uncount a villager who still has the traits; only losing
-            // a required trait does.
+            // Leaving town or losing a required trait uncounts a villager.
             if (IsVillagerRegistered(villager.Id))
             {
-                if (!HasRequiredTraits(villager))
+                if (!villager.IsInTown || !HasRequiredTraits(villager))
                 {
                     UnregisterVillager(villager.Id);
 

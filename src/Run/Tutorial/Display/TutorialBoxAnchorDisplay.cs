@@ -35,6 +35,9 @@ namespace Kingdom.Run.Tutorial.Display {
 			// Registration waits until the scene finishes loading, then unhooks itself so it runs
 			// once.
 			for (int i = 0; i < entryAnchors.Length; i++) {
+				if (entryAnchors[i] == null) {
+					continue;
+				}
 				// First remove it, to avoid adding it 2 times if it already exist.
 				entryAnchors[i].RemoveAnchorDisplay(this);
 

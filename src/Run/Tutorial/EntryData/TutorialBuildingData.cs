@@ -11,6 +11,8 @@ namespace Kingdom.Run.Tutorial.EntryData
     {
 		public Building.Building LinkedBuilding { get; set; }
 
+		private string unresolvedBuildingId;
+
 		/// <summary>
 		/// A missing building leaves the earlier building in the list unchanged rather than
 		/// clearing it.
@@ -37,17 +39,17 @@ namespace Kingdom.Run.Tutorial.EntryData
 			{
 				// When the building is not found, the error is logged and LinkedBuilding stays
 				// null, so AddData skips it later.
+				this.unresolvedBuildingId = tutorialDataSerialized.BuildingId;
 				TPSingleton<TutorialManager>.Instance.TutorialSequencesOwner.Log($"Couldn't load TutorialBuildingData for building with id: {tutorialDataSerialized.BuildingId}", TPLib.Log.CLogLevel.Error);
 			}
 		}
 
 		public override ISerializedData Serialize()
 		{
-			// LinkedBuilding must be set here. A building that failed to load cannot be saved
-			// again.
+			// A building that failed to load is saved again with the id it was loaded with.
 			return new TutorialBuildingDataSerialized()
 			{
-				BuildingId = this.LinkedBuilding.Id
+				BuildingId = this.LinkedBuilding?.Id ?? this.unresolvedBuildingId
 			};
 		}
 

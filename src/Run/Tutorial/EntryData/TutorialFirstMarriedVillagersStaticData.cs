@@ -5,8 +5,7 @@ using TPLib;
 namespace Kingdom.Run.Tutorial.EntryData
 {
 	/// <summary>
-	/// Adds both partners of every married living villager. Each married pair is met twice in the
-	/// loop, so both partners usually appear twice in the output.
+	/// Adds both partners of the first married living villager found, each once.
 	/// </summary>
 	public class TutorialFirstMarriedVillagersStaticData : TutorialEntryStaticData
 	{
@@ -27,7 +26,7 @@ namespace Kingdom.Run.Tutorial.EntryData
 							staticData.Add(
 								new TutorialVillagerData()
 								{
-									LinkedVillager = currentVillager
+									LinkedVillager = currentVillager.Family.MarriedCouple.Owner
 								});
 
 							staticData.Add(
@@ -35,6 +34,7 @@ namespace Kingdom.Run.Tutorial.EntryData
 								{
 									LinkedVillager = currentVillager.Family.MarriedCouple.Partner
 								});
+							break;
 						}
 					}
 				}

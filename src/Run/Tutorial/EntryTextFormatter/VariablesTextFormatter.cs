@@ -22,12 +22,15 @@ namespace Kingdom.Run.Tutorial.EntryTextFormatter
 					if (dataProperty != null)
 					{
 						string localizedText = dataProperty.GetLocalizedText(tutorialEntry);
-						// Empty texts are dropped, which shifts the later values down. For
-						// example, if the first of two properties is empty, the second fills {0},
-						// and string.Format throws on {1} because only one argument remains.
+						// Empty texts keep their slot, so each later value stays on its own
+						// placeholder and string.Format always gets one argument per property.
 						if (localizedText != string.Empty)
 						{
 							dataPropertiesLocalizedText.Add(localizedText);
+						}
+						else
+						{
+							dataPropertiesLocalizedText.Add(string.Empty);
 						}
 					}
 				}

@@ -86,9 +86,9 @@ namespace Kingdom.Run.Tutorial
                 {
                     CurrentState = (SequenceState) tutorialEntrySave.State;
 
-                    // A restored Paused entry needs its data list ready again, since the
+                    // A restored Triggered or Paused entry needs its data list ready again, since the
                     // ChangeCurrentState path that would initialise it is skipped on load.
-                    if (CurrentState == SequenceState.Paused)
+                    if (CurrentState == SequenceState.Triggered || CurrentState == SequenceState.Paused)
                     {
                         InitEntryDataList();
                     }

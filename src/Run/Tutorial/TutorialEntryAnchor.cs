@@ -45,6 +45,7 @@ namespace Kingdom.Run.Tutorial
             if (!anchorDisplays.Contains(anchorDisplay))
             {
                 anchorDisplays.Add(anchorDisplay);
+                anchorDisplaysSorted = false;
             }
         }
 
@@ -57,8 +58,7 @@ namespace Kingdom.Run.Tutorial
         {
             if (anchorDisplays != null && anchorDisplays.Count > 0)
             {
-                // Sorting runs once and is cached. A display added after the sort is appended
-                // unsorted until Reset.
+                // Sorting runs once and is cached until another display is added.
                 SortAnchorDisplaysByPriority();
                 for (var aD = 0; aD < anchorDisplays.Count; aD++)
                 {

@@ -155,8 +155,11 @@ namespace Kingdom.Run.Tutorial
             if (CurrentState == SequenceState.Complete)
             {
                 TriggerEffectsOnSequenceComplete();
-                focus.UnSubscribeEvents();
-                focus.OnFocusChanged -= CheckFocusChanged;
+                if (focus != null)
+                {
+                    focus.UnSubscribeEvents();
+                    focus.OnFocusChanged -= CheckFocusChanged;
+                }
             }
             else if (CurrentState == SequenceState.Triggered)
             {

@@ -179,7 +179,7 @@ namespace Kingdom.Run.Tutorial
             bool hasHigherPriority = false;
             if (ActiveSequencesNb > 0)
             {
-                for (int i = 0; i < ActiveSequencesNb; i++)
+                for (int i = ActiveSequencesNb - 1; i >= 0; i--)
                 {
                     if (ActiveSequences[i].Priority < sequenceToTrigger.Priority)
                     {

@@ -35,6 +35,17 @@ namespace Kingdom.Run.Villager.Citizen.Display
             }
         }
 
+        /// <summary>
+        /// Unsubscribes from the current citizen when the widget is destroyed.
+        /// </summary>
+        protected virtual void OnDestroy()
+        {
+            if(Citizen != null)
+            {
+                Unsubscribe();
+            }
+        }
+
         public abstract void Refresh();
 
         #region Internal

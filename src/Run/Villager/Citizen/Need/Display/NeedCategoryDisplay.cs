@@ -36,6 +36,7 @@ namespace Kingdom.Run.Villager.Citizen.Need.Display {
             
             NeedDisplay lockedNeed = freeNeedDisplays[0];
             lockedNeed.SetLockedAt(level);
+            lockedNeed.ChangeNeedOwner(this.needOwner);
             freeNeedDisplays.Remove(lockedNeed);
             usedNeedDisplays.Add(lockedNeed);
         }

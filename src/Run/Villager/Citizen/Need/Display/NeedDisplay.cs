@@ -261,14 +261,18 @@ namespace Kingdom.Run.Villager.Citizen.Need.Display
         }
 
         /// <summary>
-        /// Only OnNeedUpdated is removed here; the resource's OnResourceChanged subscription is
-        /// dropped only by ChangeNeed.
+        /// Removes both the need's OnNeedUpdated and the resource's OnResourceChanged
+        /// subscriptions.
         /// </summary>
         private void OnDestroy()
         {
             if (LinkedNeed != null)
             {
                 LinkedNeed.OnNeedUpdated -= RefreshAll;
+                if (TownManager.Instance != null)
+                {
+                    TownManager.Instance.ResourcesOwner.GetResourceById(LinkedNeed.Need.ResourceNeeded.Id).OnResourceChanged -= RefreshGauge;
+                }
             }
         }
 

@@ -39,12 +39,8 @@ namespace Kingdom.Run.Villager.Class.Display
 			if (Class != null && Class.ClassesOwner != null)
 			{
 				genericTooltipDisplayer?.SetTooltipClient(Class.ClassesOwner, true);
-				// Transition refreshes are only subscribed when a transition is already underway
-				// at the moment of the change.
-				if (Class.ClassesOwner.ClassTransitionTime > 0)
-				{
-					Class.ClassesOwner.OnClassTransitionTimeChanged += Refresh;
-				}
+				// Transition refreshes are subscribed so that later transitions update the display.
+				Class.ClassesOwner.OnClassTransitionTimeChanged += Refresh;
 				Class.ClassesOwner.OnCurrentClassChanged        += RefreshOnClassChanged;
 			}
 		}
@@ -73,6 +69,11 @@ namespace Kingdom.Run.Villager.Class.Display
 
 		protected override void OnDestroy()
 		{
+			if (Class != null && Class.ClassesOwner != null)
+			{
+				Class.ClassesOwner.OnClassTransitionTimeChanged -= Refresh;
+				Class.ClassesOwner.OnCurrentClassChanged        -= RefreshOnClassChanged;
+			}
 			base.OnDestroy();
 		}
 

@@ -33,9 +33,9 @@ namespace Kingdom.Run.Villager.Class.Display
 			for (int i = 0; i < classDisplays.Length; i++)
 				classDisplays[i].Refresh();
 			
-			// Swaps the background and moves the class box while a transition is pending. Class
-			// must not be null here.
-			if (changeBgWhenClassTransition)
+			// Swaps the background and moves the class box while a transition is pending; skipped
+			// when there is no class.
+			if (changeBgWhenClassTransition && Class != null)
 			{
 				bool willBeNewClass = Class.ClassesOwner.ClassTransitionTime > 0 &&
 				                      Class.ClassesOwner.Villager.BuildingSlot != null && Class.ClassesOwner.Villager.BuildingSlot.LinkedWork

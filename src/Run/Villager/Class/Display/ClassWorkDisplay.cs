@@ -16,6 +16,12 @@ namespace Kingdom.Run.Villager.Class.Display
 			ChangeVillager(newClass?.ClassesOwner.Villager);
 		}
 
+		protected override void OnDestroy()
+		{
+			ChangeVillager(null);
+			base.OnDestroy();
+		}
+
 		// On refresh le nom de la classe et du travail du villageois en fonction du textformat manager et de la culture
 		//Example: Artisan - Teamster
 		protected override void RefreshText()

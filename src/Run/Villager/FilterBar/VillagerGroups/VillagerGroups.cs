@@ -273,14 +273,14 @@ namespace Kingdom.Run.Villager.FilterBar.VillagerGroups
             if (OrphanVillagerGroup.IsVillagerCompatible(villager))
             {
                 OrphanVillagerGroup.Add(villager);
-                
+                OnGroupsChanged?.Invoke();
                 return;
             }
 
             if (SingleVillagerGroup.IsVillagerCompatible(villager))
             {
                 SingleVillagerGroup.Add(villager);
-                
+                OnGroupsChanged?.Invoke();
                 return;
             }
 
@@ -308,8 +308,8 @@ namespace Kingdom.Run.Villager.FilterBar.VillagerGroups
                 FamilyVillagerGroups[villager.Family].Family = villager.Family;
             }
             
-            // Raised only on the family path; orphan and single placements return early without
-            // notifying.
+            // Raised on the family path here; orphan and single placements notify before returning
+            // early.
             OnGroupsChanged?.Invoke();
         }
 

@@ -94,8 +94,7 @@ namespace Kingdom.Run.Villager.Identity {
             if (corespondingColorPalettes.Length == 0) {
                 TownManager.Instance.VillagerOwner.LogWarning("Can't find any suitable colorpalette in " +
                                                               this.name + ".");
-                randomColorPalette = (ChooseRandomElement(corespondingColorPalettes) as WeightedColorPalette)
-                    .ColorPalette;
+                return null;
             }
 
             if (randomColorPalette == null) {

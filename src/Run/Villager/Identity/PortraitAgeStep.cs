@@ -210,7 +210,8 @@ namespace Kingdom.Run.Villager.Identity
 						// only the cloth is picked again from UnemployedClothIndex, and the other
 						// picks are left to Deserialize.
 						var randomColorPalette = this.RefColorPalettes[kvp].GetNewColorPalette(true);
-						this.ChangeColorPalette(kvp, randomColorPalette);
+						if (randomColorPalette != null)
+							this.ChangeColorPalette(kvp, randomColorPalette);
 					}
 				}
 				if (this.RefBodyParts != null)

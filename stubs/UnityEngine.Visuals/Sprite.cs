@@ -33,6 +33,9 @@ namespace UnityEngine
         public RenderTexture(RenderTexture textureToCopy) : this(textureToCopy.width, textureToCopy.height, textureToCopy.depth) { }
 
         public int depth { get; set; }
+
+        /// <summary>Frees the texture's pixels on the graphics card; the stand-in holds none.</summary>
+        public void Release() { }
     }
 
     public class Material : Object { }

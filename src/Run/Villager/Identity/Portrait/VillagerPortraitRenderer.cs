@@ -37,6 +37,9 @@ namespace Kingdom.Run.Villager.Identity.Portrait
         private int bigRenderUsingCount;
         private int smallRenderUsingCount;
 
+        private RenderTexture bigRenderTexture;
+        private RenderTexture smallRenderTexture;
+
         public void AddUseCount(VillagerPortraitPanel panel)
         {
             if (panel == null || panelUsingRenderer.Contains(panel))
@@ -104,12 +107,12 @@ namespace Kingdom.Run.Villager.Identity.Portrait
                 // Passing null keeps the previous identity instead of clearing it.
                 if (newVillagerIdentity != null)
                 {
-                    newVillagerIdentity.PhysicalIdentity.PhysicalAging.OnAgeStepChanged += RefreshAgeStep;
                     VillagerIdentity = newVillagerIdentity;
                 }
 
                 if (VillagerIdentity != null)
                 {
+                    VillagerIdentity.PhysicalIdentity.PhysicalAging.OnAgeStepChanged += RefreshAgeStep;
                     newVillagerName = (VillagerIdentity.Villager.IsDead ? Constants.DeadPortraitPrefix : string.Empty) + VillagerIdentity.Id;
                 }
 
@@ -165,8 +168,10 @@ namespace Kingdom.Run.Villager.Identity.Portrait
         private void Awake()
         {
             // Make a copy of the render texture to differentiate camera
-            renderCamera.targetTexture = new RenderTexture(renderCamera.targetTexture);
-            smallRenderCamera.targetTexture = new RenderTexture(smallRenderCamera.targetTexture);
+            bigRenderTexture = new RenderTexture(renderCamera.targetTexture);
+            smallRenderTexture = new RenderTexture(smallRenderCamera.targetTexture);
+            renderCamera.targetTexture = bigRenderTexture;
+            smallRenderCamera.targetTexture = smallRenderTexture;
 
             ChangeRenderCameras();
             VillagersOwner.OnDisableRendererCamerasChanged += ChangeRenderCameras;
@@ -192,6 +197,18 @@ namespace Kingdom.Run.Villager.Identity.Portrait
         private void OnDestroy()
         {
             VillagersOwner.OnDisableRendererCamerasChanged -= ChangeRenderCameras;
+
+            if (bigRenderTexture != null)
+            {
+                bigRenderTexture.Release();
+                Destroy(bigRenderTexture);
+            }
+
+            if (smallRenderTexture != null)
+            {
+                smallRenderTexture.Release();
+                Destroy(smallRenderTexture);
+            }
         }
 
         #region Renders

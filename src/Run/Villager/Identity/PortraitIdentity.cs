@@ -128,9 +128,10 @@ namespace Kingdom.Run.Villager.Identity
                 }
             }
 
-            // Save entries are looked up by position in ageSteps. The saved array must therefore
-            // match the template order, not the dictionary insertion order that Serialize writes.
-            this.AgeSteps[this.BaseAgeStep].InitUsedPortraitElements(save?.PortraitStepsSerialized[saveIndex], false);
+            // Save entries are read in the dictionary insertion order that Serialize writes:
+            // base stage first, then the other stages in template order.
+            this.AgeSteps[this.BaseAgeStep].InitUsedPortraitElements(save?.PortraitStepsSerialized[0], false);
+            int saveEntryIndex = 1;
 
             for (int ageStepIndex = 0; ageStepIndex < this.ageSteps.Length; ageStepIndex++)
             {
@@ -138,7 +139,7 @@ namespace Kingdom.Run.Villager.Identity
                 
                 if (ageStepId != this.baseAgeStep)
                 {
-                    this.AgeSteps[ageStepId].InitUsedPortraitElements(save?.PortraitStepsSerialized[ageStepIndex], false);
+                    this.AgeSteps[ageStepId].InitUsedPortraitElements(save?.PortraitStepsSerialized[saveEntryIndex++], false);
                 }
             }
 

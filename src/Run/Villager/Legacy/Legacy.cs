@@ -84,9 +84,12 @@ namespace Kingdom.Run.Villager.Legacy
             #region SocietySystem
 
             // Ex-partners are resolved from the villager history by id, so the history must be
-            // loaded first. An unknown id adds null.
+            // loaded first. An unknown id is skipped.
             for ( int legacyExPartners = 0; legacyExPartners < legacySerialized.ExPartnersId.Length; legacyExPartners++ ) {
-                ExPartners.Add( TPLib.TPSingleton<TownManager>.Instance.VillagerOwner.VillagersHistory.Find( villager => villager.Id == legacySerialized.ExPartnersId[legacyExPartners] ) );
+                Villager exPartner = TPLib.TPSingleton<TownManager>.Instance.VillagerOwner.VillagersHistory.Find( villager => villager.Id == legacySerialized.ExPartnersId[legacyExPartners] );
+                if ( exPartner != null ) {
+                    ExPartners.Add( exPartner );
+                }
             }
 
             #endregion

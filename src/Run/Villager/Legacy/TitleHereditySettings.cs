@@ -16,7 +16,7 @@ namespace Kingdom.Run.Villager.Legacy
         private int siblingHeredityScore = 1000;
         [SerializeField]
         [Tooltip("Used when the villager share a royal parent but have not the same second parent.")]
-        private int halfSiblingHeredityScore = 1000;
+        private int halfSiblingHeredityScore = 100;
 
         public int ChildHeredityScore => childHeredityScore;
         public int SiblingHeredityScore => siblingHeredityScore;

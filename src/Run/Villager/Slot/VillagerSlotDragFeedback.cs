@@ -86,6 +86,23 @@ namespace Kingdom.Run.Villager.Slot
 				.Append(rectTransform.DOSizeDelta(normalSize, secondPartTweenDuration).SetEase(secondPartEasing));
 		}
 
+		protected virtual void OnDestroy()
+		{
+			if (SlotDisplay == null)
+			{
+				return;
+			}
+
+			Popup popup = GetComponentInParent<Popup>();
+			if (popup != null)
+			{
+				popup.OnPopupOpened -= AddDragEvent;
+				popup.OnPopupStartClosing -= RemoveDragEvent;
+			}
+
+			RemoveDragEvent();
+		}
+
 		private void AddDragEvent() => TPSingleton<UILinker>.Instance.DraggedPortrait.OnPortraitVillagerChanged += ReactToDrag;
 		private void RemoveDragEvent() => TPSingleton<UILinker>.Instance.DraggedPortrait.OnPortraitVillagerChanged -= ReactToDrag;
 	}

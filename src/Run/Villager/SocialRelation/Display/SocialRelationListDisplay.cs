@@ -128,9 +128,20 @@ namespace Kingdom.Run.Villager.SocialRelation.Display
 			Refresh();
 		}
 
+		private void OnEnable()
+		{
+			if (!initialized)
+			{
+				return;
+			}
+			scrollViewVillagerPortrait.OnScrollChanged+=OnFiltersChanged;
+			scrollViewVillagerPortrait.OnBottomButtonChanged+=OnFiltersChanged;
+			scrollViewVillagerPortrait.OnTopButtonChanged+=OnFiltersChanged;
+		}
+
 		/// <summary>
-		/// Scroll listeners are removed here, but Init adds them back only the first time, so after
-		/// a disable and re-enable scrolling no longer reloads portraits.
+		/// Scroll listeners are removed here; OnEnable adds them back once Init has run, so
+		/// scrolling keeps reloading portraits after a disable and re-enable.
 		/// </summary>
 		private void OnDisable()
 		{

@@ -243,9 +243,14 @@ namespace Kingdom.Run.Villager.Topic
         public virtual void Deserialize(ISerializedData serializedData)
         {
             var data = serializedData as TopicSerialized;
+            if (data == null)
+                return;
             // Rebuilds from the catalogue entry with the saved Id and then restores IsLiked; an
             // unknown Id or data of another type leaves nothing to copy.
-            Copy(TPSingleton<SettingsLinker>.Instance.TopicGlobalSettings.AllTopicItems.GetItem(data.Id));
+            var topicItem = TPSingleton<SettingsLinker>.Instance.TopicGlobalSettings.AllTopicItems.GetItem(data.Id);
+            if (topicItem == null)
+                return;
+            Copy(topicItem);
             IsLiked = data.IsLiked;
         }
 

@@ -422,6 +422,7 @@ namespace Kingdom.Run.Villager.Topic
                         topicSerialized = newData.TopicsSerialized[i];
                         topic = topicSerialized.CreateInstance() as Topic;
                         topic.Deserialize(topicSerialized);
+                        if (string.IsNullOrEmpty(topic.Id)) continue;
                         AddTopic(topic);
                     }
                 }

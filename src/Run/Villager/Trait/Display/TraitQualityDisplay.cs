@@ -122,8 +122,11 @@ namespace Kingdom.Run.Villager.Trait.Display
 		{
 			base.OnDestroy();
 			
-			// Only the day listener is removed here; the OnNeedUpdated subscription on the need is
-			// not removed.
+			// Removes the need, trait and day listeners.
+			if (LinkedNeed != null)
+				LinkedNeed.OnNeedUpdated -= InitNeedGauge;
+			if (LinkedTrait != null)
+				LinkedTrait.OnRemainingDaysChanged -= RefreshTraitGauge;
 			if(LinkedNeed != null && TPSingleton<TimeManager>.Exist())
 				TPSingleton<TimeManager>.Instance.OnDayChanged -= RefreshNeedGauge;
 		}

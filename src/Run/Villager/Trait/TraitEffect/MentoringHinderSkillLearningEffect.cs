@@ -38,10 +38,10 @@ namespace Kingdom.Run.Villager.Trait.TraitEffect
                 {
                     // Dividing turns the divider into a fraction, e.g. divider 2 gives half XP
                     // before the level mod, and the index is capped at 2 the same way.
-                    return (1f / xpGainDivider) *
+                    return 1f / (xpGainDivider *
                            TPSingleton<Kingdom.Application.Generic.SettingsLinker>.Instance.TraitsSettings.UpgradableTraitLvlMod[
                                Math.Min(Trait.Level - 1,
-                                   2)];
+                                   2)]);
                 }
             }
 

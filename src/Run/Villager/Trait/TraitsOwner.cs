@@ -267,12 +267,14 @@ namespace Kingdom.Run.Villager.Trait
                 if (procreate)
                 {
                     AddTraits(new[] { ParenthoodSettings.ExpectingBabyProcreate });
-                    (Traits[ParenthoodSettings.ExpectingBabyProcreate.Id] as ExpectBabyTrait).PartnerId = partner.Id;
+                    if (HasTrait(ParenthoodSettings.ExpectingBabyProcreate.Id))
+                        (Traits[ParenthoodSettings.ExpectingBabyProcreate.Id] as ExpectBabyTrait).PartnerId = partner.Id;
                 }
                 else
                 {
                     AddTraits(new[] { ParenthoodSettings.ExpectingBabyAdopt });
-                    (Traits[ParenthoodSettings.ExpectingBabyAdopt.Id] as ExpectBabyTrait).PartnerId = partner.Id;
+                    if (HasTrait(ParenthoodSettings.ExpectingBabyAdopt.Id))
+                        (Traits[ParenthoodSettings.ExpectingBabyAdopt.Id] as ExpectBabyTrait).PartnerId = partner.Id;
                 }
                 OnBabyExpected();
 
@@ -694,11 +696,12 @@ namespace Kingdom.Run.Villager.Trait
                 trait.Deserialize(traitSerialized);
 
                 // Loading goes through AddTraits, so compatibility and identity caps are applied
-                // again and journal events fire for each loaded trait.
-                AddTraits(new[] { trait });
+                // again; journal events are skipped for loaded traits.
+                AddTraits(new[] { trait }, logInJournal: false);
 
                 // Saved content is applied to the stored copy, not to the template made above,
-                // because AddTraits stores a new instance. This throws if the add was refused.
+                // because AddTraits stores a new instance. A refused trait is skipped.
+                if (!HasTrait(trait.Id)) continue;
                 Traits[trait.Id].DeserializeContent(traitSerialized);
                 // Dormancy comes from the saved content, so effects are disabled again after the
                 // stored copy is restored.

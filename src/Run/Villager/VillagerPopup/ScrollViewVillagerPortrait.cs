@@ -89,7 +89,7 @@ namespace Kingdom.Run.Villager.VillagerPopup
 
         public void OnScrollPositiveButtonClick()
         {
-            CurrentPageStep = Mathf.Clamp(CurrentPageStep + 1, 0, MaxPageStep + 1);
+            CurrentPageStep = Mathf.Clamp(CurrentPageStep + 1, 0, MaxPageStep);
             AdaptScrollBar();
             OnTopButtonChanged?.Invoke();
         }
@@ -208,6 +208,7 @@ namespace Kingdom.Run.Villager.VillagerPopup
                 CurrentPageStep = 0;
                 portraitsBar.SetValueWithoutNotify(0f);
             }
+            prevCurrentPageStep = CurrentPageStep;
         }
 
         void Awake()

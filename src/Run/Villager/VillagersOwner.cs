@@ -503,6 +503,7 @@ namespace Kingdom.Run.Villager
 			villagersGeneratedAtStart = tempOwner.villagersGeneratedAtStart;
 			newBornVillager = tempOwner.newBornVillager;
 			adultAge = tempOwner.adultAge;
+			mentoringMinimumAge = tempOwner.mentoringMinimumAge;
 			maleFirstNames = tempOwner.maleFirstNames;
 			femaleFirstNames = tempOwner.femaleFirstNames;
 			lastNames = tempOwner.lastNames;

@@ -39,5 +39,10 @@ namespace Kingdom.Run.Villager.Work
             bool hasWork = this.villager != null && this.villager.BuildingSlot != null && this.villager.BuildingSlot.LinkedWork != null;
             this.gameObject.SetActive(!hasWork);
         }
+
+        private void OnDestroy()
+        {
+            this.ChangeVillager(null);
+        }
     }
 }

@@ -51,6 +51,7 @@ namespace Kingdom.Run.Timing.HUD
                 TPSingleton<TimeManager>.Instance.OnIsLockedChanged -= RefreshTextColor;
                 TPSingleton<TimeManager>.Instance.OnTimeChanged -= UpdateTimeText;
             }
+            base.OnDestroy();
         }
 
         protected virtual void SetLockedTextColor() => timeText.color = lockedColor;

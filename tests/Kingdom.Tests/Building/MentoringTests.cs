@@ -1,3 +1,4 @@
+using Kingdom.Application.Formula;
 using Kingdom.Run.Building;
 using Kingdom.Run.Building.Mentoring;
 using Kingdom.Run.Resource;
@@ -46,6 +47,20 @@ namespace Kingdom.Tests.Building
             Assert.Equal(8, student.StatsOwner.GetStatById("Farming").GetFinalValue());
             Fixture.PassDays(30);
             Assert.Equal(9, student.StatsOwner.GetStatById("Farming").GetFinalValue());
+        }
+
+        [Fact]
+        public void A_student_waiting_for_a_mentor_uses_his_own_charisma_in_the_mentor_formulas()
+        {
+            Fixture.Town();
+            Stat charisma = Fixture.Stat<FloatStat>("Charisma", new Vector2(0, 10));
+            StudentSlot studentSlot = World.Set(new StudentSlot(null), "<Villager>k__BackingField", Fixture.Worker("Bob", Fixture.Start(charisma, 4)));
+            studentSlot.SetMentorSlot(Fixture.Slot());
+            var expression = FormulaManager.Parser.EvaluateExpression("CharismaMentor * 2");
+
+            FormulaManager.FindMentorEffect(expression, studentSlot);
+
+            Assert.Equal(8, expression.Value);
         }
     }
 }

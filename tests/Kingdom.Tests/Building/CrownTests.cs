@@ -6,8 +6,13 @@ using Kingdom.Run.Building.Castle;
 using Kingdom.Run.Building.Castle.CastlePopup;
 using Kingdom.Run.Building.Castle.Satisfaction;
 using Kingdom.Run.Building.Mentoring;
+using Kingdom.Run.Objective;
+using Kingdom.Run.Objective.ObjectiveCondition;
 using Kingdom.Run.Resource;
+using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
+using Kingdom.Run.TrackedData;
+using Kingdom.Run.TrackedData.DataTracker;
 using Kingdom.Run.Villager.Class;
 using Kingdom.Run.Villager.HeritableTitle;
 using Kingdom.Run.Villager.Identity;
@@ -248,6 +253,31 @@ namespace Kingdom.Tests.Building
             Assert.Null(castle.OwnerSlot.Villager);
             Assert.Null(castle.LinkedHeritableTitle.Owner);
             Assert.Null(prince.Family.Liveable);
+        }
+
+        [Fact]
+        public void A_second_reign_is_counted_from_its_own_crowning_for_the_sovereignty_time_objective()
+        {
+            Castle castle = Castle();
+            Resident queen = Noble("Queen", 40), king = Noble("King", 40);
+            Noble("Page", 20); // stays in town, so the run goes on when both are exiled
+            var reignOfTenDays = World.Set(new SovereigntyTimeCondition(), "targetedAmountOfDays", 10);
+            Objective objective = RunStart.Asset<Objective>("id", "Reign", "difficulty", ScriptableObject.CreateInstance<ObjectiveDifficulty>());
+            World.Set(World.Get<ObjectiveConditions>(objective, "objectiveConditions"), "conditions", new ObjectiveCondition[] { reignOfTenDays });
+            TrackedDataManager tracked = RunStart.Add<TrackedDataManager>("refDataTrackersOwner", RunStart.Asset<DataTrackersOwner>("dataTrackers", new FloatDataTracker[0]),
+                "refObjectivesOwner", RunStart.Asset<ObjectivesOwner>("objectives", new[] { objective }, "prestigeResource", TownManager.Instance.ResourcesOwner.GetResourceById("Gold")));
+            tracked.Init();
+            TownWorld.StartRun();
+
+            castle.TryCrownVillager(queen);
+            Folk.SetDate(TimeManager.Instance, new System.DateTime(1001, 1, 4));
+            castle.OverthrowSovereign();
+            Folk.SetDate(TimeManager.Instance, new System.DateTime(1001, 2, 1));
+            castle.TryCrownVillager(king);
+            Folk.SetDate(TimeManager.Instance, new System.DateTime(1001, 2, 11));
+            castle.OverthrowSovereign();
+
+            Assert.True(tracked.ObjectivesOwner.GetObjectiveById("Reign").IsCompleted);
         }
     }
 }

@@ -82,8 +82,8 @@ namespace Kingdom.Run.Building.BuildingPopup {
 
                 var tooltipBuilder = new StringBuilder();
                 tooltipBuilder.Append(otherVillager.Identity.FullName).AppendSpace().Append(":").AppendSpace();
-                const string COLOR_NEG = "C2A65E";
-                const string COLOR_POS = "EE6150";
+                const string COLOR_NEG = "EE6150";
+                const string COLOR_POS = "C2A65E";
                 // Positive values get a leading +, so 12 shows as +12% and -5 as -5%.
                 tooltipBuilder.AppendFormat("<style=\"Number\"><color=#{0}>{1}{2}</color></style>",
                     colleaguesRelationDictionary[bothVillagers] < 0 ? COLOR_NEG : COLOR_POS,

@@ -105,7 +105,7 @@ namespace Kingdom.Run.Building.BuildingProduction
 
         public override bool HasATargetedService => servicesAffected != null && servicesAffected.Length > 0;
 
-        public override string StatBonusId => statBonus.Id;
+        public override string StatBonusId => statBonus != null ? statBonus.Id : null;
 
         public override string TargetedServiceKey => "WorkerSlot_AllServicesAffected";
 

@@ -44,6 +44,14 @@ namespace Kingdom.Run.Building.BuildingPopup {
             }
         }
 
+        protected override void OnDestroy() {
+            if (BuildingSlot != null) {
+                (BuildingSlot as StudentSlot).LinkedMentorSlot.OnVillagerChanged -= RefreshOnMentorChanged;
+            }
+
+            base.OnDestroy();
+        }
+
         public override void RefreshGaugeState() {
             // Remember the previous state so the colour is only redrawn when the state actually
             // changes.

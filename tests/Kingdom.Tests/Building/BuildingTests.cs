@@ -41,6 +41,26 @@ namespace Kingdom.Tests.Building
         }
     
         [Fact]
+        public void UseAssignedTickets_ReportsEveryTicketSpent_WhenTheyWereAllTheOwnedOnes()
+        {
+            TownManager town = Fixture.Town();
+            Resource tickets = Fixture.Resource("Tickets", 3);
+            ResourcesOwner resources = Fixture.Resources(town, tickets);
+            Builder builderAsset = Fixture.Builder(tickets, 0.1f);
+            BuildingOwner owner = Fixture.Buildings(town, new BuildingAsset[] { builderAsset }, Fixture.Timeline(1, builderAsset));
+            int consumed = -1;
+            System.Action<int> onConsumed = n => consumed = n;
+            Builder.OnTicketsConsumed += onConsumed;
+
+            owner.Builder.AssignTickets(3);
+            owner.Builder.UseAssignedTickets();
+            Builder.OnTicketsConsumed -= onConsumed;
+
+            Assert.Equal(3, consumed);
+            Assert.Equal(0, resources.GetResourceById("Tickets").CurrentValue);
+        }
+    
+        [Fact]
         public void SlotAndUpgradeLevels_AreBoughtAndBoost_ThenComeBackFromTheSave()
         {
             TownManager town = Fixture.Town();

@@ -36,6 +36,31 @@ namespace Kingdom.Tests.Building
         }
 
         [Fact]
+        public void DecreaseStatByClass_PutsAFractionalClassAmountIntoItsFormula_UnderADecimalCommaCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            TownManager town = Fixture.Town();
+            Stat farming = Fixture.Stat<FloatStat>("Farming", new Vector2(0, 10));
+            Resource wheat = Fixture.Resource("Wheat", 0, 100);
+            BuildingSlot slot = Farm(town, farming, wheat, null, wheat).BuildingSlots[0];
+            slot.ChangeVillager(Fixture.Worker("Ann", Fixture.Start(farming, 5)));
+            var peasant = World.Set(ScriptableObject.CreateInstance<Kingdom.Run.Villager.Class.Class>(), "id", "Peasant");
+            Kingdom.Tests.Villager.Folk.Prop(slot.Villager.ClassesOwner, "CurrentClass", peasant);
+            var values = new Kingdom.Application.Generic.ClassFloatDictionary { [peasant] = 1.5f };
+            var effect = World.Set(World.Set(new DecreaseStatByClassEffect(), "decreasedValuesByClass", values), "formula", "# * 2");
+
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                Assert.Equal(3f, effect.GetValue((WorkerSlot)slot));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void Worker_FillsTheGauge_ProducesBySkill_AndCountsAYearlyRateUntilHeLeaves()
         {
             TownManager town = Fixture.Town();

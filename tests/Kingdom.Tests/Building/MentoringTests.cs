@@ -1,5 +1,6 @@
 using Kingdom.Application.Formula;
 using Kingdom.Run.Building;
+using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.Mentoring;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Stat;
@@ -12,8 +13,8 @@ namespace Kingdom.Tests.Building
 {
     public class MentoringTests : WorldTest
     {
-        [Fact]
-        public void Student_LearnsTheSkillFromHisMentor_EveryGauge_NeverAboveTheMentor()
+        /// <summary>A run's school teaching farming, one mentor slot and one student slot, with these mentoring effects.</summary>
+        private static BuildingAsset School(out Stat farming, params BuildingMentoringEffect[] effects)
         {
             TownManager town = Fixture.Town();
             Resource tickets = Fixture.Resource("Tickets", 0);
@@ -22,15 +23,20 @@ namespace Kingdom.Tests.Building
             mentoring.Copy(World.Set(World.Set(World.Set(ScriptableObject.CreateInstance<MentoringOwner>(), "settings", new MentoringSettings()), "mentorEffects", new MentoringEffects()), "studentEffects", new MentoringEffects()));
             mentoring.Init();
             World.Set(town, "<MentoringOwner>k__BackingField", mentoring);
-            Stat farming = Fixture.Stat<FloatStat>("Farming", new Vector2(0, 10));
+            farming = Fixture.Stat<FloatStat>("Farming", new Vector2(0, 10));
             BuildingAsset school = Fixture.Building<BuildingAsset>("School", null, Fixture.Slot());
             World.Set(school, "buildingProfile", World.Set(new BuildingProfile(), "buildingPrimarySkill", farming));
             World.Set(school, "studentSlotsPerMentor", new[] { new StudentSlot(null) });
-            var learn = Fixture.Formula(new IncreaseStudentSkillsEffect(), "primarySkillAmount", "3");
             var mentoringEffects = Fixture.Formula(new BuildingMentoringEffects(), "timeToProduceFormula", "BaseTime");
-            World.Set(school.BuildingEffects, "buildingMentoringEffects", World.Set(mentoringEffects, "mentoringEffects", new BuildingMentoringEffect[] { learn }));
+            World.Set(school.BuildingEffects, "buildingMentoringEffects", World.Set(mentoringEffects, "mentoringEffects", effects));
             Builder builder = Fixture.Builder(tickets, 0.1f);
-            BuildingAsset runSchool = Fixture.Buildings(town, new[] { builder, school }, Fixture.Timeline(2, builder, school)).GetBuildingById("School");
+            return Fixture.Buildings(town, new[] { builder, school }, Fixture.Timeline(2, builder, school)).GetBuildingById("School");
+        }
+
+        [Fact]
+        public void Student_LearnsTheSkillFromHisMentor_EveryGauge_NeverAboveTheMentor()
+        {
+            BuildingAsset runSchool = School(out Stat farming, Fixture.Formula(new IncreaseStudentSkillsEffect(), "primarySkillAmount", "3"));
             StudentSlot studentSlot = runSchool.StudentSlotsGroups[0].StudentSlots[0];
             var mentor = Fixture.Worker("Ann", Fixture.Start(farming, 9));
             var student = Fixture.Worker("Bob", Fixture.Start(farming, 5));
@@ -61,6 +67,18 @@ namespace Kingdom.Tests.Building
             FormulaManager.FindMentorEffect(expression, studentSlot);
 
             Assert.Equal(8, expression.Value);
+        }
+
+        [Fact]
+        public void MentorWorkAbilityTooltipLine_IsBuilt_ForAStudentWaitingForAMentor()
+        {
+            BuildingAsset runSchool = School(out Stat farming);
+            StudentSlot studentSlot = runSchool.StudentSlotsGroups[0].StudentSlots[0];
+            studentSlot.ChangeVillager(Fixture.Worker("Bob", Fixture.Start(farming, 5)));
+            var section = (SentenceSection)World.Set<object>(new SentenceSection(), "contentTypeEnum", SentenceSection.ContentTypeEnum.MentorWorkAbility);
+            var line = World.Set(new SimpleTooltipComputationLineInterpreter(), "sentenceSections", new[] { section });
+
+            Assert.NotNull(line.Interpret(studentSlot, Vector2.zero, 0, true));
         }
     }
 }

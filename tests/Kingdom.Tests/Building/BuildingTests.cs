@@ -99,6 +99,24 @@ namespace Kingdom.Tests.Building
         }
     
         [Fact]
+        public void A_saved_upgrade_the_building_no_longer_has_is_skipped_and_the_later_ones_still_load()
+        {
+            TownManager town = Fixture.Town();
+            Resource gold = Fixture.Resource("Gold", 100), tickets = Fixture.Resource("Tickets", 0);
+            Fixture.Resources(town, gold, tickets);
+            Builder builder = Fixture.Builder(tickets, 0.1f);
+            BuildingAsset mill = Fixture.Building<BuildingAsset>("Mill", null, Fixture.Slot());
+            World.Set(mill.BuildingUpgrades, "refUpgrades", new BuildingUpgrade[] { Fixture.Upgrade("Efficiency", gold, (20, 0.5f), (200, 1f)) });
+            BuildingUpgrades upgrades = Fixture.Buildings(town, new[] { builder, mill }, Fixture.Timeline(2, builder, mill)).GetBuildingById("Mill").BuildingUpgrades;
+
+            upgrades.Deserialize(new BuildingUpgrades.BuildingUpgradesSerialized { UpgradesSerialized = new[] {
+                new BuildingUpgrade.BuildingUpgradeSerialized { Id = "Recycling", Level = 0 },
+                new BuildingUpgrade.BuildingUpgradeSerialized { Id = "Efficiency", Level = 0 } } });
+
+            Assert.Equal(0, upgrades.Upgrades["Efficiency"].CurrentLevel);
+        }
+    
+        [Fact]
         public void IllegalBuilding_BuildsItselfAtItsVillagerLimit_AndItsSlotFollowsThePopulation()
         {
             TownManager town = Fixture.Town();

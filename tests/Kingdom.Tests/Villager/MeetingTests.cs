@@ -72,5 +72,30 @@ namespace Kingdom.Tests.Villager
 
             Assert.Equal((women[2], 0, 1), (DatingSpace.Instance.DatingProfileVillagerSlot.Villager, gold.GetResourceById("Gold").CurrentValue, bob.DatingProfile.NopePaidCount));
         }
+
+        [Fact]
+        public void Losing_the_last_shown_suitor_moves_on_to_a_new_search()
+        {
+            Folk.Clock();
+            TownManager town = Folk.Kingdom();
+            MeetingSpace meeting = Folk.Dating().MeetingSpace;
+            meeting.InitCheckRemoveVillager();
+            Run.Villager.Villager bob = Single("Bob", 40, false);
+            Run.Villager.Villager ann = Single("Ann", 38, true);
+            Run.Villager.Villager cat = Single("Cat", 25, true);
+            DatingSpace.Instance.SingleVillagerSlot.ChangeVillager(bob);
+            meeting.TryChangeTargetAndSearch(false, false);
+            Assert.True(meeting.TryToChangeProfile());
+            try
+            {
+                town.VillagerOwner.RemoveLivingVillager(cat);
+
+                Assert.Same(ann, DatingSpace.Instance.DatingProfileVillagerSlot.Villager);
+            }
+            finally
+            {
+                ScriptableObject.DestroyImmediate(meeting);
+            }
+        }
     }
 }

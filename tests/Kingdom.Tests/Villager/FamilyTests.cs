@@ -1,7 +1,9 @@
 using Kingdom.Run.Couple;
+using Kingdom.Run.House.MovingIn;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Trait;
+using UnityEngine;
 using Xunit;
 using House = Kingdom.Run.House.House;
 
@@ -122,6 +124,31 @@ namespace Kingdom.Tests.Villager
                 ann.TraitsOwner.AddTraits(town.DatingOwner.CoupleParenthoodSettings.CantHaveBabiesTraits);
 
             Assert.Equal(chance, couple.GetExpectBabyChances(), 3);
+        }
+
+        [Fact]
+        public void A_merge_preview_switched_to_another_family_shows_that_familys_children()
+        {
+            Folk.Clock();
+            Folk.Kingdom();
+            Run.Villager.Villager ann = Folk.Resident("Ann");
+            Folk.House(false).ChangeFamily(ann.Family);
+            Run.Villager.Villager[] kids = new[] { "Bob", "Cid" }.Select(id =>
+            {
+                Run.Villager.Villager kid = Folk.Resident(id + "Kid", age: 8);
+                Folk.Resident(id, female: false).Family.AddNewChildren(new[] { kid });
+                return kid;
+            }).ToArray();
+            MergerHouse merger = ScriptableObject.CreateInstance<MergerHouse>();
+            merger.Copy(ann.Family.Liveable as House);
+            merger.Init();
+            merger.ChangeFamily(ann.Family);
+
+            merger.ChangeFamilyToMerge(kids[0].Family);
+            merger.ChangeFamilyToMerge(kids[1].Family);
+
+            Assert.Equal(new[] { kids[1] }, merger.ChildSlots.Select(slot => slot.Villager));
+            Assert.Empty(merger.Orphans);
         }
     }
 }

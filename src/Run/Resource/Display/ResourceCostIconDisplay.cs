@@ -68,9 +68,8 @@ namespace Kingdom.Run.Resource.Display
 
             base.ChangeCost(newCost);
 
-            // The check runs after base.ChangeCost, so it tests the new cost. If the new cost is
-            // empty, the handler on the previous cost is never removed.
-            if (!adaptOnPayabilityChanged || resourceCostIcon == null || IsNullOrEmpty())
+            // The handler on the previous cost is removed even when the new cost is empty.
+            if (!adaptOnPayabilityChanged || resourceCostIcon == null || !TownManager.Exist())
                 return;
 
             if (previousCost != null)
@@ -78,7 +77,7 @@ namespace Kingdom.Run.Resource.Display
                 TownManager.Instance.ResourcesOwner.GetResourceById(previousCost.Resource.Id).OnValueChanged -= RefreshOnValueChanged;
             }
 
-            if (newCost != null)
+            if (!IsNullOrEmpty())
             {
                 TownManager.Instance.ResourcesOwner.GetResourceById(newCost.Resource.Id).OnValueChanged += RefreshOnValueChanged;
 

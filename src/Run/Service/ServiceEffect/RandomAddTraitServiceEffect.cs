@@ -36,7 +36,7 @@ namespace Kingdom.Run.Service.ServiceEffect
         /// Uses chance × 100 rounded, so 0.125 shows as 13.
         /// </summary>
         public override string DescriptionLoca =>
-            Localizer.Format(DescriptionKey, Mathf.RoundToInt(chancesToAdd * 100f), Localizer.Get(traitToAdd.NameLocaKey), DaysPeriod);
+            Localizer.Format(DescriptionKey, Mathf.RoundToInt(chancesToAdd * 100f), traitToAdd != null ? Localizer.Get(traitToAdd.NameLocaKey) : string.Empty, DaysPeriod);
 
         #endregion
 

@@ -63,7 +63,8 @@ namespace Kingdom.Run.Town.TownJournal.Service
                         randomTraitIfExist = serviceStep.ServiceEffects[i] as Run.Service.ServiceEffect.RandomAddTraitServiceEffect;
                         // Only RandomAddTraitServiceEffect effects contribute; other effect types
                         // are skipped.
-                        text = text + Localizer.Get(randomTraitIfExist.TraitToAdd.NameLocaKey) + ", ";
+                        if (randomTraitIfExist.TraitToAdd != null)
+                            text = text + Localizer.Get(randomTraitIfExist.TraitToAdd.NameLocaKey) + ", ";
                     }
                 }
                 if (text.Length > 0)

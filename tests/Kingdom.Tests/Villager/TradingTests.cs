@@ -84,6 +84,17 @@ namespace Kingdom.Tests.Villager
         }
 
         [Fact]
+        public void Left_unanswered_the_merchant_leaves_when_its_offers_run_out_and_returns_after_the_cooldown()
+        {
+            var (clock, _, _, trading) = Market();
+            Folk.Raise(clock, "OnAmountOfDaysPassed", 10);
+
+            Folk.Raise(clock, "OnAmountOfDaysPassed", 30);
+
+            Assert.Equal((false, 50, Status.WaitingForMerchant), (trading.IsTradingAvailable, trading.TradingCooldown, trading.TradingSpaceInfo[0].Status));
+        }
+
+        [Fact]
         public void Once_the_trader_is_built_the_merchant_opens_every_stall_asks_each_resource_once_and_stays_after_a_deal()
         {
             var (clock, _, resources, trading) = Market();

@@ -49,5 +49,18 @@ namespace Kingdom.Tests.Villager
 
             Assert.Equal((false, 100), (recruitment.IsRecruitmentAvailable, recruitment.RecruitmentCooldown));
         }
+
+        [Fact]
+        public void Recruitment_with_empty_slots_is_saved_and_loaded()
+        {
+            TimeManager clock = Folk.Clock();
+            Folk.Kingdom();
+            NeighbourRecruitment recruitment = Recruitment(365, "100", 30);
+            Folk.Raise(clock, "OnAmountOfDaysPassed", 5);
+
+            recruitment.Deserialize(recruitment.Serialize());
+
+            Assert.Equal((360, false), (recruitment.RecruitmentCooldown, recruitment.FemaleRecruitmentSlot.MustBeReset));
+        }
     }
 }

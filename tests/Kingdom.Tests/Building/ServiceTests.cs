@@ -48,6 +48,20 @@ namespace Kingdom.Tests.Building
         }
     
         [Fact]
+        public void AServiceSavedAtZero_LoadsAtZero()
+        {
+            TownManager town = Fixture.Town();
+            Service health = Fixture.Service("Health", 20);
+            ServicesOwner owner = Fixture.Services(town, health);
+            owner.ChangeServiceValue("Health", -20, "Church");
+
+            ServicesOwner loaded = Fixture.Services(town, health);
+            loaded.Deserialize(owner.Serialize());
+
+            Assert.Equal((0f, 0), (loaded.GetServiceById("Health").FinalValue, loaded.GetServiceById("Health").CurrentStepKey));
+        }
+
+        [Fact]
         public void WorkerOfAServiceBuilding_CoversTheServiceBySkill_UntilHeLeaves_AndNeedsAddOnce()
         {
             TownManager town = Fixture.Town();

@@ -45,6 +45,21 @@ namespace Kingdom.Tests.Building
         }
 
         [Fact]
+        public void ServiceBar_LaidOutForMoreSteps_HidesTheExtraSectionsFromTheFront()
+        {
+            Service asset = Fixture.Service("Health", 20);
+            World.Set(asset, "serviceSteps", new SortedList<int, ServiceStep> { { 0, new ServiceStep() }, { 30, new ServiceStep() }, { 60, new ServiceStep() } });
+            Fixture.Services(Fixture.Town(), asset);
+            RectTransform[] sections = { Rect("S1"), Rect("S2"), Rect("S3"), Rect("S4"), Rect("S5") };
+            Ui.Display<ServiceBarDisplay>(("serviceRef", asset), ("barImage", new GameObject("Bar").AddComponent<Image>()), ("parent", Rect("Parent")),
+                ("sectionsRect", new List<RectTransform>(sections)), ("displayerRef", Rect("Displayer")), ("displayerParentRect", Rect("Displayers")),
+                ("serviceGaugeDisplayRect", Rect("Gauge", 300)));
+
+            Assert.Equal(new[] { false, false, false, false, true }, System.Array.ConvertAll(sections, section => section.gameObject.activeSelf));
+            Assert.Equal(90f, sections[4].anchoredPosition.x);
+        }
+
+        [Fact]
         public void Tooltip_ShowsCompletionInTheStepColour_ListsTheSources_AndFollowsTheService()
         {
             ServicesOwner owner = Fixture.Services(Fixture.Town(), Fixture.Service("Health", 20));

@@ -45,6 +45,20 @@ namespace Kingdom.Tests.Building
         }
 
         [Fact]
+        public void PointsPool_SpendsThePoolAboveTheMinimums_AndNeverRaisesAStatPastItsCap()
+        {
+            Kingdom.Run.Stat.CustomizedStat.CustomizedStatSetting Setting(string id, int min, int max) =>
+                World.Set(World.Set(new Kingdom.Run.Stat.CustomizedStat.CustomizedStatSetting(), "minMaxValue", new Vector2Int(min, max)),
+                    "specifiedStat", Fixture.Start(Fixture.Stat<FloatStat>(id, new Vector2(0, 10)), 0));
+            var pool = World.Set(World.Set(new Kingdom.Run.Stat.CustomizedStat.CustomizedStatGroupWithPointsPool(), "pointsPoolRange", new Vector2Int(15, 15)),
+                "customizedStats", new[] { Setting("Strength", 5, 5), Setting("Wit", 2, 8) });
+
+            pool.Init();
+
+            Assert.Equal(new[] { 5f, 8f }, System.Array.ConvertAll(pool.CustomizedStats, stat => stat.StartValue));
+        }
+
+        [Fact]
         public void HealthStat_StartsWithItsLocationBonus_DrainsEachCountdown_AndKillsAtZero()
         {
             Fixture.Town();

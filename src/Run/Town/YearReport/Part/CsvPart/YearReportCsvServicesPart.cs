@@ -5,7 +5,7 @@ namespace Kingdom.Run.Town.YearReport.Part.CsvPart {
 	[CreateAssetMenu( fileName = "Csv Services", menuName = "Kingdom/Year Report/Csv/Services" )]
 	public class YearReportCsvServicesPart : YearReportCsvPart {
 		/// <summary>
-		/// One row per service, labelled from the first year; later years are matched by position.
+		/// One row per service, labelled from the first year that has it; later years are matched by position.
 		/// </summary>
 		public override void CompileCsvPart( string separator ) {
 			AddCsvLine( " " + YearReportTextsOwner.GetText( YearReportHeaderTextId ) );
@@ -18,7 +18,7 @@ namespace Kingdom.Run.Town.YearReport.Part.CsvPart {
 					servicesData = YearsData[year] as YearReportServicesCsvData;
 
 					// Later years must list services in the first year's order; extra entries
-					// throw and missing ones shorten rows.
+					// add rows and missing ones shorten rows.
 					for( int j = 0; j < servicesData.ServicesAmounts.Count; j++ ) {
 						// First year we create the lines
 						if( year == 0 ) {
@@ -27,6 +27,12 @@ namespace Kingdom.Run.Town.YearReport.Part.CsvPart {
 
 						// then we add the values
 						else {
+							if( j >= lines.Count ) {
+								lines.Add( new CsvLineUnformatted( servicesData.ServicesAmounts[j].Text, string.Empty ) );
+								for( int k = 1; k < year; k++ ) {
+									lines[j].AddValue( string.Empty );
+								}
+							}
 							lines[j].AddValue( servicesData.ServicesAmounts[j].Amount.ToString() );
 						}
 					}

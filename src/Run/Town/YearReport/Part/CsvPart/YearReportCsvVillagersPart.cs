@@ -62,8 +62,8 @@ namespace Kingdom.Run.Town.YearReport.Part.CsvPart {
 					femalesNb.AddValue( villagersData.FemalesNb.ToString() );
 					malesNb.AddValue( villagersData.MalesNb.ToString() );
 
-					// Class rows are created from the first year; later years fill them by index,
-					// so the class order must stay the same. Extra classes in a later year throw,
+					// Class rows are created from the first year that has them; later years fill them by index,
+					// so the class order must stay the same. Extra classes in a later year add rows,
 					// missing ones leave rows short.
 					for( int j = 0; j < villagersData.ClassesAmounts.Count; j++ ) {
 						// First year we create the lines
@@ -73,6 +73,12 @@ namespace Kingdom.Run.Town.YearReport.Part.CsvPart {
 
 						// then we add the values
 						else {
+							if( j >= classesLines.Count ) {
+								classesLines.Add( new CsvLineUnformatted( villagersData.ClassesAmounts[j].Text, string.Empty ) );
+								for( int k = 1; k < year; k++ ) {
+									classesLines[j].AddValue( string.Empty );
+								}
+							}
 							classesLines[j].AddValue( villagersData.ClassesAmounts[j].Amount.ToString() );
 						}
 					}

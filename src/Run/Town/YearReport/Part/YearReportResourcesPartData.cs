@@ -95,9 +95,9 @@ namespace Kingdom.Run.Town.YearReport.Part
             if (data != null)
             {
                 this.Id = data.Id;
-                // Can set the list to null when the save has none; the fill and DebugInfo then
-                // throw until ResetCurrentYearData runs.
-                this.ResourcesAmounts = data.ResourcesAmounts;
+                // A save without the list gets an empty one, since the fill and DebugInfo
+                // read it.
+                this.ResourcesAmounts = data.ResourcesAmounts ?? new List<CsvDataTextAndAmount>();
             }
         }
 

@@ -90,9 +90,8 @@ namespace Kingdom.Run.Town.YearReport.Part
             if (data != null)
             {
                 this.Id = data.Id;
-                // Can set the list to null when the save has none; later loops then throw until it
-                // is reset.
-                this.ServicesAmounts = data.ServicesAmounts;
+                // A save without the list gets an empty one, since later loops read it.
+                this.ServicesAmounts = data.ServicesAmounts ?? new List<CsvDataTextAndAmount>();
             }
         }
 

@@ -126,8 +126,7 @@ namespace Kingdom.Run.Town.YearReport.Part {
 									   BirthsNb.CurrentYearData,
 									   BirthsNb.AllYearsData );
 
-			// Throws if ClassesAmounts is null; DeepCopy and the initialiser keep it non-null, but
-			// Deserialize can store null.
+			// DeepCopy, the initialiser and Deserialize keep ClassesAmounts non-null.
 			for( int i = 0; i < ClassesAmounts.Count; i++ ) {
 				debugInfo += string.Format( ", class: {0}, nb: {1}",
 											ClassesAmounts[i].Text,
@@ -170,7 +169,7 @@ namespace Kingdom.Run.Town.YearReport.Part {
 				MalesNb        = dataSerialized.MalesNb;
 				VillagersNb    = dataSerialized.VillagersNb;
 				WeddingsNb     = dataSerialized.WeddingsNb;
-				ClassesAmounts = dataSerialized.ClassesAmounts;
+				ClassesAmounts = dataSerialized.ClassesAmounts ?? new();
 			}
 		}
 

@@ -11,6 +11,8 @@ namespace Kingdom.Run.Tutorial.EntryData
     {
 		public Kingdom.Run.Villager.Villager LinkedVillager { get; set; }
 
+		private string unresolvedVillagerId;
+
 		public override void AddData(TutorialEntryAllUsableData dataList)
 		{
 			if (this.LinkedVillager != null)
@@ -33,16 +35,17 @@ namespace Kingdom.Run.Tutorial.EntryData
 			else
 			{
 				// LinkedVillager stays null and AddData skips it later.
+				this.unresolvedVillagerId = villagerDataSerialized.VillagerId;
 				TPSingleton<TutorialManager>.Instance.TutorialSequencesOwner.Log($"Couldn't load TutorialVillagerData for villager with id: {villagerDataSerialized.VillagerId}", TPLib.Log.CLogLevel.Error);
 			}
 		}
 
 		public override ISerializedData Serialize()
 		{
-			// LinkedVillager must be set. A villager that failed to load cannot be saved again.
+			// A villager that failed to load is saved again with the id it was loaded with.
 			return new TutorialVillagerDataSerialized()
 			{
-				VillagerId = this.LinkedVillager.Id
+				VillagerId = this.LinkedVillager?.Id ?? this.unresolvedVillagerId
 			};
 		}
 

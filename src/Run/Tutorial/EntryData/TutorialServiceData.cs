@@ -11,6 +11,8 @@ namespace Kingdom.Run.Tutorial.EntryData
     {
 		public Kingdom.Run.Service.Service LinkedService { get; set; }
 
+		private string unresolvedServiceId;
+
 		/// <summary>
 		/// A missing service leaves the earlier service in the list unchanged.
 		/// </summary>
@@ -36,16 +38,17 @@ namespace Kingdom.Run.Tutorial.EntryData
 			{
 				// When the service is not found, the error is logged and LinkedService stays null,
 				// so AddData skips it later.
+				this.unresolvedServiceId = tutorialDataSerialized.ServiceId;
 				TPSingleton<TutorialManager>.Instance.TutorialSequencesOwner.Log($"Couldn't load TutorialServiceData for service with id: {tutorialDataSerialized.ServiceId}", TPLib.Log.CLogLevel.Error);
 			}
 		}
 
 		public override ISerializedData Serialize()
 		{
-			// LinkedService must be set. A service that failed to load cannot be saved again.
+			// A service that failed to load is saved again with the id it was loaded with.
 			return new TutorialServiceDataSerialized()
 			{
-				ServiceId = this.LinkedService.Id
+				ServiceId = this.LinkedService?.Id ?? this.unresolvedServiceId
 			};
 		}
 

@@ -11,6 +11,8 @@ namespace Kingdom.Run.Tutorial.EntryData
     {
 		public Kingdom.Run.Resource.Resource LinkedResource { get; set; }
 
+		private string unresolvedResourceId;
+
 		/// <summary>
 		/// A missing resource leaves the earlier resource in the list unchanged.
 		/// </summary>
@@ -36,16 +38,17 @@ namespace Kingdom.Run.Tutorial.EntryData
 			{
 				// When the resource is not found, the error is logged and LinkedResource stays
 				// null, so AddData skips it later.
+				this.unresolvedResourceId = tutorialDataSerialized.ResourceId;
 				TPSingleton<TutorialManager>.Instance.TutorialSequencesOwner.Log($"Couldn't load TutorialResourceData for resource with id: {tutorialDataSerialized.ResourceId}", TPLib.Log.CLogLevel.Error);
 			}
 		}
 
 		public override ISerializedData Serialize()
 		{
-			// LinkedResource must be set. A resource that failed to load cannot be saved again.
+			// A resource that failed to load is saved again with the id it was loaded with.
 			return new TutorialResourceDataSerialized()
 			{
-				ResourceId = this.LinkedResource.Id
+				ResourceId = this.LinkedResource?.Id ?? this.unresolvedResourceId
 			};
 		}
 

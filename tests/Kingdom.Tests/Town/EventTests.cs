@@ -21,6 +21,7 @@ namespace Kingdom.Tests.Town
         private readonly TimeManager time;
         private readonly TownManager town;
         private readonly Resource wood = TownWorld.Resource("Wood");
+        private RegularEvent[] royalPool = new RegularEvent[0];
 
         public EventTests()
         {
@@ -56,7 +57,7 @@ namespace Kingdom.Tests.Town
             RegularEventDrawSettings settings = Set(new RegularEventDrawSettings(), ("drawEventDelay", 3), ("drawEventChances", 1f), ("cooldownAfterEvent", 180), ("cooldownChances", 0f));
             EventOwner template = Set(ScriptableObject.CreateInstance<EventOwner>(),
                 ("refDeckEventDrawer", Set(new RegularEventDrawer(), ("refPoolEventDrawer", new[] { Set(new RegularEventsPool(), ("name", "Town"), ("poolEvents", deck)) }), ("drawSettings", settings))),
-                ("refRoyalEventDrawer", Set(new RoyalEventDrawer(), ("refPoolEventDrawer", new RegularEventsPool[0]), ("drawSettings", Set(new RegularEventDrawSettings(), ("isDrawingDisabled", true))))),
+                ("refRoyalEventDrawer", Set(new RoyalEventDrawer(), ("refPoolEventDrawer", new[] { Set(new RegularEventsPool(), ("name", "Royal"), ("poolEvents", royalPool)) }), ("drawSettings", Set(new RegularEventDrawSettings(), ("isDrawingDisabled", true))))),
                 ("refCoupleDateEventPicker", Set(new RandomEventPicker(), ("refEventsAvailable", new Event[0]))),
                 ("refSocialRelationEventPicker", Set(new RandomEventPicker(), ("refEventsAvailable", new Event[0]))),
                 ("refSpecialEventsAvailable", new SpecialEvent[0]));
@@ -131,6 +132,39 @@ namespace Kingdom.Tests.Town
             World.Step(1, 1f);
 
             Assert.Equal("Storm", loaded.CurrentEvent?.Id);
+        }
+
+        [Fact]
+        public void Time_comes_back_once_an_event_shown_right_after_another_is_resolved()
+        {
+            RegularEvent storm = Storm(), flood = Storm("Flood", 16, inferior: true);
+            EventOwner events = Events(storm, flood);
+            TownWorld.StartRun();
+            town.ResourcesOwner.IncreaseResource("Wood", 5);
+            time.Play();
+            events.TryAddUpcomingEvent(events.CopyEvent(storm));
+            events.TryAddUpcomingEvent(events.CopyEvent(flood));
+
+            events.CurrentEvent.Content.EventChoices.Choose(0);
+            Assert.Equal("Flood", events.CurrentEvent.Id);
+            events.CurrentEvent.Content.EventChoices.Choose(0);
+
+            Assert.Null(events.CurrentEvent);
+            Assert.False(time.AvailableSpeedsList.IsPaused);
+        }
+
+        [Fact]
+        public void A_loaded_run_keeps_the_royal_deck()
+        {
+            royalPool = new[] { Storm("Crown") };
+            EventOwner.EventOwnerSerialized save = TownWorld.SaveAndLoad<EventOwner.EventOwnerSerialized>(Events(Storm()).Serialize());
+            save.RoyalDrawer.Deck.Add("Crown");
+
+            TownWorld.Restart();
+            EventOwner loaded = Events(save, Storm());
+            loaded.Deserialize(save);
+
+            Assert.Equal(new[] { "Crown" }, loaded.RoyalEventDrawer.RegularEventDeck.Select(regularEvent => regularEvent.Id));
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Kingdom.Run.TownEvent.EventPopup
 
 		protected override void RefreshText()
 		{
-			if (EventChoice == null || ContentLayout == null)
+			if (EventChoice == null || ContentLayout == null || ContentLayout.EventContent == null)
 				return;
 
 			// The localization key depends on the choice's position in Choices. For example, the

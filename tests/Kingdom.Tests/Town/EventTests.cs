@@ -154,6 +154,27 @@ namespace Kingdom.Tests.Town
         }
 
         [Fact]
+        public void A_choice_whose_follow_ups_all_fail_their_checks_ends_the_event()
+        {
+            RegularEvent storm = Storm();
+            EventContent content = World.Get<EventContent>(storm, "content");
+            EventConditions needsWood = Set(new EventConditions(null), ("refConditions", new EventCondition[] { Set(new ResourceEventCondition(), ("resourceNeeded", new ResourceCost(wood, 100, false))) }));
+            EventContent aftermath = Set(new EventContent(), ("id", "Aftermath"), ("layout", World.Get<EventContentLayout>(content, "layout")),
+                ("eventChoices", Set(new EventChoices(), ("choices", new EventChoice[0]))), ("refSubCheck", Set(new EventSubCheck(), ("refSubEventConditions", needsWood))));
+            Set(World.Get<EventChoice[]>(World.Get<EventChoices>(content, "eventChoices"), "choices")[0], ("choiceSubEvents", new[] { aftermath }));
+            EventOwner events = Events(storm);
+            TownWorld.StartRun();
+            town.ResourcesOwner.IncreaseResource("Wood", 5);
+            time.Play();
+            events.TryAddUpcomingEvent(events.CopyEvent(storm));
+
+            events.CurrentEvent.Content.EventChoices.Choose(0);
+
+            Assert.Null(events.CurrentEvent);
+            Assert.False(time.AvailableSpeedsList.IsPaused);
+        }
+
+        [Fact]
         public void A_loaded_run_keeps_the_royal_deck()
         {
             royalPool = new[] { Storm("Crown") };

@@ -2,8 +2,10 @@ using Kingdom.Application.Tutorial;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Tutorial;
 using Kingdom.Run.Tutorial.Display;
+using Kingdom.Run.Tutorial.EntryData;
 using Kingdom.Run.Tutorial.SequenceFocus;
 using Kingdom.Run.Tutorial.SequenceTrigger;
+using Kingdom.Tests.Villager;
 using UnityEngine;
 using Xunit;
 
@@ -112,6 +114,27 @@ namespace Kingdom.Tests.Town
             Assert.Equal(SequenceState.Triggered, welcome.CurrentState);
             Assert.Equal(SequenceState.Complete, welcome.Entries[0].CurrentState);
             Assert.Equal("Map", welcome.CurrentNotCompletedEntry.Id);
+        }
+
+        [Fact]
+        public void A_loaded_run_whose_tutorial_villager_has_died_saves_again_with_that_villager()
+        {
+            Kingdom.Run.Town.TownManager town = TownWorld.Town();
+            Folk.Prop(town, "VillagerOwner", ScriptableObject.CreateInstance<Kingdom.Run.Villager.VillagersOwner>());
+            town.VillagerOwner.LivingVillagers.Add(Folk.Villager("Ann"));
+            TutorialSequence welcome = World.Set(Sequence("Welcome", 100, new TutorialGameStartedTrigger(), Entry("Hello")), "sequenceDataList", new TutorialSequenceDataList());
+            TutorialManager tutorial = Tutorial(welcome);
+            TownWorld.StartRun();
+            welcome.SequenceDataList.AddTutorialEntryData(new TutorialVillagerData { LinkedVillager = town.VillagerOwner.LivingVillagers[0] });
+            TutorialManager.TutorialManagerSerialized save = TownWorld.SaveAndLoad<TutorialManager.TutorialManagerSerialized>(tutorial.Serialize());
+
+            town.VillagerOwner.LivingVillagers.Clear();
+            TownWorld.Restart();
+            tutorial.Init(save);
+            tutorial.Deserialize(save);
+
+            TutorialSequenceDataList.TutorialSequenceDataListSerialized data = (TutorialSequenceDataList.TutorialSequenceDataListSerialized)welcome.SequenceDataList.Serialize();
+            Assert.Equal("Ann", ((TutorialVillagerData.TutorialVillagerDataSerialized)Assert.Single(data.DynamicDataSerialized)).VillagerId);
         }
     }
 }

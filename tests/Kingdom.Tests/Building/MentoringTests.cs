@@ -1,10 +1,13 @@
 using Kingdom.Application.Formula;
+using Kingdom.Application.Generic;
 using Kingdom.Run.Building;
 using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Building.Mentoring;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Stat;
 using Kingdom.Run.Town;
+using Kingdom.Run.Villager.Trait;
+using Kingdom.Run.Villager.Trait.TraitEffect;
 using UnityEngine;
 using Xunit;
 using BuildingAsset = Kingdom.Run.Building.Building;
@@ -79,6 +82,20 @@ namespace Kingdom.Tests.Building
             var line = World.Set(new SimpleTooltipComputationLineInterpreter(), "sentenceSections", new[] { section });
 
             Assert.NotNull(line.Interpret(studentSlot, Vector2.zero, 0, true));
+        }
+
+        [Fact]
+        public void A_hindering_trait_slows_skill_learning_more_at_each_level()
+        {
+            World.Set(new GameObject("Settings").AddComponent<SettingsLinker>(), "traitsSettings",
+                World.Set(ScriptableObject.CreateInstance<TraitsSettings>(), "upgradableTraitLvlMod", new[] { 1f, 1.5f, 2f }));
+            FloatStat farming = Fixture.Stat<FloatStat>("Farming", new Vector2(0, 10));
+            MentoringHinderSkillLearningEffect hinder = World.Set(new MentoringHinderSkillLearningEffect(), "skills", new[] { farming });
+            hinder.Trait = ScriptableObject.CreateInstance<Trait>();
+
+            Assert.Equal(0.5f, hinder.GetXpGainModifier(farming));
+            hinder.Trait.Level = 3;
+            Assert.Equal(0.25f, hinder.GetXpGainModifier(farming));
         }
     }
 }

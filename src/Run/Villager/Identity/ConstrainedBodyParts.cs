@@ -121,6 +121,9 @@ namespace Kingdom.Run.Villager.Identity {
                 TownManager.Instance.VillagerOwner.LogWarning(
                     "Can't find any suitable bodypart in " + this.name + " for the new villager class " +
                     mainClass.Id + ".");
+                if (corespondingBodyParts.Length == 0) {
+                    return null;
+                }
                 // With no class match, the pick falls back to the unfiltered list so the villager
                 // still gets a part, and inheritance is skipped.
                 randomBodyPart = (ChooseRandomElement(corespondingBodyParts) as WeightedBodyPart).BodyPart;

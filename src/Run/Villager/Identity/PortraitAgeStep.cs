@@ -219,7 +219,8 @@ namespace Kingdom.Run.Villager.Identity
 					foreach (var kvp in this.RefBodyParts.Keys)
 					{
 						var newBodyPart = this.RefBodyParts[kvp][this.PortraitIdentity.PhysicalIdentity.Female].GetNewBodyPart(this.PortraitIdentity.PhysicalIdentity.Identity.Villager.ClassesOwner.CurrentClass, true);
-						this.ChangeBodyPart(kvp, newBodyPart);
+						if (newBodyPart != null)
+							this.ChangeBodyPart(kvp, newBodyPart);
 					}
 				}
 			}

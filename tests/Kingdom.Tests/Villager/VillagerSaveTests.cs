@@ -49,6 +49,21 @@ namespace Kingdom.Tests.Villager
         }
 
         [Fact]
+        public void A_saved_topic_no_longer_in_the_catalogue_is_left_out_on_load()
+        {
+            Templates.Town();
+            VillagersOwner owner = Templates.Owner(Templates.Villager("Baby", new Vector2Int(0, 0)), Templates.Villager("Adult", new Vector2Int(20, 20), 1, female: true));
+            VillagerAsset ann = owner.LivingVillagers[0];
+            VillagerAsset.VillagerSerialized save = Saved<VillagerAsset.VillagerSerialized>(ann);
+            save.TopicsOwnerSerialized.TopicsSerialized[0].Id = "Forgotten";
+
+            VillagerAsset loaded = ScriptableObject.CreateInstance<VillagerAsset>();
+            loaded.Deserialize(save);
+
+            Assert.Equal(ann.TopicsOwner.Topics.Keys.Skip(1), loaded.TopicsOwner.Topics.Keys);
+        }
+
+        [Fact]
         public void A_saved_town_loads_its_living_and_dead_villagers_with_their_families()
         {
             Templates.Town();

@@ -52,16 +52,16 @@ namespace Kingdom.Run.Building.Mentoring
 			primarySkillAmount.Init();
 			// Resets the five parameter entries to zero, whether added now or present from an
 			// earlier Init.
-			string[] array = new string[5] { "AspirationTraitBonus", "BaseTimeRatio", "MentorStat", "StudentStat", "AbilityBonus" };
-			for (int i = 0; i < array.Length; i++)
+			string[] parameterNames = new string[5] { "AspirationTraitBonus", "BaseTimeRatio", "MentorStat", "StudentStat", "AbilityBonus" };
+			for (int i = 0; i < parameterNames.Length; i++)
 			{
-				if (!dicoFormulasParameters.ContainsKey(array[i]))
+				if (!dicoFormulasParameters.ContainsKey(parameterNames[i]))
 				{
-					dicoFormulasParameters.Add(array[i], 0f);
+					dicoFormulasParameters.Add(parameterNames[i], 0f);
 				}
 				else
 				{
-					dicoFormulasParameters[array[i]] = 0f;
+					dicoFormulasParameters[parameterNames[i]] = 0f;
 				}
 			}
 		}
@@ -80,24 +80,24 @@ namespace Kingdom.Run.Building.Mentoring
 				return;
 			}
 			ComputeFormulas(studentSlot);
-			float num = (float)primarySkillAmount.Expression.Value;
-			float finalValue = studentSlot.LinkedMentorSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
-			float finalValue2 = studentSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
-			float a = 0f;
+			float skillGain = primarySkillAmount.Expression.Value;
+			float mentorSkill = studentSlot.LinkedMentorSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
+			float studentSkill = studentSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
+			float skillGap = 0f;
 			// Mentor 10, student 8, gain 3: the gain is clamped to 2. A mentor below the student
 			// gives 0.
-			if (finalValue < finalValue2)
+			if (mentorSkill < studentSkill)
 			{
-				a = -num;
-				num = 0f;
+				skillGap = -skillGain;
+				skillGain = 0f;
 			}
-			else if (finalValue < finalValue2 + num)
+			else if (mentorSkill < studentSkill + skillGain)
 			{
-				a = finalValue - finalValue2;
-				num = Mathf.Clamp(num, 0f, a);
+				skillGap = mentorSkill - studentSkill;
+				skillGain = Mathf.Clamp(skillGain, 0f, skillGap);
 			}
-			workerSlot.Villager.StatsOwner.IncreaseStat(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id, num);
-			TPSingleton<TownManager>.Instance.MentoringOwner.Log($"{"IncreaseStudentSkillsEffect"}, {"primary skill gain"}: {num} for student: {workerSlot.Villager.Id}");
+			workerSlot.Villager.StatsOwner.IncreaseStat(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id, skillGain);
+			TPSingleton<TownManager>.Instance.MentoringOwner.Log($"{"IncreaseStudentSkillsEffect"}, {"primary skill gain"}: {skillGain} for student: {workerSlot.Villager.Id}");
 		}
 
 		public void ComputeFormulas(StudentSlot studentSlot)
@@ -107,7 +107,7 @@ namespace Kingdom.Run.Building.Mentoring
 
 		public float GetPrimarySkillGainValue()
 		{
-			return (float)primarySkillAmount.Expression.Value;
+			return primarySkillAmount.Expression.Value;
 		}
 
 		/// <summary>
@@ -116,19 +116,19 @@ namespace Kingdom.Run.Building.Mentoring
 		/// </summary>
 		protected float GetAspirationBonus(StudentSlot workerSlot, Kingdom.Run.Stat.Stat affectedStat)
 		{
-			int num = 0;
+			int effectIndex = 0;
 			MentoringAffectSkillLearningEffect mentoringAffectSkillLearningEffect = null;
-			foreach (Trait value in workerSlot.Villager.TraitsOwner.Traits.Values)
+			foreach (Trait trait in workerSlot.Villager.TraitsOwner.Traits.Values)
 			{
-				if (value.TraitEffects == null || value.TraitEffects.Length == 0)
+				if (trait.TraitEffects == null || trait.TraitEffects.Length == 0)
 				{
 					continue;
 				}
-				for (num = 0; num < value.TraitEffects.Length; num++)
+				for (effectIndex = 0; effectIndex < trait.TraitEffects.Length; effectIndex++)
 				{
-					if (value.TraitEffects[num] is MentoringAffectSkillLearningEffect)
+					if (trait.TraitEffects[effectIndex] is MentoringAffectSkillLearningEffect)
 					{
-						mentoringAffectSkillLearningEffect = value.TraitEffects[num] as MentoringAffectSkillLearningEffect;
+						mentoringAffectSkillLearningEffect = trait.TraitEffects[effectIndex] as MentoringAffectSkillLearningEffect;
 						if (mentoringAffectSkillLearningEffect.HasSkill(affectedStat))
 						{
 							return mentoringAffectSkillLearningEffect.GetXpGainModifier(affectedStat);
@@ -147,28 +147,28 @@ namespace Kingdom.Run.Building.Mentoring
 				return Array.Empty<ProductionEffectData>();
 			}
 			ComputeFormulas(studentSlot);
-			float num = (float)primarySkillAmount.Expression.Value;
-			float finalValue = studentSlot.LinkedMentorSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
-			float finalValue2 = studentSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
-			float num2 = 0f;
-			float a = 0f;
-			if (finalValue < finalValue2)
+			float skillGain = primarySkillAmount.Expression.Value;
+			float mentorSkill = studentSlot.LinkedMentorSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
+			float studentSkill = studentSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
+			float gainOverCap = 0f;
+			float skillGap = 0f;
+			if (mentorSkill < studentSkill)
 			{
-				a = 0f - num;
-				num = 0f;
+				skillGap = -skillGain;
+				skillGain = 0f;
 			}
-			else if (finalValue < finalValue2 + num)
+			else if (mentorSkill < studentSkill + skillGain)
 			{
-				// num2 is the part of the gain the mentor cap removes: gain 3, gap 2 gives 1,
+				// gainOverCap is the part of the gain the mentor cap removes: gain 3, gap 2 gives 1,
 				// shown as MentorCap -1.
-				num2 = num;
-				a = finalValue - finalValue2;
-				num = Mathf.Clamp(num, 0f, a);
-				num2 -= a;
+				gainOverCap = skillGain;
+				skillGap = mentorSkill - studentSkill;
+				skillGain = Mathf.Clamp(skillGain, 0f, skillGap);
+				gainOverCap -= skillGap;
 			}
-			StudentStatEffectData studentStatEffectData = new StudentStatEffectData(num, studentSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id));
+			StudentStatEffectData studentStatEffectData = new StudentStatEffectData(skillGain, studentSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id));
 			studentStatEffectData.StatValue = studentSlot.Villager.StatsOwner.GetStatById(workerSlot.Building.BuildingProfile.BuildingPrimarySkill.Id).GetFinalValue();
-			studentStatEffectData.MentorCap = 0f - num2;
+			studentStatEffectData.MentorCap = -gainOverCap;
 			studentStatEffectData.TooltipComputationLinesInterpreter = tooltipComputationLinesInterpreter;
 			return new ProductionEffectData[1] { studentStatEffectData };
 		}

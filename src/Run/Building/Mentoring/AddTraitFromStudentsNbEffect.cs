@@ -50,12 +50,12 @@ namespace Kingdom.Run.Building.Mentoring
 		{
 			get
 			{
-				Sprite val = traitAvailableIcons.GetSpriteById(traitToAdd.Id);
-				if (val == null)
+				Sprite icon = traitAvailableIcons.GetSpriteById(traitToAdd.Id);
+				if (icon == null)
 				{
-					val = traitIconFallback;
+					icon = traitIconFallback;
 				}
-				return val;
+				return icon;
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace Kingdom.Run.Building.Mentoring
 		/// </summary>
 		public override void TriggerEffect(WorkerSlot workerSlot)
 		{
-			if (!(workerSlot.Villager == null) && !(traitToAdd == null))
+			if (workerSlot.Villager != null && traitToAdd != null)
 			{
 				if (!workerSlot.Villager.TraitsOwner.CanAddTrait(traitToAdd))
 				{
@@ -94,33 +94,33 @@ namespace Kingdom.Run.Building.Mentoring
 				int currentStudentNb = studentSlotGroup.GetCurrentStudentNb();
 				if (currentStudentNb > 0)
 				{
-					bool flag = false;
-					float num = 0f;
+					bool chancesFound = false;
+					float addChance = 0f;
 					// No break, so with duplicate entries for one student count the last one wins.
 					for (int i = 0; i < chancesPerStudentNb.Length; i++)
 					{
 						if (currentStudentNb == chancesPerStudentNb[i].StudentsNb)
 						{
-							flag = true;
-							num = chancesPerStudentNb[i].ChancesPercent;
+							chancesFound = true;
+							addChance = chancesPerStudentNb[i].ChancesPercent;
 						}
 					}
-					if (!flag)
+					if (!chancesFound)
 					{
 						TPSingleton<TownManager>.Instance.MentoringOwner.Log($"AddTraitFromStudentsNbEffect, failed to find chances nb, no % found for {currentStudentNb} students !", CLogLevel.Error, false, false);
 						return;
 					}
 					// ChancesPercent is compared against a 0-1 roll, so it is a fraction: 0.25
 					// gives a 25% chance despite the name.
-					if (UnityEngine.Random.Range(0f, 1f) < num)
+					if (UnityEngine.Random.Range(0f, 1f) < addChance)
 					{
-						TraitSource val = null;
+						TraitSource traitSource = null;
 						if (traitSourceTemplate != null && traitSourceTemplate.HasTraitSource)
 						{
-							val = traitSourceTemplate.GetTraitSourceInstance();
+							traitSource = traitSourceTemplate.GetTraitSourceInstance();
 						}
 						TPSingleton<TownManager>.Instance.MentoringOwner.Log("AddTraitFromStudentsNbEffect succeeded to add the trait " + traitToAdd.Id + " to " + workerSlot.Villager.Id + ".");
-						workerSlot.Villager.TraitsOwner.AddTraits(new Trait[1] { traitToAdd }, false, false, false, true, val);
+						workerSlot.Villager.TraitsOwner.AddTraits(new Trait[1] { traitToAdd }, false, false, false, true, traitSource);
 					}
 				}
 				else
@@ -136,29 +136,29 @@ namespace Kingdom.Run.Building.Mentoring
 		/// </summary>
 		public ProductionEffectData[] GetProductionEffectData(WorkerSlot workerSlot, Building building, bool conditionsHaveBeenMet)
 		{
-			float num = 0f;
+			float addChance = 0f;
 			StudentSlotGroup studentSlotGroup = workerSlot.Building.GetStudentSlotGroup(workerSlot);
 			if (studentSlotGroup == null)
 			{
-				ICanHaveStudents val = workerSlot as ICanHaveStudents;
-				if (val != null)
+				ICanHaveStudents canHaveStudents = workerSlot as ICanHaveStudents;
+				if (canHaveStudents != null)
 				{
-					studentSlotGroup = val.StudentSlotGroup;
+					studentSlotGroup = canHaveStudents.StudentSlotGroup;
 				}
 			}
-			int num2 = studentSlotGroup?.GetCurrentStudentNb() ?? 0;
-			if (num2 > 0)
+			int currentStudentNb = studentSlotGroup?.GetCurrentStudentNb() ?? 0;
+			if (currentStudentNb > 0)
 			{
 				for (int i = 0; i < chancesPerStudentNb.Length; i++)
 				{
-					if (num2 == chancesPerStudentNb[i].StudentsNb)
+					if (currentStudentNb == chancesPerStudentNb[i].StudentsNb)
 					{
-						num = chancesPerStudentNb[i].ChancesPercent;
+						addChance = chancesPerStudentNb[i].ChancesPercent;
 					}
 				}
 			}
-			MentorTraitProductionEffectData mentorTraitProductionEffectData = new MentorTraitProductionEffectData(num, traitToAdd);
-			mentorTraitProductionEffectData.StudentNb = num2;
+			MentorTraitProductionEffectData mentorTraitProductionEffectData = new MentorTraitProductionEffectData(addChance, traitToAdd);
+			mentorTraitProductionEffectData.StudentNb = currentStudentNb;
 			return new ProductionEffectData[1] { mentorTraitProductionEffectData };
 		}
 

@@ -51,24 +51,24 @@ namespace Kingdom.Run.Building.Mentoring
 			{
 				return;
 			}
-			List<Trait> list = new List<Trait>();
-			List<Trait> list2 = new List<Trait>();
+			List<Trait> learnedTraits = new List<Trait>();
+			List<Trait> teachableTraits = new List<Trait>();
 			StudentSlot studentSlot = workerSlot as StudentSlot;
-			foreach (Trait value in studentSlot.LinkedMentorSlot.Villager.TraitsOwner.Traits.Values)
+			foreach (Trait mentorTrait in studentSlot.LinkedMentorSlot.Villager.TraitsOwner.Traits.Values)
 			{
-				if (value.IsEducational && studentSlot.Villager.TraitsOwner.CanAddTrait(value))
+				if (mentorTrait.IsEducational && studentSlot.Villager.TraitsOwner.CanAddTrait(mentorTrait))
 				{
-					list2.Add(value);
+					teachableTraits.Add(mentorTrait);
 				}
 			}
-			foreach (Trait value2 in studentSlot.Villager.TraitsOwner.Traits.Values)
+			foreach (Trait studentTrait in studentSlot.Villager.TraitsOwner.Traits.Values)
 			{
-				if (value2.IsEducational && value2.HasBeenLearned)
+				if (studentTrait.IsEducational && studentTrait.HasBeenLearned)
 				{
-					list.Add(value2);
+					learnedTraits.Add(studentTrait);
 				}
 			}
-			if (!list2.Any())
+			if (!teachableTraits.Any())
 			{
 				TPSingleton<TownManager>.Instance.MentoringOwner.Log("LearnTraitFromMentorEffect, can't add a new trait from mentor, " + studentSlot.LinkedMentorSlot.Villager.Id + " can't give new traits to " + studentSlot.Villager.Id + ".");
 			}

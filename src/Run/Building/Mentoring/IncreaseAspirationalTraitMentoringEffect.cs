@@ -91,8 +91,8 @@ namespace Kingdom.Run.Building.Mentoring
 				TPSingleton<TownManager>.Instance.MentoringOwner.Log(string.Format("IncreaseAspirationalTraitMentoringEffect <b>succeeded</b> to increase aspiration's Trait {0} for {1} ! Mentor is {2}, chances were of {3}{4}", trait.Id, studentSlot.Villager.Id, linkedMentorSlot.Villager.Id, studentSlot.AspirationEvolChances * 100f, "%"));
 				// After a success the raw chance is recomputed and the accumulated bonus cleared,
 				// so the next level starts from the base chance again.
-				float mentorInfluenceValue2 = GetMentorInfluenceValue(linkedMentorSlot);
-				studentSlot.AspirationEvolChancesRaw = GetAspirationEvolChances(linkedMentorSlot, mentorInfluenceValue2);
+				float mentorInfluenceValue = GetMentorInfluenceValue(linkedMentorSlot);
+				studentSlot.AspirationEvolChancesRaw = GetAspirationEvolChances(linkedMentorSlot, mentorInfluenceValue);
 				studentSlot.AspirationEvolChancesBonus = 0f;
 				if (MentoringOwner.DoubleAspirationEvolChances)
 				{
@@ -130,9 +130,9 @@ namespace Kingdom.Run.Building.Mentoring
 					continue;
 				}
 				FloatStat[] skills = mentoringAffectSkillLearningEffect.Skills;
-				foreach (FloatStat val in skills)
+				foreach (FloatStat skill in skills)
 				{
-					if (val.Id == building.BuildingProfile.BuildingPrimarySkill.Id)
+					if (skill.Id == building.BuildingProfile.BuildingPrimarySkill.Id)
 					{
 						result = true;
 					}
@@ -167,7 +167,7 @@ namespace Kingdom.Run.Building.Mentoring
 		{
 			FormulaManager.FindMentoringData(mentorInfluenceFormula.Expression);
 			FormulaManager.FindMentorEffect(mentorInfluenceFormula.Expression, workerSlot);
-			return (float)mentorInfluenceFormula.Expression.Value;
+			return mentorInfluenceFormula.Expression.Value;
 		}
 
 		public float GetConstAspi(WorkerSlot workerSlot)
@@ -175,7 +175,7 @@ namespace Kingdom.Run.Building.Mentoring
 			FormulaManager.FindBuildingDatas(constAspiFormula.Expression, workerSlot);
 			FormulaManager.FindMentorEffect(constAspiFormula.Expression, workerSlot);
 			FormulaManager.FindMentoringData(constAspiFormula.Expression);
-			return (float)constAspiFormula.Expression.Value;
+			return constAspiFormula.Expression.Value;
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace Kingdom.Run.Building.Mentoring
 		{
 			foreach (string key in aspirationEvolFormula.Expression.Parameters.Keys)
 			{
-				Parameter obj = aspirationEvolFormula.Expression.Parameters[key];
+				Parameter parameter = aspirationEvolFormula.Expression.Parameters[key];
 				double value;
 				switch (key)
 				{
@@ -202,9 +202,9 @@ namespace Kingdom.Run.Building.Mentoring
 					value = ((Number)aspirationEvolFormula.Expression.Parameters[key]).Value;
 					break;
 				}
-				((Number)obj).Value = value;
+				((Number)parameter).Value = value;
 			}
-			return (float)aspirationEvolFormula.Expression.Value;
+			return aspirationEvolFormula.Expression.Value;
 		}
 
 		public float GetAspirationEvolChances(WorkerSlot workerSlot, float mentorInfluence)
@@ -214,9 +214,9 @@ namespace Kingdom.Run.Building.Mentoring
 			FormulaManager.FindMentorEffect(aspirationEvolChancesFormula.Expression, workerSlot);
 			foreach (string key in aspirationEvolChancesFormula.Expression.Parameters.Keys)
 			{
-				Parameter obj = aspirationEvolChancesFormula.Expression.Parameters[key];
+				Parameter parameter = aspirationEvolChancesFormula.Expression.Parameters[key];
 				double value;
-				if (key != null && key == "MentorInfluence")
+				if (key == "MentorInfluence")
 				{
 					value = mentorInfluence;
 				}
@@ -224,9 +224,9 @@ namespace Kingdom.Run.Building.Mentoring
 				{
 					value = ((Number)aspirationEvolChancesFormula.Expression.Parameters[key]).Value;
 				}
-				((Number)obj).Value = value;
+				((Number)parameter).Value = value;
 			}
-			return (float)aspirationEvolChancesFormula.Expression.Value;
+			return aspirationEvolChancesFormula.Expression.Value;
 		}
 
 		/// <summary>
@@ -244,25 +244,25 @@ namespace Kingdom.Run.Building.Mentoring
 			{
 				return Array.Empty<ProductionEffectData>();
 			}
-			Trait trait = studentSlot.Villager.TraitsOwner.GetTrait(Trait.EnumSubCategory.Aspiration);
-			Trait trait2 = studentSlot.Villager.TraitsOwner.GetTrait(Trait.EnumSubCategory.Work);
-			bool flag = IsStudentAspirationTraitValid(workerSlot, trait);
+			Trait aspirationTrait = studentSlot.Villager.TraitsOwner.GetTrait(Trait.EnumSubCategory.Aspiration);
+			Trait workTrait = studentSlot.Villager.TraitsOwner.GetTrait(Trait.EnumSubCategory.Work);
+			bool isAspirationTraitValid = IsStudentAspirationTraitValid(workerSlot, aspirationTrait);
 			WorkerSlot linkedMentorSlot = studentSlot.LinkedMentorSlot as WorkerSlot;
-			if (!flag && trait2 == null)
+			if (!isAspirationTraitValid && workTrait == null)
 			{
 				return Array.Empty<ProductionEffectData>();
 			}
-			float num = studentSlot.AspirationEvolChances;
-			if (num == float.MinValue && flag)
+			float aspirationEvolChances = studentSlot.AspirationEvolChances;
+			if (aspirationEvolChances == float.MinValue && isAspirationTraitValid)
 			{
 				// Influence is computed from the student slot here, whereas TriggerEffect uses the
 				// mentor slot, so the tooltip figure can differ from the roll.
 				float mentorInfluenceValue = GetMentorInfluenceValue(studentSlot);
-				num = GetAspirationEvolChances(linkedMentorSlot, mentorInfluenceValue);
+				aspirationEvolChances = GetAspirationEvolChances(linkedMentorSlot, mentorInfluenceValue);
 			}
-			StudentTraitProductionEffectData studentTraitProductionEffectData = new StudentTraitProductionEffectData((trait != null) ? num : 0f, (trait != null) ? trait : trait2);
-			studentTraitProductionEffectData.HasValue = trait != null;
-			studentTraitProductionEffectData.Label = ((trait2 != null) ? "Max" : string.Empty);
+			StudentTraitProductionEffectData studentTraitProductionEffectData = new StudentTraitProductionEffectData((aspirationTrait != null) ? aspirationEvolChances : 0f, (aspirationTrait != null) ? aspirationTrait : workTrait);
+			studentTraitProductionEffectData.HasValue = aspirationTrait != null;
+			studentTraitProductionEffectData.Label = ((workTrait != null) ? "Max" : string.Empty);
 			studentTraitProductionEffectData.TooltipComputationLinesInterpreter = tooltipComputationLinesInterpreter;
 			return new ProductionEffectData[1] { studentTraitProductionEffectData };
 		}

@@ -127,13 +127,13 @@ namespace Kingdom.Run.Building.BuildingPopup
 		{
 			if (traitsAndBaseAmount.Count > 0)
 			{
-				List<Trait> list = new List<Trait>();
+				List<Trait> traits = new List<Trait>();
 				for (int i = 0; i < traitsAndBaseAmount.Count; i++)
 				{
-					list.Add(traitsAndBaseAmount[i].Item1);
+					traits.Add(traitsAndBaseAmount[i].Item1);
 				}
 
-				return list.ToArray();
+				return traits.ToArray();
 			}
 
 			// Null rather than an empty array when no trait is granted.
@@ -204,15 +204,15 @@ namespace Kingdom.Run.Building.BuildingPopup
 			{
 				for (int j = 0; j < LinkedBuilding.BuildingEffects.ProductionsEffects.ResourceNeed.RandomResourceProductionConditions.Count; j++)
 				{
-					ResourceCostWithBonus needCondition2 = LinkedBuilding.BuildingEffects.ProductionsEffects.ResourceNeed.RandomResourceProductionConditions[j].ResourceCost;
+					ResourceCostWithBonus randomCondition = LinkedBuilding.BuildingEffects.ProductionsEffects.ResourceNeed.RandomResourceProductionConditions[j].ResourceCost;
 					// Unlike fixed needs, random production conditions print the resource name
 					// without the colour tag.
-					string text2 = new StringBuilder()
-						.AppendFormat("<sprite name=\"{0}\">", needCondition2.BaseResource.Resource.Id)
+					string randomConditionText = new StringBuilder()
+						.AppendFormat("<sprite name=\"{0}\">", randomCondition.BaseResource.Resource.Id)
 						.AppendSpace()
-						.AppendLocalised(needCondition2.BaseResource.Resource.NameLocaKey)
+						.AppendLocalised(randomCondition.BaseResource.Resource.NameLocaKey)
 						.ToString();
-					ImportanceStrings importanceStrings = WriteEffectBothLines((Mathf.RoundToInt(needCondition2.BaseResource.Amount) * -1).ToString(), GetSkillLocalizedName(true), text2, "-", "BuildingPopupTitle_SkillTooltip_ServiceEffectBaseQuantity", "BuildingPopupTitle_SkillTooltip_EffectMalusLabel");
+					ImportanceStrings importanceStrings = WriteEffectBothLines((Mathf.RoundToInt(randomCondition.BaseResource.Amount) * -1).ToString(), GetSkillLocalizedName(true), randomConditionText, "-", "BuildingPopupTitle_SkillTooltip_ServiceEffectBaseQuantity", "BuildingPopupTitle_SkillTooltip_EffectMalusLabel");
 					importanceStringsArray.Add(importanceStrings);
 				}
 			}
@@ -281,8 +281,8 @@ namespace Kingdom.Run.Building.BuildingPopup
 			ImportanceStrings strings = new ImportanceStrings();
 			StringBuilder builder = new StringBuilder().AppendFormatLocalised(firstLineKey, value, other);
 			strings.Add(builder.ToImportanceString(0));
-			StringBuilder builder2 = new StringBuilder().Append(sign).AppendSpace().AppendFormatLocalised(secondLineKey, skill);
-			strings.Add(builder2.ToImportanceString(1));
+			StringBuilder secondLineBuilder = new StringBuilder().Append(sign).AppendSpace().AppendFormatLocalised(secondLineKey, skill);
+			strings.Add(secondLineBuilder.ToImportanceString(1));
 			return strings;
 		}
 

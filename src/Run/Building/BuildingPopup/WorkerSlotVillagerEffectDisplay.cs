@@ -50,9 +50,9 @@ namespace Kingdom.Run.Building.BuildingPopup
         /// Only a villager leaving the slot matters: the day-change subscription is dropped, since
         /// there is nothing left to show.
         /// </summary>
-        private void RefreshOnVillagerChanged(Run.Villager.Villager obj)
+        private void RefreshOnVillagerChanged(Run.Villager.Villager newVillager)
         {
-            if (obj == null)
+            if (newVillager == null)
             {
                 this.OnClientRemove();
             }

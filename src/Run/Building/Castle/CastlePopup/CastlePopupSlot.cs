@@ -34,8 +34,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		public override void ChangeVillagerSlot(VillagerSlot newSlot)
 		{
 			base.ChangeVillagerSlot(newSlot);
-			bool flag = this.tooltipDisplayer != null;
-			if (flag)
+			if (this.tooltipDisplayer != null)
 			{
 				// Passes the stored slot after the base call, so the tooltip follows whatever the
 				// base kept.
@@ -58,16 +57,14 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		public override void Refresh()
 		{
 			base.Refresh();
-			bool flag = this.ageDisplay != null;
-			if (flag)
+			if (this.ageDisplay != null)
 			{
 				// An empty slot hands null to the displays, which then show the empty state.
 				this.ageDisplay.ChangeVillagerIdentity((this.UnlockableSlot.Villager != null) ? this.UnlockableSlot.Villager.Identity : null);
 				this.ageDisplay.Refresh();
 			}
 			// Uses Unity's object bool conversion, so a destroyed component counts as missing too.
-			bool flag2 = this.sexDisplay;
-			if (flag2)
+			if (this.sexDisplay)
 			{
 				this.sexDisplay.ChangeVillagerIdentity((this.UnlockableSlot.Villager != null) ? this.UnlockableSlot.Villager.Identity : null);
 				this.sexDisplay.Refresh();
@@ -77,8 +74,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 
 		private void RefreshClass()
 		{
-			bool flag = this.classDisplay != null;
-			if (flag)
+			if (this.classDisplay != null)
 			{
 				this.classDisplay.ChangeClass((this.UnlockableSlot.Villager != null) ? this.UnlockableSlot.Villager.ClassesOwner.CurrentClass : null);
 				this.classDisplay.Refresh();

@@ -32,18 +32,17 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 
 		protected int GetAverageTotalTaxLevel()
 		{
-			bool flag = this.activeTaxesCategories.Count > 0;
 			int result;
-			if (flag)
+			if (this.activeTaxesCategories.Count > 0)
 			{
-				int num = 0;
+				int taxLevelSum = 0;
 				for (int i = 0; i < this.activeTaxesCategories.Count; i++)
 				{
-					num += this.activeTaxesCategories[i].CurrentTaxCategory.CurrentTaxLevel;
+					taxLevelSum += this.activeTaxesCategories[i].CurrentTaxCategory.CurrentTaxLevel;
 				}
 				// Floored average, for example levels 1, 2 and 2 sum to 5, and 5 / 3 gives 1; no
 				// categories gives 0.
-				result = Mathf.FloorToInt((float)num / (float)this.activeTaxesCategories.Count);
+				result = Mathf.FloorToInt((float)taxLevelSum / this.activeTaxesCategories.Count);
 			}
 			else
 			{
@@ -59,17 +58,15 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 			this.activeTaxesCategories.Clear();
 			for (int i = 0; i < this.taxCategoryBoxes.Length; i++)
 			{
-				((Component)this.taxCategoryBoxes[i]).gameObject.SetActive(false);
+				this.taxCategoryBoxes[i].gameObject.SetActive(false);
 				// Boxes beyond the taxer's category count stay hidden, and extra categories beyond
 				// the boxes get no row.
-				bool flag = i >= this.CastleTaxer.TaxCategories.Length;
-				if (!flag)
+				if (i < this.CastleTaxer.TaxCategories.Length)
 				{
 					CastleTaxCategory castleTaxCategory = this.CastleTaxer.TaxCategories[i];
-					bool flag2 = castleTaxCategory == null;
-					if (!flag2)
+					if (castleTaxCategory != null)
 					{
-						((Component)this.taxCategoryBoxes[i]).gameObject.SetActive(true);
+						this.taxCategoryBoxes[i].gameObject.SetActive(true);
 						this.taxCategoryBoxes[i].Init(castleTaxCategory);
 						this.activeTaxesCategories.Add(this.taxCategoryBoxes[i]);
 						castleTaxCategory.OnTaxLevelChanged += this.Refresh;
@@ -81,8 +78,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
-			bool flag = TPSingleton<TownManager>.Exist();
-			if (flag)
+			if (TPSingleton<TownManager>.Exist())
 			{
 				this.CastleTaxer.OnTaxLevelChanged -= this.Refresh;
 				for (int i = 0; i < this.activeTaxesCategories.Count; i++)

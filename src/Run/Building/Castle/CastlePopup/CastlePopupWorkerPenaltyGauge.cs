@@ -51,8 +51,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 			Castle.OnCastleChanged -= this.CheckCastleChanged;
 			// The instance event is left alone when the town manager or its building owner is
 			// already gone.
-			bool flag = TPSingleton<TownManager>.Exist() && TPSingleton<TownManager>.Instance.BuildingOwner != null;
-			if (flag)
+			if (TPSingleton<TownManager>.Exist() && TPSingleton<TownManager>.Instance.BuildingOwner != null)
 			{
 				TPSingleton<TownManager>.Instance.BuildingOwner.Castle.OnBuildingConstruction -= this.CheckGaugeDisplay;
 			}
@@ -62,8 +61,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		{
 			// Subscribed in Start, so changes before Start are not seen.
 			Castle.OnCastleChanged += this.CheckCastleChanged;
-			bool flag = TPSingleton<TownManager>.Exist() && TPSingleton<TownManager>.Instance.BuildingOwner != null;
-			if (flag)
+			if (TPSingleton<TownManager>.Exist() && TPSingleton<TownManager>.Instance.BuildingOwner != null)
 			{
 				TPSingleton<TownManager>.Instance.BuildingOwner.Castle.OnBuildingConstruction += this.CheckGaugeDisplay;
 			}
@@ -72,7 +70,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		public override bool CanDisplayTooltip()
 		{
 			WorkerSlot workerSlot = this.BuildingSlot as WorkerSlot;
-			return workerSlot != null && workerSlot != null;
+			return workerSlot != null;
 		}
 
 		public override ImportanceString[] GetComputationDetailsTooltipTexts()
@@ -87,8 +85,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 			{
 				// An empty slot shows only the base duration line, with a plus sign on the number;
 				// a filled slot uses the base breakdown.
-				bool flag = this.BuildingSlot.Villager == null;
-				if (flag)
+				if (this.BuildingSlot.Villager == null)
 				{
 					StringBuilder stringBuilder = new StringBuilder();
 					float gaugeCompleteTime = workerSlot.GaugeCompleteTime;
@@ -109,9 +106,8 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 
 		public override string GetTotalValueTooltipText()
 		{
-			bool flag = this.BuildingSlot.Villager == null;
 			string result;
-			if (flag)
+			if (this.BuildingSlot.Villager == null)
 			{
 				// Same duration text without the sign, shown as the total while the slot is empty.
 				result = Localizer.Format("WorkerSlot_GaugeDuration", new object[]

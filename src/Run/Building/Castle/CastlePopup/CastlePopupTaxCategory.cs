@@ -21,8 +21,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		{
 			this.CurrentTaxCategory = newTaxCategory;
 			// A null category leaves the row untouched and unsubscribed.
-			bool flag = this.CurrentTaxCategory == null;
-			if (!flag)
+			if (this.CurrentTaxCategory != null)
 			{
 				this.classIcon.sprite = this.classIconsDico.GetSpriteById(this.CurrentTaxCategory.VillagerClass.Id);
 				this.Refresh();
@@ -49,11 +48,10 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 
 		public void Refresh()
 		{
-			bool flag = this.CurrentTaxCategory == null || this.CurrentTaxCategory.VillagerClass == null;
-			if (!flag)
+			if (this.CurrentTaxCategory != null && this.CurrentTaxCategory.VillagerClass != null)
 			{
-				((Component)this.increaseButton).gameObject.SetActive(this.CurrentTaxCategory.GetNextTaxLevel() != null);
-				((Component)this.decreaseButton).gameObject.SetActive(this.CurrentTaxCategory.GetPreviousTaxLevel() != null);
+				this.increaseButton.gameObject.SetActive(this.CurrentTaxCategory.GetNextTaxLevel() != null);
+				this.decreaseButton.gameObject.SetActive(this.CurrentTaxCategory.GetPreviousTaxLevel() != null);
 				// Neighbour tooltips are rebound each refresh because the previous and next levels
 				// move with the current one.
 				this.increaseTooltipDisplayer.SetTooltipClient(this.CurrentTaxCategory.GetNextTaxLevel(), true);
@@ -67,8 +65,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		{
 			base.OnDestroy();
 			// Skipped when the town manager is already gone during teardown.
-			bool flag = TPSingleton<TownManager>.Exist() && this.CurrentTaxCategory != null;
-			if (flag)
+			if (TPSingleton<TownManager>.Exist() && this.CurrentTaxCategory != null)
 			{
 				this.CurrentTaxCategory.OnTaxLevelChanged -= this.Refresh;
 			}

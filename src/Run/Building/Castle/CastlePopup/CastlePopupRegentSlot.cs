@@ -36,17 +36,15 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		{
 			// An occupied slot is never replaced by a drop; a null villager is refused the same
 			// way and logged.
-			bool flag = droppedVillager == null || this.UnlockableSlot.Villager != null;
 			bool result;
-			if (flag)
+			if (droppedVillager == null || this.UnlockableSlot.Villager != null)
 			{
 				TPSingleton<TownManager>.Instance.VillagerOwner.Log("We can't replace the villager in the regent slot.", 0, false, false);
 				result = false;
 			}
 			else
 			{
-				bool flag2 = !this.CanDrop(droppedVillager);
-				if (flag2)
+				if (!this.CanDrop(droppedVillager))
 				{
 					result = false;
 				}
@@ -75,8 +73,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		public StringCanDisplayTrait GetDescriptionTooltipText()
 		{
 			// The adult age is passed so the description can state when the regency ends.
-			object[] obj = new object[] { TPSingleton<TownManager>.Instance.VillagerOwner.AdultAge };
-			return Localizer.Format("CastlePopup_RegentTooltip_Description", obj);
+			return Localizer.Format("CastlePopup_RegentTooltip_Description", new object[] { TPSingleton<TownManager>.Instance.VillagerOwner.AdultAge });
 		}
 
 		public string GetTitleTooltipText()

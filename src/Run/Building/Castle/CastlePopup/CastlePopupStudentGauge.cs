@@ -10,11 +10,10 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 	{
 		public override void RefreshGaugeState()
 		{
-			BuildingPopupWorkerGauge.ProductionGaugeState currentGaugeState = this.CurrentGaugeState;
+			BuildingPopupWorkerGauge.ProductionGaugeState previousGaugeState = this.CurrentGaugeState;
 			// Warning only when the building has mentoring effects, the student slot is filled and
 			// its linked mentor slot is empty; the cast assumes the slot is a StudentSlot.
-			bool flag = this.BuildingSlot.Building.HasMentoringEffects && this.BuildingSlot.Villager != null && (this.BuildingSlot as StudentSlot).LinkedMentorSlot.Villager == null;
-			if (flag)
+			if (this.BuildingSlot.Building.HasMentoringEffects && this.BuildingSlot.Villager != null && (this.BuildingSlot as StudentSlot).LinkedMentorSlot.Villager == null)
 			{
 				this.CurrentGaugeState = BuildingPopupWorkerGauge.ProductionGaugeState.Warning;
 			}
@@ -23,8 +22,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 				this.CurrentGaugeState = BuildingPopupWorkerGauge.ProductionGaugeState.Legal;
 			}
 			// Recolours only on a real state change.
-			bool flag2 = this.CurrentGaugeState != currentGaugeState;
-			if (flag2)
+			if (this.CurrentGaugeState != previousGaugeState)
 			{
 				this.RefreshGaugeColor();
 			}

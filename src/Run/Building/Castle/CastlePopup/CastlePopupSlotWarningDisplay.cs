@@ -32,18 +32,15 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		public virtual void ChangeVillagerSlot(VillagerSlot newVillagerSlot)
 		{
 			// Rebinding the same slot is a no-op, so the handler is never subscribed twice.
-			bool flag = newVillagerSlot == this.VillagerSlot;
-			if (!flag)
+			if (newVillagerSlot != this.VillagerSlot)
 			{
-				bool flag2 = this.VillagerSlot != null;
-				if (flag2)
+				if (this.VillagerSlot != null)
 				{
 					// Unsubscribe from the old slot before switching, or its changes would still
 					// toggle this warning.
 					this.VillagerSlot.OnVillagerChanged -= this.CheckVillagerChanged;
 				}
-				bool flag3 = newVillagerSlot != null;
-				if (flag3)
+				if (newVillagerSlot != null)
 				{
 					newVillagerSlot.OnVillagerChanged += this.CheckVillagerChanged;
 				}
@@ -61,15 +58,14 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 
 		protected virtual void OnDestroy()
 		{
-			bool flag = this.VillagerSlot != null;
-			if (flag)
+			if (this.VillagerSlot != null)
 			{
 				// Drop the subscription so the slot does not call back into a destroyed object.
 				this.VillagerSlot.OnVillagerChanged -= this.CheckVillagerChanged;
 			}
 		}
 
-		private void CheckVillagerChanged(Run.Villager.Villager newHeir)
+		private void CheckVillagerChanged(Run.Villager.Villager newVillager)
 		{
 			this.ChangeWarningDisplay();
 		}

@@ -35,9 +35,8 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 
 		protected int GetTotalTaxesAmount()
 		{
-			bool flag = this.LinkedResource == null;
 			int result;
-			if (flag)
+			if (this.LinkedResource == null)
 			{
 				result = 0;
 			}
@@ -52,8 +51,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
-			bool flag = this.LinkedResource != null;
-			if (flag)
+			if (this.LinkedResource != null)
 			{
 				this.LinkedResource.OnProductionChanged -= this.CheckOnProductionChanged;
 			}
@@ -82,12 +80,10 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 		{
 			this.CastleTaxer = TPSingleton<TownManager>.Instance.BuildingOwner.Castle.CastleTaxer;
 			// Without a configured resource nothing is bound and the tooltip client is never set.
-			bool flag = this.refResource != null;
-			if (flag)
+			if (this.refResource != null)
 			{
 				this.LinkedResource = TPSingleton<TownManager>.Instance.ResourcesOwner.GetResourceById(this.refResource.Id);
-				bool flag2 = this.LinkedResource != null;
-				if (flag2)
+				if (this.LinkedResource != null)
 				{
 					this.LinkedResource.OnProductionChanged += this.CheckOnProductionChanged;
 				}
@@ -104,35 +100,35 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 
 		public ImportanceString[] GetComputationDetailsTooltipTexts()
 		{
-			List<ImportanceString> list = new List<ImportanceString>();
+			List<ImportanceString> lines = new List<ImportanceString>();
 			// The first line states the tax timer duration, the span the total refers to.
-			StringBuilder stringBuilder = new StringBuilder(Localizer.Format("TaxesTotal_Tooltip_Computation_Title", new object[]
+			StringBuilder taxPeriodBuilder = new StringBuilder(Localizer.Format("TaxesTotal_Tooltip_Computation_Title", new object[]
 			{
 				string.Format("<style=\"Number\">{0}{1}</style>", string.Empty, TPSingleton<TownManager>.Instance.BuildingOwner.Castle.CastleTaxer.TaxTimerDuration)
 			}));
-			list.Add(stringBuilder.ToImportanceString(0));
-			StringBuilder stringBuilder2 = new StringBuilder(Localizer.Format("TaxesTotal_Tooltip_Computation_Gold", new object[]
+			lines.Add(taxPeriodBuilder.ToImportanceString(0));
+			StringBuilder goldBuilder = new StringBuilder(Localizer.Format("TaxesTotal_Tooltip_Computation_Gold", new object[]
 			{
 				string.Format("<style=\"Number\">{0}{1}</style>", string.Empty, this.totalTaxProduction),
 				((this.LinkedResource != null) ? Localizer.Get(this.LinkedResource.NameLocaKey) : string.Empty) + " " + ((this.LinkedResource != null) ? string.Format("<sprite name=\"{0}\">", this.LinkedResource.Id) : string.Empty)
 			}));
-			list.Add(stringBuilder2.ToImportanceString(1));
+			lines.Add(goldBuilder.ToImportanceString(1));
 			StringBuilder builder = new StringBuilder(Localizer.Get("TaxesTotal_Tooltip_Morale_Title"));
-			list.Add(builder.ToImportanceString(1));
+			lines.Add(builder.ToImportanceString(1));
 			// Each category's current level must be non-null here, as its morale value is read
 			// directly.
 			for (int i = 0; i < this.CastleTaxer.TaxCategories.Length; i++)
 			{
 				CastleTaxCategory castleTaxCategory = this.CastleTaxer.TaxCategories[i];
 				float moraleLostAmount = castleTaxCategory.GetCurrentTaxLevel().GetMoraleLostAmount();
-				StringBuilder stringBuilder3 = new StringBuilder(Localizer.Format("TaxesTotal_Tooltip_Computation_Morale", new object[]
+				StringBuilder classMoraleBuilder = new StringBuilder(Localizer.Format("TaxesTotal_Tooltip_Computation_Morale", new object[]
 				{
 					string.Format("<style=\"Number\">{0}{1}</style>", string.Empty, moraleLostAmount) + " " + string.Format("<sprite name=\"{0}\">", (moraleLostAmount > 0f) ? "MoraleGood" : "MoraleBad"),
 					Localizer.Get(castleTaxCategory.VillagerClass.NameLocaKey)
 				}));
-				list.Add(stringBuilder3.ToImportanceString(2));
+				lines.Add(classMoraleBuilder.ToImportanceString(2));
 			}
-			return list.ToArray();
+			return lines.ToArray();
 		}
 
 		public string GetTotalValueTooltipText()

@@ -5,6 +5,7 @@ using Kingdom.Run.Villager.Slot;
 using System;
 using TPLib;
 using TPLib.Localization;
+using TPLib.Log;
 using TPLib.UI.Tooltips;
 using TPLib.UI.Tooltips.TooltipClassInterface;
 using UnityEngine;
@@ -39,7 +40,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 			bool result;
 			if (droppedVillager == null || this.UnlockableSlot.Villager != null)
 			{
-				TPSingleton<TownManager>.Instance.VillagerOwner.Log("We can't replace the villager in the regent slot.", 0, false, false);
+				TPSingleton<TownManager>.Instance.VillagerOwner.Log("We can't replace the villager in the regent slot.", CLogLevel.Verbose, false, false);
 				result = false;
 			}
 			else

@@ -6,6 +6,7 @@ using Kingdom.Run.Villager.Identity;
 using Kingdom.Run.Villager.Identity.Display;
 using Kingdom.Run.Villager.Slot;
 using TPLib;
+using TPLib.Log;
 using UnityEngine;
 
 namespace Kingdom.Run.Building.Castle.CastlePopup
@@ -49,7 +50,7 @@ namespace Kingdom.Run.Building.Castle.CastlePopup
 
 		public override bool DropVillager(Run.Villager.Villager droppedVillager)
 		{
-			TPSingleton<TownManager>.Instance.VillagerOwner.Log("Impossible to drop a villager in a regular CastlePopupSlot.", 0, false, false);
+			TPSingleton<TownManager>.Instance.VillagerOwner.Log("Impossible to drop a villager in a regular CastlePopupSlot.", CLogLevel.Verbose, false, false);
 			// Always returns false here, since CanDrop is false in this class.
 			return this.CanDrop(droppedVillager);
 		}

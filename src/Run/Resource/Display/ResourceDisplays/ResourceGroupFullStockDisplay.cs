@@ -66,11 +66,11 @@ namespace Kingdom.Run.Resource.Display.ResourceDisplays {
 
 
 		protected override bool TrySwitchLinkedResource(Resource newResource) {
-			var b = base.TrySwitchLinkedResource(newResource);
+			var switched = base.TrySwitchLinkedResource(newResource);
 			// Re-registers this display as a tooltip client after every switch, whether or not the
 			// switch succeeded.
 			TpGenericTooltipDisplayer.SetTooltipClient(this, true);
-			return b;
+			return switched;
 		}
 
 		protected override void UnregisterEvents() {
@@ -94,13 +94,13 @@ namespace Kingdom.Run.Resource.Display.ResourceDisplays {
 
 		public IconString[] GetTooltipLines() {
 			// A single localized line with no icon and no resource figures.
-			var text1 = new IconString(text: null, icon: null) {
+			var line = new IconString(text: null, icon: null) {
 				Text = Localizer.Get("Resource_Tooltip_ResourceMaxStock_Feedback"),
 				Icon = null
 			};
 
 			return new[] {
-				text1,
+				line,
 			};
 		}
 

@@ -64,7 +64,7 @@ namespace Kingdom.Run.House.Display
         protected override void Start()
         {
             base.Start();
-            if ((bool)TooltipDisplayer)
+            if (TooltipDisplayer)
             {
                 TooltipDisplayer.SetTooltipClient(this, true);
             }

@@ -30,12 +30,12 @@ namespace Kingdom.Run.House.Display
 		protected string GetHouseCostLocalized()
 		{
 			string text = string.Empty;
-			ResourceAmount[] array = TPSingleton<TownManager>.Instance?.Road.NewHouseCosts?.Costs;
-			if (array != null && array.Length != 0)
+			ResourceAmount[] costs = TPSingleton<TownManager>.Instance?.Road.NewHouseCosts?.Costs;
+			if (costs != null && costs.Length != 0)
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < costs.Length; i++)
 				{
-					text = text + TPLib.Localization.Localizer.Format(resourceFormatTextKey, array[i].Amount, array[i].Resource.Id) + resourceSeparator;
+					text = text + TPLib.Localization.Localizer.Format(resourceFormatTextKey, costs[i].Amount, costs[i].Resource.Id) + resourceSeparator;
 				}
 				// Trims the trailing separator added after the last item; an empty separator
 				// removes nothing.

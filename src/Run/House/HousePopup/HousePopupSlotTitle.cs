@@ -24,7 +24,7 @@ namespace Kingdom.Run.House.HousePopup
 		{
 			// Reference comparison skips re-subscribing when the same slot is passed again, so the
 			// handler is never attached twice.
-			if ((object)newVillagerSlot == (object)CurrentVillagerSlot)
+			if (newVillagerSlot == CurrentVillagerSlot)
 			{
 				return;
 			}
@@ -59,7 +59,7 @@ namespace Kingdom.Run.House.HousePopup
 		{
 			// Text is only formatted once the formatting manager exists and is alive; otherwise
 			// the label keeps its previous text.
-			if (TPSingleton<TextFormattingManager>.Exist() && (UnityEngine.Object)TPSingleton<TextFormattingManager>.Instance != (UnityEngine.Object)null)
+			if (TPSingleton<TextFormattingManager>.Exist() && TPSingleton<TextFormattingManager>.Instance != null)
 			{
 				TextMeshProUGUI obj = slotTitleText;
 				TextFormattingManager instance = TPSingleton<TextFormattingManager>.Instance;

@@ -61,16 +61,14 @@ namespace Kingdom.Run.House.HousePopup
 			// the label keeps its previous text.
 			if (TPSingleton<TextFormattingManager>.Exist() && TPSingleton<TextFormattingManager>.Instance != null)
 			{
-				TextMeshProUGUI obj = slotTitleText;
 				TextFormattingManager instance = TPSingleton<TextFormattingManager>.Instance;
-				string str = Localizer.Get(slotTitleTextKey);
+				string slotTitle = Localizer.Get(slotTitleTextKey);
 				ITextActor[] textActors = new ITextActor[1];
-				ITextActor[] array = textActors;
 				ITextActor villager = CurrentVillagerSlot?.Villager;
 				// With no slot or no villager, a male empty actor stands in so the format call
 				// always gets one actor.
-				array[0] = villager ?? new EmptyTextActor(TextGender.Male);
-				obj.text = instance.Format(str, textActors);
+				textActors[0] = villager ?? new EmptyTextActor(TextGender.Male);
+				slotTitleText.text = instance.Format(slotTitle, textActors);
 			}
 		}
 

@@ -67,8 +67,7 @@ namespace Kingdom.Run.Villager.Identity
 			{
 				// An undetermined sex is picked at random; the serialized female field is used
 				// only when isSexDetermined is set.
-				bool flag = this.isSexDetermined ? this.female : Framework.Extensions.RandomBool();
-				this.Female = flag;
+				this.Female = this.isSexDetermined ? this.female : Framework.Extensions.RandomBool();
 			}
 		}
 		public override string ToString()

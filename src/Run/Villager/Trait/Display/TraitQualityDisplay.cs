@@ -108,11 +108,11 @@ namespace Kingdom.Run.Villager.Trait.Display
 			image.enabled = true;
 			// Colours are keyed by the quality enum's name; a missing entry leaves the previous
 			// colour in place.
-			var c = colorDictionary.GetColorById(LinkedTrait.Quality.ToString());
-			if (c == null)
+			var color = colorDictionary.GetColorById(LinkedTrait.Quality.ToString());
+			if (color == null)
 				return;
 				
-			image.color = c.Value;
+			image.color = color.Value;
 		}
 
 		/// <summary>

@@ -48,7 +48,7 @@ namespace Kingdom.Run.Villager.SocialRelation
         /// <summary>
         /// Initialised with an empty delegate so raising it never hits a null event.
         /// </summary>
-        public static event Action<Villager, Villager> OnARelationChanged = delegate(Villager a, Villager b)
+        public static event Action<Villager, Villager> OnARelationChanged = delegate(Villager villager, Villager otherVillager)
           {
           };
 

@@ -43,7 +43,7 @@ namespace Kingdom.Application.RunSettings
 
         public bool CanDisplayTooltip() { return true; }
         public string GetTitleTooltipText() { return Localization.Localizer.Get(tooltipTitleTextKey); }
-        public StringCanDisplayTrait GetDescriptionTooltipText() { return (StringCanDisplayTrait)Localization.Localizer.Get(tooltipDescriptionTextKey); }
+        public StringCanDisplayTrait GetDescriptionTooltipText() { return Localization.Localizer.Get(tooltipDescriptionTextKey); }
 
         public string GetTotalValueTooltipText()
         {

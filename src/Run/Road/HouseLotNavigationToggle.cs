@@ -141,7 +141,7 @@ namespace Kingdom.Run.Road
 
         public Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces.StringCanDisplayTrait GetDescriptionTooltipText()
         {
-            return (StringCanDisplayTrait)(this.LinkedHouseLotWorld.LinkedHouseLot.IsUnlocked ? Localizer.Get("RoadHUD_HouseLot_Tooltip_Description") : Localizer.Get("RoadHUD_HouseLot_Locked_Tooltip_Description"));
+            return this.LinkedHouseLotWorld.LinkedHouseLot.IsUnlocked ? Localizer.Get("RoadHUD_HouseLot_Tooltip_Description") : Localizer.Get("RoadHUD_HouseLot_Locked_Tooltip_Description");
         }
 
         public string GetTitleTooltipText()

@@ -455,7 +455,7 @@ namespace Kingdom.Run.Service
 
         public StringCanDisplayTrait GetDescriptionTooltipText()
         {
-            return (StringCanDisplayTrait)Localizer.Get(DescriptionLocaKey);
+            return Localizer.Get(DescriptionLocaKey);
         }
 
         public string GetTotalValueTooltipText()

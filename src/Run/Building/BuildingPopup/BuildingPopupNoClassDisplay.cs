@@ -108,9 +108,9 @@ namespace Kingdom.Run.Building.BuildingPopup
         {
             if (Building is IllegalBuilding)
             {
-                return (StringCanDisplayTrait)Localizer.Get("BuildingPopupTitle_ClassTooltip_Description_Illicit");
+                return Localizer.Get("BuildingPopupTitle_ClassTooltip_Description_Illicit");
             }
-            return (StringCanDisplayTrait)Localizer.Get("BuildingPopupTitle_ClassTooltip_Description_Service");
+            return Localizer.Get("BuildingPopupTitle_ClassTooltip_Description_Service");
         }
 
         public string GetTitleTooltipText()

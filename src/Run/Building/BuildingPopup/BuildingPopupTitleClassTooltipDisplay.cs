@@ -116,7 +116,7 @@ namespace Kingdom.Run.Building.BuildingPopup
 
             }
 
-            return (StringCanDisplayTrait)descriptionTooltipTextBuilder.ToString();
+            return descriptionTooltipTextBuilder.ToString();
         }
 
         public string GetTitleTooltipText()

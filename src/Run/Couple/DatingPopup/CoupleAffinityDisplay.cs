@@ -128,7 +128,7 @@ namespace Kingdom.Run.Couple.DatingPopup
 
         public string GetTotalValueTooltipText() => GetCoupleAffinity().ShowAsPercentage();
 
-        public StringCanDisplayTrait GetDescriptionTooltipText() => (StringCanDisplayTrait)Localizer.Get("CoupleAffinity_Tooltip_Description");
+        public StringCanDisplayTrait GetDescriptionTooltipText() => Localizer.Get("CoupleAffinity_Tooltip_Description");
 
         public string GetTitleTooltipText() => Localizer.Get("CoupleAffinity_Tooltip_Title");
 

@@ -149,7 +149,7 @@ namespace Kingdom.Run.House.HousePopup
 
         public StringCanDisplayTrait GetDescriptionTooltipText()
         {
-            return (StringCanDisplayTrait)Localizer.Get(
+            return Localizer.Get(
                 "HousePopup_Tooltip_BreakUpButton_Description");
         }
 

@@ -611,7 +611,7 @@ namespace Kingdom.Run.Villager.Trait
 
         public StringCanDisplayTrait GetDescriptionTooltipText()
         {
-            return (StringCanDisplayTrait)string.Format("<i>{0}</i>", Localizer.Get(DescriptionLocaKey));
+            return string.Format("<i>{0}</i>", Localizer.Get(DescriptionLocaKey));
         }
 
         public string GetTitleTooltipText()

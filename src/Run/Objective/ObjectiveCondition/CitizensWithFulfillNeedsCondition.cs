@@ -50,11 +50,11 @@ namespace Kingdom.Run.Objective.ObjectiveCondition
         /// A villager is removed before its needs are re-evaluated, so it is only counted again if
         /// it still qualifies afterwards.
         /// </summary>
-        private void BeforeNeedSatisfied(NeedOwner obj)
+        private void BeforeNeedSatisfied(NeedOwner needOwner)
         {
-            if (villagersWithNeedsFulfilled?.Contains(obj.LinkedCitizen.Villager.Id) == true)
+            if (villagersWithNeedsFulfilled?.Contains(needOwner.LinkedCitizen.Villager.Id) == true)
             {
-                villagersWithNeedsFulfilled.Remove(obj.LinkedCitizen.Villager.Id);
+                villagersWithNeedsFulfilled.Remove(needOwner.LinkedCitizen.Villager.Id);
             }
         }
 

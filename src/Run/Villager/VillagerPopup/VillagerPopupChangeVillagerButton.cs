@@ -44,7 +44,7 @@ namespace Kingdom.Run.Villager.VillagerPopup
             if( TownManager.Exist() ) { TownManager.Instance.VillagerOwner.OnVillagerAdded += this.RefreshOnVillagerAdded; }
         }
 
-        void RefreshOnVillagerAdded(Villager obj)
+        void RefreshOnVillagerAdded(Villager villager)
         {
             Refresh();
         }

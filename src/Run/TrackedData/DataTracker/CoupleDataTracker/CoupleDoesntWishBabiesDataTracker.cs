@@ -37,14 +37,14 @@ namespace Kingdom.Run.TrackedData.DataTracker.CoupleDataTracker
             MarriedCouple.OnACoupleIsForcingNoBabiesChanged -= ChangeAmountOfCouplesNotWishingBabies;
         }
 
-        private void ChangeAmountOfCouplesNotWishingBabies(MarriedCouple obj)
+        private void ChangeAmountOfCouplesNotWishingBabies(MarriedCouple couple)
         {
             if (!CanRegisterData)
                 return;
 
             // A couple refusing babies adds one and the method returns so the decrement below is
             // skipped.
-            if (obj.IsForcingNoBabies)
+            if (couple.IsForcingNoBabies)
             {
                 IncrementCurrentValue(1);
                 TrackedDataManager.Instance.DataTrackersOwner.Log(

@@ -32,13 +32,13 @@ namespace Kingdom.Run.TownEvent.EventEffect
       {
         // The affection villager is looked up lazily and cached, so the description shows a red
         // placeholder until that slot holds a villager.
-        if ((UnityEngine.Object) this.AffectionTargetVillager == (UnityEngine.Object) null)
-          return string.Format("<color=red>Missing {0}</color>", (object) this.affectionTargetId);
+        if (this.AffectionTargetVillager == null)
+          return string.Format("<color=red>Missing {0}</color>", this.affectionTargetId);
         // Assumes the trait has an affinity bonus effect; without one the result is null and the
         // next line throws.
-        AffinityBonusTraitEffect affinityBonusTraitEffect = Array.Find<Kingdom.Run.Villager.Trait.TraitEffect.TraitEffect>(this.traitToAdd.RefTraitEffects, (Predicate<Kingdom.Run.Villager.Trait.TraitEffect.TraitEffect>) (effect => effect is AffinityBonusTraitEffect)) as AffinityBonusTraitEffect;
+        AffinityBonusTraitEffect affinityBonusTraitEffect = Array.Find<Kingdom.Run.Villager.Trait.TraitEffect.TraitEffect>(this.traitToAdd.RefTraitEffects, effect => effect is AffinityBonusTraitEffect) as AffinityBonusTraitEffect;
         // The bonus is a fraction shown as a signed percentage: -0.25 becomes "- 25".
-        return Localizer.Format(this.DescriptionKey, (object) string.Format("{0} {1}", (double) affinityBonusTraitEffect.AffectionBonus >= 0.0 ? (object) "+" : (object) "-", (object) Mathf.RoundToInt(Mathf.Abs(affinityBonusTraitEffect.AffectionBonus) * 100f)), (object) this.affectionTargetVillager.Identity.FullName);
+        return Localizer.Format(this.DescriptionKey, string.Format("{0} {1}", affinityBonusTraitEffect.AffectionBonus >= 0.0 ? "+" : "-", Mathf.RoundToInt(Mathf.Abs(affinityBonusTraitEffect.AffectionBonus) * 100f)), this.affectionTargetVillager.Identity.FullName);
       }
     }
 
@@ -48,18 +48,18 @@ namespace Kingdom.Run.TownEvent.EventEffect
       {
         // Once found, the villager is cached for the life of this effect instance, even if the
         // slot changes later.
-        if ((UnityEngine.Object) this.affectionTargetVillager != (UnityEngine.Object) null)
+        if (this.affectionTargetVillager != null)
           return this.affectionTargetVillager;
         EventSlot eventSlot = this.Event.Slots[this.affectionTargetId];
         if (eventSlot == null)
         {
-          TPSingleton<TownManager>.Instance.EventOwner.LogError((object) "The AddAffectionTraitEventEffect was canceled because there is no affectionSlot.");
-          return (Kingdom.Run.Villager.Villager) null;
+          TPSingleton<TownManager>.Instance.EventOwner.LogError("The AddAffectionTraitEventEffect was canceled because there is no affectionSlot.");
+          return null;
         }
-        if ((UnityEngine.Object) eventSlot.Villager == (UnityEngine.Object) null)
+        if (eventSlot.Villager == null)
         {
-          TPSingleton<TownManager>.Instance.EventOwner.LogError((object) string.Format("The AddAffectionTraitEventEffect was canceled because the affectionSlot {0} is empty. Was the event force triggered?", (object) this.affectionTargetId));
-          return (Kingdom.Run.Villager.Villager) null;
+          TPSingleton<TownManager>.Instance.EventOwner.LogError(string.Format("The AddAffectionTraitEventEffect was canceled because the affectionSlot {0} is empty. Was the event force triggered?", this.affectionTargetId));
+          return null;
         }
         this.affectionTargetVillager = eventSlot.Villager;
         return this.affectionTargetVillager;
@@ -74,34 +74,34 @@ namespace Kingdom.Run.TownEvent.EventEffect
       this.affectionTargetId = affinityTraitEventEffect.affectionTargetId;
     }
 
-    public override EventEffect CreateInstance() => (EventEffect) new AddAffinityTraitEventEffect();
+    public override EventEffect CreateInstance() => new AddAffinityTraitEventEffect();
 
     public override void TriggerEffect()
     {
       base.TriggerEffect();
-      if ((UnityEngine.Object) this.TargetSlot.Villager == (UnityEngine.Object) null)
+      if (this.TargetSlot.Villager == null)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogError((object) string.Format("The AddAffectionTraitEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.ActorTargetId));
+        TPSingleton<TownManager>.Instance.EventOwner.LogError(string.Format("The AddAffectionTraitEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.ActorTargetId));
       }
       else
       {
-        if ((UnityEngine.Object) this.AffectionTargetVillager == (UnityEngine.Object) null)
+        if (this.AffectionTargetVillager == null)
         {
-          TPSingleton<TownManager>.Instance.EventOwner.LogError((object) string.Format("The AddAffectionTraitEventEffect was canceled because the affection slot {0} is empty. Was the event force triggered?", (object) this.affectionTargetId));
+          TPSingleton<TownManager>.Instance.EventOwner.LogError(string.Format("The AddAffectionTraitEventEffect was canceled because the affection slot {0} is empty. Was the event force triggered?", this.affectionTargetId));
         }
         else
         {
           // The shared trait asset is pointed at the affection villager before the check, so this
           // happens even when the trait is then refused.
           this.traitToAdd.VillagerId = this.affectionTargetVillager.Id;
-          if (!this.TargetSlot.Villager.TraitsOwner.CanAddTrait((Trait) this.traitToAdd))
+          if (!this.TargetSlot.Villager.TraitsOwner.CanAddTrait(this.traitToAdd))
             return;
-          TraitSource traitSource = (TraitSource) null;
-          if ((UnityEngine.Object) TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource != (UnityEngine.Object) null)
+          TraitSource traitSource = null;
+          if (TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource != null)
             traitSource = TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource.GetTraitSourceInstance();
           this.TargetSlot.Villager.TraitsOwner.AddTraits(new Trait[1]
           {
-            (Trait) this.traitToAdd
+            this.traitToAdd
           }, false, false, false, true, traitSource);
         }
       }

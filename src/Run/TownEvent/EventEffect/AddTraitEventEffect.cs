@@ -21,7 +21,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
 
     public override string DescriptionLoca
     {
-      get => Localizer.Format(this.DescriptionKey, (object) Localizer.Get(this.traitToAdd.NameLocaKey));
+      get => Localizer.Format(this.DescriptionKey, Localizer.Get(this.traitToAdd.NameLocaKey));
     }
 
     public override void Copy(EventEffect effectToCopy)
@@ -31,14 +31,14 @@ namespace Kingdom.Run.TownEvent.EventEffect
       this.traitToAdd = addTraitEventEffect.traitToAdd;
     }
 
-    public override EventEffect CreateInstance() => (EventEffect) new AddTraitEventEffect();
+    public override EventEffect CreateInstance() => new AddTraitEventEffect();
 
     public override void TriggerEffect()
     {
       base.TriggerEffect();
-      if ((UnityEngine.Object) this.TargetSlot.Villager == (UnityEngine.Object) null)
+      if (this.TargetSlot.Villager == null)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogError((object) string.Format("The AddTraitEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.ActorTargetId));
+        TPSingleton<TownManager>.Instance.EventOwner.LogError(string.Format("The AddTraitEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.ActorTargetId));
       }
       else
       {
@@ -46,8 +46,8 @@ namespace Kingdom.Run.TownEvent.EventEffect
         if (!this.TargetSlot.Villager.TraitsOwner.CanAddTrait(this.traitToAdd))
           return;
         // When no event trait source is configured, the trait is added with a null source.
-        TraitSource traitSource = (TraitSource) null;
-        if ((UnityEngine.Object) TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource != (UnityEngine.Object) null)
+        TraitSource traitSource = null;
+        if (TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource != null)
           traitSource = TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource.GetTraitSourceInstance();
         this.TargetSlot.Villager.TraitsOwner.AddTraits(new Trait[1]
         {

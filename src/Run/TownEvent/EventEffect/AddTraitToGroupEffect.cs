@@ -38,7 +38,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
       {
         // The work detail is only shown when workTarget is set; a null work target (meaning
         // unemployed) adds no work detail.
-        return Localizer.Format(this.DescriptionKey, (object) Localizer.Get(this.traitToAdd.NameLocaKey), this.isTargetingByWork && (UnityEngine.Object) this.workTarget != (UnityEngine.Object) null ? (object) Localizer.Format("EventEffect_Description_AddTraitToGroupWorkDetail", (object) TPSingleton<TextFormattingManager>.Instance.Format(this.workTarget.BuildingProfile.LinkedWork.GetLocalizedWorkName(), (ITextActor) new EmptyTextActor(TextGender.Male))) : (object) string.Empty, (UnityEngine.Object) this.classTarget != (UnityEngine.Object) null ? (object) Localizer.Format("EventEffect_Description_AddTraitToGroupClassDetail", (object) Localizer.Get(this.classTarget.NameLocaKey)) : (object) string.Empty);
+        return Localizer.Format(this.DescriptionKey, Localizer.Get(this.traitToAdd.NameLocaKey), this.isTargetingByWork && this.workTarget != null ? Localizer.Format("EventEffect_Description_AddTraitToGroupWorkDetail", TPSingleton<TextFormattingManager>.Instance.Format(this.workTarget.BuildingProfile.LinkedWork.GetLocalizedWorkName(), new EmptyTextActor(TextGender.Male))) : string.Empty, this.classTarget != null ? Localizer.Format("EventEffect_Description_AddTraitToGroupClassDetail", Localizer.Get(this.classTarget.NameLocaKey)) : string.Empty);
       }
     }
 
@@ -54,7 +54,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
       this.classTarget = addTraitToGroupEffect.classTarget;
     }
 
-    public override EventEffect CreateInstance() => (EventEffect) new AddTraitToGroupEffect();
+    public override EventEffect CreateInstance() => new AddTraitToGroupEffect();
 
     public override void Init()
     {
@@ -66,14 +66,14 @@ namespace Kingdom.Run.TownEvent.EventEffect
       // With work targeting on, a null workTarget picks unemployed villagers, and a set one picks
       // villagers whose building has the same Id.
       if (this.isTargetingByWork)
-        livingVillagers = livingVillagers.FindAll((Predicate<Kingdom.Run.Villager.Villager>) (villager => (UnityEngine.Object) villager != (UnityEngine.Object) null && ((UnityEngine.Object) villager.BuildingSlot?.Building == (UnityEngine.Object) null && (UnityEngine.Object) this.workTarget == (UnityEngine.Object) null || (UnityEngine.Object) villager.BuildingSlot?.Building != (UnityEngine.Object) null && (UnityEngine.Object) this.workTarget != (UnityEngine.Object) null && villager.BuildingSlot.Building.Id == this.workTarget.Id)));
+        livingVillagers = livingVillagers.FindAll(villager => villager != null && (villager.BuildingSlot?.Building == null && this.workTarget == null || villager.BuildingSlot?.Building != null && this.workTarget != null && villager.BuildingSlot.Building.Id == this.workTarget.Id));
       // Matches on the current class Id; with no classTarget set, every class passes.
-      if ((UnityEngine.Object) this.classTarget != (UnityEngine.Object) null)
-        livingVillagers = livingVillagers.FindAll((Predicate<Kingdom.Run.Villager.Villager>) (villager => (UnityEngine.Object) villager != (UnityEngine.Object) null && villager.ClassesOwner.CurrentClass.Id == this.classTarget.Id));
+      if (this.classTarget != null)
+        livingVillagers = livingVillagers.FindAll(villager => villager != null && villager.ClassesOwner.CurrentClass.Id == this.classTarget.Id);
       if (livingVillagers == null || livingVillagers.Count <= 0)
         return;
-      TraitSource traitSource = (TraitSource) null;
-      if ((UnityEngine.Object) TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource != (UnityEngine.Object) null)
+      TraitSource traitSource = null;
+      if (TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource != null)
         traitSource = TPSingleton<SettingsLinker>.Instance.TraitSourceItems.EventSource.GetTraitSourceInstance();
       // Each villager is checked on its own, so a villager that cannot take the trait does not
       // stop the others.

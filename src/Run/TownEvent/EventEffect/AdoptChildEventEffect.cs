@@ -28,11 +28,11 @@ namespace Kingdom.Run.TownEvent.EventEffect
       {
         // Reads both slot villagers without null checks, so an empty slot throws while building
         // the description.
-        return Localizer.Format(this.DescriptionKey, (object) this.Event.Slots[this.childActorId].Villager.Identity.LastName, (object) this.Event.Slots[this.parentActorId].Villager.Identity.FullName);
+        return Localizer.Format(this.DescriptionKey, this.Event.Slots[this.childActorId].Villager.Identity.LastName, this.Event.Slots[this.parentActorId].Villager.Identity.FullName);
       }
     }
 
-    public override EventEffect CreateInstance() => (EventEffect) new AdoptChildEventEffect();
+    public override EventEffect CreateInstance() => new AdoptChildEventEffect();
 
     public override void Copy(EventEffect effectToCopy)
     {
@@ -49,7 +49,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
     {
       if (this.Event.Slots[this.parentActorId]?.Villager == null || this.Event.Slots[this.childActorId]?.Villager == null)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogError((object) "The AdoptChildEventEffect was canceled because a slot holds no villager.");
+        TPSingleton<TownManager>.Instance.EventOwner.LogError("The AdoptChildEventEffect was canceled because a slot holds no villager.");
         return;
       }
       Kingdom.Run.Villager.Villager villager1 = this.Event.Slots[this.parentActorId].Villager;
@@ -58,7 +58,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
       // A family with no Liveable skips the free-slot check.
       if (liveable != null && liveable.GetEmptyChildSlotCount() < 1)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogError((object) "The AdoptChildEventEffect was canceled because there's no free child slot in the house.");
+        TPSingleton<TownManager>.Instance.EventOwner.LogError("The AdoptChildEventEffect was canceled because there's no free child slot in the house.");
       }
       else
       {
@@ -66,7 +66,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
         {
           if (villager1.Family == villager2.Family)
           {
-            TPSingleton<TownManager>.Instance.EventOwner.LogError((object) "The AdoptChildEventEffect was canceled because the child is already in the house.");
+            TPSingleton<TownManager>.Instance.EventOwner.LogError("The AdoptChildEventEffect was canceled because the child is already in the house.");
             return;
           }
           // If the adopted villager is a parent in its current family, it is removed from that
@@ -76,7 +76,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
         }
         // Affected villagers are gathered from both families and the child before the move, so the
         // notification covers the state before it changes.
-        List<Kingdom.Run.Villager.Villager> affectedGroups = (List<Kingdom.Run.Villager.Villager>) null;
+        List<Kingdom.Run.Villager.Villager> affectedGroups = null;
         VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager2.Family, (Kingdom.Run.Family.Family) null);
         VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager1.Family, (Kingdom.Run.Family.Family) null);
         VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager2);

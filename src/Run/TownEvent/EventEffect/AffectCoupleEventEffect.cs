@@ -31,15 +31,15 @@ namespace Kingdom.Run.TownEvent.EventEffect
         Kingdom.Run.Villager.Villager villagerFromActorId = this.Event.GetVillagerFromActorId(this.ActorTargetId);
         // Reads Family without a null check, unlike TriggerEffect, so a villager with no family
         // throws here.
-        if ((UnityEngine.Object) villagerFromActorId != (UnityEngine.Object) null && villagerFromActorId.Family.MarriedCouple.IsMarried())
+        if (villagerFromActorId != null && villagerFromActorId.Family.MarriedCouple.IsMarried())
         {
           // The partner is the other member of the couple, whichever side the target villager is
           // on.
           Kingdom.Run.Villager.Villager partner = villagerFromActorId.Id == villagerFromActorId.Family.MarriedCouple.Partner.Id ? villagerFromActorId.Family.MarriedCouple.Owner : villagerFromActorId.Family.MarriedCouple.Partner;
-          string format = Localizer.Format(this.DescriptionKey, (object) this.coupleEvent.EffectsDescriptionLoca);
-          return TPSingleton<TextFormattingManager>.Instance.Format(format, (ITextActor) villagerFromActorId, (ITextActor) partner);
+          string format = Localizer.Format(this.DescriptionKey, this.coupleEvent.EffectsDescriptionLoca);
+          return TPSingleton<TextFormattingManager>.Instance.Format(format, villagerFromActorId, partner);
         }
-        return Localizer.Format(this.DescriptionKey, (object) this.coupleEvent.EffectsDescriptionLoca);
+        return Localizer.Format(this.DescriptionKey, this.coupleEvent.EffectsDescriptionLoca);
       }
     }
 
@@ -52,14 +52,14 @@ namespace Kingdom.Run.TownEvent.EventEffect
       this.coupleEvent = coupleEventEffect.coupleEvent;
     }
 
-    public override EventEffect CreateInstance() => (EventEffect) new AffectCoupleEventEffect();
+    public override EventEffect CreateInstance() => new AffectCoupleEventEffect();
 
     public override void TriggerEffect()
     {
       base.TriggerEffect();
-      if ((UnityEngine.Object) this.TargetSlot.Villager == (UnityEngine.Object) null)
+      if (this.TargetSlot.Villager == null)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogError((object) string.Format("The AffectCoupleEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.ActorTargetId));
+        TPSingleton<TownManager>.Instance.EventOwner.LogError(string.Format("The AffectCoupleEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.ActorTargetId));
       }
       else
       {
@@ -69,7 +69,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
         }
         else
         {
-          TPSingleton<TownManager>.Instance.EventOwner.LogError((object) string.Format("The AffectCoupleEventEffect was canceled because the villager in the target slot {0} is not married. Was the event force triggered?", (object) this.ActorTargetId));
+          TPSingleton<TownManager>.Instance.EventOwner.LogError(string.Format("The AffectCoupleEventEffect was canceled because the villager in the target slot {0} is not married. Was the event force triggered?", this.ActorTargetId));
         }
       }
     }

@@ -22,7 +22,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
 
     public override EventTooltipCategory TooltipCategory => EventTooltipCategory.Couple;
 
-    public override EventEffect CreateInstance() => (EventEffect) new BreakUpEventEffect();
+    public override EventEffect CreateInstance() => new BreakUpEventEffect();
 
     public override void Init()
     {
@@ -31,15 +31,15 @@ namespace Kingdom.Run.TownEvent.EventEffect
     public override void TriggerEffect()
     {
       EventSlot eventSlot = this.Event.Slots[this.ActorTargetId];
-      if (eventSlot == null || (UnityEngine.Object) eventSlot.Villager == (UnityEngine.Object) null)
+      if (eventSlot == null || eventSlot.Villager == null)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogWarning((object) string.Format("The BreakUpEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.ActorTargetId));
+        TPSingleton<TownManager>.Instance.EventOwner.LogWarning(string.Format("The BreakUpEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.ActorTargetId));
       }
       else if (eventSlot.Villager.Family.MarriedCouple.IsMarried())
       {
         // The family's affected villagers are captured before BreakUp, while the couple still
         // exists.
-        List<Kingdom.Run.Villager.Villager> affectedGroups = (List<Kingdom.Run.Villager.Villager>) null;
+        List<Kingdom.Run.Villager.Villager> affectedGroups = null;
         VillagerGroups.GetAffectedVillagers(ref affectedGroups, eventSlot.Villager.Family);
         eventSlot.Villager.Family.MarriedCouple.BreakUp(MarriedCouple.EBreakUpSource.Event);
         if (affectedGroups == null || affectedGroups.Count <= 0)
@@ -48,11 +48,11 @@ namespace Kingdom.Run.TownEvent.EventEffect
       }
       else if (this.Event.WasForced)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.Log((object) string.Format("The BreakUpEventEffect was canceled because the target villager {0} is not married. The event was forced", (object) this.ActorTargetId));
+        TPSingleton<TownManager>.Instance.EventOwner.Log(string.Format("The BreakUpEventEffect was canceled because the target villager {0} is not married. The event was forced", this.ActorTargetId));
       }
       else
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogError((object) string.Format("The BreakUpEventEffect was canceled because the target villager {0} is not married. The event was NOT forced", (object) this.ActorTargetId));
+        TPSingleton<TownManager>.Instance.EventOwner.LogError(string.Format("The BreakUpEventEffect was canceled because the target villager {0} is not married. The event was NOT forced", this.ActorTargetId));
       }
     }
 
@@ -62,12 +62,12 @@ namespace Kingdom.Run.TownEvent.EventEffect
     private string GetDescriptionLoca()
     {
       EventSlot eventSlot = this.Event.Slots[this.ActorTargetId];
-      if (eventSlot == null || (UnityEngine.Object) eventSlot.Villager == (UnityEngine.Object) null)
+      if (eventSlot == null || eventSlot.Villager == null)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogWarning((object) string.Format("The BreakUpEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.ActorTargetId));
-        return (string) null;
+        TPSingleton<TownManager>.Instance.EventOwner.LogWarning(string.Format("The BreakUpEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.ActorTargetId));
+        return null;
       }
-      return eventSlot.Villager.Family.MarriedCouple.IsMarried() ? Localizer.Format(this.DescriptionKey, (object) eventSlot.Villager.Family.MarriedCouple.Owner.Identity.FirstName, (object) eventSlot.Villager.Family.MarriedCouple.Partner.Identity.FirstName) : (string) null;
+      return eventSlot.Villager.Family.MarriedCouple.IsMarried() ? Localizer.Format(this.DescriptionKey, eventSlot.Villager.Family.MarriedCouple.Owner.Identity.FirstName, eventSlot.Villager.Family.MarriedCouple.Partner.Identity.FirstName) : null;
     }
   }
 }

@@ -39,17 +39,17 @@ namespace Kingdom.Run.TownEvent.EventEffect
       {
         Kingdom.Run.Villager.Villager villagerFromActorId1 = this.Event.GetVillagerFromActorId(this.firstActorId);
         Kingdom.Run.Villager.Villager villagerFromActorId2 = this.Event.GetVillagerFromActorId(this.secondActorId);
-        if ((UnityEngine.Object) villagerFromActorId1 == (UnityEngine.Object) null || (UnityEngine.Object) villagerFromActorId2 == (UnityEngine.Object) null)
+        if (villagerFromActorId1 == null || villagerFromActorId2 == null)
           return Localizer.Get(this.DescriptionKey);
         Relation relationWith = villagerFromActorId1.SocialRelations.GetRelationWith(villagerFromActorId2);
         string format1;
         // With an existing relation, the text shows its trait, level, maximum and category first,
         // then the target trait, level, maximum and category.
         if (relationWith != null)
-          format1 = Localizer.Format(this.DescriptionKey, (object) Localizer.Get(relationWith.GetVillager().TraitsOwner.GetTrait(relationWith.TraitId).NameLocaKey), (object) relationWith.Level, (object) relationWith.LevelMax, (object) Localizer.Get(string.Format("{0}{1}", (object) "SocialRelation_Type_", (object) relationWith.Category)), (object) Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), (object) this.level, (object) TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), (object) Localizer.Get(string.Format("{0}{1}", (object) "SocialRelation_Type_", (object) this.category)));
+          format1 = Localizer.Format(this.DescriptionKey, Localizer.Get(relationWith.GetVillager().TraitsOwner.GetTrait(relationWith.TraitId).NameLocaKey), relationWith.Level, relationWith.LevelMax, Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", relationWith.Category)), Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
         else
-          format1 = Localizer.Format(this.DescriptionKey + "NoPreviousRelation", (object) Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), (object) this.level, (object) TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), (object) Localizer.Get(string.Format("{0}{1}", (object) "SocialRelation_Type_", (object) this.category)));
-        return TPSingleton<TextFormattingManager>.Instance.Format(format1, (ITextActor) villagerFromActorId1, (ITextActor) villagerFromActorId2);
+          format1 = Localizer.Format(this.DescriptionKey + "NoPreviousRelation", Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
+        return TPSingleton<TextFormattingManager>.Instance.Format(format1, villagerFromActorId1, villagerFromActorId2);
       }
     }
 
@@ -62,7 +62,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
       this.level = relationEventEffect.level;
     }
 
-    public override EventEffect CreateInstance() => (EventEffect) new ChangeRelationEventEffect();
+    public override EventEffect CreateInstance() => new ChangeRelationEventEffect();
 
     public override void Init()
     {
@@ -71,16 +71,16 @@ namespace Kingdom.Run.TownEvent.EventEffect
     public override void TriggerEffect()
     {
       EventSlot eventSlot1 = this.Event.Slots[this.firstActorId];
-      if (eventSlot1 == null || (UnityEngine.Object) eventSlot1.Villager == (UnityEngine.Object) null)
+      if (eventSlot1 == null || eventSlot1.Villager == null)
       {
-        TPSingleton<TownManager>.Instance.EventOwner.LogWarning((object) string.Format("The ChangeRelationEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.firstActorId));
+        TPSingleton<TownManager>.Instance.EventOwner.LogWarning(string.Format("The ChangeRelationEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.firstActorId));
       }
       else
       {
         EventSlot eventSlot2 = this.Event.Slots[this.secondActorId];
-        if (eventSlot2 == null || (UnityEngine.Object) eventSlot2.Villager == (UnityEngine.Object) null)
+        if (eventSlot2 == null || eventSlot2.Villager == null)
         {
-          TPSingleton<TownManager>.Instance.EventOwner.LogWarning((object) string.Format("The ChangeRelationEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", (object) this.secondActorId));
+          TPSingleton<TownManager>.Instance.EventOwner.LogWarning(string.Format("The ChangeRelationEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.secondActorId));
         }
         else
         {

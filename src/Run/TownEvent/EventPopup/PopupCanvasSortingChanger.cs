@@ -54,7 +54,7 @@ namespace Kingdom.Run.TownEvent.EventPopup
 
     private void RefreshPosition()
     {
-      if ((UnityEngine.Object) this.canvas == (UnityEngine.Object) null)
+      if (this.canvas == null)
         return;
       // An open event popup that cannot be force-populated wins over any target popup and sends
       // the canvas back to its default.
@@ -99,7 +99,7 @@ namespace Kingdom.Run.TownEvent.EventPopup
 
     private void ChangeOrder(bool isNotDefault)
     {
-      if ((UnityEngine.Object) this.canvas == (UnityEngine.Object) null)
+      if (this.canvas == null)
         return;
       this.canvas.overrideSorting = isNotDefault || this.canvasDefaultOverride;
       if (!isNotDefault && !this.canvasDefaultOverride)

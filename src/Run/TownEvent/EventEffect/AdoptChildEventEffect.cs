@@ -52,9 +52,9 @@ namespace Kingdom.Run.TownEvent.EventEffect
         TPSingleton<TownManager>.Instance.EventOwner.LogError("The AdoptChildEventEffect was canceled because a slot holds no villager.");
         return;
       }
-      Kingdom.Run.Villager.Villager villager1 = this.Event.Slots[this.parentActorId].Villager;
-      Kingdom.Run.Villager.Villager villager2 = this.Event.Slots[this.childActorId].Villager;
-      House.ILiveable liveable = villager1.Family.Liveable;
+      Kingdom.Run.Villager.Villager parent = this.Event.Slots[this.parentActorId].Villager;
+      Kingdom.Run.Villager.Villager child = this.Event.Slots[this.childActorId].Villager;
+      House.ILiveable liveable = parent.Family.Liveable;
       // A family with no Liveable skips the free-slot check.
       if (liveable != null && liveable.GetEmptyChildSlotCount() < 1)
       {
@@ -62,25 +62,25 @@ namespace Kingdom.Run.TownEvent.EventEffect
       }
       else
       {
-        if (villager2.Family != null)
+        if (child.Family != null)
         {
-          if (villager1.Family == villager2.Family)
+          if (parent.Family == child.Family)
           {
             TPSingleton<TownManager>.Instance.EventOwner.LogError("The AdoptChildEventEffect was canceled because the child is already in the house.");
             return;
           }
           // If the adopted villager is a parent in its current family, it is removed from that
           // role first.
-          if (villager2.Family.Parents.Contains(villager2))
-            villager2.Family.RemoveParent(villager2);
+          if (child.Family.Parents.Contains(child))
+            child.Family.RemoveParent(child);
         }
         // Affected villagers are gathered from both families and the child before the move, so the
         // notification covers the state before it changes.
         List<Kingdom.Run.Villager.Villager> affectedGroups = null;
-        VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager2.Family, (Kingdom.Run.Family.Family) null);
-        VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager1.Family, (Kingdom.Run.Family.Family) null);
-        VillagerGroups.GetAffectedVillagers(ref affectedGroups, villager2);
-        villager1.Family.AddNewChildren(new Kingdom.Run.Villager.Villager[] { villager2 });
+        VillagerGroups.GetAffectedVillagers(ref affectedGroups, child.Family, (Kingdom.Run.Family.Family) null);
+        VillagerGroups.GetAffectedVillagers(ref affectedGroups, parent.Family, (Kingdom.Run.Family.Family) null);
+        VillagerGroups.GetAffectedVillagers(ref affectedGroups, child);
+        parent.Family.AddNewChildren(new Kingdom.Run.Villager.Villager[] { child });
         if (affectedGroups == null || affectedGroups.Count <= 0)
           return;
         VillagerGroups.OnFamiliesSituationChanged?.Invoke(affectedGroups);

@@ -37,19 +37,19 @@ namespace Kingdom.Run.TownEvent.EventEffect
     {
       get
       {
-        Kingdom.Run.Villager.Villager villagerFromActorId1 = this.Event.GetVillagerFromActorId(this.firstActorId);
-        Kingdom.Run.Villager.Villager villagerFromActorId2 = this.Event.GetVillagerFromActorId(this.secondActorId);
-        if (villagerFromActorId1 == null || villagerFromActorId2 == null)
+        Kingdom.Run.Villager.Villager firstVillager = this.Event.GetVillagerFromActorId(this.firstActorId);
+        Kingdom.Run.Villager.Villager secondVillager = this.Event.GetVillagerFromActorId(this.secondActorId);
+        if (firstVillager == null || secondVillager == null)
           return Localizer.Get(this.DescriptionKey);
-        Relation relationWith = villagerFromActorId1.SocialRelations.GetRelationWith(villagerFromActorId2);
-        string format1;
+        Relation relationWith = firstVillager.SocialRelations.GetRelationWith(secondVillager);
+        string format;
         // With an existing relation, the text shows its trait, level, maximum and category first,
         // then the target trait, level, maximum and category.
         if (relationWith != null)
-          format1 = Localizer.Format(this.DescriptionKey, Localizer.Get(relationWith.GetVillager().TraitsOwner.GetTrait(relationWith.TraitId).NameLocaKey), relationWith.Level, relationWith.LevelMax, Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", relationWith.Category)), Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
+          format = Localizer.Format(this.DescriptionKey, Localizer.Get(relationWith.GetVillager().TraitsOwner.GetTrait(relationWith.TraitId).NameLocaKey), relationWith.Level, relationWith.LevelMax, Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", relationWith.Category)), Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
         else
-          format1 = Localizer.Format(this.DescriptionKey + "NoPreviousRelation", Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
-        return TPSingleton<TextFormattingManager>.Instance.Format(format1, villagerFromActorId1, villagerFromActorId2);
+          format = Localizer.Format(this.DescriptionKey + "NoPreviousRelation", Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
+        return TPSingleton<TextFormattingManager>.Instance.Format(format, firstVillager, secondVillager);
       }
     }
 
@@ -70,15 +70,15 @@ namespace Kingdom.Run.TownEvent.EventEffect
 
     public override void TriggerEffect()
     {
-      EventSlot eventSlot1 = this.Event.Slots[this.firstActorId];
-      if (eventSlot1 == null || eventSlot1.Villager == null)
+      EventSlot firstSlot = this.Event.Slots[this.firstActorId];
+      if (firstSlot == null || firstSlot.Villager == null)
       {
         TPSingleton<TownManager>.Instance.EventOwner.LogWarning(string.Format("The ChangeRelationEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.firstActorId));
       }
       else
       {
-        EventSlot eventSlot2 = this.Event.Slots[this.secondActorId];
-        if (eventSlot2 == null || eventSlot2.Villager == null)
+        EventSlot secondSlot = this.Event.Slots[this.secondActorId];
+        if (secondSlot == null || secondSlot.Villager == null)
         {
           TPSingleton<TownManager>.Instance.EventOwner.LogWarning(string.Format("The ChangeRelationEventEffect was canceled because the target slot {0} is empty. Was the event force triggered?", this.secondActorId));
         }
@@ -89,27 +89,27 @@ namespace Kingdom.Run.TownEvent.EventEffect
             float marriageAffinityPer = TPSingleton<TownManager>.Instance.SocialRelationOwner.GetAffectionFromMatrimonyLevel(this.level);
             // If the first villager is unmarried or married to someone else, it tries to marry the
             // pair; if they are already a couple, only the affection changes.
-            if (!eventSlot1.Villager.Family.MarriedCouple.IsMarried() || !eventSlot1.Villager.Family.MarriedCouple.IsInCouple(eventSlot2.Villager))
-              Kingdom.Run.Couple.MarriedCouple.TryMarry(eventSlot1.Villager, eventSlot2.Villager, marriageAffinityPer, true);
+            if (!firstSlot.Villager.Family.MarriedCouple.IsMarried() || !firstSlot.Villager.Family.MarriedCouple.IsInCouple(secondSlot.Villager))
+              Kingdom.Run.Couple.MarriedCouple.TryMarry(firstSlot.Villager, secondSlot.Villager, marriageAffinityPer, true);
             else
-              eventSlot1.Villager.Family.MarriedCouple.CoupleAffection.TryChangeAffection(marriageAffinityPer);
+              firstSlot.Villager.Family.MarriedCouple.CoupleAffection.TryChangeAffection(marriageAffinityPer);
           }
           else
           {
-            Relation relationWith = eventSlot1.Villager.SocialRelations.GetRelationWith(eventSlot2.Villager);
+            Relation relationWith = firstSlot.Villager.SocialRelations.GetRelationWith(secondSlot.Villager);
             // The relation level is only set when the existing relation is in the same category;
             // otherwise a new relation is made in the requested category.
             if (relationWith != null && relationWith.Category == this.category)
             {
-              eventSlot1.Villager.SocialRelations.SetLevelRelation(eventSlot2.Villager, this.level);
+              firstSlot.Villager.SocialRelations.SetLevelRelation(secondSlot.Villager, this.level);
               // The second call passes true, unlike the first, so the two directions are not
               // called the same way.
-              eventSlot2.Villager.SocialRelations.SetLevelRelation(eventSlot1.Villager, this.level, true);
+              secondSlot.Villager.SocialRelations.SetLevelRelation(firstSlot.Villager, this.level, true);
             }
             else
             {
-              eventSlot1.Villager.SocialRelations.NewRelation(eventSlot2.Villager, this.category, level: this.level);
-              eventSlot2.Villager.SocialRelations.NewRelation(eventSlot1.Villager, this.category, true, this.level);
+              firstSlot.Villager.SocialRelations.NewRelation(secondSlot.Villager, this.category, level: this.level);
+              secondSlot.Villager.SocialRelations.NewRelation(firstSlot.Villager, this.category, true, this.level);
             }
           }
         }

@@ -180,16 +180,16 @@ namespace Kingdom.Run.Building.Castle.Satisfaction
         private int FindCurrentStepKey()
         {
             var steps = new List<int>(satisfactionSteps.Keys);
-            var index0 = steps[0];
+            var currentStepKey = steps[0];
             for (int i = 1; i < satisfactionSteps.Count; i++)
             {
                 if (CurrentValue < steps[i])
                     break;
 
-                index0 = steps[i];
+                currentStepKey = steps[i];
             }
 
-            return index0;
+            return currentStepKey;
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
         if (relationWith != null)
           format = Localizer.Format(this.DescriptionKey, Localizer.Get(relationWith.GetVillager().TraitsOwner.GetTrait(relationWith.TraitId).NameLocaKey), relationWith.Level, relationWith.LevelMax, Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", relationWith.Category)), Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
         else
-          format = Localizer.Format(this.DescriptionKey + "NoPreviousRelation", Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
+          format = Localizer.Format(this.DescriptionKey + Constants.NoPreviousRelationSuffix, Localizer.Get(TPSingleton<TownManager>.Instance.SocialRelationOwner.GetRelationTraitForCategory(this.category, this.level).NameLocaKey), this.level, TPSingleton<TownManager>.Instance.SocialRelationOwner.GetMaxLevelForCategory(this.category), Localizer.Get(string.Format("{0}{1}", "SocialRelation_Type_", this.category)));
         return TPSingleton<TextFormattingManager>.Instance.Format(format, firstVillager, secondVillager);
       }
     }

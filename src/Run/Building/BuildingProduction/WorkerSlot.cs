@@ -5,6 +5,7 @@ using Kingdom.Run.Building.Building_Production;
 using Kingdom.Run.Building.BuildingUpgrade;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Town;
+using Kingdom.Run.Timing;
 using Kingdom.Run.Villager;
 using Sirenix.Serialization;
 using TPLib;
@@ -144,7 +145,7 @@ namespace Kingdom.Run.Building.BuildingProduction
 
             // Example: a baseVal of 3 with a final time of 30 days gives 3 / 30 * 365 = 36.5,
             // which rounds up to 37.
-            float resourceProductionPerYear = ((float)baseVal / (float)Building.BuildingEffects.ProductionsEffects.GetFinalTimeToProduce(this)) * 365f;
+            float resourceProductionPerYear = ((float)baseVal / (float)Building.BuildingEffects.ProductionsEffects.GetFinalTimeToProduce(this)) * TimeManager.Constants.YearDuration;
 
             int computedResourceProduction = 0;
             // Keeps a small nonzero rate from showing as 0. CeilToInt rounds -0.4 up to 0, so a

@@ -3,6 +3,7 @@ using Kingdom.Run.Building.BuildingPopup.Tooltip;
 using Kingdom.Run.Resource;
 using static Kingdom.Run.Resource.ResourceProduction;
 using Kingdom.Run.Town;
+using Kingdom.Run.Timing;
 using System;
 using TPLib;
 using TPLib.Log;
@@ -85,7 +86,7 @@ namespace Kingdom.Run.Building.Castle
 
             // Turns one penalty per cycle into a negative yearly rate, rounded up. Example: 10
             // every 30 days gives ceil(-10 / 30 * 365) = ceil(-121.67) = -121.
-            return Mathf.CeilToInt(-baseVal / (float)overrideBaseTimeEmptySlot * 365f);
+            return Mathf.CeilToInt(-baseVal / (float)overrideBaseTimeEmptySlot * TimeManager.Constants.YearDuration);
         }
 
         protected override void InitGaugeTime()

@@ -56,8 +56,8 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
             }
 
             // A 365-day year is assumed; e.g. 400 days gives 1 year and 35 rest days.
-            int calculateYears = Mathf.FloorToInt(cooldownTime / 365);
-            int calculateRestDays = Mathf.FloorToInt(cooldownTime - calculateYears * 365);
+            int calculateYears = Mathf.FloorToInt(cooldownTime / TimeManager.Constants.YearDuration);
+            int calculateRestDays = Mathf.FloorToInt(cooldownTime - calculateYears * TimeManager.Constants.YearDuration);
             // The rest days are laid onto 1 January of the current year to split them into
             // calendar months; 35 days lands on 5 February, giving 1 month and 4 days.
             DateTime dateFrom = new DateTime(TPSingleton<TimeManager>.Instance.CurrentDate.Year, 01, 01);

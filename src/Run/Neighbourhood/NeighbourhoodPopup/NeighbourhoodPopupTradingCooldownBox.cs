@@ -52,8 +52,8 @@ namespace Kingdom.Run.Neighbourhood.NeighbourhoodPopup
 		public void RefreshCooldownTimer()
 		{
 			float sec = TPSingleton<NeighbourhoodManager>.Instance.NeighbourTrading.TradingCooldown;
-			var years = Mathf.FloorToInt(sec / 365f);
-			var days = Mathf.FloorToInt(sec - (years * 365));
+			var years = Mathf.FloorToInt(sec / TimeManager.Constants.YearDuration);
+			var days = Mathf.FloorToInt(sec - (years * TimeManager.Constants.YearDuration));
 			var timeManager = TPSingleton<TimeManager>.Instance;
 			// Counting from 1 January of the current year gives the month split that year's month
 			// lengths.

@@ -36,7 +36,7 @@ namespace Kingdom.Run.Timing.Tooltip
 		protected override void RefreshContent()
 		{
 			TimeSpan timeRemaining = TimeManager.Instance.EndDate - TimeManager.Instance.CurrentDate;
-            descriptionText.text = Localizer.Format("Time_Tooltip_Description", timeRemaining.Days, timeRemaining.Days / 365);
+            descriptionText.text = Localizer.Format("Time_Tooltip_Description", timeRemaining.Days, timeRemaining.Days / TimeManager.Constants.YearDuration);
         }
 
 		private void OnDestroy()

@@ -130,7 +130,7 @@ namespace Kingdom.Run.Villager.Trait.TraitEffect
 
             // Converts an amount per period into a yearly rate. Example: 2 every 100 days gives
             // ceil(7.3) = 8. int.MinValue passes through untouched as a clear marker.
-            return Mathf.CeilToInt(baseVal / (float)DaysPeriod * 365);
+            return Mathf.CeilToInt(baseVal / (float)DaysPeriod * TimeManager.Constants.YearDuration);
         }
 
         public virtual void Init()

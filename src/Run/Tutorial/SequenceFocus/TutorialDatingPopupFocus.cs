@@ -25,7 +25,7 @@ namespace Kingdom.Run.Tutorial.SequenceFocus {
             get {
                 StringBuilder triggerText = new StringBuilder($"<b>Dating</b> popup opened");
                 switch (this.SelectedTabIndex) {
-                    case 0: {
+                    case DatingPopupTabsGroup.Constants.SingleTabIndex: {
                         triggerText.Append($" in <b>single</b> tab");
                         if (this.isGenderAndOriginSingleTab) {
                             triggerText.Append($" on gender & origin selection");
@@ -34,11 +34,11 @@ namespace Kingdom.Run.Tutorial.SequenceFocus {
                         }
                         break;
                     }
-                    case 1: {
+                    case DatingPopupTabsGroup.Constants.MeetingTabIndex: {
                         triggerText.Append($" in <b>meeting</b> tab");
                         break;
                     }
-                    case 2: {
+                    case DatingPopupTabsGroup.Constants.DatingTabIndex: {
                         triggerText.Append($" in <b>dating</b> tab");
                         break;
                     }
@@ -92,7 +92,7 @@ namespace Kingdom.Run.Tutorial.SequenceFocus {
 		/// The mini-tab only counts for the single tab; on other tabs its stale value is ignored.
 		/// </summary>
 		protected void ComputeAdditionConditionFulfilled() {
-            if (this.SelectedTabIndex == 0) {
+            if (this.SelectedTabIndex == DatingPopupTabsGroup.Constants.SingleTabIndex) {
                 this.AdditionalConditionFulfilled = this.isOnCorrectTab && this.isOnCorrectMiniTab;
             } else {
                 this.AdditionalConditionFulfilled = this.isOnCorrectTab;

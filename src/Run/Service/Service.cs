@@ -238,7 +238,7 @@ namespace Kingdom.Run.Service
         {
             // This is a ratio from 0 to 1 because FinalValue is clamped to the boundary. A
             // boundary of 0 yields NaN or infinity.
-            return (float)FinalValue / boundary;
+            return FinalValue / boundary;
         }
 
         /// <summary>

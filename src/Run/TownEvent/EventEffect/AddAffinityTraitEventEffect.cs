@@ -33,7 +33,7 @@ namespace Kingdom.Run.TownEvent.EventEffect
         // The affection villager is looked up lazily and cached, so the description shows a red
         // placeholder until that slot holds a villager.
         if (this.AffectionTargetVillager == null)
-          return string.Format("<color=red>Missing {0}</color>", this.affectionTargetId);
+          return string.Format(Constants.MissingVillager, this.affectionTargetId);
         // Assumes the trait has an affinity bonus effect; without one the result is null and the
         // next line throws.
         AffinityBonusTraitEffect affinityBonusTraitEffect = Array.Find<Kingdom.Run.Villager.Trait.TraitEffect.TraitEffect>(this.traitToAdd.RefTraitEffects, effect => effect is AffinityBonusTraitEffect) as AffinityBonusTraitEffect;

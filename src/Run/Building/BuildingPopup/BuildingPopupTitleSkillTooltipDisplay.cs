@@ -193,8 +193,8 @@ namespace Kingdom.Run.Building.BuildingPopup
 						.AppendLocalised(needCondition.BaseResource.Resource.NameLocaKey)
 						.Append("</color>")
 						.ToString();
-					// The amount is rounded first, then negated, so 2.5 becomes 3 (Unity rounds to
-					// even at .5? no, Mathf.RoundToInt rounds 2.5 to 2) and prints "-2".
+					// The amount is rounded first, then negated: Mathf.RoundToInt rounds 2.5 to 2, so
+					// it prints "-2".
 					ImportanceStrings importanceStrings = WriteEffectBothLines((Mathf.RoundToInt(needCondition.BaseResource.Amount) * -1).ToString(), GetSkillLocalizedName(true), text, "-", "BuildingPopupTitle_SkillTooltip_ServiceEffectBaseQuantity", "BuildingPopupTitle_SkillTooltip_EffectMalusLabel");
 					importanceStringsArray.Add(importanceStrings);
 				}

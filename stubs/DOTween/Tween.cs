@@ -282,17 +282,12 @@ namespace DG.Tweening.Core
                 sequence.KillChildren();
         }
 
-        internal static int KillTarget(object target, bool complete)
-        {
-            Tween[] all = tweens.FindAll(t => t.sequenceParent == null && t.target == target).ToArray();
-            foreach (Tween tween in all)
-                Kill(tween, complete);
-            return all.Length;
-        }
+        internal static int KillTarget(object target, bool complete) => KillAll(complete, t => t.target == target);
 
-        internal static int KillAll(bool complete)
+        /// <summary>Kills the running top-level tweens (only those that match, when asked) and returns how many.</summary>
+        internal static int KillAll(bool complete, System.Predicate<Tween> match = null)
         {
-            Tween[] all = tweens.FindAll(t => t.sequenceParent == null).ToArray();
+            Tween[] all = tweens.FindAll(t => t.sequenceParent == null && (match == null || match(t))).ToArray();
             foreach (Tween tween in all)
                 Kill(tween, complete);
             return all.Length;

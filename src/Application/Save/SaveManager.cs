@@ -183,8 +183,8 @@ namespace Kingdom.Application.Save
             serializer.BeforeSerialize();
 
             BinaryFormatter binaryFormatter = new BinaryFormatter();
-            FileStream fileStream = File.Create(serializer.FilePath);
             string jsonStr = JsonConvert.SerializeObject(serializer.Serialize());
+            FileStream fileStream = File.Create(serializer.FilePath);
 
             binaryFormatter.Serialize(fileStream, jsonStr);
             fileStream.Close();

@@ -73,6 +73,23 @@ namespace Kingdom.Tests.Application
         }
 
         [Fact]
+        public void AnApplicationSaveThatFailsToSerializeKeepsThePreviousSave()
+        {
+            run.Manager(run.customized, run.hard);
+            SaveManager saveManager = Managers();
+            MetaUnlock.Instance.ChangeMetaMoney(7);
+            saveManager.Save(saveManager.ApplicationSerializer);
+
+            UnityEngine.Object.DestroyImmediate(AchievementManager.Instance.gameObject);
+            Assert.Throws<System.NullReferenceException>(() => saveManager.Save(saveManager.ApplicationSerializer));
+
+            AppWorld.Add<AchievementManager>();
+            MetaUnlockManager.Instance.Init();
+            Assert.True(saveManager.TryLoad(saveManager.ApplicationSerializer));
+            Assert.Equal(7, MetaUnlock.Instance.MetaMoney);
+        }
+
+        [Fact]
         public void AMissingOrCorruptSaveIsNotLoadedAndACorruptRunSaveIsReported()
         {
             run.Manager(run.customized, run.hard);

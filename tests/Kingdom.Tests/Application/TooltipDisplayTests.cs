@@ -6,7 +6,10 @@ using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInte
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipClientInterfaces.Constants;
 using Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipPanels;
 using Kingdom.Menu.MainMenu;
+using Kingdom.Run.Building.BuildingPopup.EffectDataDisplay;
+using Kingdom.Run.Building.BuildingProduction.EffectData;
 using Kingdom.Tests.Building;
+using Kingdom.Tests.Villager;
 using TMPro;
 using TPLib.UI.Tooltips;
 using UnityEngine;
@@ -115,6 +118,26 @@ namespace Kingdom.Tests.Application
             Assert.Equal(new[] { "Total 3" }, lines.GetComponentsInChildren<TextMeshProUGUI>().Select(line => line.text));
             Assert.False(descriptionPart.Displayed);
             Assert.True(computationPart.Displayed && emphasisPart.Displayed);
+        }
+
+        [Fact]
+        public void ADescriptionAskingForTraitsIsShownInATooltipWithoutATraitsPart()
+        {
+            using var texts = Ui.Texts("WorkerSlot_GivesTrait", "Gives {0}", "Trait_Name_Brave", "Brave");
+            TextMeshProUGUI description = Ui.Text("Description");
+            TPGenericTooltip tooltip = Tooltip(Part<DescriptionGenericTooltipPart>("Description", "label", description));
+            var field = AppWorld.Asset<ConstantCompleteVersatileTooltipClient>("description", "A field");
+            TPGenericTooltipDisplayer fieldDisplayer = AppWorld.Add<TPGenericTooltipDisplayer>("genericTooltip", tooltip, "scriptableTooltipClient", field, "tooltipTypes", new List<string> { "Description" });
+            TraitEffectDataDisplay traitDisplay = AppWorld.Add<TraitEffectDataDisplay>("descriptionLocaKey", "WorkerSlot_GivesTrait", "tooltipDisplayer", Displayer(tooltip, "Description"));
+            traitDisplay.ProductionEffectData = new TraitProductionEffectData(1, Folk.Trait("Brave"));
+            World.Step();
+
+            fieldDisplayer.OnPointerEnter(Pointer);
+            fieldDisplayer.OnPointerExit(Pointer);
+            World.Get<TPGenericTooltipDisplayer>(traitDisplay, "tooltipDisplayer").OnPointerEnter(Pointer);
+
+            Assert.True(tooltip.Displayed);
+            Assert.Equal("Gives Brave", description.text);
         }
 
         [Theory]

@@ -28,10 +28,10 @@ namespace Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipPanels
                     return;
                 }
 
+                label.text = descriptionTextToSet.Text;
+
                 if(descriptionTextToSet?.ShouldDisplayTrait == true)
                 {
-                            // These early returns also skip setting the label text, so the
-                            // previous text stays when no Traits part can be used.
                             if (!(currentClient is ITooltipTraitsClient) || !currentTooltipTypes.Contains("Traits"))
                             {
                                 return;
@@ -49,8 +49,6 @@ namespace Kingdom.Application.Generic.Tooltip.GenericTooltipSystem.TooltipPanels
                                 traitGenericPart.TransmitTraitBoxTarget(descriptionTextToSet.Traits, gameObject.transform);
                             }
                 }
-
-                label.text = descriptionTextToSet.Text;
             }
         }
     }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Kingdom.Run.Service;
 using Kingdom.Run.Service.Display;
+using Kingdom.Tests.Town;
 using TPLib;
 using UnityEngine;
 using UnityEngine.UI;
@@ -57,6 +58,30 @@ namespace Kingdom.Tests.Building
 
             Assert.Equal(new[] { false, false, false, false, true }, System.Array.ConvertAll(sections, section => section.gameObject.activeSelf));
             Assert.Equal(90f, sections[4].anchoredPosition.x);
+        }
+
+        [Fact]
+        public void BuildingServiceBar_GivesEachStepHoverItsStep_WhenAServiceOfAnotherStepCountIsSelected()
+        {
+            Service health = Fixture.Service("Health", 20), faith = Fixture.Service("Faith", 20);
+            World.Set(health, "serviceSteps", new SortedList<int, ServiceStep> { { 0, new ServiceStep() }, { 30, new ServiceStep() }, { 60, new ServiceStep() } });
+            World.Set(faith, "serviceSteps", new SortedList<int, ServiceStep> { { 0, new ServiceStep() }, { 20, new ServiceStep() }, { 40, new ServiceStep() }, { 60, new ServiceStep() }, { 80, new ServiceStep() } });
+            ServicesOwner owner = Fixture.Services(Fixture.Town(), health, faith);
+            RectTransform displayer = Rect("Displayer");
+            World.Set(TownWorld.Child<ServiceStepHover>(displayer, "Hover"), "tooltipDisplayer", displayer.gameObject.AddComponent<TPLib.UI.Tooltips.TPGenericTooltipDisplayer>());
+            var hovers = new List<ServiceStepHover>();
+            BuildingServiceBarDisplay bar = Ui.Display<BuildingServiceBarDisplay>(("serviceIcon", new GameObject("Icon").AddComponent<Image>()),
+                ("iconDictionnary", World.Set(ScriptableObject.CreateInstance<DataSpriteDictionary>(), "sprites", new Dictionary<string, Sprite>())), ("linkedStepDisplayers", hovers),
+                ("sectionPrefab", Rect("Section")), ("sectionParentRect", Rect("Sections")), ("displayerRef", displayer), ("displayerParentRect", Rect("Displayers")), ("serviceGaugeDisplayRect", Rect("Gauge", 300)));
+
+            foreach (string id in new[] { "Health", "Faith", "Health" })
+            {
+                Service service = owner.GetServiceById(id);
+                bar.ChangeService(service);
+                Assert.Equal(service.ServiceSteps.Count - 1, hovers.Count);
+                for (int i = 0; i < hovers.Count; i++)
+                    Assert.Same(service.ServiceSteps.Values[i], World.Get<ServiceStep>(hovers[i], "currentServiceStep"));
+            }
         }
 
         [Fact]

@@ -61,11 +61,11 @@ namespace Kingdom.Run.Service.Display
 
             if (LinkedService != null)
             {
+                InitGaugeSteps();
+
                 if (LinkedStepDisplayers != null)
                     for (int i = 0; i < LinkedStepDisplayers.Count; i++)
                         LinkedStepDisplayers[i]?.SetService(LinkedService, LinkedService.ServiceSteps?.Values[i], i);
-
-                InitGaugeSteps();
             }
         }
 

@@ -33,7 +33,7 @@ namespace Kingdom.Run.Building.BuildingWorld
         protected override void StopBuildingScaleAnimation()
         {
             base.StopBuildingScaleAnimation();
-            castleLiveableWorld.LaunchScaleAnimation();
+            castleLiveableWorld.StopScaleAnimation();
         }
     }
 }

@@ -461,14 +461,14 @@ namespace Kingdom.Run.Stat
         }
         
         /// <summary>
-        /// Unlike the skill breakdown, this assumes StatsOwner and its villager are set and
-        /// dereferences them without checks.
+        /// Like the skill breakdown, a stat without an owner keeps every line, with the relation,
+        /// work and trait totals at 0.
         /// </summary>
         TooltipClientInterfaces.ImportanceString[] GetConditionsStatComputationDetails()
         {
             string relationsLoss = Localizer.Get("Stat_Tooltip_EachMonth");
             float relationsBonus = 0.0f;
-            for (int givePairs = 0; givePairs < StatsOwner.Villager.SocialRelations.Relations.Count; givePairs++)
+            for (int givePairs = 0; StatsOwner != null && givePairs < StatsOwner.Villager.SocialRelations.Relations.Count; givePairs++)
             {
                 foreach (TraitEffect traitEffect in StatsOwner.Villager.SocialRelations.Relations[givePairs].GetCurrentTrait().RefTraitEffects)
                 {
@@ -485,7 +485,7 @@ namespace Kingdom.Run.Stat
                 AppendFormat("<style=\"Number\">{0}{1}</style>", string.Empty, relationsBonus.ToString("#0.#"));
             
             float workLoss = 0.0f;
-            if(StatsOwner.Villager.BuildingSlot != null)
+            if(StatsOwner != null && StatsOwner.Villager.BuildingSlot != null)
             {
                 if(StatsOwner.Villager.BuildingSlot is WorkerSlot workerSlot)
                 {
@@ -511,25 +511,28 @@ namespace Kingdom.Run.Stat
 
             float traitBonus = 0.0f;
             float traitLoss = 0.0f;
-            foreach (KeyValuePair<string, Trait> traitPair in StatsOwner.Villager.TraitsOwner.Traits)
+            if (StatsOwner != null)
             {
-                if (traitPair.Value == null) continue;
-                if (traitPair.Value.RefTraitEffects == null) continue;
-                for (int k = 0; k < traitPair.Value.RefTraitEffects.Length; k++)
+                foreach (KeyValuePair<string, Trait> traitPair in StatsOwner.Villager.TraitsOwner.Traits)
                 {
-                    if (traitPair.Value.RefTraitEffects[k] is AffectStatTraitEffect ate)
+                    if (traitPair.Value == null) continue;
+                    if (traitPair.Value.RefTraitEffects == null) continue;
+                    for (int k = 0; k < traitPair.Value.RefTraitEffects.Length; k++)
                     {
-                        if (traitPair.Value.Visible && ate.AffectedStat.id == id)
+                        if (traitPair.Value.RefTraitEffects[k] is AffectStatTraitEffect ate)
                         {
-                            // Lasting effects count as ongoing bonuses. Instant effects count only
-                            // when negative, and they go in the separate one-time loss line.
-                            if (ate.Instant == false)
+                            if (traitPair.Value.Visible && ate.AffectedStat.id == id)
                             {
-                                traitBonus += ate.StatBonusAmount;
-                            }
-                            else if(ate.StatBonusAmount < 0.0f)
-                            {
-                                traitLoss += ate.StatBonusAmount;
+                                // Lasting effects count as ongoing bonuses. Instant effects count only
+                                // when negative, and they go in the separate one-time loss line.
+                                if (ate.Instant == false)
+                                {
+                                    traitBonus += ate.StatBonusAmount;
+                                }
+                                else if(ate.StatBonusAmount < 0.0f)
+                                {
+                                    traitLoss += ate.StatBonusAmount;
+                                }
                             }
                         }
                     }

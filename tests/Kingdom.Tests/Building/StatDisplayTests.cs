@@ -58,5 +58,19 @@ namespace Kingdom.Tests.Building
             Assert.Equal("Trait +2", texts[2].text);
             Assert.Equal("Total 7", texts[4].text);
         }
+
+        [Fact]
+        public void Tooltip_OfAConditionTemplateWithNoOwner_ListsItsBreakdownAtZero()
+        {
+            // The building popup links template stats, which have no owner, to its stat displays.
+            FloatStat morale = Fixture.Stat<FloatStat>("Morale", new Vector2(0, 10));
+
+            using var table = Ui.Texts("Stat_Tooltip_Relations", "Relations", "Stat_Tooltip_Work", "Work", "Stat_Tooltip_Trait", "Trait");
+            var lines = morale.GetComputationDetailsTooltipTexts();
+
+            Assert.Equal("Relations <style=\"Number\">0</style>", lines[1].Content);
+            Assert.Equal("Work <style=\"Number\">0</style>", lines[2].Content);
+            Assert.Equal("Trait <style=\"Number\">0</style>", lines[3].Content);
+        }
     }
 }

@@ -65,6 +65,18 @@ namespace Kingdom.Tests.Villager
         }
 
         [Fact]
+        public void The_baby_chances_band_shows_the_house_it_is_linked_to_at_once()
+        {
+            (House house, _) = Home();
+            var display = Prefab.Build<Kingdom.Run.House.Display.ExpectBabyChancesDisplay>(Bands);
+
+            display.ChangeLiveable(house);
+            Assert.Equal("High", World.Get<TMPro.TextMeshProUGUI>(display, "chancesText").text);
+            display.ChangeLiveable(Folk.House(false));
+            Assert.Equal("Low", World.Get<TMPro.TextMeshProUGUI>(display, "chancesText").text);
+        }
+
+        [Fact]
         public void The_house_popup_shows_its_house_family_and_couple_steps_to_the_next_house_and_closes_empty()
         {
             (House house, MarriedCouple couple) = Home();

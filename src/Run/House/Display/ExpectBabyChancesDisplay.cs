@@ -55,8 +55,8 @@ namespace Kingdom.Run.House.Display
         }
 
         /// <summary>
-        /// Family handlers are swapped before LinkedHouse is assigned, so the refresh inside runs
-        /// against the old LinkedHouse.
+        /// LinkedHouse is assigned before the family handlers are swapped, so the refresh inside
+        /// reads the new house.
         /// </summary>
         public void ChangeLiveable(Kingdom.Run.House.ILiveable newLiveable)
         {
@@ -72,10 +72,10 @@ namespace Kingdom.Run.House.Display
             {
                 newLiveable.OnFamilyChanged += ChangeFamilyEventAndRefresh;
             }
+            LinkedHouse = newLiveable;
             // A null liveable passes a null family, which unhooks every previous listener and
             // shows the zero-chance band.
             ChangeFamilyEventAndRefresh((newLiveable != null) ? newLiveable.Family : null);
-            LinkedHouse = newLiveable;
         }
 
         public void Refresh()

@@ -55,6 +55,18 @@ namespace Kingdom.Tests.Villager
             Assert.Equal(15, TownManager.Instance.ResourcesOwner.GetResourceById("Gold").CurrentValue);
         }
 
+        [Fact]
+        public void The_no_babies_toggle_is_enabled_for_the_house_it_is_linked_to_at_once()
+        {
+            (House house, _) = Home();
+            HouseDisableBabiesToggle noBabies = Prefab.Build<HouseDisableBabiesToggle>();
+
+            noBabies.ChangeLiveable(house);
+            Assert.True(World.Get<Toggle>(noBabies, "costToggle").interactable);
+            noBabies.ChangeLiveable(Folk.House(false));
+            Assert.False(World.Get<Toggle>(noBabies, "costToggle").interactable);
+        }
+
         /// <summary>A display naming a band of its value: Low under 0.5, else High.</summary>
         private static void Bands(Component display)
         {

@@ -59,13 +59,12 @@ namespace Kingdom.Run.House.HousePopup
                 newLiveable.OnFamilyChanged += ChangeFamilyEventAndRefresh;
             }
 
-            // The cost is set before the family refresh so Refresh already sees the new cost.
+            // The cost and LinkedHouse are set before the family refresh so Refresh already sees
+            // the new cost and home.
             ChangeCost(newLiveable != null ? ToggleUsedCost : null);
+            LinkedHouse = newLiveable;
 
             ChangeFamilyEventAndRefresh(newLiveable != null ? newLiveable.Family : null);
-            // LinkedHouse is assigned last, so during the refresh it still points to the previous
-            // home.
-            LinkedHouse = newLiveable;
         }
 
         public virtual void OnChangeForceNoBabiesChangedValue(bool isOn)

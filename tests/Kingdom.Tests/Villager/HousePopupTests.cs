@@ -67,6 +67,19 @@ namespace Kingdom.Tests.Villager
             Assert.False(World.Get<Toggle>(noBabies, "costToggle").interactable);
         }
 
+        [Fact]
+        public void The_have_a_baby_button_is_enabled_for_the_house_it_is_linked_to_at_once()
+        {
+            (House house, _) = Home();
+            World.Set(TownManager.Instance.DatingOwner.CoupleParenthoodSettings, "forceExpectBabyCost", new ResourceCost(TownManager.Instance.ResourcesOwner.GetResourceById("Gold"), 10, false));
+            HouseExpectBabyButton haveBaby = Prefab.Build<HouseExpectBabyButton>();
+
+            haveBaby.ChangeLiveable(house);
+            Assert.True(World.Get<Button>(haveBaby, "costButton").interactable);
+            haveBaby.ChangeLiveable(Folk.House(false));
+            Assert.False(World.Get<Button>(haveBaby, "costButton").interactable);
+        }
+
         /// <summary>A display naming a band of its value: Low under 0.5, else High.</summary>
         private static void Bands(Component display)
         {

@@ -65,9 +65,9 @@ namespace Kingdom.Run.House.HousePopup
             }
 
             ChangeCost(newLiveable != null ? TPSingleton<TownManager>.Instance.DatingOwner.CoupleParenthoodSettings.ForceExpectBabyCost : null);
+            LinkedHouse = newLiveable;
 
             ChangeFamilyEventAndRefresh(newLiveable != null ? newLiveable.Family : null);
-            LinkedHouse = newLiveable;
         }
 
         public void OnExpectBabyClick()

@@ -7,16 +7,16 @@ namespace Kingdom.Run.Villager
 	using TPLib.Localization;
 
 	/// <summary>
-	/// Subscribes in Start and unsubscribes in OnDestroy only when the TownManager still exists,
-	/// which avoids touching it during teardown.
+	/// Subscribes in Start and unsubscribes in OnDestroy; the TownManager's events only when it
+	/// still exists, which avoids touching it during teardown.
 	/// </summary>
 	public class VillagerCountBubbleDisplayer : GenericBubbleDisplayer
 	{
 		private void OnDestroy()
 		{
+			VillagersOwner.OnVillagerBirth            -= ShowNewVillager;
 			if (TPSingleton<TownManager>.Exist())
 			{
-				VillagersOwner.OnVillagerBirth            -= ShowNewVillager;
 				TPSingleton<TownManager>.Instance.VillagerOwner.OnVillagerRemoved  -= ShowVillagerDied;
 				TPSingleton<TownManager>.Instance.VillagerOwner.OnNeighbourWelcomed -= ShowWelcomedNeighbour;
 			}

@@ -211,6 +211,21 @@ namespace Kingdom.Tests.Villager
             Assert.Equal((shown, text), (name.enabled, name.text ?? ""));
         }
 
+        [Fact]
+        public void The_villager_bar_destroyed_after_the_town_no_longer_hears_births()
+        {
+            Folk.Clock();
+            Kingdom.Run.Town.TownManager town = Folk.Kingdom();
+            town.VillagerOwner.VillagerGroups = new Kingdom.Run.Villager.FilterBar.VillagerGroups.VillagerGroups();
+            Kingdom.Run.Villager.FilterBar.VillagerFilterBar bar = Prefab.Build<Kingdom.Run.Villager.FilterBar.VillagerFilterBar>();
+            World.Step();
+
+            UnityEngine.Object.DestroyImmediate(town.gameObject);
+            UnityEngine.Object.DestroyImmediate(bar.gameObject);
+
+            Assert.DoesNotContain(World.Get<System.Delegate>(town.VillagerOwner, "OnVillagerBirth").GetInvocationList(), handler => handler.Target == (object)bar);
+        }
+
         /// <summary>A traits panel as its prefab holds it: a group prefab with a name text and a gauge.</summary>
         private static TraitsGroupDisplay Panel(params Trait.EnumSubCategory[] subCategories)
         {

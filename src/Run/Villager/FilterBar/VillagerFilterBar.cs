@@ -179,6 +179,7 @@ namespace Kingdom.Run.Villager.FilterBar
 		private void OnDestroy()
 		{
 			Localizer.onLocalize -= this.OnLocalize;
+			VillagersOwner.OnVillagerBirth -= this.LaunchBirthAnimation;
 
 			if (TPSingleton<TownManager>.Exist())
 			{
@@ -186,7 +187,6 @@ namespace Kingdom.Run.Villager.FilterBar
 				TPSingleton<TownManager>.Instance.VillagerOwner.OnVillagerRemoved -= this.RemoveRefreshFromVillager;
 				TPSingleton<TownManager>.Instance.VillagerOwner.OnVillagerListChanged -= this.Refresh;
 				TPSingleton<TownManager>.Instance.VillagerOwner.VillagerGroups.OnGroupsChanged -= this.Refresh;
-				VillagersOwner.OnVillagerBirth -= this.LaunchBirthAnimation;
 			}
 
 			this.filtersList?.RemoveRefreshListener(this.Refresh);

@@ -43,5 +43,24 @@ namespace Kingdom.Tests.Villager
             Folk.Raise(clock, "OnAmountOfDaysPassed", 30);
             Assert.Equal((1, 10f), (citizen.CurrentLevel, citizen.CurrentXP));
         }
+
+        [Fact]
+        public void A_citizen_gaining_a_need_it_holds_takes_the_amount_of_its_new_level()
+        {
+            Folk.Clock();
+            TownManager town = Folk.Kingdom();
+            Resource bread = Folk.Resources(town, "Bread").GetResourceById("Bread");
+            NeedLevelDistribution.NeedLevel first = Band(1, bread, 2), second = Band(2, bread, 3);
+            World.Set(second.Need[0], "need", first.Need[0].Need);
+            World.Set(town, "needLevelDistribution", World.Set(ScriptableObject.CreateInstance<NeedLevelDistribution>(), "needLevels", new[] { first, second }));
+            Citizen citizen = ScriptableObject.CreateInstance<Citizen>();
+            citizen.Copy(World.Set(ScriptableObject.CreateInstance<Citizen>(), "refCitizenLevels", new[] { new CitizenLevel(), World.Set(new CitizenLevel(), "refXPNeeded", 50f) }));
+            citizen.Villager = Folk.Resident("Ann");
+            citizen.Init();
+
+            citizen.GainLevel();
+
+            Assert.Equal(new[] { ("Bread", 3) }, citizen.NeedOwner.QuantifiedNeeds.Select(need => (need.Need.ResourceNeeded.Id, need.FinalAmountNeeded)));
+        }
     }
 }

@@ -83,9 +83,9 @@ namespace Kingdom.Run.Villager.Citizen.Need {
                 OnNeedAdded.Invoke(quantifiedNeed);
             }
             else {
-                // The incoming entry's already-modified amount becomes the new base, and the
-                // difficulty modifier is then applied to it again.
-                quantifiedNeed.ChangeBaseAmountNeeded(newQuantifiedNeed.AmountNeededWithModifier);
+                // The incoming entry's configured amount becomes the new base, and the
+                // difficulty modifier is then applied to it.
+                quantifiedNeed.ChangeBaseAmountNeeded(newQuantifiedNeed.AmountNeeded);
             }
 
             // Consumption is registered as negative production under this entry. It runs for new

@@ -38,6 +38,7 @@ namespace Kingdom.Run.Villager.Citizen.Need {
         /// must be set before this is read.
         /// </summary>
         public int FinalAmountNeeded => Mathf.Max(0, AmountNeededWithModifier + (LinkedCitizen.NeedOwner.NeedsBonus.ContainsKey(need.ResourceNeeded.Id) ? LinkedCitizen.NeedOwner.NeedsBonus[need.ResourceNeeded.Id].AmountBonus : 0));
+        public int AmountNeeded => amountNeeded;
         public int BaseAmountNeeded { get; protected set; }
         public int AmountNeededWithModifier { get; protected set; }
         public Need Need { get { return need; } }

@@ -332,9 +332,9 @@ namespace Kingdom.Run.Villager.Trait
                     //Assign a level to the trait.
                     if (!wasAdopted)
                     {
-                        // parentCount holds the value from the last trait scored in PickTraits,
-                        // not necessarily from the picked trait.
-                        if (parentCount == 0)
+                        // Counted for the picked trait itself: a trait no parent carries starts
+                        // at level 1.
+                        if (genetic.CountParentWithTrait(traitPicked, this.traitsOwner) == 0)
                         {
                             traitPicked.Level = 1;
                         }

@@ -2,6 +2,7 @@ using Kingdom.Application.Generic;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager.Trait;
+using Kingdom.Tests.Building;
 using UnityEngine;
 using Xunit;
 
@@ -72,6 +73,30 @@ namespace Kingdom.Tests.Villager
                 Assert.Equal(2, traits.Traits.Count);
                 Assert.False(traits.HasTrait("Brave") && traits.HasTrait("Coward"));
             }
+        }
+
+        [Fact]
+        public void A_mentored_teen_gets_the_mentor_boost_on_its_aspiration_roll()
+        {
+            Folk.Clock();
+            Fixture.Town();
+            Run.Stat.FloatStat farming = Fixture.Stat<Run.Stat.FloatStat>("Farming", new Vector2(0, 10));
+            TraitsSettings settings = Fixture.Formula(World.Set(ScriptableObject.CreateInstance<TraitsSettings>(), "aspirationEvolChance", 0f), "aspirationEvolBoost", "1");
+            World.Set(new GameObject("Settings").AddComponent<SettingsLinker>(), "traitsSettings", settings);
+            Run.Building.Building school = Fixture.Building<Run.Building.Building>("School");
+            World.Set(school, "buildingProfile", World.Set(new Run.Building.BuildingProfile(), "buildingPrimarySkill", farming));
+            Run.Building.Mentoring.StudentSlot slot = new Run.Building.Mentoring.StudentSlot(school);
+            slot.SetMentorSlot(World.Set(new Run.Building.BuildingProduction.WorkerSlot(school), "<Villager>k__BackingField", Folk.Villager("Ann")));
+            var bob = Folk.Villager("Bob");
+            Folk.Age(bob, 14);
+            World.Set(slot, "<Villager>k__BackingField", World.Set(bob, "<BuildingSlot>k__BackingField", slot));
+            Trait farmer = World.Set(World.Set(World.Set(Folk.Trait("Farmer", category: Trait.EnumCategory.Identity), "subCategoryIdentity", Trait.EnumSubCategoryIdentity.AspirationWork),
+                "subCategoryIdentityAspirationWork", Trait.EnumSubCategoryIdentityAspirationWork.Aspiration), "refTraitEffects", new Run.Villager.Trait.TraitEffect.TraitEffect[] { World.Set(new Run.Villager.Trait.TraitEffect.MentoringHinderSkillLearningEffect(), "skills", new[] { farming }) });
+            bob.TraitsOwner.AddTraits(new[] { farmer });
+
+            bob.CheckAspirationLevelUp();
+
+            Assert.Equal(2, bob.TraitsOwner.GetTrait("Farmer").Level);
         }
 
         [Fact]

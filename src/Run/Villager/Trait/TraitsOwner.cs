@@ -402,10 +402,10 @@ namespace Kingdom.Run.Villager.Trait
 
         public void CheckAspirationLevelUp(Building.Building building)
         {
-            // Exits only when the aging chain resolves and says not adult; if any link in the
-            // chain is null the whole test is null, the ?? false makes the negation false, and the
-            // method carries on.
-            if (!Villager?.Identity?.PhysicalIdentity?.PhysicalAging?.IsAnAdult ?? false) return;
+            // Exits only when the aging chain resolves and says neither adult nor teen; if any
+            // link in the chain is null the whole test is null, the ?? false makes the negation
+            // false, and the method carries on.
+            if ((!Villager?.Identity?.PhysicalIdentity?.PhysicalAging?.IsAnAdult ?? false) && Villager.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId != AgeStepId.Teen) return;
             // For all aspiration traits
             foreach (var trait in Traits.Values)
             {
@@ -449,8 +449,7 @@ namespace Kingdom.Run.Villager.Trait
 
                         // Find mentor
                         var boost = 0f;
-                        // The mentor boost applies only to teens, yet the method returned above
-                        // unless the villager is an adult.
+                        // The mentor boost applies only to teens.
                         if (Villager.Identity.PhysicalIdentity.PhysicalAging.CurrentStepId == AgeStepId.Teen)
                         {
                             var studentSlot = Villager.BuildingSlot as StudentSlot;

@@ -1,3 +1,4 @@
+using Kingdom.Run.Couple;
 using Kingdom.Run.Resource;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Town;
@@ -5,7 +6,9 @@ using Kingdom.Run.TownEvent;
 using Kingdom.Run.TownEvent.EventCondition;
 using Kingdom.Run.TownEvent.EventEffect;
 using Kingdom.Run.TownEvent.EventPopup;
+using Kingdom.Run.TownEvent.SpecialTrigger;
 using Kingdom.Run.Villager;
+using Kingdom.Tests.Villager;
 using UnityEngine;
 using Xunit;
 using Event = Kingdom.Run.TownEvent.Event;
@@ -22,6 +25,7 @@ namespace Kingdom.Tests.Town
         private readonly TownManager town;
         private readonly Resource wood = TownWorld.Resource("Wood");
         private RegularEvent[] royalPool = new RegularEvent[0];
+        private SpecialEvent[] specialEvents = new SpecialEvent[0];
 
         public EventTests()
         {
@@ -60,7 +64,7 @@ namespace Kingdom.Tests.Town
                 ("refRoyalEventDrawer", Set(new RoyalEventDrawer(), ("refPoolEventDrawer", new[] { Set(new RegularEventsPool(), ("name", "Royal"), ("poolEvents", royalPool)) }), ("drawSettings", Set(new RegularEventDrawSettings(), ("isDrawingDisabled", true))))),
                 ("refCoupleDateEventPicker", Set(new RandomEventPicker(), ("refEventsAvailable", new Event[0]))),
                 ("refSocialRelationEventPicker", Set(new RandomEventPicker(), ("refEventsAvailable", new Event[0]))),
-                ("refSpecialEventsAvailable", new SpecialEvent[0]));
+                ("refSpecialEventsAvailable", specialEvents));
             EventOwner events = ScriptableObject.CreateInstance<EventOwner>();
             World.Set(town, "<EventOwner>k__BackingField", events);
             events.Copy(template);
@@ -186,6 +190,25 @@ namespace Kingdom.Tests.Town
             loaded.Deserialize(save);
 
             Assert.Equal(new[] { "Crown" }, loaded.RoyalEventDrawer.RegularEventDeck.Select(regularEvent => regularEvent.Id));
+        }
+
+        [Fact]
+        public void A_couple_ready_to_marry_after_a_restart_raises_one_wedding()
+        {
+            Folk.Kingdom();
+            SpecialEvent wedding = Set(ScriptableObject.CreateInstance<SpecialEvent>(), ("conditions", new EventCondition[0]), ("slots", new EventSlot[0]),
+                ("content", World.Get<EventContent>(Storm("Wedding"), "content")), ("specialEventTrigger", Set(new HeteroWeddingEventTrigger(), ("femaleActorIdTarget", ActorId.None), ("maleActorIdTarget", ActorId.None))));
+            specialEvents = new[] { wedding };
+            Events();
+            TownWorld.Restart();
+            EventOwner events = Events();
+            TownWorld.StartRun();
+
+            new PotentialCouple(Folk.Resident("Bob", 30, false), Folk.Resident("Ann")).Marry();
+
+            Assert.Equal("Wedding", events.CurrentEvent?.Id);
+            Assert.Empty(events.UpcomingEvent);
+            TownWorld.Restart(); // leaves no trigger listening for the next test
         }
     }
 }

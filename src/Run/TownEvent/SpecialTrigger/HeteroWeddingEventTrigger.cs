@@ -1,3 +1,4 @@
+using Kingdom.Application.Generic;
 using Kingdom.Run.Couple;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
@@ -32,6 +33,8 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
         public override void AddListener()
         {
             PotentialCouple.OnReadyToMarry += AddVillagers;
+
+            SceneLoader.Instance.OnRestart += CheckOnRestart;
         }
 
         /// <inheritdoc/>
@@ -109,6 +112,13 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
             }
 
             TownManager.Instance.EventOwner.TryAddUpcomingEvent(specialEvent);
+        }
+
+        void CheckOnRestart()
+        {
+            SceneLoader.Instance.OnRestart -= CheckOnRestart;
+
+            PotentialCouple.OnReadyToMarry -= AddVillagers;
         }
 
         #endregion

@@ -1,3 +1,4 @@
+using Kingdom.Application.Generic;
 using Kingdom.Run.Couple;
 using Kingdom.Run.Town;
 using Kingdom.Run.Villager;
@@ -34,6 +35,8 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
             // Shares OnReadyToMarry with the hetero trigger, so one pair can queue both events
             // when both are configured.
             PotentialCouple.OnReadyToMarry += AddVillagers;
+
+            SceneLoader.Instance.OnRestart += CheckOnRestart;
         }
 
         /// <inheritdoc/>
@@ -99,6 +102,13 @@ namespace Kingdom.Run.TownEvent.SpecialTrigger
             }
 
             TownManager.Instance.EventOwner.TryAddUpcomingEvent(specialEvent);
+        }
+
+        void CheckOnRestart()
+        {
+            SceneLoader.Instance.OnRestart -= CheckOnRestart;
+
+            PotentialCouple.OnReadyToMarry -= AddVillagers;
         }
 
         #endregion

@@ -129,13 +129,8 @@ namespace Kingdom.Run.Camera
 
         private void OnDestroy()
         {
-            // Handlers subscribed before completion are not removed here once the achievement is
-            // completed.
-            if (achievement.IsCompleted)
-            {
-                return;
-            }
-
+            // Handlers subscribed before completion are removed here too, so the camera never
+            // calls into a destroyed object.
             if (proCamera2D != null)
             {
                 proCamera2D.OnCameraResize -= OnCameraResize;

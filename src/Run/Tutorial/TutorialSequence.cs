@@ -49,6 +49,12 @@ namespace Kingdom.Run.Tutorial
         /// </summary>
         private TutorialSequenceDataList sequenceDataList = new TutorialSequenceDataList();
 
+        /// <summary>
+        /// Set when the on-triggered effects have run, so resuming from Paused does not run them
+        /// again; cleared by Init.
+        /// </summary>
+        private bool triggeredEffectsDone;
+
         #region Public properties
         public TutorialEntry[] Entries
         {
@@ -161,8 +167,9 @@ namespace Kingdom.Run.Tutorial
                     focus.OnFocusChanged -= CheckFocusChanged;
                 }
             }
-            else if (CurrentState == SequenceState.Triggered)
+            else if (CurrentState == SequenceState.Triggered && !triggeredEffectsDone)
             {
+                triggeredEffectsDone = true;
                 TriggerEffectsOnSequenceTriggered();
             }
 
@@ -181,6 +188,7 @@ namespace Kingdom.Run.Tutorial
         public virtual void Init(TutorialSequenceSerialized tutorialSequenceSave = null, bool forceStateReset = false)
         {
             SequenceDataList?.Init();
+            triggeredEffectsDone = false;
 
             if (tutorialSequenceSave != null)
             {

@@ -1,10 +1,14 @@
+using Kingdom.Application.Generic.Popup;
 using Kingdom.Application.Tutorial;
+using Kingdom.Run.Couple;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Tutorial;
 using Kingdom.Run.Tutorial.Display;
 using Kingdom.Run.Tutorial.EntryData;
 using Kingdom.Run.Tutorial.SequenceFocus;
 using Kingdom.Run.Tutorial.SequenceTrigger;
+using Kingdom.Run.Tutorial.TutorialEffect;
+using Kingdom.Tests.Application;
 using Kingdom.Tests.Villager;
 using UnityEngine;
 using Xunit;
@@ -135,6 +139,29 @@ namespace Kingdom.Tests.Town
 
             TutorialSequenceDataList.TutorialSequenceDataListSerialized data = (TutorialSequenceDataList.TutorialSequenceDataListSerialized)welcome.SequenceDataList.Serialize();
             Assert.Equal("Ann", ((TutorialVillagerData.TutorialVillagerDataSerialized)Assert.Single(data.DynamicDataSerialized)).VillagerId);
+        }
+
+        [Fact]
+        public void A_sequence_paused_behind_a_popup_resumes_without_running_its_launch_effects_again()
+        {
+            DatingOwner dating = ScriptableObject.CreateInstance<DatingOwner>();
+            Folk.Prop(TownWorld.Town(), "DatingOwner", dating);
+            TutorialEffect lockDating = World.Set(World.Set(new TutorialChangeAccessibleToPlayerEffect(), "isAccessible", false), "targets", new TutorialAccessibleToPlayerTarget[] { new TutorialAccessibleToPlayerDatingOwner() });
+            TutorialSequence welcome = World.Set(Sequence("Welcome", 100, new TutorialGameStartedTrigger(), Entry("Hello")), "effectsOnTriggered", new[] { lockDating });
+            Tutorial(welcome);
+            TownWorld.StartRun();
+            Assert.False(dating.IsAccessibleToPlayer);
+            // Dating is opened again meanwhile, as another sequence's effect would.
+            dating.ChangeIsAccessibleToPlayer(true);
+
+            ConfirmationPopup popup = GenericUITests.Confirmation("Popup");
+            popup.Open();
+            Assert.Equal(SequenceState.Paused, welcome.CurrentState);
+            popup.Close();
+
+            Assert.Equal(SequenceState.Triggered, welcome.CurrentState);
+            Assert.Equal(SequenceState.Triggered, welcome.Entries[0].CurrentState);
+            Assert.True(dating.IsAccessibleToPlayer);
         }
     }
 }

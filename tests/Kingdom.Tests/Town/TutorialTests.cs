@@ -1,12 +1,14 @@
 using Kingdom.Application.Generic.Popup;
 using Kingdom.Application.Tutorial;
 using Kingdom.Run.Couple;
+using Kingdom.Run.Town;
 using Kingdom.Run.Timing;
 using Kingdom.Run.Tutorial;
 using Kingdom.Run.Tutorial.Display;
 using Kingdom.Run.Tutorial.EntryData;
 using Kingdom.Run.Tutorial.SequenceFocus;
 using Kingdom.Run.Tutorial.SequenceTrigger;
+using Kingdom.Run.Tutorial.TutorialCondition;
 using Kingdom.Run.Tutorial.TutorialEffect;
 using Kingdom.Tests.Application;
 using Kingdom.Tests.Villager;
@@ -162,6 +164,23 @@ namespace Kingdom.Tests.Town
             Assert.Equal(SequenceState.Triggered, welcome.CurrentState);
             Assert.Equal(SequenceState.Triggered, welcome.Entries[0].CurrentState);
             Assert.True(dating.IsAccessibleToPlayer);
+        }
+
+        [Fact]
+        public void A_focus_and_conditions_trigger_launches_once_when_its_focus_comes_back_with_its_conditions_met()
+        {
+            World.Set(TownView.Instance.EncounterSpawner, "encounterSpawn", new[] { World.Set(new GameObject("Spawn").AddComponent<EncounterSpawn>(), "isDisplayed", true) });
+            TutorialSequenceFocusAndConditionsTrigger trigger = World.Set(World.Set(new TutorialSequenceFocusAndConditionsTrigger(), "useSequenceFocus", false), "customFocus", new TutorialTownViewFocus());
+            World.Set(trigger, "conditions", new TutorialConditionWithListener[] { new TutorialEncounterDisplayedNbCondition() });
+            trigger.Init();
+            int launches = 0;
+            trigger.OnTriggered += _ => launches++;
+
+            ConfirmationPopup popup = GenericUITests.Confirmation("Popup");
+            popup.Open();
+            popup.Close();
+
+            Assert.Equal(1, launches);
         }
     }
 }

@@ -90,10 +90,6 @@ namespace Kingdom.Run.Tutorial.SequenceTrigger {
             // Losing focus only records the state and never launches.
             if (isFocused) {
                 this.ComputeConditions();
-                // When conditions are met, ComputeConditions has already called
-                // CheckFocusAndConditions, so this second call can launch the trigger twice for
-                // one focus gain.
-                this.CheckFocusAndConditions();
             }
         }
 

@@ -90,6 +90,33 @@ namespace Kingdom.Tests.Town
         }
 
         [Fact]
+        public void A_row_whose_family_entry_names_no_villager_is_destroyed_without_error()
+        {
+            GameObject hud = new GameObject("TownJournalHUD");
+            hud.SetActive(false);
+            Linked(hud.AddComponent<TownJournalHUD>());
+            var entry = ScriptableObject.CreateInstance<Kingdom.Run.Town.TownJournal.House.TownJournalHouseMissingSlotForBaby>();
+            World.Set(entry, "textKey", "Journal_MissingSlot");
+            World.Set(entry, "category", World.Set(ScriptableObject.CreateInstance<TownJournalFilter>(), "id", "House"));
+            World.Set(entry, "importance", World.Set(ScriptableObject.CreateInstance<TownJournalFilter>(), "id", "Info"));
+            TownJournalHUDEntry row = Row();
+            row.ChangeEntry(entry);
+
+            System.IO.TextWriter errors = System.Console.Error;
+            System.IO.StringWriter logged = new System.IO.StringWriter();
+            System.Console.SetError(logged);
+            try
+            {
+                UnityEngine.Object.DestroyImmediate(row.gameObject);
+            }
+            finally
+            {
+                System.Console.SetError(errors);
+            }
+            Assert.Empty(logged.ToString());
+        }
+
+        [Fact]
         public void The_panel_lists_the_entries_newest_first_with_a_header_where_the_month_changes_once_a_frame()
         {
             UILinker linker = TownWorld.Linker();

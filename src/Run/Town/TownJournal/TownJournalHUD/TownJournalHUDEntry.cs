@@ -133,9 +133,8 @@ namespace Kingdom.Run.Town.TownJournal.TownJournalHUD
 
             if (entryData != null)
             {
-                if (entryData is IJournalEntryWithVillager entryWithVillager)
+                if (entryData is IJournalEntryWithVillager entryWithVillager && entryWithVillager.GetVillagers() != null)
                 {
-                    // GetVillagers is enumerated here without the null check used in ChangeEntry.
                     foreach (Run.Villager.Villager linkedVillager in entryWithVillager.GetVillagers())
                     {
                         if (linkedVillager != null)
